@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IMenuSelectable
+{
+    void SetSelected(bool newState);
+}

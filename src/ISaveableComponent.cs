@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ISaveableComponent
+{
+    WeaponSlot GetWeaponSlot();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IStrikeDamageable
+{
+    int GetFaction();
+    void TakeDamage(float damage);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface ITerrain
+{
+    float GetRadius();
+    float GetRandomRotation();
+    void HandleDestruction();
+}

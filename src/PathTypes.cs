@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum PathTypes
+{
+    OneWay,
+    Return,
+    Loop
+}
