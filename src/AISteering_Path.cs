@@ -33,7 +33,7 @@ public class AISteering_Path : MonoBehaviour {
 			nextNode = currentNode + direction;
 		} 
 		else if (currentNode >= pathNodes.Length - 1) {
-			if (pathType == PathTypes.Standard) {
+			if (pathType == PathTypes.OneWay) {
 				nextNode = pathNodes.Length - 1;
 			} else if (pathType == PathTypes.Loop) {
 				nextNode = 0;

@@ -62,7 +62,7 @@ public class AISteering_PathFollow : MonoBehaviour {
 			// On the last node of a Standard path the node never advances, so the speed is scaled
 			// down instead, e.g. at half the arrival distance the desired speed is half of
 			// max_velocity.
-			if (arrivalBehaviour && path.pathType == PathTypes.Standard && currentNode == pathNodes.Length - 1) {
+			if (arrivalBehaviour && path.pathType == PathTypes.OneWay && currentNode == pathNodes.Length - 1) {
 				dist = Vector3.Distance (targetNode, position);
 				if (dist < arrivalDistance) {
 					d_velocity = d_velocity * dist/arrivalDistance;
@@ -140,7 +140,7 @@ public class AISteering_PathFollow : MonoBehaviour {
 	public bool FinishedMove() {
 		// Reads position and targetNode as FixedUpdate last stored them, so it reflects the
 		// previous physics tick.
-		if (currentNode == pathNodes.Length - 1 && path.pathType == PathTypes.Standard) {
+		if (currentNode == pathNodes.Length - 1 && path.pathType == PathTypes.OneWay) {
 			dist = Vector3.Distance (targetNode, position);
 			if (dist < arrivalDistance) {
 				return true;

@@ -1,0 +1,17 @@
+// The scene registry: each scene's builder, under the name SceneStateManager's fields give it, and the project's
+// layer names (Unity's tag manager).
+using UnityEngine;
+
+public static class Scenes
+{
+	/// <summary>The scene the program starts in when it is given none.</summary>
+	public static string First = "Steering";
+
+	static readonly string[] layers = { "Ship0", "Ship1", "Ship2", "Ship3", "Bullet0", "Bullet1", "Bullet2", "Bullet3", "Terrain", "MovementBlocker", "Background", "MapGraphics" };
+
+	public static void Register()
+	{
+		for (int i = 0; i < layers.Length; i++) LayerMask.SetName(8 + i, layers[i]);
+		Host.RegisterScene("Steering", SteeringScene.Build);
+	}
+}

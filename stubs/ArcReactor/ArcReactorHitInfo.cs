@@ -1,0 +1,8 @@
+// Stand-in for ArcReactor's hit info, sent with the "ArcReactorTouch" message to what a launched ray hits.
+using UnityEngine;
+
+public class ArcReactorHitInfo
+{
+	public ArcReactor_Launcher launcher;
+	public RaycastHit raycastHit;
+}

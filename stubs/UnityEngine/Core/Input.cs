@@ -1,0 +1,76 @@
+// Stand-in for Unity's Input: the console's `key` command holds a key for one frame; the pointer commands go through
+// the EventSystems stand-in, and while `tap` or `drag` holds the pointer it is seen here as the first touch and mouse
+// button 0.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum KeyCode { None = 0, Space = 32, Escape = 27, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9 }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+		public Vector2 deltaPosition;
+		public TouchPhase phase;
+	}
+
+	public static class Input
+	{
+		static readonly HashSet<string> held = new HashSet<string>();
+		static readonly HashSet<string> pressed = new HashSet<string>();
+
+		/// <summary>Holds a key (a KeyCode name or the key's own name, such as "1") for the next frame.</summary>
+		public static void Hold(string key)
+		{
+			string name = key.Length == 1 && char.IsDigit(key[0]) ? "Alpha" + key : key;
+			if (Enum.TryParse(name, true, out KeyCode code)) name = code.ToString();
+			held.Add(name);
+			pressed.Add(name);
+		}
+
+		/// <summary>Lets go of every key after a frame.</summary>
+		public static void ReleaseAll() { held.Clear(); pressed.Clear(); }
+
+		/// <summary>The console's pointer while `tap` or `drag` holds it (EventSystems sets it); null when up.</summary>
+		internal static Touch? pointer;
+
+		internal static void Reset() { ReleaseAll(); pointer = null; }
+
+		public static bool GetKey(KeyCode key) { return held.Contains(key.ToString()); }
+		public static bool GetKey(string name) { return GetKey(Parse(name)); }
+		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key.ToString()); }
+		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
+		public static bool GetMouseButton(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase != TouchPhase.Ended; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase == TouchPhase.Began; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase == TouchPhase.Ended; }
+		public static Vector3 mousePosition { get { return pointer.HasValue ? (Vector3)pointer.Value.position : Vector3.zero; } }
+		public static float GetAxis(string axisName) { return 0f; }
+		public static Touch[] touches { get { return pointer.HasValue ? new[] { pointer.Value } : new Touch[0]; } }
+		public static int touchCount { get { return pointer.HasValue ? 1 : 0; } }
+		public static Touch GetTouch(int index) { return touches[index]; }
+
+		static KeyCode Parse(string name)
+		{
+			if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
+			return Enum.TryParse(name, true, out KeyCode code) ? code : KeyCode.None;
+		}
+	}
+
+	public enum CursorLockMode { None, Locked, Confined }
+
+	public static class Cursor
+	{
+		public static bool visible = true;
+		public static CursorLockMode lockState;
+	}
+
+	public static class Screen
+	{
+		public static int width = 1280;
+		public static int height = 720;
+		public static float dpi = 96;
+	}
+}

@@ -1,0 +1,90 @@
+// Stand-in for Unity's ScriptableObject, Resources, LayerMask and scene loading.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			so.name = "";
+			Serializer.InitFields(so);
+			var awake = Messages.Find(type, "Awake");
+			if (awake != null) awake.Invoke(so, null);
+			var enable = Messages.Find(type, "OnEnable");
+			if (enable != null) enable.Invoke(so, null);
+			return so;
+		}
+	}
+
+	public static class Resources
+	{
+		public static T Load<T>(string path) where T : Object { return LoadAll<T>(path).FirstOrDefault(); }
+		public static Object Load(string path) { return Load<Object>(path); }
+
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			path = path.TrimEnd('/');
+			return Host.resources.Where(p => p.Key == path || p.Key.StartsWith(path + "/") || path == "")
+				.SelectMany(p => p.Value).OfType<T>().Where(o => o).ToArray();
+		}
+	}
+
+	[Serializable]
+	public struct LayerMask
+	{
+		static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+		static readonly string[] names = new string[32];
+
+		[SerializeField] int m_Mask;
+
+		public int value { get { return m_Mask; } set { m_Mask = value; } }
+
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int value) { return new LayerMask { m_Mask = value }; }
+
+		/// <summary>Names a layer, as the project's tag manager does.</summary>
+		public static void SetName(int layer, string name) { names[layer] = name; }
+
+		internal static void ResetNames()
+		{
+			for (int i = 0; i < 32; i++) names[i] = i < builtIn.Length ? builtIn[i] : "";
+		}
+
+		static LayerMask() { ResetNames(); }
+
+		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
+		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] : ""; }
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (string n in layerNames)
+			{
+				int layer = NameToLayer(n);
+				if (layer >= 0) mask |= 1 << layer;
+			}
+			return mask;
+		}
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		public string name { get; internal set; }
+		public bool isLoaded { get { return true; } }
+	}
+
+	public static class SceneManager
+	{
+		public static void LoadScene(string sceneName) { Host.RequestScene(sceneName); }
+		public static Scene GetActiveScene() { return new Scene { name = Host.activeScene }; }
+	}
+}

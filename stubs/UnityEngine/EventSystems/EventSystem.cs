@@ -1,0 +1,31 @@
+// Stand-in for Unity's EventSystem and UIBehaviour: the current event system and its selected object; the console's
+// pointer commands (PointerConsole) do the input module's work. Written for this project's headless build.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		public virtual bool IsActive() { return isActiveAndEnabled; }
+	}
+
+	public class EventSystem : UIBehaviour
+	{
+		static readonly List<EventSystem> systems = new List<EventSystem>();
+		static EventSystem() { Host.ResetStatics += () => systems.Clear(); }
+
+		public int pixelDragThreshold = 10;
+		GameObject selected;
+
+		public static EventSystem current { get { return systems.Count > 0 ? systems[0] : null; } }
+
+		public GameObject currentSelectedGameObject { get { return selected; } }
+
+		public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, null); }
+
+		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { this.selected = selected; }
+
+		void OnEnable() { systems.Add(this); }
+		void OnDisable() { systems.Remove(this); }
+	}
+}

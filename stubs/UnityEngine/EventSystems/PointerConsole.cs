@@ -1,0 +1,348 @@
+// Part of the EventSystems stand-in: the console's pointer commands (click, set, tap, drag) and the UI lines that
+// `screen` prints. It does the work of Unity's input module and Physics2DRaycaster: pointer events go to the first
+// handler up the parents of what the pointer is over, in the input module's order. Written for this project's
+// headless build.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+	public static class PointerConsole
+	{
+		/// <summary>Seconds that a drag holds its press before it moves, as a finger does.</summary>
+		public static float dragHold = 0.2f;
+
+		public static void Register()
+		{
+			ConsoleScreen.commands["click"] = args => { if (args.Length == 0) throw new FormatException(); Click(string.Join(" ", args)); };
+			ConsoleScreen.commands["set"] = args => Set(args[0], string.Join(" ", args.Skip(1)));
+			ConsoleScreen.commands["tap"] = args => Tap(new Vector2(ConsoleScreen.Number(args[0]), ConsoleScreen.Number(args[1])));
+			ConsoleScreen.commands["drag"] = args => Drag(new Vector2(ConsoleScreen.Number(args[0]), ConsoleScreen.Number(args[1])),
+				new Vector2(ConsoleScreen.Number(args[2]), ConsoleScreen.Number(args[3])), args.Length > 4 ? int.Parse(args[4], CultureInfo.InvariantCulture) : 5);
+			ConsoleScreen.sections.Add(Lines);
+		}
+
+		static string F(float v) { return v.ToString("0.00", CultureInfo.InvariantCulture); }
+
+		// ---- events, as Unity's ExecuteEvents sends them ----
+
+		static T[] Handlers<T>(GameObject go) where T : class
+		{
+			if (go == null || !go.activeInHierarchy) return new T[0];
+			return go.GetComponents<Component>().Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).OfType<T>().ToArray();
+		}
+
+		static GameObject HandlerOf<T>(GameObject go) where T : class
+		{
+			for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
+				if (Handlers<T>(t.gameObject).Length > 0) return t.gameObject;
+			return null;
+		}
+
+		static bool Execute<T>(GameObject target, Action<T> call) where T : class
+		{
+			T[] handlers = Handlers<T>(target);
+			foreach (T h in handlers)
+			{
+				if (h is Object o && o == null) continue;
+				try { call(h); }
+				catch (Exception e) { Host.Report(e); }
+			}
+			return handlers.Length > 0;
+		}
+
+		static GameObject ExecuteHierarchy<T>(GameObject root, Action<T> call) where T : class
+		{
+			for (Transform t = root == null ? null : root.transform; t != null; t = t.parent)
+				if (Execute(t.gameObject, call)) return t.gameObject;
+			return null;
+		}
+
+		static string Names<T>(GameObject go) where T : class
+		{
+			return string.Join(", ", Handlers<T>(go).Select(h => h.GetType().Name));
+		}
+
+		// ---- the pointer: press, move, release ----
+
+		static PointerEventData NewPointer(RaycastResult hit)
+		{
+			var ped = new PointerEventData(EventSystem.current) { pointerId = 0, position = hit.screenPosition };
+			ped.pointerCurrentRaycast = hit;
+			return ped;
+		}
+
+		static void Press(PointerEventData ped)
+		{
+			GameObject over = ped.pointerCurrentRaycast.gameObject;
+			ped.eligibleForClick = true;
+			ped.delta = Vector2.zero;
+			ped.dragging = false;
+			ped.useDragThreshold = true;
+			ped.pressPosition = ped.position;
+			ped.pointerPressRaycast = ped.pointerCurrentRaycast;
+			ped.pointerEnter = over;
+			GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(ped));
+			if (pressed == null) pressed = HandlerOf<IPointerClickHandler>(over);
+			ped.clickCount = 1;
+			ped.clickTime = Time.unscaledTime;
+			ped.pointerPress = pressed;
+			ped.rawPointerPress = over;
+			ped.pointerDrag = HandlerOf<IDragHandler>(over);
+			if (ped.pointerDrag != null) Execute<IInitializePotentialDragHandler>(ped.pointerDrag, h => h.OnInitializePotentialDrag(ped));
+		}
+
+		static void Move(PointerEventData ped, RaycastResult hit)
+		{
+			ped.delta = hit.screenPosition - ped.position;
+			ped.position = hit.screenPosition;
+			ped.pointerCurrentRaycast = hit;
+			if (!ped.IsPointerMoving() || ped.pointerDrag == null) return;
+			if (!ped.dragging)
+			{
+				float threshold = EventSystem.current != null ? EventSystem.current.pixelDragThreshold : 10;
+				if (!ped.useDragThreshold || (ped.pressPosition - ped.position).sqrMagnitude >= threshold * threshold)
+				{
+					Execute<IBeginDragHandler>(ped.pointerDrag, h => h.OnBeginDrag(ped));
+					ped.dragging = true;
+				}
+			}
+			if (!ped.dragging) return;
+			if (ped.pointerPress != ped.pointerDrag)
+			{
+				Execute<IPointerUpHandler>(ped.pointerPress, h => h.OnPointerUp(ped));
+				ped.eligibleForClick = false;
+				ped.pointerPress = null;
+				ped.rawPointerPress = null;
+			}
+			Execute<IDragHandler>(ped.pointerDrag, h => h.OnDrag(ped));
+		}
+
+		/// <summary>Up, then a click if the press is still eligible and its object takes the click here, then the end of a
+		/// drag: Unity's order, with dragging still true until the end.</summary>
+		static void Release(PointerEventData ped)
+		{
+			GameObject over = ped.pointerCurrentRaycast.gameObject;
+			Execute<IPointerUpHandler>(ped.pointerPress, h => h.OnPointerUp(ped));
+			if (ped.pointerPress != null && ped.pointerPress == HandlerOf<IPointerClickHandler>(over) && ped.eligibleForClick)
+				Execute<IPointerClickHandler>(ped.pointerPress, h => h.OnPointerClick(ped));
+			ped.eligibleForClick = false;
+			ped.pointerPress = null;
+			ped.rawPointerPress = null;
+			if (ped.pointerDrag != null && ped.dragging) Execute<IEndDragHandler>(ped.pointerDrag, h => h.OnEndDrag(ped));
+			ped.dragging = false;
+			ped.pointerDrag = null;
+			ped.pointerEnter = null;
+		}
+
+		// ---- the raycast at a world point, as a Physics2DRaycaster on the main camera would make it ----
+
+		static RaycastResult Raycast(Vector2 world)
+		{
+			Camera cam = Camera.main;
+			Vector3 screen = cam != null ? cam.WorldToScreenPoint(new Vector3(world.x, world.y, 0)) : new Vector3(world.x, world.y, 0);
+			var result = new RaycastResult { screenPosition = new Vector2(screen.x, screen.y) };
+			float camZ = cam != null ? cam.transform.position.z : -10f;
+			Collider2D best = null;
+			int bestOrder = 0;
+			float bestDistance = 0;
+			foreach (Collider2D col in Physics2D.OverlapPointAll(world, cam != null ? cam.cullingMask : -1))
+			{
+				var sr = col.GetComponent<SpriteRenderer>();
+				int order = sr != null ? sr.sortingOrder : 0;
+				float distance = col.transform.position.z - camZ;
+				if (best == null || order > bestOrder || (order == bestOrder && distance < bestDistance))
+				{
+					best = col; bestOrder = order; bestDistance = distance;
+				}
+			}
+			if (best == null) return result;
+			result.gameObject = best.gameObject;
+			result.worldPosition = new Vector3(world.x, world.y, best.transform.position.z);
+			result.distance = bestDistance;
+			result.sortingOrder = bestOrder;
+			return result;
+		}
+
+		// ---- the commands ----
+
+		static bool TakesRaycasts(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+				{
+					if (!group.enabled) continue;
+					if (!group.blocksRaycasts) return false;
+					if (group.ignoreParentGroups) return true;
+				}
+			return true;
+		}
+
+		// The active scene object of that name (or path), preferring one that takes the event.
+		static GameObject FindActive(string name, Func<GameObject, bool> prefer)
+		{
+			if (name.Contains("/")) return GameObject.Find(name);
+			var found = Host.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).ToArray();
+			return found.FirstOrDefault(prefer) ?? found.FirstOrDefault();
+		}
+
+		/// <summary>Clicks the active object of that name as a pointer pressed and released on it would, then runs a frame.</summary>
+		public static void Click(string name)
+		{
+			GameObject go = FindActive(name, g => HandlerOf<IPointerClickHandler>(g) != null || HandlerOf<IPointerDownHandler>(g) != null);
+			if (go == null || !TakesRaycasts(go)) { Console.WriteLine("nothing to click: " + name); return; }
+			Vector3 p = go.transform.position;
+			Camera cam = Camera.main;
+			Vector3 screen = go.transform is RectTransform || cam == null ? p : cam.WorldToScreenPoint(p);
+			var ped = NewPointer(new RaycastResult { gameObject = go, worldPosition = p, screenPosition = new Vector2(screen.x, screen.y) });
+			GameObject clickTarget = HandlerOf<IPointerClickHandler>(go);
+			Selectable selectable = clickTarget != null ? clickTarget.GetComponent<Selectable>() : null;
+			bool off = selectable != null && (!selectable.IsActive() || !selectable.IsInteractable());
+			if (clickTarget == null) Console.WriteLine("clicked " + go.name + ": no click handler");
+			else Console.WriteLine("clicked " + go.name + ": " + Names<IPointerClickHandler>(clickTarget) + (clickTarget != go ? " on " + clickTarget.name : "") + (off ? " (not interactable)" : ""));
+			Press(ped);
+			Release(ped);
+			Host.Frame();
+		}
+
+		/// <summary>Moves the Slider, types into the InputField (then ends the edit) or sets the Toggle of that name, then
+		/// runs a frame.</summary>
+		public static void Set(string name, string value)
+		{
+			GameObject go = FindActive(name, g => g.GetComponentInChildren<Selectable>() != null);
+			Selectable target = go == null ? null : go.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s is Slider || s is InputField || s is Toggle);
+			if (target == null) { Console.WriteLine("nothing to set: " + name); return; }
+			if (!target.IsActive() || !target.IsInteractable()) { Console.WriteLine(target.name + " is not interactable"); return; }
+			switch (target)
+			{
+				case Slider slider:
+					slider.value = ConsoleScreen.Number(value);
+					Console.WriteLine("slider " + slider.name + ": " + F(slider.value));
+					break;
+				case InputField input:
+					input.text = value;
+					input.onEndEdit.Invoke(input.text);
+					Console.WriteLine("input " + input.name + ": " + input.text);
+					break;
+				case Toggle toggle:
+					string v = value.ToLowerInvariant();
+					if (v != "on" && v != "off" && v != "true" && v != "false" && v != "1" && v != "0") throw new FormatException();
+					toggle.isOn = v == "on" || v == "true" || v == "1";
+					Console.WriteLine("toggle " + toggle.name + ": " + (toggle.isOn ? "on" : "off"));
+					break;
+			}
+			Host.Frame();
+		}
+
+		/// <summary>Presses and releases a touch at a world point: down, a frame, up and click, a frame.</summary>
+		public static void Tap(Vector2 world)
+		{
+			RaycastResult hit = Raycast(world);
+			var ped = NewPointer(hit);
+			Console.WriteLine("tap " + F(world.x) + " " + F(world.y) + ": " + (hit.gameObject == null ? "nothing there" : "hit " + hit.gameObject.name));
+			try
+			{
+				Touch(ped, TouchPhase.Began);
+				Press(ped);
+				Host.Frame();
+				Touch(ped, TouchPhase.Ended);
+				Release(ped);
+				Host.Frame();
+			}
+			finally { Input.pointer = null; }
+		}
+
+		/// <summary>Presses at one world point, holds for dragHold seconds, moves to the other in steps with a frame after
+		/// each, and lets go: down, potential drag, begin drag, drags, up, end drag.</summary>
+		public static void Drag(Vector2 from, Vector2 to, int steps)
+		{
+			steps = Math.Max(1, steps);
+			RaycastResult hit = Raycast(from);
+			var ped = NewPointer(hit);
+			Console.WriteLine("drag " + F(from.x) + " " + F(from.y) + " to " + F(to.x) + " " + F(to.y) + ": "
+				+ (hit.gameObject == null ? "nothing there" : "from " + hit.gameObject.name));
+			try
+			{
+				Touch(ped, TouchPhase.Began);
+				Press(ped);
+				Host.Frame();
+				double end = Time.unscaledTimeAsDouble + dragHold;
+				while (Time.unscaledTimeAsDouble < end - 1e-9)
+				{
+					Touch(ped, TouchPhase.Stationary);
+					Host.Frame();
+				}
+				for (int i = 1; i <= steps; i++)
+				{
+					Vector2 before = ped.position;
+					Move(ped, Raycast(Vector2.Lerp(from, to, (float)i / steps)));
+					Touch(ped, TouchPhase.Moved, ped.position - before);
+					Host.Frame();
+				}
+				Touch(ped, TouchPhase.Ended);
+				Release(ped);
+				Host.Frame();
+			}
+			finally { Input.pointer = null; }
+		}
+
+		// What Input shows of the pointer: the first touch, and mouse button 0.
+		static void Touch(PointerEventData ped, TouchPhase phase, Vector2 delta = default(Vector2))
+		{
+			Input.pointer = new Touch { fingerId = ped.pointerId, position = ped.position, deltaPosition = delta, phase = phase };
+		}
+
+		// ---- what `screen` shows of the UI ----
+
+		static IEnumerable<string> Lines()
+		{
+			var lines = new List<string>();
+			foreach (GameObject root in Host.SceneObjects().Where(g => g.transform.parent == null)) Walk(root, lines);
+			return lines;
+		}
+
+		static string OneLine(string s) { return (s ?? "").Replace("\r", "").Replace("\n", " / ").Trim(); }
+
+		static void Walk(GameObject go, List<string> lines)
+		{
+			if (!go.activeInHierarchy) return;
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				string off = c is Selectable s && !s.IsInteractable() ? " (disabled)" : "";
+				switch (c)
+				{
+					case Button b when b.enabled:
+						Text label = b.GetComponentInChildren<Text>();
+						lines.Add("button " + go.name + (label != null && label.enabled && OneLine(label.text) != "" ? ": " + OneLine(label.text) : "") + off);
+						break;
+					case Toggle t when t.enabled:
+						lines.Add("toggle " + go.name + ": " + (t.isOn ? "on" : "off") + off);
+						break;
+					case Slider sl when sl.enabled:
+						lines.Add("slider " + go.name + ": " + F(sl.value) + off);
+						break;
+					case InputField input when input.enabled:
+						lines.Add("input " + go.name + ": " + OneLine(input.text) + off);
+						break;
+					case Text text when text.enabled && OneLine(text.text) != "" && !IsPartOfControl(text):
+						lines.Add("text " + go.name + ": " + OneLine(text.text));
+						break;
+				}
+			}
+			foreach (Transform child in go.transform.children.ToArray()) Walk(child.gameObject, lines);
+		}
+
+		// A Button's label is shown on the button's line, an InputField's text and placeholder on the input's line.
+		static bool IsPartOfControl(Text text)
+		{
+			foreach (Button b in text.GetComponentsInParent<Button>())
+				if (b.enabled && b.GetComponentInChildren<Text>() == text) return true;
+			foreach (InputField input in text.GetComponentsInParent<InputField>())
+				if (input.enabled && (input.textComponent == text || input.placeholder == text)) return true;
+			return false;
+		}
+	}
+}

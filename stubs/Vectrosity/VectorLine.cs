@@ -1,0 +1,123 @@
+// Stand-in for Vectrosity's VectorLine: a holder of the line's points and looks; nothing is drawn. Written for this
+// project's headless build.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Vectrosity
+{
+	public enum LineType { Continuous, Discrete, Points }
+
+	public enum Joins { Fill, Weld, None }
+
+	public enum EndCap { Front, Back, Both, None }
+
+	public class VectorLine
+	{
+		class EndCapInfo
+		{
+			public EndCap type;
+			public float offsetFront, offsetBack, scaleFront = 1, scaleBack = 1;
+			public Texture2D[] textures;
+		}
+
+		static readonly Dictionary<string, EndCapInfo> endCaps = new Dictionary<string, EndCapInfo>();
+
+		static VectorLine() { Host.ResetStatics += () => endCaps.Clear(); }
+
+		public string name;
+		public List<Vector3> points3;
+		public Color color = Color.white;
+		public float lineWidth;
+		public Texture texture;
+		public float textureScale;
+		public string endCap;
+		public int layer;
+		public bool active = true;
+		public LineType lineType { get; private set; }
+		public Joins joins { get; private set; }
+		public bool isAutoDrawing { get; private set; }
+		bool destroyed;
+
+		public VectorLine(string name, List<Vector3> points, float width) : this(name, points, width, LineType.Discrete, Joins.None) { }
+		public VectorLine(string name, List<Vector3> points, float width, LineType lineType) : this(name, points, width, lineType, Joins.None) { }
+
+		public VectorLine(string name, List<Vector3> points, float width, LineType lineType, Joins joins)
+		{
+			this.name = name;
+			points3 = points;
+			lineWidth = width;
+			this.lineType = lineType;
+			this.joins = joins;
+		}
+
+		// A destroyed line compares equal to null, as its GameObject would.
+		public static bool operator ==(VectorLine a, VectorLine b)
+		{
+			bool aNull = ReferenceEquals(a, null) || a.destroyed, bNull = ReferenceEquals(b, null) || b.destroyed;
+			if (aNull || bNull) return aNull && bNull;
+			return ReferenceEquals(a, b);
+		}
+
+		public static bool operator !=(VectorLine a, VectorLine b) { return !(a == b); }
+
+		public void SetColor(Color color) { this.color = color; }
+
+		public void SetWidth(float width) { lineWidth = width; }
+
+		public void Draw() { }
+
+		public void Draw3D() { }
+
+		public void Draw3DAuto() { if (!destroyed) isAutoDrawing = true; }
+
+		public void StopDrawing3DAuto() { isAutoDrawing = false; }
+
+		/// <summary>Puts a rectangle in the XY plane with the given opposite corners into the line's points: a
+		/// closed outline of five points, or four two-point segments for a discrete line.</summary>
+		public void MakeRect(Vector3 corner1, Vector3 corner2)
+		{
+			float z = corner1.z;
+			var a = new Vector3(corner1.x, corner1.y, z);
+			var b = new Vector3(corner2.x, corner1.y, z);
+			var c = new Vector3(corner2.x, corner2.y, z);
+			var d = new Vector3(corner1.x, corner2.y, z);
+			if (points3 == null) points3 = new List<Vector3>();
+			points3.Clear();
+			if (lineType == LineType.Discrete)
+				points3.AddRange(new[] { a, b, b, c, c, d, d, a });
+			else
+				points3.AddRange(new[] { a, b, c, d, a });
+		}
+
+		public static void SetEndCap(string name, EndCap capType, params Texture2D[] textures)
+		{
+			SetEndCap(name, capType, 0, 0, 1, 1, textures);
+		}
+
+		public static void SetEndCap(string name, EndCap capType, float offsetFront, float offsetBack, float scaleFront, float scaleBack, params Texture2D[] textures)
+		{
+			if (capType == EndCap.None) { endCaps.Remove(name); return; }
+			endCaps[name] = new EndCapInfo { type = capType, offsetFront = offsetFront, offsetBack = offsetBack, scaleFront = scaleFront, scaleBack = scaleBack, textures = textures };
+		}
+
+		public static void Destroy(ref VectorLine line)
+		{
+			if (!ReferenceEquals(line, null)) line.Kill();
+			line = null;
+		}
+
+		public static void Destroy(List<VectorLine> lines)
+		{
+			if (lines == null) return;
+			for (int i = 0; i < lines.Count; i++)
+				if (!ReferenceEquals(lines[i], null)) lines[i].Kill();
+		}
+
+		void Kill()
+		{
+			destroyed = true;
+			active = false;
+			isAutoDrawing = false;
+		}
+	}
+}
