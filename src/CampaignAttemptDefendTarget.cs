@@ -46,8 +46,8 @@ public class CampaignAttemptDefendTarget : RAINAction
 				if (nearbyTargets[i].occupiers[j].race != campaignFleet.race)
 				{
 					// An occupier counts as a threat if it has no CampaignFleetAi or if its
-					// purpose is not Expansion. One threat is enough, so the loop breaks.
-					if (nearbyTargets[i].occupiers[j].GetComponent<CampaignFleetAi>() == null || nearbyTargets[i].occupiers[j].GetComponent<CampaignFleetAi>().purpose != CampaignFleetAi.Purpose.Expansion)
+					// purpose is not Conquer. One threat is enough, so the loop breaks.
+					if (nearbyTargets[i].occupiers[j].GetComponent<CampaignFleetAi>() == null || nearbyTargets[i].occupiers[j].GetComponent<CampaignFleetAi>().purpose != CampaignFleetAi.Purpose.Conquer)
 					{
 						validTargets.Add(nearbyTargets[i]);
 						break;

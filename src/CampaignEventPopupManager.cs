@@ -227,9 +227,9 @@ public class CampaignEventPopupManager : MonoBehaviour
         for(int i = 0; i < CampaignMapManager.instance.mapNodes.Count; i ++)
         {
             // An enemy counts as spotted when a node not owned by the player has occupiers and its
-            // sight status is Unexplored. CheckSeesEnemies uses the same test, so keep the two in
+            // sight status is Visible. CheckSeesEnemies uses the same test, so keep the two in
             // step.
-            if(CampaignMapManager.instance.mapNodes[i].mapNodeObject.GetSightStatus() == CampaignConfig.MapNodeSighting.Unexplored
+            if(CampaignMapManager.instance.mapNodes[i].mapNodeObject.GetSightStatus() == CampaignSightInfo.SightStatus.Visible
                 && CampaignMapManager.instance.mapNodes[i].owner != CampaignPlayerManager.instance.playerRace
                 && CampaignMapManager.instance.mapNodes[i].occupiers.Count > 0)
             {
@@ -351,7 +351,7 @@ public class CampaignEventPopupManager : MonoBehaviour
         for(int i = 0; i < CampaignMapManager.instance.mapNodes.Count; i ++)
         {
                 if( CampaignMapManager.instance.mapNodes[i].owner != CampaignPlayerManager.instance.playerRace
-                    &&  CampaignMapManager.instance.mapNodes[i].mapNodeObject.GetSightStatus() == CampaignConfig.MapNodeSighting.Unexplored
+                    &&  CampaignMapManager.instance.mapNodes[i].mapNodeObject.GetSightStatus() == CampaignSightInfo.SightStatus.Visible
                     && CampaignMapManager.instance.mapNodes[i].occupiers.Count > 0)
                 {
                     nodes.Add(CampaignMapManager.instance.mapNodes[i]);

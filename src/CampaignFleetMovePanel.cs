@@ -98,7 +98,7 @@ public class CampaignFleetMovePanel : MonoBehaviour, IPointerClickHandler, IDrag
     currentNode = mapNode;
     // Iterates backwards so RemoveAt does not shift unvisited entries.
     for (int i = possibleMoves.Count - 1; i >= 0; i--) {
-      if (possibleMoves[i].mapNodeObject.GetSightStatus() != MapNodeObject.SightStatus.Detected) {
+      if (possibleMoves[i].mapNodeObject.GetSightStatus() == CampaignSightInfo.SightStatus.Undiscovered) {
         possibleMoves.RemoveAt(i);
       }
     }

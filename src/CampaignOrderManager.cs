@@ -145,7 +145,7 @@ public class CampaignOrderManager : MonoBehaviour {
 		}
 
 		// Update node/fleet based on battle
-		if (result.type == ConflictResult.Type.Won) {
+		if (result.type == ConflictResult.Type.Conquered) {
 			attacker.MoveToNode(target);
 			// Loot is taken before ChangeRace, because CheckScoreLoot skips nodes the fleet's race
 			// already owns.

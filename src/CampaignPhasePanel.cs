@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using VectorMath = Vectrosity.VectorMath;
 using Vectrosity;
-using Pathfinding.Ionic.Zip;
 using UnityEngine.UI;
 
 /// <summary>
@@ -19,7 +18,7 @@ public class CampaignPhasePanel : MonoBehaviour {
   /// </summary>
   /// <param name="text">Text.</param>
   /// <param name="timeToShow">Time to show.</param>
-  public void ShowPhase(string text, float timeToShow) {
+  public void ShowPhase(string text, float timeToShow = 2f) {
     phaseText.text = text;
     // Stopping the running banner and removing its faders first lets a new call replace a banner
     // still on screen.

@@ -98,7 +98,7 @@ public class CampaignSaveData
 	}
 
 	/// <summary>
-	/// Counts passable nodes owned by the saved player race. Example: 6 owned of 20 scoring nodes
+	/// Counts scoring nodes owned by the saved player race. Example: 6 owned of 20 scoring nodes
 	/// gives 0.3. With scoringNodes 0, float division gives Infinity or NaN instead of throwing.
 	/// </summary>
 	public float GetPercentMapControlled()
@@ -106,7 +106,7 @@ public class CampaignSaveData
 		float numControlled = 0;
 		for(int i = 0; i < mapNodes.Count; i++)
 		{
-			if((MapNode.TerrainType)mapNodes[i].terrain != MapNode.TerrainType.Impassible
+			if((MapNode.TerrainType)mapNodes[i].terrain != MapNode.TerrainType.Empty
 				&& (Race.Type)mapNodes[i].owner == (Race.Type)raceId)
 			{
 				numControlled += 1;

@@ -94,8 +94,8 @@ public class CampaignStructureBuildEntry : MonoBehaviour {
     else {
       researchText.color = defaultResearchColor;
     }
-    // Planets on non-plain terrain take the property's colour in their title.
-    if (type == MapNode.Type.Planet && mapNode.terrain != MapNode.Terrain.PlainSpace) {
+    // Planets on non-Planetary terrain take the property's colour in their title.
+    if (type == MapNode.Type.Planet && mapNode.terrain != MapNode.TerrainType.Planetary) {
       nameText.color = mapNode.specialProperty.displayColor;
     }
     else {

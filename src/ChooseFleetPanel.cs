@@ -65,7 +65,7 @@ public class ChooseFleetPanel : MonoBehaviour
 		// The race is sent to the server through the fleet command and then shown locally.
 		currentRace = RaceConfig.instance.GetNextRace(direction, currentRace);
 		
-		player.fleet.CallCmdSetRace(currentRace.raceId);
+		player.fleet.CmdSetRace(currentRace.raceId);
 
 		ShowRace();
 

@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.Advertisements;

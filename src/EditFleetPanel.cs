@@ -115,7 +115,7 @@ public class EditFleetPanel : MonoBehaviour
         // before the player idles until the fleet is set.
         player.fleet.SetClientFleetChoices(player.fleet.GetShipIndexes(customFleet.customShips), player.fleet.GetExperienceInfo(customFleet.customShips), player.fleet.GetControlGroups(customFleet.customShips));
 
-        player.fleet.CallCmdSetFleetChoices(player.fleet.GetShipIndexes(customFleet.customShips),  player.fleet.GetExperienceInfo(customFleet.customShips),  player.fleet.GetControlGroups(customFleet.customShips));
+        player.fleet.CmdSetFleetChoices(player.fleet.GetShipIndexes(customFleet.customShips),  player.fleet.GetExperienceInfo(customFleet.customShips),  player.fleet.GetControlGroups(customFleet.customShips));
 		
 		player.IdleUntilFleetSet();
 

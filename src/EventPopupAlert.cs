@@ -22,8 +22,8 @@ public class EventPopupAlert : MonoBehaviour, IPointerClickHandler
     private void OnEnable()
     {
         // Fades the alert in from 0.2 to 1 over 0.4 seconds each time it is enabled; expects a
-        // TweenUiOnEnable child to exist.
-        GetComponentInChildren<TweenUiOnEnable>().gameObject.AddComponent<FadeGraphicEffect>().Init(0.2f, 1f, 0.4f);
+        // TweenUiContinousOnEnable child to exist.
+        GetComponentInChildren<TweenUiContinousOnEnable>().gameObject.AddComponent<FadeGraphicEffect>().Init(0.2f, 1f, 0.4f);
     }
 
     public void UpdateAlert()

@@ -266,7 +266,7 @@ public class FleetAiHandler : MonoBehaviour
         {
             if (ship.shipClass != Ship.Class.Turret && ship.shipClass != Ship.Class.Mothership)
             {
-                if (ship.GetComponent<ShipBehaviourHandler>().currentOrder.GetOrderType() == Order.Type.Idle)
+                if (ship.GetComponent<ShipBehaviourHandler>().currentOrder.GetOrderType() == Order.Type.None)
                 {
                     ship.GetComponent<ShipBehaviourHandler>().GiveOrder(Order.Type.Capture, null, closestZone.gameObject);
                 }
@@ -282,10 +282,10 @@ public class FleetAiHandler : MonoBehaviour
     public void SetupStartingFleet()
     {
         // Picks one of the first four races at random.
-        player.fleet.NetworkraceId = (int)RaceConfig.instance.races[UnityEngine.Random.Range(0, 4)].type;
+        player.fleet.raceId = (int)RaceConfig.instance.races[UnityEngine.Random.Range(0, 4)].type;
         List<Ship> list = ConstructRandomFleet(RaceConfig.instance.races[player.fleet.raceId], player.fleet.maxFleetSize, true, true);
-        player.fleet.CallCmdSetFleetChoices(player.fleet.GetShipIndexes(list), new int[list.Count], new int[list.Count]);
-        player.NetworkfinishedSetup = true;
+        player.fleet.CmdSetFleetChoices(player.fleet.GetShipIndexes(list), new int[list.Count], new int[list.Count]);
+        player.finishedSetup = true;
     }
 
     public static List<Ship> ConstructRandomFleet(Race race, int points, bool canUseCruisers = true, bool canUseCapital = true)
@@ -400,9 +400,9 @@ public class FleetAiHandler : MonoBehaviour
         {
             if (powerToUse.requiresSpecialInput)
             {
-                shipToUse.GetComponent<PowerHandler>().CallCmdSetInput(Power.CalculateTargetPosition(powerToUse, shipToUse));
+                shipToUse.GetComponent<PowerHandler>().CmdSetInput(Power.CalculateTargetPosition(powerToUse, shipToUse));
             }
-            shipToUse.GetComponent<PowerHandler>().CallCmdUsePower(PowerConfig.instance.GetIndex(powerToUse));
+            shipToUse.GetComponent<PowerHandler>().CmdUsePower(PowerConfig.instance.GetIndex(powerToUse));
         }
     }
 

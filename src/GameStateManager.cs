@@ -6,7 +6,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Analytics;
-using Ai;
 
 /// <summary>
 /// SyncVar changes on this object go out on channel 0, batched at most once every 0.2 seconds, so
@@ -127,7 +126,7 @@ public class GameStateManager : NetworkBehaviour
     IEnumerator PlayGame()
     {
         SoundConfig.instance.SetInMenu();
-        CallRpcGameInit();
+        RpcGameInit();
         // Campaign setup runs only when SceneData exists and is flagged for battle.
         // HandleCampaignSetup clears that flag, so a later restart takes the skirmish or tutorial
         // path instead.
@@ -165,7 +164,7 @@ public class GameStateManager : NetworkBehaviour
         if(!GameSetupData.instance.isTutorial)
         {
             PlayerManager.instance.SpawnPlayers();
-            CallRpcCleanupObjectives();
+            RpcCleanupObjectives();
             yield return new WaitUntil(() => PlayerManager.instance.PlayersReady());
             // Counts down a stored games counter that starts from 3 when no value exists yet. For
             // example, the first game with no key stored writes 2. Tutorials never change it.
@@ -226,7 +225,7 @@ public class GameStateManager : NetworkBehaviour
         // only after every player has finished setup and two more frames have passed.
         settingUpPlayerChoices = true;
 
-        CallRpcStartPlayerSetup();
+        RpcStartPlayerSetup();
 
         //wait for all players to recieve their opponenents chosen fleets
         //wait until all players recieve this
@@ -332,7 +331,7 @@ public class GameStateManager : NetworkBehaviour
         //wait for all players to move onto this state
         yield return new WaitUntil(() => PlayerManager.instance.ReadyToStart());
 
-        MapManager.instance.GenerateNewMap(MapConfig.instance.mapParameters[3]);
+        MapManager.instance.GenerateNewMap(MapConfig.instance.mapParameters[3], GameSetupData.instance.conflictSize);
 
         //wait for the terrain to be setup
         yield return new WaitUntil(() => MapManager.instance.generating == false);
@@ -376,7 +375,7 @@ public class GameStateManager : NetworkBehaviour
         OnGameStartServer();
 
         //tell the client to start the game
-        CallRpcStartGameType();
+        RpcStartGameType();
 
         // Fleets are reset after clients are told to start and one frame before gameInProgress
         // turns on.
@@ -426,7 +425,7 @@ public class GameStateManager : NetworkBehaviour
 
         // The winner is sent as a faction number, and each client compares it with its own
         // controlling player to pick the win or loss screen.
-        CallRpcShowGameOver (winningFaction);
+        RpcShowGameOver (winningFaction);
 
         // Unscaled time is used so the after-game wait lasts afterGameTime real seconds whatever
         // the time scale is.
@@ -439,7 +438,7 @@ public class GameStateManager : NetworkBehaviour
         // Clients get the end-of-game callback only after the level has fully reset.
         yield return StartCoroutine(ResetLevel());
 
-        CallRpcOnClientGameEnd();
+        RpcOnClientGameEnd();
 
         OnGameEnd();
 

@@ -174,18 +174,18 @@ public class Heatmap
     }
 
     /// <summary>
-    /// Escort 1, Turret and Cruiser 2, Capital 4; any other class also counts as 4.
+    /// Frigate 1, Turret and Cruiser 2, Battleship 4; any other class also counts as 4.
     /// </summary>
     public static float GetThreat(Ship enemyShip)
     {
         switch (enemyShip.shipClass)
         {
-            case Ship.Class.Escort:
+            case Ship.Class.Frigate:
                 return 1f;
             case Ship.Class.Turret:
             case Ship.Class.Cruiser:
                 return 2f;
-            case Ship.Class.Capital:
+            case Ship.Class.Battleship:
                 return 4f;
         }
         return 4f;

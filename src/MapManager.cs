@@ -37,10 +37,10 @@ public class MapManager : NetworkBehaviour
     {
         generating = true;
 
-        CallRpcClearOldMap();
+        RpcClearOldMap();
         yield return null;
 
-        CallRpcSetMapBoundSize(conflictSize);
+        RpcSetMapBoundSize(conflictSize);
         yield return null;
         GameStateManager.instance.gameMode.GenerateMissionPreTerrain(map, parameters);
         yield return null;
@@ -60,7 +60,7 @@ public class MapManager : NetworkBehaviour
 
         // Runs only after every terrain RPC has been sent, so clients scan the pathfinding graph
         // against the finished map.
-        CallRpcFinishGeneration();
+        RpcFinishGeneration();
 
         generating = false;
 
@@ -112,7 +112,7 @@ public class MapManager : NetworkBehaviour
         int index = mapObjects.IndexOf(terrain);
         if (index != -1)
         {
-            CallRpcDestroyTerrainAtIndex(index);
+            RpcDestroyTerrainAtIndex(index);
         }
     }
 
@@ -260,7 +260,7 @@ public class MapManager : NetworkBehaviour
 
         // The reset RPC is sent before any spawn RPC, so each client's list starts empty and
         // indices line up.
-        CallRpcResetMapObjects();
+        RpcResetMapObjects();
         for (int i = 0; i < numToSpawn; i++)
         {
             bool legal = false;
@@ -290,7 +290,7 @@ public class MapManager : NetworkBehaviour
 
             if (legal && randomTerrain != null)
             {
-                CallRpcSpawnTerrain(terrainType, terrainIndex, targetPos, randomTerrain.GetComponent<ITerrain>().GetRandomRotation());
+                RpcSpawnTerrain(terrainType, terrainIndex, targetPos, randomTerrain.GetComponent<ITerrain>().GetRandomRotation());
             }
             // One piece per frame, which spreads out both the physics checks and the RPC traffic.
             yield return null;

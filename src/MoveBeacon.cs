@@ -23,7 +23,7 @@ public class MoveBeacon : MonoBehaviour, IOffScreenUser
 
     #region Public Functions
 
-    public void Init(bool move, bool hide, bool attack)
+    public void Init(bool move, bool hide = false, bool attack = false)
     {
         moveOrder.SetActive(move);
         hideOrder.SetActive(hide);

@@ -15,7 +15,7 @@ public class NetworkLobbyHook : LobbyHook
 		LobbyPlayer lobby = lobbyPlayer.GetComponent <LobbyPlayer> ();
 		Player player = gamePlayer.GetComponent <Player> ();
 		player.Init(lobby.playerNum,lobby.playerNum);
-		player.fleet.NetworkmaxFleetSize = GameSetupData.instance.gameSize;
+		player.fleet.maxFleetSize = GameSetupData.instance.gameSize;
 		Debug.Log("hooking for player: "+lobby.playerNum);
 	}
 }

@@ -138,15 +138,15 @@ public class OrderAttack : Order
     }
 
     /// <summary>
-    /// With useSight true the target's sight state must also be Good; with false only the target's
+    /// With useSight true the target's sight state must also be InSight; with false only the target's
     /// vision check decides.
     /// </summary>
     private bool CanSee(Vector3 targetPoint, bool useSight) {
-        if (!needsClearLOS && sightState == SightInfo.State.Good) {
+        if (!needsClearLOS && sightState == SightInfo.State.InSight) {
             return true;
         }
 
-        if (useSight && sightState != SightInfo.State.Good) {
+        if (useSight && sightState != SightInfo.State.InSight) {
             return false;
         }
 

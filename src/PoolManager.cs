@@ -51,7 +51,7 @@ public class PoolManager : NetworkBehaviour{
 	}
 	/// <summary>
 	/// A null weaponComponent gives unlimited range (float.MaxValue). Reused projectiles also get
-	/// CallRpcSetupClient with the faction, which new ones do not.
+	/// RpcSetupClient with the faction, which new ones do not.
 	/// </summary>
 	public GameObject SpawnProjectile(GameObject prefab, Vector3 position, Quaternion rotation, int faction, WeaponComponent weaponComponent){
 		if (!pool.ContainsKey(prefab.name) || pool[prefab.name].Count == 0){// if no pools.add new
@@ -63,7 +63,7 @@ public class PoolManager : NetworkBehaviour{
 			return newThing;
 		}
 		pool[prefab.name].Peek().GetComponent<ProjectileController>().InitFactionAndLayer(faction);
-		pool[prefab.name].Peek().GetComponent<ProjectileController>().CallRpcSetupClient(faction);
+		pool[prefab.name].Peek().GetComponent<ProjectileController>().RpcSetupClient(faction);
 		pool[prefab.name].Peek().GetComponent<NHNetworkedPoolObject>().SetObjectActive(position,rotation);
 		pool[prefab.name].Peek().GetComponent<ProjectileController>().Init(weaponComponent != null ? weaponComponent.range : float.MaxValue,weaponComponent);
 		return pool[prefab.name].Dequeue();

@@ -224,12 +224,12 @@ public class Power : ScriptableObject
     }
 
     /// <summary>
-    /// Ships with a ShipAi in a non-attack role never use it; ships without ShipAi are not
+    /// Ships with a ShipAi in a non-Tank role never use it; ships without ShipAi are not
     /// excluded.
     /// </summary>
     static float CalculateWarpGateOffensive(Ship ship, float currentThreat)
     {
-        if (ship.GetComponent<ShipAi>() != null && ship.GetComponent<ShipAi>().role != ShipAi.Role.attack)
+        if (ship.GetComponent<ShipAi>() != null && ship.GetComponent<ShipAi>().role != ShipAi.ShipRole.Tank)
             return 0;
 
         // Needs full shields and threat below the ship's own cost, e.g. cost 10 and threat 8.

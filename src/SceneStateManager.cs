@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
 using UnityEngine.Networking;
+using Prototype.NetworkLobby;
 
 public class SceneStateManager : MonoBehaviour {
 

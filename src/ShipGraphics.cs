@@ -266,7 +266,7 @@ public class ShipGraphics : MonoBehaviour {
     /// </summary>
     public void HandleSwitchState(SightInfo.State state)
     {
-        if(state == SightInfo.State.VISIBLE || alwaysVisible)
+        if(state == SightInfo.State.InSight || alwaysVisible)
         {
             targetFadeValue = ((ship.stealthed || (ship.cloaked && ship.pathfinder.outOfCombat)) ? .5f : 1);
         }

@@ -112,14 +112,14 @@ public class ShipPointDefense : NetworkBehaviour {
 				// Point defence always deals exactly 1 damage per shot.
 				hits [i].collider.gameObject.GetComponent<IStrikeDamageable> ().TakeDamage (1);
 				//CALL RPCSHOW SHOT
-				CallRpcShowShot (hits [i].point);
+				RpcShowShot (hits [i].point);
 				//Step 5
 				return;
 			}
 		}
 
 		//CALL RPCSHOW SHOT FROM ORIGINAL RAY CAST
-		CallRpcShowShot(transform.position + (pos - transform.position).normalized * fireRange);
+		RpcShowShot(transform.position + (pos - transform.position).normalized * fireRange);
 	}
 
 	/// <summary>

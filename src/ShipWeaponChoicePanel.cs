@@ -69,7 +69,7 @@ public class ShipWeaponChoicePanel : MonoBehaviour
             {
                 broadsideWeapons.Add(weapon);
             }
-            else if (weapon.direction == WeaponComponent.Direction.Frontal)
+            else if (weapon.direction == WeaponComponent.Direction.Front)
             {
                 frontalWeapons.Add(weapon);
             }

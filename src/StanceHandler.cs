@@ -75,7 +75,7 @@ public class StanceHandler : MonoBehaviour {
     }
 
     public Vector3 DetermineRotationDirection(WeaponComponent.Direction direction, Vector3 targetPos) {
-        if (direction == WeaponComponent.Direction.Omni) {
+        if (direction == WeaponComponent.Direction.Front) {
             return targetPos - transform.position;
         }
 

@@ -59,7 +59,7 @@ public class StatusHandler : NetworkBehaviour
         statuses.Add(statusData.type, new Status(statusData));
         ApplyStatus(statusData, true);
         currentStatuses.Add((int)statusData.type);
-        CallRpcHandleVisual((int)statusData.type, true);
+        RpcHandleVisual((int)statusData.type, true);
     }
 
     void RemoveStatus(int index)
@@ -68,7 +68,7 @@ public class StatusHandler : NetworkBehaviour
         ApplyStatus(statuses[st].statusData, false);
         currentStatuses.RemoveAt(index);
         statuses.Remove(st);
-        CallRpcHandleVisual((int)st, false);
+        RpcHandleVisual((int)st, false);
     }
 
     void ApplyStatus(StatusData status, bool applying)

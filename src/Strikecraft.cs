@@ -80,7 +80,7 @@ public class Strikecraft : NetworkBehaviour, IFactionMember, IStrikeDamageable {
 
 	public void SetCarrier(CarrierBay carrierBay) {
 		this.carrierBay = carrierBay;
-		CallRpcUpdateAppearance (carrierBay.ship.controllingPlayer.fleet.raceId);
+		RpcUpdateAppearance (carrierBay.ship.controllingPlayer.fleet.raceId);
 	}
 
 	[ClientRpc]
@@ -112,7 +112,7 @@ public class Strikecraft : NetworkBehaviour, IFactionMember, IStrikeDamageable {
 	public void Die() {
 		if (carrierBay != null)
 			carrierBay.RemoveCraft (this);
-		CallRpcShowDeath ();
+		RpcShowDeath ();
 	}
 
 	public int GetFaction() {

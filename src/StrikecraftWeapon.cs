@@ -49,7 +49,7 @@ public class StrikecraftWeapon : NetworkBehaviour {
         if (craft.type == CarrierBay.Type.Strikecraft) {
             FireLaserAtTarget(firePos);
         } else {
-            GameObject shot = PoolManager.instance.SpawnProjectile(shotPrefab, transform.position, Quaternion.identity, craft.faction);
+            GameObject shot = PoolManager.instance.SpawnStrikecraftProjectile(shotPrefab, transform.position, Quaternion.identity, craft.faction, range, range / shotForce);
             var gunDirection = firePos - transform.position;
             // Only x and y are kept, so the direction is flattened to the 2D plane before scaling
             // to shotForce.

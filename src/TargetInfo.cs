@@ -129,8 +129,8 @@ public class TargetInfo{
 			return true;
 		}
 		for (int i = 0; i < rules.Length; i++){
-			if (rules[i] == WeaponComponent.TargetRule.OnlyDamaged){
-				// An OnlyDamaged rule rejects targets at full health.
+			if (rules[i] == WeaponComponent.TargetRule.Damaged){
+				// A Damaged rule rejects targets at full health.
 				if (target.currentHealth == target.GetComponent<Ship>().health){
 					return false;
 				}

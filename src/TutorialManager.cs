@@ -56,10 +56,10 @@ public class TutorialManager : MonoBehaviour
 
     public void SpawnTerrain()
     {
-        MapManager.instance.CallRpcSpawnTerrain(0, 0, TutorialConfig.instance.firstAsteroidPos, 0);
-        MapManager.instance.CallRpcSpawnTerrain(1, 0, TutorialConfig.instance.firstDustCloudPos, 0);
+        MapManager.instance.RpcSpawnTerrain(0, 0, TutorialConfig.instance.firstAsteroidPos, 0);
+        MapManager.instance.RpcSpawnTerrain(1, 0, TutorialConfig.instance.firstDustCloudPos, 0);
         // Generation is finished after only the two fixed tutorial pieces of terrain are spawned.
-        MapManager.instance.CallRpcFinishGeneration();
+        MapManager.instance.RpcFinishGeneration();
     }
 
     public void StartTutorial()

@@ -57,11 +57,11 @@ public class UiFollowMouse : MonoBehaviour, IDragHandler, IEndDragHandler, IBegi
         enabled = true;
         rect = GetComponent<RectTransform>();
 
-        // When a child TweenUiOnEnable is initialized, its start position is used as the rest
+        // When a child TweenUiContinousOnEnable is initialized, its start position is used as the rest
         // point instead of the current position.
-        if (GetComponentInChildren<TweenUiOnEnable>() && GetComponentInChildren<TweenUiOnEnable>().initialized)
+        if (GetComponentInChildren<TweenUiContinousOnEnable>() && GetComponentInChildren<TweenUiContinousOnEnable>().initialized)
         {
-            startLocation = GetComponentInChildren<TweenUiOnEnable>().GetStartPos();
+            startLocation = GetComponentInChildren<TweenUiContinousOnEnable>().GetStartPos();
         }
         else
         {

@@ -177,7 +177,7 @@ public class WeaponComponent : ShipComponent, ISaveableComponent {
 		// beamDuration plus rechargeRate.
 		float timePassed = weapon.rechargeRate;
 
-		if(weapon.weaponType == Weapon.WeaponType.BEAM)
+		if(weapon.weaponType == ProjectileController.Type.Laser || weapon.weaponType == ProjectileController.Type.Heal)
 		{
 			float laserPassed = weapon.beamDuration;
 			// A beam can end early if its Laser component gets disabled.

@@ -28,6 +28,7 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { owner.GetComponentsInChildren(includeInactive, results); }
 		public void GetComponentsInChildren<T>(List<T> results) { owner.GetComponentsInChildren(results); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+		public Component GetComponentInParent(Type type) { return owner.GetComponentInParent(type); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }

@@ -122,6 +122,7 @@ namespace UnityEngine
 		}
 
 		public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
+		public Component GetComponentInParent(Type type) { return GetComponentsInParent<Component>(false).FirstOrDefault(type.IsInstanceOfType); }
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
 		{

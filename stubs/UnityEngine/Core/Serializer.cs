@@ -27,7 +27,7 @@ namespace UnityEngine
 
 		static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			if (f.Name.Contains("<")) return false;
 			if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) return false;
 			return IsSerializableType(f.FieldType);
@@ -39,8 +39,9 @@ namespace UnityEngine
 			if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType()) && !t.GetElementType().IsArray;
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
 			if (t.IsGenericType || t.IsInterface || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t)) return false;
-			if (t.IsValueType) return t.Assembly == typeof(Object).Assembly || t.IsSerializable;
-			return t.IsSerializable;
+			bool marked = t.IsDefined(typeof(SerializableAttribute), false);
+			if (t.IsValueType) return t.Assembly == typeof(Object).Assembly || marked;
+			return marked;
 		}
 
 		static bool IsPlainClass(Type t)

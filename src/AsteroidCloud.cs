@@ -1,0 +1,5 @@
+/// <summary>
+/// A field of small asteroids: terrain that ships avoid.
+/// </summary>
+public class AsteroidCloud : TerrainPiece {
+}

@@ -1,0 +1,67 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Finds what a point on the map would give an order to, and follows an order while it is drawn
+/// so its line shows the order it would give.
+/// </summary>
+public class InputManager : MonoBehaviour {
+	public static InputManager instance;
+
+	/// <summary>
+	/// How far from a point, before the touch scale, an order target may be.
+	/// </summary>
+	public float orderTargetRange = 0.5f;
+
+	void Awake() {
+		instance = this;
+	}
+
+	public void StartWatchForOrder(TemporaryOrder order) {
+		StartCoroutine(WatchForOrder(order));
+	}
+
+	IEnumerator WatchForOrder(TemporaryOrder order) {
+		while (order != null && !order.inputFinished) {
+			order.SetTarget(GetPossibleOrderTarget(order.GetTargetedPosition(), order.ship));
+			yield return null;
+		}
+	}
+
+	/// <summary>
+	/// The closest object near the point that gives the ship at least one order: a ship other than
+	/// itself (enemies only when its side sees them) or any other order target such as a capture
+	/// zone. Null when there is none.
+	/// </summary>
+	public GameObject GetPossibleOrderTarget(Vector3 position, Ship orderUser) {
+		if (orderUser == null) {
+			return null;
+		}
+		float range = orderTargetRange * (UIConfig.instance != null ? UIConfig.instance.GetUITouchScale() : 1f);
+		Collider2D[] hits = Physics2D.OverlapCircleAll(position, range);
+
+		GameObject closest = null;
+		float closestDistance = float.MaxValue;
+		for (int i = 0; i < hits.Length; i++) {
+			IOrderTarget orderTarget = hits[i].GetComponentInParent<IOrderTarget>();
+			if (orderTarget == null) {
+				continue;
+			}
+			GameObject targetObject = ((Component)orderTarget).gameObject;
+			Ship targetShip = targetObject.GetComponent<Ship>();
+			if (targetShip != null && (targetShip == orderUser || targetShip.CheckSight(orderUser.faction) != SightInfo.State.InSight)) {
+				continue;
+			}
+			Order.Type[] options = orderTarget.GetOrderOptions(orderUser);
+			if (options == null || options.Length == 0) {
+				continue;
+			}
+			float distance = Vector3.Distance(hits[i].bounds.ClosestPoint(position), position);
+			if (distance < closestDistance) {
+				closest = targetObject;
+				closestDistance = distance;
+			}
+		}
+		return closest;
+	}
+}
