@@ -1,0 +1,11 @@
+// The Campaign scene: its objects, wired as the scene holds them.
+using UnityEngine;
+
+public static class CampaignScene
+{
+	public static void Build()
+	{
+		Make.MainCamera();
+		Make.SceneState(false);
+	}
+}

@@ -1,0 +1,11 @@
+// The Lobby scene: its objects, wired as the scene holds them.
+using UnityEngine;
+
+public static class LobbyScene
+{
+	public static void Build()
+	{
+		Make.MainCamera();
+		Make.SceneState(false);
+	}
+}
