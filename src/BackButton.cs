@@ -20,9 +20,6 @@ public class BackButton : MonoBehaviour{
 	void Update(){
 		if (Input.GetKeyDown(KeyCode.Escape) && currentEscapeButton[currentEscapeButton.Count-1] == this && !usedThisFrame){
 			usedThisFrame = true;
-			if (GetComponentInChildren<Button>() != null){
-				GetComponentInChildren<Button>().onClick.Invoke();
-			}
 			IPointerClickHandler[] handlers = GetComponentsInChildren<IPointerClickHandler>();
 			for (int i = 0; i < handlers.Length; i++){
 				handlers[i].OnPointerClick(new PointerEventData(EventSystem.current));

@@ -6,6 +6,7 @@ using UnityEngine;
 /// start. The start-of-turn work runs once per turn, guarded by the saved handledStartPhase,
 /// since a reloaded save fires the turn start again.
 /// </summary>
+[System.Serializable]
 public class CampaignRace
 {
 	public Race.Type type;
@@ -131,7 +132,6 @@ public class CampaignRace
 		homeworld.hasDistressSignal = false;
 		homeworld.isAmbush = false;
 		homeworld.SetType(MapNode.Type.Homeworld);
-		homeworld.discovered = true;
 	}
 
 	/// <summary>

@@ -325,7 +325,7 @@ public class CampaignRaceAi
 		for(int i = 0; i < toUse.Count; i++)
 		{
 			//First check if the hex can build
-			if(constructionOrder.IsLegal(toUse[i], campaignRace.type) && !toUse[i].hasActed || !CanAfford(toUse[i]))
+			if(constructionOrder.IsLegal(toUse[i], campaignRace.type) && !toUse[i].hasActed && CanAfford(toUse[i]))
 			{
 				float buildValue = CampaignAiConfig.instance.CheckMaxBuildScore(toUse[i], campaignRace);
 				if(buildValue > bestScoreFound)

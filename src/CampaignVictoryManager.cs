@@ -59,7 +59,15 @@ public class CampaignVictoryManager : MonoBehaviour
 			}
 			else
 			{
-                playerWonScreen.SetActive(true);
+                // Another race reaching the win condition is the player's defeat.
+                if(race == CampaignPlayerManager.instance.playerRace)
+                {
+                    playerWonScreen.SetActive(true);
+                }
+                else
+                {
+                    playerLostScreen.SetActive(true);
+                }
 			}
 		}
 	}

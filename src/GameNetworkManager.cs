@@ -14,7 +14,12 @@ public class GameNetworkManager : NetworkManager {
 	/// </summary>
 	public GameObject gamePlayerPrefab;
 
-	public bool isLocalGame { get; private set; }
+	bool localGame;
+
+	/// <summary>
+	/// True while this manager hosts a local game; a manager kept after its session was shut down hosts nothing.
+	/// </summary>
+	public bool isLocalGame { get { return localGame && NetworkManager.singleton == this; } }
 
 	void Awake() {
 		// A manager kept from an earlier battle whose session has been shut down goes.
@@ -22,8 +27,8 @@ public class GameNetworkManager : NetworkManager {
 			Destroy(instance.gameObject);
 		}
 		instance = this;
-		isLocalGame = NetworkManager.singleton == null;
-		if (isLocalGame) {
+		localGame = NetworkManager.singleton == null;
+		if (localGame) {
 			StartHost();
 		}
 	}

@@ -193,8 +193,9 @@ public class MapManager : NetworkBehaviour
         float minDist = parameters.minMapPercentBetweenCapture * Mathf.Max(map.levelBounds.GetComponent<Collider2D>().bounds.size.x, map.levelBounds.GetComponent<Collider2D>().bounds.size.y); ;
 
         // A per-player count of 2 doubles to 4; a mode modifier of 1.5 then gives 6, and the
-        // conflict-size factor is applied after that.
-        int numCpts = Mathf.RoundToInt(Random.Range(parameters.minCapturePointsPerPlayer, parameters.maxCapturePointsPerPlayer) * 2.0f * GameStateManager.instance.gameMode.CapturePointCountModifier());
+        // conflict-size factor is applied after that. The int Random.Range leaves out its maximum,
+        // so 1 is added to let the maximum per player be drawn.
+        int numCpts = Mathf.RoundToInt(Random.Range(parameters.minCapturePointsPerPlayer, parameters.maxCapturePointsPerPlayer + 1) * 2.0f * GameStateManager.instance.gameMode.CapturePointCountModifier());
         numCpts = Mathf.RoundToInt(numCpts * MapConfig.instance.capturePointConflictSizeMod[GameSetupData.instance.conflictSize]);
         if (numCpts == 0)
         {

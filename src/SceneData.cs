@@ -78,7 +78,7 @@ public class SceneData : MonoBehaviour{
 		playerVictory = false;
 		attackerId = attacker.id;
 		targetNodeId = targetNode.id;
-		aiDifficulty = CampaignPlayerManager.instance.aiCampaignDifficulty;
+		aiDifficulty = CampaignPlayerManager.instance.aiDifficulty;
 		SetupSpecialFights(targetNode);
 		playerDamageMods = CampaignPlayerManager.instance.GetPlayerRace().damageMods;
 		aiDamageMods = aiRace == Race.Type.None ? new DamageModifiers() : CampaignMapManager.instance.GetCampaignRace((Race.Type)aiRaceId).damageMods;

@@ -71,11 +71,17 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 	public Action<Ship> deathCallbacks = delegate(Ship s) { };
 
 	public Player controllingPlayer { get; private set; }
-	public ShipPathfinder pathfinder { get; private set; }
-	public PowerHandler powerHandler { get; private set; }
-	public ShipGraphics shipGraphics { get; private set; }
-	public StatusHandler statusHandler { get; private set; }
-	public ShieldComponent shield { get; private set; }
+	// Found on first use, so a prefab's Ship (which gets no Awake) answers too, as the fleet screens ask it.
+	public ShipPathfinder pathfinder { get { return Sibling(ref _pathfinder); } }
+	public PowerHandler powerHandler { get { return Sibling(ref _powerHandler); } }
+	public ShipGraphics shipGraphics { get { return Sibling(ref _shipGraphics); } }
+	public StatusHandler statusHandler { get { return Sibling(ref _statusHandler); } }
+	public ShieldComponent shield { get { return Sibling(ref _shield); } }
+	private ShipPathfinder _pathfinder;
+	private PowerHandler _powerHandler;
+	private ShipGraphics _shipGraphics;
+	private StatusHandler _statusHandler;
+	private ShieldComponent _shield;
 
 	public bool initialized { get; private set; }
 	public bool dead { get; private set; }
@@ -98,12 +104,14 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 		}
 	}
 
+	T Sibling<T>(ref T component) where T : Component {
+		if (component == null) {
+			component = GetComponent<T>();
+		}
+		return component;
+	}
+
 	void Awake() {
-		pathfinder = GetComponent<ShipPathfinder>();
-		powerHandler = GetComponent<PowerHandler>();
-		shipGraphics = GetComponent<ShipGraphics>();
-		statusHandler = GetComponent<StatusHandler>();
-		shield = GetComponent<ShieldComponent>();
 		selectionHandler = GetComponentInChildren<SelectionHandler>(true);
 		currentHealth = health;
 	}

@@ -7,6 +7,11 @@ public class VocalManager : MonoBehaviour {
     private Dictionary<VocalEntry.LineName, VocalEntry> vocalDict;
 	private VocalEntry[] vocalEntries;
 
+    // Nothing else calls Init, and PlayVocals needs it from the first frame of a match.
+    void Awake() {
+        Init();
+    }
+
     /// <summary>
     /// Must run before PlayVocals. For a duplicate LineName, the error is logged and the first
     /// entry is kept.

@@ -1,6 +1,7 @@
 // Test helpers: a fresh stand-in engine for each test, seeded, with player data in a temporary folder.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +15,28 @@ public abstract class EngineTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("STANDIN_DATA", data);
 		Host.Reset();
+		DropStaleHandlers();
 		Host.throwExceptions = true;
 		UnityEngine.Random.InitState(1);
 		Scenes.Register();
+	}
+
+	/// <summary>Host.Reset forgets the last test's objects without OnDestroy, so their handlers stay on the game's
+	/// static events (GameStateManager.OnGameStart and the like); they are taken off here.</summary>
+	static void DropStaleHandlers()
+	{
+		foreach (Type type in typeof(GameStateManager).Assembly.GetTypes())
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (!typeof(Delegate).IsAssignableFrom(field.FieldType) || field.IsLiteral || field.FieldType.ContainsGenericParameters) continue;
+				var handlers = field.GetValue(null) as Delegate;
+				if (handlers == null) continue;
+				Delegate kept = null;
+				foreach (Delegate d in handlers.GetInvocationList())
+					if (!(d.Target is UnityEngine.Object o) || (o is Component c ? c != null && c.gameObject != null : o != null)) kept = Delegate.Combine(kept, d);
+				if ((kept == null ? 0 : kept.GetInvocationList().Length) != handlers.GetInvocationList().Length) System.IO.File.AppendAllText("/tmp/drop.log", type.Name + "." + field.Name + ": " + string.Join(",", System.Linq.Enumerable.Select(handlers.GetInvocationList(), d => d.Method.DeclaringType.Name + "." + d.Method.Name)) + "\n");
+				field.SetValue(null, kept);
+			}
 	}
 
 	protected static GameObject Find(string name) { return GameObject.Find(name); }

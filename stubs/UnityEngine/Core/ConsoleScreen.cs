@@ -41,9 +41,10 @@ namespace UnityEngine
 			{
 				if (!go.activeInHierarchy) continue;
 				var sr = go.GetComponent<SpriteRenderer>();
-				if (sr == null || !sr.enabled) continue;
+				// A renderer with no sprite draws nothing; a sprite named other than its object is named too.
+				if (sr == null || !sr.enabled || sr.sprite == null) continue;
 				Vector3 p = go.transform.position;
-				yield return "sprite " + go.name + " at " + p.x.ToString("0.00", CultureInfo.InvariantCulture) + " " + p.y.ToString("0.00", CultureInfo.InvariantCulture);
+				yield return "sprite " + go.name + (sr.sprite.name != go.name ? " (" + sr.sprite.name + ")" : "") + " at " + p.x.ToString("0.00", CultureInfo.InvariantCulture) + " " + p.y.ToString("0.00", CultureInfo.InvariantCulture);
 			}
 		}
 

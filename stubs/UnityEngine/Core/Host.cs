@@ -83,7 +83,11 @@ namespace UnityEngine
 		/// <summary>Forgets every object, scene and setting: a fresh engine for the next test.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+			foreach (GameObject go in objects.ToArray())
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear(); behaviours.Clear(); pendingAwake.Clear(); invoking.Clear();
 			endOfFrameDestroys.Clear(); timedDestroys.Clear(); pendingScene = null; fixedAccumulator = 0;
 			buildingAssets = deferAwake = 0;

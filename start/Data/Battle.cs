@@ -1,0 +1,191 @@
+// Battle data: map parameters with their terrain and capture point prefabs, the game modes' data, the AI's
+// difficulties and ship rigs (RAIN behaviour trees), and the player object.
+using System.Collections.Generic;
+using RAIN.BehaviorTrees;
+using RAIN.Core;
+using RAIN.Representation;
+using UnityEngine;
+
+public static partial class GameData
+{
+	public static GameObject capturePointPrefab;
+	public static TerrainEntry[] terrain;
+
+	static List<MapParameters> Maps()
+	{
+		capturePointPrefab = CapturePoint();
+		terrain = new[]
+		{
+			new TerrainEntry { type = TerrainInfo.Type.Asteroid, entries = new[] { Terrain<Asteroid>("Asteroid", 1.5f, false), Terrain<Asteroid>("LargeAsteroid", 2.5f, false) } },
+			new TerrainEntry { type = TerrainInfo.Type.Dust, entries = new[] { Terrain<DustCloud>("DustCloud", 3f, true) } },
+			new TerrainEntry { type = TerrainInfo.Type.AsteroidField, entries = new[] { Terrain<AsteroidCloud>("AsteroidField", 3f, true) } },
+			new TerrainEntry { type = TerrainInfo.Type.Tutorial, entries = new[] { Terrain<Asteroid>("TutorialAsteroid", 2f, false) } },
+		};
+		return new List<MapParameters>
+		{
+			Map("Asteroid Belt", 1, 2, 0.004f, 0.5f, 0.2f, 0.2f),
+			Map("Dust Nebula", 1, 2, 0.004f, 0.2f, 0.6f, 0.1f),
+			Map("Open Space", 1, 3, 0.001f, 0.4f, 0.3f, 0.2f),
+			Map("Tutorial", 0, 0, 0, 0, 0, 0),
+		};
+	}
+
+	static MapParameters Map(string name, int minPoints, int maxPoints, float density, float asteroids, float dust, float fields)
+	{
+		MapParameters map = ScriptableObject.CreateInstance<MapParameters>();
+		map.name = name;
+		map.mapName = name;
+		map.spawnZoneClearingSize = 4;
+		map.minCapturePointsPerPlayer = minPoints;
+		map.maxCapturePointsPerPlayer = maxPoints;
+		map.minMapPercentBetweenCapture = 0.12f;
+		map.minMapPercentBetweenSpawns = 0.3f;
+		map.minDistanceBetweenTerrain = 2;
+		map.terrainDensity = density;
+		map.terrainInfo = new List<TerrainInfo>
+		{
+			new TerrainInfo { type = TerrainInfo.Type.Asteroid, chance = asteroids },
+			new TerrainInfo { type = TerrainInfo.Type.Dust, chance = dust },
+			new TerrainInfo { type = TerrainInfo.Type.AsteroidField, chance = fields },
+		};
+		return map;
+	}
+
+	static GameObject Terrain<T>(string name, float radius, bool trigger) where T : TerrainPiece
+	{
+		var go = new GameObject(name);
+		go.layer = LayerMask.NameToLayer("Terrain");
+		var col = go.AddComponent<CircleCollider2D>();
+		col.radius = radius;
+		col.isTrigger = trigger;
+		Make.Sprite(go, name);
+		go.AddComponent<T>().radius = radius;
+		return go;
+	}
+
+	/// <summary>A capture point: the zone's trigger on the zone layer and its capture bar.</summary>
+	static GameObject CapturePoint()
+	{
+		var go = new GameObject("CapturePoint");
+		go.layer = LayerMask.NameToLayer("Zone");
+		var col = go.AddComponent<CircleCollider2D>();
+		col.radius = 2.5f;
+		col.isTrigger = true;
+		Make.Sprite(go, "CapturePoint");
+		var zone = go.AddComponent<CaptureZone>();
+		zone.amountToCapture = 10;
+		zone.captureRatePerShip = 1;
+		var bar = Make.Object("CaptureBar", go.transform);
+		bar.AddComponent<SpriteRenderer>().enabled = false;
+		bar.AddComponent<_2dxFX_EnergyBar>();
+		bar.AddComponent<CaptureZoneUI>();
+		return go;
+	}
+
+	static GameModeData[] Modes()
+	{
+		// Faction 0 starts at the bottom or on the left; ships face along +x, so 90 faces up.
+		return new[]
+		{
+			Mode(GameMode.Type.Battle, 0.15f, 0.15f, 7, 90, 270),
+			Mode(GameMode.Type.Tutorial, 0.15f, 0.15f, 7, 90, 270),
+		};
+	}
+
+	static GameModeData Mode(GameMode.Type type, float attackRate, float defendRate, float minutes, float rotation0, float rotation1)
+	{
+		GameModeData data = ScriptableObject.CreateInstance<GameModeData>();
+		data.name = type + "Mode";
+		data.type = type;
+		data.attackingRespawnRate = attackRate;
+		data.defendingRespawnRate = defendRate;
+		data.timeLimit = minutes;
+		data.spawnPointRotations = new[] { rotation0, rotation1 };
+		return data;
+	}
+
+	static AiDifficulty[] Difficulties()
+	{
+		float[,] values = { { 20, 6, 0.75f, 0.2f }, { 10, 4, 1, 0.4f }, { 5, 3, 1.15f, 0.6f }, { 0, 2, 1.3f, 0.8f } };
+		var result = new AiDifficulty[values.GetLength(0)];
+		for (int i = 0; i < result.Length; i++)
+		{
+			result[i] = ScriptableObject.CreateInstance<AiDifficulty>();
+			result[i].name = AiDifficulty.GetGameDifficultyText(i);
+			result[i].startGameDelay = values[i, 0];
+			result[i].thinkRate = values[i, 1];
+			result[i].spawnRate = values[i, 2];
+			result[i].abilityUsageChance = values[i, 3];
+		}
+		return result;
+	}
+
+	/// <summary>One rig per role, each with the same plain tree: read the ship's state, then act on the task force's
+	/// objective: take a zone, hold it, scout, or attack.</summary>
+	static GameObject[] Rigs()
+	{
+		var rigs = new GameObject[4];
+		for (int i = 0; i < rigs.Length; i++)
+		{
+			var role = (ShipAi.ShipRole)i;
+			var rig = new GameObject(role + "Mind").AddComponent<AIRig>();
+			rig.AI.BehaviorTree = BTAsset.Create(role + "Tree", ShipTree());
+			rigs[i] = rig.gameObject;
+		}
+		return rigs;
+	}
+
+	static BTNode ShipTree()
+	{
+		var variables = new DetermineShipVariables
+		{
+			taskForceReady = Expression.Variable("taskForceReady"),
+			enemyThreat = Expression.Variable("enemyThreat"),
+			friendlyThreat = Expression.Variable("friendlyThreat"),
+			enemyTargetThreat = Expression.Variable("enemyTargetThreat"),
+			friendlyTargetThreat = Expression.Variable("friendlyTargetThreat"),
+			taskforceTarget = Expression.Variable("taskforceTarget"),
+			objectiveType = Expression.Variable("objectiveType"),
+			unitStrength = Expression.Variable("unitStrength"),
+			inCombat = Expression.Variable("inCombat"),
+			shieldOnline = Expression.Variable("shieldOnline"),
+		};
+		return new BTSequence(
+			new BTAction(variables),
+			new BTSelector(
+				new BTConstraint(m => Objective(m) == global::Objective.Type.Capture,
+					new BTSelector(new BTAction(new AttemptCapture()), Engage(), Patrol())),
+				new BTConstraint(m => Objective(m) == global::Objective.Type.Defend,
+					new BTSelector(Engage(), Patrol())),
+				new BTConstraint(m => Objective(m) == global::Objective.Type.Scout,
+					new BTAction(new FindScoutingLocation { desiredRange = Expression.Constant(0.8f) })),
+				new BTAction(new AttackBehaviour())));
+	}
+
+	static Objective.Type Objective(WorkingMemory memory)
+	{
+		return (Objective.Type)memory.GetItem<int>("objectiveType");
+	}
+
+	static BTNode Engage()
+	{
+		return new BTAction(new EngageNearestBehaviour { engagementRange = Expression.Constant(8f) });
+	}
+
+	static BTNode Patrol()
+	{
+		return new BTAction(new PatrolAtObjective { patrolRange = Expression.Constant(5f) });
+	}
+
+	/// <summary>The player object: one per side of a battle.</summary>
+	static GameObject Player()
+	{
+		var go = new GameObject("GamePlayer");
+		go.AddComponent<Player>();
+		var controller = go.AddComponent<PlayerFleetController>();
+		controller.fleet = fleet;
+		controller.ships = new List<Ship>();
+		go.AddComponent<FleetAiHandler>();
+		return go;
+	}
+}

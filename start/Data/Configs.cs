@@ -1,0 +1,255 @@
+// The scene-wide config objects that battle and campaign scenes both hold, with the data of GameData: races, ships,
+// weapons, statuses, powers, layers, factions, UI looks and the AI's tuning.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class GameData
+{
+	/// <summary>A "Configs" object with the shared config components; call inside a scene builder.</summary>
+	public static GameObject Configs()
+	{
+		Build();
+		var go = Make.Object("Configs");
+
+		var raceConfig = go.AddComponent<RaceConfig>();
+		raceConfig.races = races;
+		raceConfig.rankExperience = new[] { 10, 30, 60, 100 };
+
+		var factions = go.AddComponent<FactionManager>();
+		factions.factionColors = new[] { new Color(0.3f, 0.6f, 1f), new Color(1f, 0.35f, 0.3f), new Color(0.4f, 0.9f, 0.4f), new Color(0.9f, 0.8f, 0.3f) };
+
+		var weaponConfig = go.AddComponent<WeaponConfig>();
+		weaponConfig.weapons = weapons;
+		weaponConfig.weaponIcons = Icons(typeof(ProjectileController.Type));
+
+		go.AddComponent<StatusConfig>().statusData = new StatusData[0];
+
+		var powerConfig = go.AddComponent<PowerConfig>();
+		powerConfig.powers = powers;
+		powerConfig.empRange = 5;
+		powerConfig.spiderwebRange = 5;
+		powerConfig.adrenalGlandRange = 5;
+		powerConfig.salvageRange = 5;
+		powerConfig.salvageRatio = 0.5f;
+		powerConfig.hackingRange = 6;
+		powerConfig.dustCloudLength = 20;
+		powerConfig.warpgateRange = 3;
+		powerConfig.sabotageRange = 6;
+
+		var layers = go.AddComponent<LayerConfig>();
+		LayerMask ships = LayerMask.GetMask("Ship0", "Ship1", "Ship2", "Ship3");
+		layers.shipLayers = ships;
+		layers.losBlockingLayers = LayerMask.GetMask("Terrain");
+		layers.terrainLayers = LayerMask.GetMask("Terrain");
+		layers.movementBlockingLayers = LayerMask.GetMask("Terrain", "MovementBlocker");
+		layers.moveRaycastLayers = LayerMask.GetMask("Terrain", "MovementBlocker");
+		layers.movementDragCollisionLayers = LayerMask.GetMask("Background", "MovementBlocker");
+		layers.touchLayer = LayerMask.GetMask("Default");
+		layers.orderLayers = ships | LayerMask.GetMask("Zone");
+		layers.zoneLayers = LayerMask.GetMask("Zone");
+		layers.spawnBlockingLayers = ships | LayerMask.GetMask("Terrain");
+		layers.terrainSpawningLayers = LayerMask.GetMask("Terrain", "Zone");
+		layers.alwaysVisibleUILayerName = "MapGraphics";
+		layers.mapVisibleLayerName = "MapGraphics";
+		layers.fogLayerName = "Background";
+		layers.ordnanceLayerName = "Bullet0";
+
+		var shipConfig = go.AddComponent<ShipConfig>();
+		shipConfig.weaponRefreshTargetRate = 0.25f;
+		shipConfig.selectedScale = 1.2f;
+		shipConfig.selectedScaleSpeed = 10;
+		shipConfig.camoRange = 3;
+		shipConfig.scavengeRange = 4;
+		shipConfig.holofieldDistortionRange = 1;
+		shipConfig.turretPrefabs = new GameObject[0];
+		shipConfig.basePrefabs = new GameObject[0];
+		shipConfig.shieldPrefabs = new GameObject[0];
+		shipConfig.shieldPopPrefabs = new GameObject[0];
+		shipConfig.timeToTakeToRotate = AnimationCurve.Linear(0, 0, 180, 2);
+		shipConfig.positionCurveOnPercentDone = AnimationCurve.Linear(0, 0, 1, 1);
+		shipConfig.angleThrottle = AnimationCurve.Linear(0, 1, 180, 0);
+		shipConfig.shipSpeedInfo = new[]
+		{
+			Speed(Ship.Class.Frigate, 3), Speed(Ship.Class.Cruiser, 2), Speed(Ship.Class.Battleship, 1.5f),
+			Speed(Ship.Class.Turret, 0), Speed(Ship.Class.Mothership, 1),
+		};
+		shipConfig.speedClassInfo = new[]
+		{
+			new ShipSpeedClassMod { speedClass = Ship.SpeedClass.Normal, mod = 1 },
+			new ShipSpeedClassMod { speedClass = Ship.SpeedClass.Fast, mod = 1.3f },
+			new ShipSpeedClassMod { speedClass = Ship.SpeedClass.Slow, mod = 0.7f },
+		};
+		shipConfig.weaponTypeMaterials = WeaponMaterials();
+		shipConfig.healthColor = Color.green;
+		shipConfig.shieldColor = Color.cyan;
+		shipConfig.rechargingShieldColor = Color.blue;
+		Host.Assets(() =>
+		{
+			shipConfig.weaponDrawerPrefab = Make.Object("FireArc");
+			shipConfig.weaponDrawerPrefab.AddComponent<FireArc>();
+			shipConfig.shipLightPrefab = Make.Object("ShipLight");
+			shipConfig.smallTrailPrefab = Trail("SmallTrail");
+			shipConfig.largeTrailPrefab = Trail("LargeTrail");
+			shipConfig.shipDeathExplosionPrefab = Effect("ShipExplosion", 2);
+			shipConfig.sporeShipDeathExplosionPrefab = shipConfig.shipDeathExplosionPrefab;
+			shipConfig.deathExplosionPrefab = shipConfig.shipDeathExplosionPrefab;
+			shipConfig.hullHitEffect = Effect("HullHit", 0.5f);
+			shipConfig.effectiveHullHitEffect = shipConfig.hullHitEffect;
+			shipConfig.shieldHitEffect = Effect("ShieldHit", 0.5f);
+			shipConfig.effectiveShieldHitEffect = shipConfig.shieldHitEffect;
+		});
+
+		var ui = go.AddComponent<UIConfig>();
+		ui.lineInfo = new LineInfo[Enum.GetValues(typeof(Order.Type)).Length];
+		ui.orderInfo = new OrderInfo[ui.lineInfo.Length];
+		for (int i = 0; i < ui.lineInfo.Length; i++)
+		{
+			ui.lineInfo[i] = new LineInfo { lineWidth = 4, textureScale = 1 };
+			ui.orderInfo[i] = new OrderInfo { actionText = ((Order.Type)i).ToString(), icon = Sprite.Blank("Order" + (Order.Type)i) };
+		}
+		ui.selectionInfo = new LineInfo { lineWidth = 2, textureScale = 1 };
+		ui.selectionBoxSize = 0.2f;
+		ui.shipClassIcons = Icons(typeof(Ship.Class));
+		ui.gameEvents = GameEvents();
+		ui.shipTouchScaleCurve = AnimationCurve.Linear(1, 1, 10, 3);
+		ui.selectionBoxCurve = AnimationCurve.Linear(1, 1, 10, 3);
+		ui.shipDisplayCurve = AnimationCurve.Linear(1, 1, 10, 3);
+		ui.shipUITouchScaleCurve = AnimationCurve.Linear(1, 1, 10, 3);
+		Host.Assets(() => ui.gameEventAlertPrefab = EventAlert());
+
+		var ai = go.AddComponent<AiConfig>();
+		ai.aiDifficulty = aiDifficulty;
+		ai.shipAiPrefabs = shipAiRigs;
+		ai.objectiveWeights = new ObjectiveWeight[Enum.GetValues(typeof(Objective.Type)).Length];
+		for (int i = 0; i < ai.objectiveWeights.Length; i++)
+			ai.objectiveWeights[i] = new ObjectiveWeight { type = (Objective.Type)i, weight = 1, distanceWeight = AnimationCurve.Linear(0, 1, 100, 0.3f) };
+		ai.maxObjectives = 4;
+		ai.numPathfindingTries = 10;
+		ai.playerAiShipManageRate = 0.1f;
+		ai.shipAiRefreshRate = 0.25f;
+		ai.minMoveRangeToMove = 3;
+		ai.moveInertia = 0.1f;
+		ai.ignoreClosestCapturePercent = 0.2f;
+		ai.mothershipObjectiveRange = 20;
+		ai.mothershipObjectiveScoreThreshold = 1;
+		ai.heatmapMinShipThreatRange = 6;
+		ai.minForDefenseThreat = 1;
+		ai.retreatRange = 15;
+		ai.minCombatPercentageForTaskForce = 0.5f;
+		ai.retreatPercentageForTaskForce = 0.4f;
+		ai.newCombatRoleBonus = 0.2f;
+		ai.alreadyInTaskForceBonus = 0.3f;
+		ai.overAssignmentCurve = AnimationCurve.Linear(0, 1, 3, 0);
+		ai.taskAssignmentDistanceWeight = AnimationCurve.Linear(0, 1, 100, 0.2f);
+		ai.scoreForTaskforceDistance = AnimationCurve.Linear(0, 1, 50, 0);
+		ai.distanceWeight = 1;
+		ai.centerDistanceWeight = 0.5f;
+		ai.asteroidWeight = -2;
+		ai.hostileTerrainWeight = -1;
+		ai.beneficalTerrainWeight = 1;
+		ai.enemyThreatEvasionWeight = 1;
+		ai.friendlyThreatEvasionWeight = 0.5f;
+		ai.enemyThreatSnipeWeight = 1;
+		ai.friendlyThreatSnipeWeight = 0.5f;
+		ai.enemyThreatRetreatWeight = 1;
+		ai.friendlyThreatRetreatWeight = 0.5f;
+		ai.enemyThreatMothershipWeight = 1;
+		ai.friendlyThreatMothershipWeight = 0.5f;
+		ai.scoreForDistanceWeight = AnimationCurve.Linear(0, 1, 50, 0);
+		ai.scoreForSnipeWeight = Peak(1);
+		ai.scoreForRetreatWeight = AnimationCurve.Linear(0, 0, 50, 1);
+		ai.scoreForEngagementDistance = Peak(1);
+		ai.bonusFromThreatForCapture = AnimationCurve.Linear(0, 1, 20, 0);
+		ai.bonusFromEnemyMothershipProximity = AnimationCurve.Linear(0, 1, 30, 0);
+		ai.frigatePowerUtility = 1;
+		ai.cruiserPowerUtility = 1.5f;
+		ai.capitalPowerUtility = 2;
+		return go;
+	}
+
+	static ShipSpeedInfo Speed(Ship.Class shipClass, float velocity)
+	{
+		return new ShipSpeedInfo { shipClass = shipClass, maxVelocity = velocity, maxForce = 1, mass = 1, maxThrust = 1, maxBrake = 1, maxTurning = 1 };
+	}
+
+	static AnimationCurve Peak(float at)
+	{
+		return new AnimationCurve(new Keyframe(0, 0), new Keyframe(at, 1), new Keyframe(at * 2, 0));
+	}
+
+	static Sprite[] Icons(Type enumType)
+	{
+		string[] names = Enum.GetNames(enumType);
+		var icons = new Sprite[names.Length];
+		for (int i = 0; i < names.Length; i++) icons[i] = Sprite.Blank(names[i] + "Icon");
+		return icons;
+	}
+
+	static Material[] WeaponMaterials()
+	{
+		Color[] colors = { Color.red, Color.yellow, new Color(1f, 0.5f, 0f), Color.green, Color.cyan, Color.white };
+		var materials = new Material[colors.Length];
+		for (int i = 0; i < colors.Length; i++)
+		{
+			materials[i] = new Material(Shader.Find("Sprites/Default"));
+			materials[i].SetColor("_EmisColor", colors[i]);
+		}
+		return materials;
+	}
+
+	static GameObject Trail(string name)
+	{
+		var go = Make.Object(name);
+		go.AddComponent<TrailRenderer>().time = 0.5f;
+		return go;
+	}
+
+	/// <summary>A short-lived effect that goes back to the pool.</summary>
+	static GameObject Effect(string name, float seconds)
+	{
+		var go = Make.Object(name);
+		go.AddComponent<PoolAfterDelay>().timeToLive = seconds;
+		return go;
+	}
+
+	static GameEvent[] GameEvents()
+	{
+		var types = (GameEvent.Type[])Enum.GetValues(typeof(GameEvent.Type));
+		var texts = new Dictionary<GameEvent.Type, string>
+		{
+			{ GameEvent.Type.Capture, "Point Captured" }, { GameEvent.Type.EnemyCapture, "Enemy Captured a Point" },
+			{ GameEvent.Type.MothershipAttacked, "Mothership Under Attack" }, { GameEvent.Type.PowerupUsed, "Power Used" },
+			{ GameEvent.Type.LosePoint, "Point Lost" }, { GameEvent.Type.EnemyCapturingYourPoint, "Enemy Capturing Your Point" },
+			{ GameEvent.Type.TurretDestroyed, "Turret Destroyed" }, { GameEvent.Type.ShipDestroyed, "Ship Destroyed" },
+			{ GameEvent.Type.ShipAdded, "Ship Rebuilt" }, { GameEvent.Type.ScoreTreasure, "Salvage Taken" },
+			{ GameEvent.Type.LoseTreasure, "Salvage Lost" }, { GameEvent.Type.Hacked, "Ship Hacked" },
+			{ GameEvent.Type.AiControlling, "Autoplay" },
+		};
+		var events = new GameEvent[types.Length];
+		for (int i = 0; i < types.Length; i++)
+		{
+			// An inspector entry: made as Unity's deserializer makes it, without a constructor.
+			var e = (GameEvent)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(GameEvent));
+			e.type = types[i];
+			e.text = texts.TryGetValue(types[i], out string t) ? t : types[i].ToString();
+			e.icon = Sprite.Blank(types[i] + "Icon");
+			e.delay = 1.5f;
+			e.suppressionTime = 3;
+			events[i] = e;
+		}
+		return events;
+	}
+
+	static GameObject EventAlert()
+	{
+		var go = Ui.Object("GameEventAlert", null);
+		var alert = go.AddComponent<GameEventAlert>();
+		alert.icon = Ui.Image(go.transform, "AlertIcon");
+		alert.text = Ui.Text(go.transform, "AlertText");
+		alert.xPath = AnimationCurve.Linear(0, 0, 1, 0);
+		alert.yPath = AnimationCurve.Linear(0, 0, 1, 40);
+		alert.opacity = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 1), new Keyframe(0.8f, 1), new Keyframe(1, 0));
+		return go;
+	}
+}

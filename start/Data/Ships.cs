@@ -1,0 +1,137 @@
+// Ship prefabs (frigates, cruisers, motherships, turrets) with the components that Ship.Init and the battle code look
+// up, and the one weapon they carry: a rotating mass driver that fires pooled bullets.
+using Pathfinding;
+using UnityEngine;
+
+public static partial class GameData
+{
+	static GameObject bulletPrefab;
+
+	static GameObject ShipPrefab(string name, string id, Ship.Class shipClass, ShipAi.ShipRole role, int cost, float hull, float shieldHealth, float size)
+	{
+		var go = new GameObject(name);
+		var rb = go.AddComponent<Rigidbody2D>();
+		rb.gravityScale = 0;
+		go.AddComponent<CircleCollider2D>().radius = size;
+
+		var forward = Make.Object("Forward", go.transform, new Vector3(1, 0, 0));
+		var vision = Make.Object("Vision", go.transform).AddComponent<VisionController>();
+		Make.Object("Front", vision.transform, new Vector3(size * 0.7f, 0, 0));
+		Make.Object("Back", vision.transform, new Vector3(-size * 0.7f, 0, 0));
+
+		var graphics = go.AddComponent<ShipGraphics>();
+		graphics.normalObject = Make.Object(name, go.transform);
+		graphics.normalObject.transform.localScale = new Vector3(size * 2, size * 2, 1);
+		Make.Sprite(graphics.normalObject, name);
+		graphics.mapObject = Make.Object(name + " Icon", go.transform);
+		graphics.mapObject.transform.localScale = new Vector3(size * 2, size * 2, 1);
+		Make.Sprite(graphics.mapObject, name + " Icon").enabled = false;
+		graphics.avatar = Sprite.Blank(name + "Avatar");
+		graphics.shipSpriteInfo = new ShipSpriteInfo[0];
+		// The second side of a mirror match shows its own sprite.
+		graphics.factionSpecificSprites = new[] { Sprite.Blank(name), Sprite.Blank(name + " Alt") };
+		graphics.alwaysVisible = shipClass == global::Ship.Class.Mothership;
+
+		var ship = go.AddComponent<Ship>();
+		ship.shipName = name;
+		ship.shipId = id;
+		ship.shipDescription = "A " + shipClass.ToString().ToLower() + " of the " + name.Split(' ')[0] + " fleet.";
+		ship.shipShortDescription = shipClass.ToString();
+		ship.shipClass = shipClass;
+		ship.fleetCost = cost;
+		ship.health = hull;
+		ship.forwardTransform = forward.transform;
+
+		var shield = go.AddComponent<ShieldComponent>();
+		shield.shieldHealth = shieldHealth;
+		shield.shieldRechargeRate = shieldHealth / 20f;
+
+		go.AddComponent<Seeker>();
+		go.AddComponent<RaycastModifier>();
+		go.AddComponent<SimpleSmoothModifier>();
+		var vehicle = go.AddComponent<AISteering_Vehicle>();
+		vehicle.vehicleForward = new Vector3(1, 0, 0);
+		vehicle.vehicleRight = new Vector3(0, -1, 0);
+		vehicle.is2D = true;
+		vehicle.fixZ = true;
+		var path = go.AddComponent<AISteering_Path>();
+		path.pathRadius = 0.3f;
+		path.pathType = PathTypes.OneWay;
+		var follow = go.AddComponent<AISteering_PathFollow>();
+		follow.path = path;
+		follow.arrivalBehaviour = true;
+		follow.arrivalDistance = 0.5f;
+		go.AddComponent<ShipPathfinder>().rotationAccel = 1;
+
+		var sight = go.AddComponent<SightHandler>();
+		sight.sightRange = 7;
+		sight.checkFrequency = 0.2f;
+		sight.updateFrequency = 0.2f;
+		go.AddComponent<TargetingHandler>();
+		go.AddComponent<WeaponComponentHandler>();
+		go.AddComponent<PowerHandler>();
+		go.AddComponent<StatusHandler>();
+		go.AddComponent<SelectionHandler>();
+		go.AddComponent<ShipBehaviourHandler>().rules = new WeaponComponent.TargetRule[0];
+		go.AddComponent<ShipAi>().role = role;
+		if (shipClass == global::Ship.Class.Mothership) go.AddComponent<MothershipHandler>();
+
+		// The touch area that takes taps and drags for the ship, on the default layer.
+		var touch = Make.Object("Touch", go.transform);
+		var touchCollider = touch.AddComponent<CircleCollider2D>();
+		touchCollider.radius = size + 0.3f;
+		touchCollider.isTrigger = true;
+		touch.AddComponent<ShipInputHandler>();
+
+		Gun(go.transform, weapons[0], 0);
+		return go;
+	}
+
+	/// <summary>A rotating gun: the gun turns about its pivot and fires from its shot point.</summary>
+	static WeaponComponent Gun(Transform ship, Weapon weapon, int slot)
+	{
+		var weaponObject = Make.Object("Weapon" + slot, ship);
+		var component = weaponObject.AddComponent<WeaponComponent>();
+		component.attachPoint = weaponObject.transform;
+		component.gun = Make.Object("Gun", weaponObject.transform, new Vector3(0.2f, 0, 0));
+		component.pivotPoint = component.gun.transform;
+		component.shotPoint = Make.Object("ShotPoint", component.gun.transform, new Vector3(0.4f, 0, 0)).transform;
+		component.gunForward = new Vector3(1, 0, 0);
+		component.fireArc = 180;
+		component.direction = WeaponComponent.Direction.Front;
+		component.weapon = weapon;
+		component.weaponSlot = new WeaponSlot { index = slot };
+		return component;
+	}
+
+	static Weapon MassDriver()
+	{
+		bulletPrefab = new GameObject("MassDriverShot");
+		var rb = bulletPrefab.AddComponent<Rigidbody2D>();
+		rb.gravityScale = 0;
+		var col = bulletPrefab.AddComponent<CircleCollider2D>();
+		col.radius = 0.1f;
+		col.isTrigger = true;
+		Make.Sprite(bulletPrefab, "MassDriverShot");
+		var bullet = bulletPrefab.AddComponent<Bullet>();
+		bullet.damage = 10;
+		bullet.lifetime = 2;
+		bulletPrefab.AddComponent<NHNetworkedPoolObject>();
+
+		Weapon weapon = ScriptableObject.CreateInstance<Weapon>();
+		weapon.name = "MassDriver";
+		weapon.weaponId = "mass_driver";
+		weapon.weaponName = "Mass Driver";
+		weapon.weaponType = ProjectileController.Type.Mass;
+		weapon.projectilePrefab = bulletPrefab;
+		weapon.range = 5;
+		weapon.hullDamage = 10;
+		weapon.shieldDamage = 10;
+		weapon.rechargeRate = 1;
+		weapon.shotForce = 5;
+		weapon.numberOfShots = 1;
+		weapon.rotates = true;
+		weapon.rules = new WeaponComponent.TargetRule[0];
+		return weapon;
+	}
+}
