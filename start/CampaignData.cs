@@ -143,6 +143,8 @@ public static class CampaignData
 		ui.nodeSelectionPrefab = Highlight("NodeHighlight");
 		ui.nodeBuildHighlightPrefab = Highlight("BuildHighlight");
 		ui.nodLostHighlightPrefab = Highlight("AlertHighlight");
+		ui.battlePopup = Asset(() => SpriteObject("BattleMarker", null));
+		ui.distressPopup = Asset(() => SpriteObject("DistressMarker", null));
 		ui.conquerAlertPrefab = ui.lootAlertPrefab = ui.buildStructureAlertPrefab = ui.buildFleetAlertPrefab = MapAlertPrefab();
 		ui.popupAlertPrefab = PopupAlertPrefab();
 		ui.campaignResearchEntryPrefab = ResearchEntryPrefab();

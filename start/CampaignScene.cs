@@ -1,7 +1,6 @@
 // The Campaign scene: the camera rig over the map, the campaign's configs and managers, the map with its background
 // input, and the UI canvas with the panels the campaign's jobs use, wired as the scene holds them.
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class CampaignScene
 {
@@ -79,7 +78,7 @@ public static class CampaignScene
 		uiManager.noResearchWarningPanel = ui.noResearchWarningPanel;
 		uiManager.eventPopupAlertPanel = ui.alertPanel;
 		uiManager.selectionInfoPanel = ui.selectionInfoPanel;
-		ui.Wire(player, victory, uiManager);
+		ui.Wire(player, victory);
 	}
 
 	// The camera on a rig that eases to its target and zoom, kept inside the map.

@@ -2,6 +2,7 @@
 // research, fleet building, hint alerts and tutorials, the menu with difficulty and victory conditions, the victory
 // and defeat screens and the save popup, wired as the scene holds them.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -52,7 +53,7 @@ public class CampaignUi
 	}
 
 	/// <summary>The buttons that call the managers, made once the managers exist.</summary>
-	public void Wire(CampaignPlayerManager player, CampaignVictoryManager victory, CampaignUIManager uiManager)
+	public void Wire(CampaignPlayerManager player, CampaignVictoryManager victory)
 	{
 		Ui.Button(turnPanel.transform, "EndTurnButton", "End Turn", player, "FinishTurn", false);
 		Ui.Button(turnPanel.transform, "ResearchButton", "Research", researchPanel, "Display");
@@ -103,7 +104,8 @@ public class CampaignUi
 	public GameObject Tutorial(string name)
 	{
 		string title = char.ToUpperInvariant(name[0]) + name.Substring(1);
-		var panel = Panel(title, title.Replace("Tutorial", " tutorial"));
+		string words = string.Concat(title.Select((c, i) => i > 0 && char.IsUpper(c) ? " " + char.ToLowerInvariant(c) : c.ToString()));
+		var panel = Panel(title, words);
 		Close(Ui.Button(panel.transform, title + "CloseButton", "Close"), panel);
 		return panel;
 	}

@@ -5,11 +5,20 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class CampaignTests : EngineTest
+public class CampaignTests : EngineTest, IDisposable
 {
-	public CampaignTests()
+	public CampaignTests() { ClearStatics(); }
+
+	public new void Dispose()
 	{
-		// The campaign's static events outlive an engine reset (its objects get no OnDestroy then): start them empty.
+		ClearStatics();
+		base.Dispose();
+	}
+
+	// The campaign's static events outlive an engine reset (its objects get no OnDestroy then): each test starts and
+	// leaves them empty.
+	static void ClearStatics()
+	{
 		CampaignTurnManager.OnStartOrderPhase = a => { };
 		CampaignTurnManager.OnFinishOrderPhase = a => { };
 		CampaignMapManager.OnCreateRace = a => { };

@@ -34,7 +34,6 @@ public abstract class EngineTest : IDisposable
 				Delegate kept = null;
 				foreach (Delegate d in handlers.GetInvocationList())
 					if (!(d.Target is UnityEngine.Object o) || (o is Component c ? c != null && c.gameObject != null : o != null)) kept = Delegate.Combine(kept, d);
-				if ((kept == null ? 0 : kept.GetInvocationList().Length) != handlers.GetInvocationList().Length) System.IO.File.AppendAllText("/tmp/drop.log", type.Name + "." + field.Name + ": " + string.Join(",", System.Linq.Enumerable.Select(handlers.GetInvocationList(), d => d.Method.DeclaringType.Name + "." + d.Method.Name)) + "\n");
 				field.SetValue(null, kept);
 			}
 	}
