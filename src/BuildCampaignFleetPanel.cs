@@ -50,6 +50,7 @@ public class BuildCampaignFleetPanel : MonoBehaviour
 		// A refit can never exceed the current strength of the fleet.
 		maxSize = Mathf.Min(race.research.GetMaxFleetSize(), (int)constructingFleet.strength);
         size = Mathf.Min(maxSize, Mathf.FloorToInt(race.raceEconomy.credits / CampaignConfig.instance.costPerFleetPoint));
+        maxText.text = "Max: " + maxSize;
         UpdateCost();
 		UpdateAppearance();
 	}

@@ -22,9 +22,9 @@ public class BuildCampaignStructurePanel : MonoBehaviour {
     CampaignStructureBuildEntry[] entries;
 
     public void DisplayMapNode(MapNode mapNode, Race.Type buyer) {
-        // Entries are gathered once and reused on later calls.
+        // Entries are gathered once and reused on later calls; the panel is still hidden on the first call.
         if (entries == null) {
-            entries = GetComponentsInChildren<CampaignStructureBuildEntry>();
+            entries = GetComponentsInChildren<CampaignStructureBuildEntry>(true);
         }
 
         selectedEntry = null;

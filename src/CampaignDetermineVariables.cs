@@ -43,7 +43,6 @@ public class CampaignDetermineVariables : RAINAction
 		// 30 with a maximum of 40 gives 0.75.
 		ai.WorkingMemory.SetItem<float>(fleetHealth.VariableName, campaignFleet.strength / campaignFleet.campaignRace.research.GetMaxFleetSize());
 		ai.WorkingMemory.SetItem<int>(fleetRace.VariableName, (int)campaignFleet.race);
-		ai.WorkingMemory.SetItem<int>(fleetRace.VariableName, (int)campaignFleet.currentNode.owner);
 		// -1 is written when there is no target, because no Race.Type value is available then.
 		ai.WorkingMemory.SetItem<int>(targetRace.VariableName, (int)(campaignFleetAi.target != null ? campaignFleetAi.target.owner : (Race.Type)(-1)));
 		// Parses as (target == null) == false, so it is true whenever a target is set.

@@ -104,6 +104,7 @@ public class CampaignFleetAi : MonoBehaviour
 	{
 		if(lastTarget != target)
 			nearTarget = FindNearby(target, campaignFleet.speed);
+		lastTarget = target;
 		return nearTarget;
 	}
 
@@ -112,6 +113,7 @@ public class CampaignFleetAi : MonoBehaviour
 	{
 		if(lastCurrent != campaignFleet.currentNode)
 			nearCurrent = FindNearby(campaignFleet.currentNode, campaignFleet.speed);
+		lastCurrent = campaignFleet.currentNode;
 		return nearCurrent;
 	}
 	

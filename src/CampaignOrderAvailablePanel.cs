@@ -19,13 +19,14 @@ public class CampaignOrderAvailablePanel : MonoBehaviour {
   }
 
   /// <summary>
-  /// Rebuilding needs selectedMapNode cleared first, since DisplayAvailable returns early for the
-  /// same node.
+  /// selectedMapNode is cleared first, since DisplayAvailable returns early for the same node.
   /// </summary>
   void UsedOrder(CampaignOrder order) {
     if (!order.changeSelectionOnUse) {
       // this is sloppy but works
-      DisplayAvailable(selectedMapNode);
+      MapNode mapNode = selectedMapNode;
+      selectedMapNode = null;
+      DisplayAvailable(mapNode);
     }
   }
 

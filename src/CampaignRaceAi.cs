@@ -351,9 +351,9 @@ public class CampaignRaceAi
 			MapNode.Type bestType = CampaignAiConfig.instance.DetermineBestConstructionType(toBuild, campaignRace);
 			if(bestType!= MapNode.Type.Empty)
 			{
-				// Cost is for the next rank up, scaled by the race's building cost modifier and
-				// rounded.
-				if(campaignRace.raceEconomy.AttemptBuy(Mathf.RoundToInt(CampaignConfig.instance.typeInfo[(int)bestType].buildCost[toBuild.rank+1] * campaignRace.research.GetBuildingCostModifer())))
+				// Cost is for the next rank up of the same type, or rank 0 of a new type, scaled by the
+				// race's building cost modifier and rounded.
+				if(campaignRace.raceEconomy.AttemptBuy(Mathf.RoundToInt(CampaignConfig.instance.typeInfo[(int)bestType].buildCost[toBuild.type == bestType ? toBuild.rank+1 : 0] * campaignRace.research.GetBuildingCostModifer())))
 				{
 					CampaignOrderManager.instance.ChangeNodeType(toBuild, bestType);
 					fullUnits.Add(toBuild);
@@ -371,7 +371,7 @@ public class CampaignRaceAi
 	private bool CanAfford(MapNode mapNode)
 	{
 		MapNode.Type bestMode = CampaignAiConfig.instance.DetermineBestConstructionType(mapNode, campaignRace);
-		return campaignRace.raceEconomy.CanAfford(bestMode, (mapNode.rank+1));
+		return campaignRace.raceEconomy.CanAfford(bestMode, mapNode.type == bestMode ? mapNode.rank+1 : 0);
 	}
 
 	private void BuildFleet()
@@ -419,9 +419,9 @@ public class CampaignRaceAi
 
 		//Determine the average cost and roll again for the cheapest type
 		float threshold = resourceTotal / finalWeights.Length;
-		// The first choice is taken when its rank is at or below average; index 0 holds FleetSize
+		// The first choice is taken when its next rank is at or below average; index 0 holds FleetSize
 		// whenever that path is unfinished.
-		if(bestChoices[0].researchPath.researchRank[Mathf.Max(0,bestChoices[0].currentUnlockLevel)] <= threshold  || finalWeights.Length == 1)
+		if(bestChoices[0].researchPath.researchRank[bestChoices[0].currentUnlockLevel+1] <= threshold  || finalWeights.Length == 1)
 		{
 			campaignRace.research.StartResearch(bestChoices[0].researchPath.type);
 			return;

@@ -21,6 +21,10 @@ public class EditFleetPanel : MonoBehaviour
 
 	bool editing;
 
+	bool canUseCruisers = true;
+
+	bool canUseCapital = true;
+
 	public void CreateNewFleet(Race newRace, int target, bool canUseCruisers = true, bool canUseCapital = true)
 	{
 		nameInput.text = newRace.fleetNameRandomizer.GetRandomName();
@@ -104,7 +108,7 @@ public class EditFleetPanel : MonoBehaviour
 
     public void RandomizeCampaignFleet()
     {
-        campaignFleet.SetCustomFleet(CustomFleet.GenerateCustomFleet(RaceConfig.instance.GetRace(campaignFleet.race), campaignFleet.strength));
+        campaignFleet.SetCustomFleet(CustomFleet.GenerateCustomFleet(RaceConfig.instance.GetRace(campaignFleet.race), campaignFleet.strength, canUseCruisers, canUseCapital));
 
         FinishCampaignChoice();
     }
@@ -167,6 +171,10 @@ public class EditFleetPanel : MonoBehaviour
 		}
 
 		this.editing = editing;
+
+		this.canUseCruisers = canUseCruisers;
+
+		this.canUseCapital = canUseCapital;
 
         customFleet = campaignFleet.customFleet;
 

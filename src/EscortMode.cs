@@ -135,14 +135,15 @@ public class EscortMode : GameMode
     private void SpawnEscapeArea(Vector3 position)
     {
         GameObject zone = GameObject.Instantiate(MapConfig.instance.escortEscapePrefab, position, Quaternion.identity);
-        zone.GetComponent<EscortExitPoint>().SetEscapingFaction(attackingFaction);
+        // The convoy that escapes through it is the defender's.
+        zone.GetComponent<EscortExitPoint>().SetEscapingFaction(defendingFaction);
         NetworkServer.Spawn(zone);
         exitPoint = zone.GetComponent<EscortExitPoint>();
     }
 
     private void SpawnConvoyShip(Vector3 position)
     {
-        convoyShip = PlayerManager.instance.GetPlayer(defendingFaction).fleet.SpawnConvoyShip(position);
+        convoyShip = PlayerManager.instance.GetPlayerFromFaction(defendingFaction).fleet.SpawnConvoyShip(position);
     }
 
     private Vector3 DetermineConvoySpawnPoint(MapController map, MapParameters parameters)
@@ -150,11 +151,12 @@ public class EscortMode : GameMode
         if (defendingFaction == (int)Player.Faction.Left)
         {
             // The first x bound reuses the 0.1 constant, giving an x band of 0.1 to 0.2 near the
-            // Left edge, mirroring 0.8 to 0.9 on the other side. The final argument of 15 differs
-            // from the 0 used for the exit point.
-            return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(MIN_DISTANCE_BETWEEN_TREASURE, 0.2f, 0.3f, 0.7f), parameters, 15);
+            // Left edge, mirroring 0.8 to 0.9 on the other side. The convoy keeps the exit point's
+            // clearance: 15 more than that is farther than this band reaches from the defender's
+            // spawn band on these maps, so the search never ended.
+            return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(MIN_DISTANCE_BETWEEN_TREASURE, 0.2f, 0.3f, 0.7f), parameters, 0);
         }
-        return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(0.8f, 0.9f, 0.3f, 0.7f), parameters, 15);
+        return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(0.8f, 0.9f, 0.3f, 0.7f), parameters, 0);
     }
 
     public override void Cleanup()

@@ -53,7 +53,11 @@ public class FleetAiHandler : MonoBehaviour
         {
             // Maps must exist before Think calls UpdateBoard.
             blackboard.SetupHeatmap();
-            objectives = GameStateManager.instance.gameMode.GetObjectives(this);
+            // The mode's objectives join the Defend-mothership objective that Spawn added; those of
+            // an earlier match are dropped.
+            List<Objective> modeObjectives = GameStateManager.instance.gameMode.GetObjectives(this);
+            modeObjectives.AddRange(objectives.FindAll(o => o.potentialTarget != null && o.potentialTarget == player.fleet.mothership));
+            objectives = modeObjectives;
             StartCoroutine(Think());
             StartCoroutine(ManageShips());
             currentMothershipMoveLocation = MapManager.instance.map.GetSpawnPoint(player.playerNum).transform.position;
@@ -63,6 +67,9 @@ public class FleetAiHandler : MonoBehaviour
     private void EndThinking()
     {
         thinking = false;
+        // The loops stop now, so an autoplay switched off and on again does not leave them running
+        // twice.
+        StopAllCoroutines();
     }
 
     private IEnumerator Think()
@@ -390,14 +397,14 @@ public class FleetAiHandler : MonoBehaviour
                     bestScore = utility;
                     powerToUse = powers[j];
                     shipToUse = player.fleet.ships[i];
-                    lastPowerUsed = powerToUse;
-                    Debug.Log("used power: " + powerToUse.powerName + " on " + shipToUse.gameObject.name);
                 }      
             }
         }
 
         if(powerToUse != null && shipToUse != null)
         {
+            lastPowerUsed = powerToUse;
+            Debug.Log("used power: " + powerToUse.powerName + " on " + shipToUse.gameObject.name);
             if (powerToUse.requiresSpecialInput)
             {
                 shipToUse.GetComponent<PowerHandler>().CmdSetInput(Power.CalculateTargetPosition(powerToUse, shipToUse));

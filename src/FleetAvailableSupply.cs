@@ -31,5 +31,7 @@ public class FleetAvailableSupply : MonoBehaviour
     void UpdateText()
     {
         int enemyPointTotal = PlayerManager.instance.controllingPlayer.fleet.maxFleetSize;
+
+        GetComponent<Text>().text = AVAILABLE_TEXT + enemyPointTotal.ToString();
     }
 }

@@ -105,6 +105,7 @@ public class FleetSelectionGrid : MonoBehaviour
                     // The fleet leaves FleetManager only when a matching entry was found; with no
                     // match the stored fleet is kept and only the pending choice is cleared.
                     FleetManager.instance.RemoveFleet(currentRace.raceId, fleetUpForDeletion);
+                    UpdateGrid();
                     break;
                 }
             }

@@ -192,8 +192,8 @@ public class Heatmap
     }
 
     public float GetThreatScore(Vector3 position) {
-        // Lookups round to the nearest index and clamp to the grid, so positions outside the
-        // bounds read the edge cells.
-        return grid[Mathf.Clamp(Mathf.RoundToInt((position.x - bottomLeftCorner.x) / cellWidth), 0, width - 1), Mathf.Clamp(Mathf.RoundToInt((position.y - bottomLeftCorner.y) / cellHeight), 0, height - 1)];
+        // Lookups read the cell that holds the position and clamp to the grid, so positions outside
+        // the bounds read the edge cells.
+        return grid[Mathf.Clamp(Mathf.FloorToInt((position.x - bottomLeftCorner.x) / cellWidth), 0, width - 1), Mathf.Clamp(Mathf.FloorToInt((position.y - bottomLeftCorner.y) / cellHeight), 0, height - 1)];
     }
 }

@@ -42,6 +42,7 @@ public class InputManager : MonoBehaviour {
 
 		GameObject closest = null;
 		float closestDistance = float.MaxValue;
+		float closestCentreDistance = float.MaxValue;
 		for (int i = 0; i < hits.Length; i++) {
 			IOrderTarget orderTarget = hits[i].GetComponentInParent<IOrderTarget>();
 			if (orderTarget == null) {
@@ -57,9 +58,12 @@ public class InputManager : MonoBehaviour {
 				continue;
 			}
 			float distance = Vector3.Distance(hits[i].bounds.ClosestPoint(position), position);
-			if (distance < closestDistance) {
+			// On a tie, as for a point inside both a zone and a ship, the object centred nearer wins.
+			float centreDistance = Vector3.Distance(targetObject.transform.position, position);
+			if (distance < closestDistance || (distance == closestDistance && centreDistance < closestCentreDistance)) {
 				closest = targetObject;
 				closestDistance = distance;
+				closestCentreDistance = centreDistance;
 			}
 		}
 		return closest;

@@ -33,12 +33,13 @@ public class Laser : ProjectileController {
 		timeBuiltUp = 0;
 		skippedFrames = 0;
 		timeExisted = 0;
-		damageRampMod = DetermineDamageRamp();
 		
 		if(firingWeapon != null && firingWeapon.weapon != null) {
 			damageRamp = firingWeapon.weapon.damageRamp;
 			useDamageRamp = firingWeapon.weapon.useDamageRamp;
 		}
+		// The ramp is read after it is taken from the firing weapon, not from the last use of this pooled beam.
+		damageRampMod = DetermineDamageRamp();
 	}
 
 	override protected void HandleProjectileLogic() {

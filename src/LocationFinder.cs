@@ -121,14 +121,13 @@ public class LocationFinder {
         if (ship.GetComponent<ShipAi>() != null) {
             centerScore = AiConfig.instance.scoreForTaskforceDistance.Evaluate(Vector3.Distance(toCheck, ship.GetComponent<ShipAi>().taskforce.handler.GetCenterOfOperations())) * AiConfig.instance.centerDistanceWeight;
         }
-        // Terrain and threat modifiers are read at the target location, not at the sampled point,
-        // so they add the same amount to every sample in one search.
-        return evaluationScore + centerScore + GetOtherModifiers(blackboard, targetLocation, enemyWeight, friendlyWeight);
+        // Terrain and threat modifiers are read at the sampled point.
+        return evaluationScore + centerScore + GetOtherModifiers(blackboard, toCheck, enemyWeight, friendlyWeight);
     }
 
     public static float EvaluateLocationOutsideTaskforce(Ship ship, Vector3 toCheck, Vector3 targetLocation, float desiredRange, FleetAiBlackboard blackboard, float enemyWeight, float friendlyWeight) {
         float evaluationScore = AiConfig.instance.scoreForDistanceWeight.Evaluate(Vector3.Distance(toCheck, targetLocation) / desiredRange) * AiConfig.instance.distanceWeight;
-        return evaluationScore + GetOtherModifiers(blackboard, targetLocation, enemyWeight, friendlyWeight);
+        return evaluationScore + GetOtherModifiers(blackboard, toCheck, enemyWeight, friendlyWeight);
     }
 
     public static float EvaluateRetreatLocation(Ship ship, Vector3 targetLocation, float desiredRange, FleetAiBlackboard blackboard, float enemyWeight, float friendlyWeight) {
@@ -149,7 +148,7 @@ public class LocationFinder {
         if (castResult) {
             evaluationScore -= 30f;
         }
-        return evaluationScore + GetOtherModifiers(blackboard, targetLocation, enemyWeight, friendlyWeight);
+        return evaluationScore + GetOtherModifiers(blackboard, toCheck, enemyWeight, friendlyWeight);
     }
 
     public static float EvaluateMothershipLocation(Ship ship, Vector3 movePosition, Vector3 objectiveLocation, float desiredRange, FleetAiBlackboard blackboard, float enemyWeight, float friendlyWeight) {

@@ -122,9 +122,8 @@ public class Objective {
         if (potentialTarget == null) {
             return;
         }
-        // Threat is sampled at targetPos from the previous evaluation, because EvaluateScore only
-        // runs afterwards.
-        threat = handler.blackboard.threatMap.GetThreatScore(GetTargetPoint());
-        friendlyStrength = handler.blackboard.friendlyMap.GetThreatScore(GetTargetPoint());
+        // Threat is sampled at the target itself, since EvaluateScore only sets targetPos afterwards.
+        threat = handler.blackboard.threatMap.GetThreatScore(potentialTarget.transform.position);
+        friendlyStrength = handler.blackboard.friendlyMap.GetThreatScore(potentialTarget.transform.position);
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 /// A zone that ships take by staying inside it: capture points and treasures. The server counts the
 /// ships within the zone's collider each frame of a match; a side alone in the zone builds control.
 /// </summary>
-public abstract class OccupiableZone : NetworkBehaviour {
+public abstract class OccupiableZone : NetworkBehaviour, IOrderTarget {
 	/// <summary>
 	/// The owning faction; -1 is neutral.
 	/// </summary>
@@ -89,5 +89,20 @@ public abstract class OccupiableZone : NetworkBehaviour {
 			return -2;
 		}
 		return PlayerManager.instance.controllingPlayer.faction;
+	}
+
+	/// <summary>
+	/// A zone that the ship's side does not hold is captured; a tap on one's own zone moves there instead.
+	/// </summary>
+	public Order.Type[] GetOrderOptions(Ship orderUser) {
+		if (orderUser == null || orderUser.faction == controllingFaction) {
+			return new Order.Type[0];
+		}
+		return new Order.Type[] { Order.Type.Capture };
+	}
+
+	public Vector3 GetDisplayScale() {
+		Collider2D zoneCollider = GetComponent<Collider2D>();
+		return zoneCollider != null ? zoneCollider.bounds.size : transform.localScale;
 	}
 }

@@ -70,6 +70,7 @@ public class OrderHeal : Order
         }
 
         targetPos = target.transform.position;
+        sightState = target.GetComponent<Ship>().CheckSight(ship.faction);
 
         if (InOptimalRange(ship.transform.position, targetPos) && CanSee(ship.transform.position, true)) {
             if (!onAttackRun) {

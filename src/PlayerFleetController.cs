@@ -156,10 +156,11 @@ public class PlayerFleetController : NetworkBehaviour {
 			if (GameStateManager.instance.gameInProgress && ship.shipClass != Ship.Class.Turret && !ship.traits.Contains(Ship.Trait.Spawned) && ship.shipClass != Ship.Class.Mothership) {
 				int index = fleet.GetIndexOfShip(ship);
 				if (index != -1) {
-					RpcShowAddToRespawn(index);
 					respawnOrder.Add(index);
 					respawningExperience.Add(ship.experience);
 					respawningControlGroups.Add(ship.controlGroup);
+					// Shown once queued: the respawn panel counts the queue it joins.
+					RpcShowAddToRespawn(index);
 					SceneData.Instance.RecordDamage(ship, !ship.controllingPlayer.isAi, ship.fleetCost);
 				}
 			}

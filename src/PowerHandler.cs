@@ -66,7 +66,8 @@ public class PowerHandler : NetworkBehaviour
     #region update methods
     public void ChangeMoveRate()
     {
-        ship.pathfinder.SetVehicleModValue(moveRate);
+        // The pathfinder takes the change from normal speed (0 is neutral), while moveRate is neutral at 1.
+        ship.pathfinder.SetVehicleModValue(moveRate - 1);
 
     }
 

@@ -149,9 +149,8 @@ public class ProjectileController : NetworkBehaviour
 
     protected void Explode()
     {
+        // The RPC shows the visual on every client, the host's too, so it is not spawned here a second time.
         RpcHandleExplosionAppearance();
-        // Spawns the visual locally as well, because the RPC above only reaches clients.
-        PoolManager.instance.SpawnPrefab(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
         if (weapon != null)
         {
             // This is called on the prefab's component, not on the spawned instance.

@@ -82,8 +82,7 @@ public class Rocket : ProjectileController, IFactionMember, IStrikeDamageable
         {
             CheckFuel();
         }
-        // Falls back to the firer's current target, or otherwise to defaultTarget. The fallback
-        // target is kept but never reassigned to the seek component here.
+        // Falls back to the firer's current target, or otherwise to defaultTarget, and steers to it.
         if (target == null || target == defaultTarget)
         {
             if (firer == null || firer.GetFireTarget() == null)
@@ -94,6 +93,7 @@ public class Rocket : ProjectileController, IFactionMember, IStrikeDamageable
             {
                 target = firer.GetFireTarget();
             }
+            GetComponent<AISteering_Seek>().target = target != null ? target.transform : null;
         }
     }
 

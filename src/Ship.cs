@@ -202,6 +202,15 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 			flightPath.Init(this);
 		}
 
+		// Only the local player's ships take taps and drags; others are ordered about, not selected.
+		if (!controllingPlayer.IsControllingPlayer()) {
+			foreach (ShipInputHandler input in GetComponentsInChildren<ShipInputHandler>()) {
+				if (input.GetComponent<Collider2D>() != null) {
+					input.GetComponent<Collider2D>().enabled = false;
+				}
+			}
+		}
+
 		controllingPlayer.fleet.AddShip(this, respawned);
 
 		if (traits.Contains(Trait.Camoflauge) && isServer) {

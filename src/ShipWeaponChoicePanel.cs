@@ -29,6 +29,8 @@ public class ShipWeaponChoicePanel : MonoBehaviour
     private List<ShipWeaponEntry> broadsideUpperEntries = new List<ShipWeaponEntry>();
     private List<ShipWeaponEntry> broadsideLowerEntries = new List<ShipWeaponEntry>();
     private List<ShipWeaponEntry> frontalEntries = new List<ShipWeaponEntry>();
+    private List<ShipModuleEntry> moduleEntries = new List<ShipModuleEntry>();
+    private CarrierBayHandler carrierBay;
 
     private List<IMenuSelectable> selected = new List<IMenuSelectable>();
 
@@ -75,7 +77,8 @@ public class ShipWeaponChoicePanel : MonoBehaviour
             }
         }
 
-        UpdateCarrierInfo(ship.GetComponent<CarrierBayHandler>());
+        carrierBay = ship.GetComponent<CarrierBayHandler>();
+        UpdateCarrierInfo(carrierBay);
     }
 
     private bool ContainsBroadsideWeapon(WeaponComponent weapon)
@@ -93,6 +96,7 @@ public class ShipWeaponChoicePanel : MonoBehaviour
         Clean(broadsideUpperEntries);
         Clean(broadsideLowerEntries);
         Clean(frontalEntries);
+        Clean(moduleEntries);
 
         moduleDisplay.Init();
     }
@@ -128,6 +132,11 @@ public class ShipWeaponChoicePanel : MonoBehaviour
         for (int i = 0; i < frontalWeapons.Count; i++)
         {
             AddEntry(frontalWeapons[i], frontalEntries, i, frontalLayout);
+        }
+
+        if (carrierBay != null)
+        {
+            AddEntry(carrierBay, moduleEntries, 0, carrierObject);
         }
     }
 
@@ -182,23 +191,18 @@ public class ShipWeaponChoicePanel : MonoBehaviour
 
     private void SelectModule(ShipModuleEntry entry)
     {
-        // Runs once for each item in selected; selected is emptied on every setup, so this shows
-        // nothing unless something else fills it.
-        for (int i = 0; i < selected.Count; i++)
+        if (entry != null && customShip == null)
         {
-            if (entry != null && customShip == null)
-            {
-                // Carrier modules are always shown without the rank damage bonus.
-                moduleDisplay.Init(ship, entry.carrierBayHandler, 0f, damageMods);
-            }
-            else if (entry != null)
-            {
-                moduleDisplay.Init(customShip, entry.carrierBayHandler, 0f, damageMods);
-            }
-            else
-            {
-                moduleDisplay.Init();
-            }
+            // Carrier modules are always shown without the rank damage bonus.
+            moduleDisplay.Init(ship, entry.carrierBayHandler, 0f, damageMods);
+        }
+        else if (entry != null)
+        {
+            moduleDisplay.Init(customShip, entry.carrierBayHandler, 0f, damageMods);
+        }
+        else
+        {
+            moduleDisplay.Init();
         }
     }
 

@@ -79,10 +79,10 @@ public class StanceHandler : MonoBehaviour {
             return targetPos - transform.position;
         }
 
-        // Points 90 degrees either side of the ship-to-target line, 10 times the distance out, so
-        // a side-facing weapon can face the target.
-        Vector3 rotTarget1 = transform.position + Quaternion.Euler(0, 0, 90) * (transform.position - targetPos) * 10;
-        Vector3 rotTarget2 = transform.position + Quaternion.Euler(0, 0, -90) * (transform.position - targetPos) * 10;
+        // Directions 90 degrees either side of the ship-to-target line, so a side-facing weapon can
+        // face the target.
+        Vector3 rotTarget1 = Quaternion.Euler(0, 0, 90) * (transform.position - targetPos) * 10;
+        Vector3 rotTarget2 = Quaternion.Euler(0, 0, -90) * (transform.position - targetPos) * 10;
 
         // Picks whichever point gives the smaller CheckFacing value.
         if (ship.pathfinder.CheckFacing(rotTarget1) < ship.pathfinder.CheckFacing(rotTarget2)) {

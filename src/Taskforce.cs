@@ -52,7 +52,7 @@ public class Taskforce {
 		for (int i = 0; i < ships.Count; i++) {
 			if (ships [i] != null) {
 				totalMass += Heatmap.GetThreat (ships [i]);
-				center += ships [i].transform.position * (int)ships [i].shipClass;
+				center += ships [i].transform.position * Heatmap.GetThreat (ships [i]);
 			}
 		}
 

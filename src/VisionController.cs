@@ -23,7 +23,8 @@ public class VisionController : MonoBehaviour {
         if (lastTime == Time.time) {
             return;
         }
-		lastTime = Time.deltaTime;
+		// The cache is kept by the time it was filled at, which the test above compares.
+		lastTime = Time.time;
 		for (int i = 0; i < points.Length; i++) {
 			points[i] = transforms[i].position;
 		}

@@ -148,6 +148,7 @@ public static class CampaignData
 		ui.conquerAlertPrefab = ui.lootAlertPrefab = ui.buildStructureAlertPrefab = ui.buildFleetAlertPrefab = MapAlertPrefab();
 		ui.popupAlertPrefab = PopupAlertPrefab();
 		ui.campaignResearchEntryPrefab = ResearchEntryPrefab();
+		CampaignEconomyUi.Prefabs(ui);
 		ui.popups = Popups();
 		return ui;
 	}

@@ -19,8 +19,9 @@ public static class CampaignScene
 		CampaignData.AiConfig(configs);
 		CampaignData.UiConfig(configs);
 
-		// Behind the background, so taps reach the nodes and the background first.
+		// Behind the nodes, it takes the taps between them; on the Background layer, out of the touch layer's overlaps.
 		var map = Make.Object("CampaignMap", null, new Vector3(0, 0, 20));
+		map.layer = LayerMask.NameToLayer("Background");
 		var bounds = map.AddComponent<BoxCollider2D>();
 		bounds.size = MapSize;
 		bounds.isTrigger = true;
@@ -30,9 +31,8 @@ public static class CampaignScene
 		mapManager.startPositions = new System.Collections.Generic.List<Vector3> { new Vector3(0.2f, 0.2f), new Vector3(0.8f, 0.8f), new Vector3(0.8f, 0.2f), new Vector3(0.2f, 0.8f) };
 		mapManager.maxStepsBetweenSpawns = 6;
 
-		var background = Make.Object("MapBackground", null, new Vector3(0, 0, 10));
-		background.AddComponent<BoxCollider2D>().size = MapSize * 1.5f;
-		var backgroundInput = background.AddComponent<BackgroundMapInput>();
+		// With the map handler, where the move panel hands on the taps it does not take.
+		var backgroundInput = map.AddComponent<BackgroundMapInput>();
 		backgroundInput.moveRate = 1;
 		backgroundInput.doubleClickTime = 0.1f;
 		backgroundInput.forgivenessSize = 1;
@@ -79,6 +79,8 @@ public static class CampaignScene
 		uiManager.eventPopupAlertPanel = ui.alertPanel;
 		uiManager.selectionInfoPanel = ui.selectionInfoPanel;
 		ui.Wire(player, victory);
+		CampaignMovesUi.Build(canvas.transform, ui, uiManager, configs.GetComponent<CampaignUiConfig>());
+		ui.economy.Wire(uiManager, orders);
 	}
 
 	// The camera on a rig that eases to its target and zoom, kept inside the map.

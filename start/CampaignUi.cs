@@ -1,6 +1,6 @@
 // The Campaign scene's canvas: loading cover, phase banner, end-turn bar, race choice, selection info and orders,
-// research, fleet building, hint alerts and tutorials, the menu with difficulty and victory conditions, the victory
-// and defeat screens and the save popup, wired as the scene holds them.
+// the economy panels (CampaignEconomyUi), hint alerts and tutorials, the menu with difficulty and victory conditions,
+// the victory and defeat screens and the save popup, wired as the scene holds them.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -18,6 +18,7 @@ public class CampaignUi
 	public CampaignFleetMovePanel movePanel;
 	public EventPopupAlertPanel alertPanel;
 	public CampaignRaceLostScreen raceLostScreen;
+	public CampaignEconomyUi economy;
 	Transform canvas;
 	SceneStateManager router;
 
@@ -37,8 +38,9 @@ public class CampaignUi
 		orderPanel = OrderPanel();
 		selectionInfoPanel = SelectionInfoPanel();
 		raceChoicePanel = RaceChoicePanel();
-		researchPanel = ResearchPanel();
-		buildFleetPanel = BuildFleetPanel();
+		economy = CampaignEconomyUi.Build(canvas);
+		researchPanel = economy.researchPanel;
+		buildFleetPanel = economy.buildFleetPanel;
 		noResearchWarningPanel = Panel("NoResearchWarning", "No research is under way. End the turn anyway?");
 		raceLostScreen = Panel("RaceLostScreen", null).AddComponent<CampaignRaceLostScreen>();
 		raceLostScreen.raceText = Ui.Text(raceLostScreen.transform, "RaceLostText");
@@ -240,62 +242,6 @@ public class CampaignUi
 		Ui.Button(go.transform, "PreviousRaceButton", "<", panel, "SelectRace", -1);
 		Ui.Button(go.transform, "NextRaceButton", ">", panel, "SelectRace", 1);
 		Ui.Button(go.transform, "ConfirmRaceButton", "Confirm", panel, "ConfirmSelection");
-		return panel;
-	}
-
-	CampaignResearchPanel ResearchPanel()
-	{
-		var go = Ui.Image(canvas, "ResearchPanel").gameObject;
-		go.SetActive(false);
-		var panel = go.AddComponent<CampaignResearchPanel>();
-		panel.choseResearchPanel = Ui.Object("ChooseResearch", go.transform);
-		var choose = panel.choseResearchPanel.transform;
-		panel.grid = Ui.Object("ResearchGrid", choose);
-		panel.grid.AddComponent<VerticalLayoutGroup>();
-		panel.allUnlockedText = Ui.Text(choose, "AllUnlockedText", "All research unlocked").gameObject;
-		panel.descriptionTitleText = Ui.Text(choose, "ResearchTitle");
-		panel.description = Ui.Text(choose, "ResearchDescription");
-		panel.descriptionCostText = Ui.Text(choose, "ResearchCost");
-		panel.descriptionTimeText = Ui.Text(choose, "ResearchTurns");
-		panel.currentResearchIncome = Ui.Text(choose, "ResearchIncome");
-		panel.buySelectedButton = Ui.Button(choose, "StartResearchButton", "Start Research", panel, "StartSelected");
-
-		panel.currentResearchPanel = Ui.Object("CurrentResearch", go.transform);
-		var current = panel.currentResearchPanel.transform;
-		panel.currentResearch = Ui.Text(current, "CurrentResearchName");
-		panel.currentResearchDescription = Ui.Text(current, "CurrentResearchDescription");
-		panel.currentProgress = Ui.Slider(current, "ResearchProgress", 0, 1, 0);
-		panel.currentProgress.interactable = false;
-		panel.currentProgressText = Ui.Text(current, "ResearchProgressText");
-		Ui.Button(current, "CancelResearchButton", "Cancel Research", panel, "CancelCurrent");
-
-		var finished = Ui.Object("FinishedResearch", go.transform).AddComponent<CampaignFinishedResearchPanel>();
-		finished.grid = Ui.Object("FinishedGrid", finished.transform);
-		finished.grid.AddComponent<VerticalLayoutGroup>();
-		finished.descriptionTitleText = Ui.Text(finished.transform, "FinishedTitle");
-		finished.description = Ui.Text(finished.transform, "FinishedDescription");
-		finished.descriptionCostText = Ui.Text(finished.transform, "FinishedCost");
-		panel.finishedPanel = finished;
-		Ui.Button(go.transform, "FinishedResearchButton", "Finished Research", panel, "DisplayFinished");
-		Close(Ui.Button(go.transform, "CloseResearchButton", "Close"), go);
-		return panel;
-	}
-
-	BuildCampaignFleetPanel BuildFleetPanel()
-	{
-		var go = Ui.Image(canvas, "BuildFleetPanel").gameObject;
-		go.SetActive(false);
-		var panel = go.AddComponent<BuildCampaignFleetPanel>();
-		panel.sizeText = Ui.Text(go.transform, "FleetSizeText");
-		panel.costText = Ui.Text(go.transform, "FleetCostText");
-		panel.maxText = Ui.Text(go.transform, "FleetMaxText");
-		panel.upkeepText = Ui.Text(go.transform, "FleetUpkeepText");
-		panel.maxSizeReached = Ui.Text(go.transform, "MaxSizeReached", "Maximum fleet size reached").gameObject;
-		panel.insufficientCredits = Ui.Text(go.transform, "InsufficientCredits", "Not enough credits").gameObject;
-		Ui.Button(go.transform, "SmallerFleetButton", "-", panel, "ChangeSize", -1);
-		Ui.Button(go.transform, "LargerFleetButton", "+", panel, "ChangeSize", 1);
-		panel.purchaseButtons = new[] { Ui.Button(go.transform, "RandomFleetButton", "Build Random Fleet", panel, "RandomizeFleet") };
-		Close(Ui.Button(go.transform, "CloseBuildFleetButton", "Close"), go);
 		return panel;
 	}
 

@@ -13,9 +13,11 @@ public static class GameScene
 		Make.SceneState(false);
 		GameData.Configs();
 		GameObject managers = Managers();
+		GameData.MissionConfigs(managers.GetComponent<MapConfig>());
 		Map();
 		CameraRig();
 		Ui(managers);
+		GameData.BattleInput(managers);
 	}
 
 	static GameObject Managers()
@@ -40,6 +42,7 @@ public static class GameScene
 		var gameConfig = go.AddComponent<GameConfig>();
 		gameConfig.gameModeData = GameData.gameModeData;
 		gameConfig.afterGameTime = 3;
+		GameData.CombatPopups(gameConfig);
 
 		var mapConfig = go.AddComponent<MapConfig>();
 		mapConfig.terrainData = GameData.terrain;
@@ -136,6 +139,7 @@ public static class GameScene
 		global::Ui.Button(hud.transform, "FastButton", "Fast", time, "SetTime", 2f);
 		global::Ui.Button(hud.transform, "AutoplayButton", "Autoplay", managers.GetComponent<PlayerManager>(), "SwitchAiControl");
 		MenuButton(hud.transform, "MenuButton");
+		GameData.ModePanels(root, hud.transform);
 
 		var powers = Make.Component<PowerManager>("PowerManager");
 		powers.currentPowers = new System.Collections.Generic.List<Power>();
@@ -156,7 +160,7 @@ public static class GameScene
 	{
 		var go = global::Ui.Object("SetupPanel", root);
 		var panel = go.AddComponent<GameSetupPanel>();
-		panel.gameModes = new[] { GameMode.Type.Battle };
+		panel.gameModes = new[] { GameMode.Type.Battle, GameMode.Type.Assault, GameMode.Type.Ambush, GameMode.Type.Raid, GameMode.Type.Escort, GameMode.Type.Salvage };
 		panel.mapTypes = new[] { 0, 1, 2 };
 		panel.conflictSizeNames = new[] { "Small", "Medium", "Large" };
 		panel.gameSizes = new[] { 6, 12, 18 };

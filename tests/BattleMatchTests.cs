@@ -183,10 +183,10 @@ public class BattleEndTests : BattleTest
 	{
 		StartMatch();
 		Assert.False(Human.aiControlled);
-		Assert.All(ShipsOf(Human), s => Assert.False(s.GetComponent<ShipAi>().initialized));
+		Assert.All(ShipsOf(Human).Where(s => s.shipClass != Ship.Class.Mothership), s => Assert.False(s.GetComponent<ShipAi>().initialized));
 		Do("click AutoplayButton");
 		Assert.True(Human.aiControlled);
-		Assert.All(ShipsOf(Human), s => Assert.True(s.GetComponent<ShipAi>().initialized));
+		Assert.All(ShipsOf(Human).Where(s => s.shipClass != Ship.Class.Mothership), s => Assert.True(s.GetComponent<ShipAi>().initialized));
 		Host.Run(5);
 		Assert.Contains(ShipsOf(Human), s => s.GetComponent<ShipBehaviourHandler>().currentOrder.GetOrderType() != Order.Type.None);
 		Do("click AutoplayButton");

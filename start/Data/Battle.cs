@@ -1,9 +1,6 @@
-// Battle data: map parameters with their terrain and capture point prefabs, the game modes' data, the AI's
-// difficulties and ship rigs (RAIN behaviour trees), and the player object.
+// Battle data: map parameters with their terrain and capture point prefabs, the game modes' data, and the player
+// object. The AI's difficulties and ship rigs are in AiRigs.cs.
 using System.Collections.Generic;
-using RAIN.BehaviorTrees;
-using RAIN.Core;
-using RAIN.Representation;
 using UnityEngine;
 
 public static partial class GameData
@@ -102,79 +99,6 @@ public static partial class GameData
 		data.timeLimit = minutes;
 		data.spawnPointRotations = new[] { rotation0, rotation1 };
 		return data;
-	}
-
-	static AiDifficulty[] Difficulties()
-	{
-		float[,] values = { { 20, 6, 0.75f, 0.2f }, { 10, 4, 1, 0.4f }, { 5, 3, 1.15f, 0.6f }, { 0, 2, 1.3f, 0.8f } };
-		var result = new AiDifficulty[values.GetLength(0)];
-		for (int i = 0; i < result.Length; i++)
-		{
-			result[i] = ScriptableObject.CreateInstance<AiDifficulty>();
-			result[i].name = AiDifficulty.GetGameDifficultyText(i);
-			result[i].startGameDelay = values[i, 0];
-			result[i].thinkRate = values[i, 1];
-			result[i].spawnRate = values[i, 2];
-			result[i].abilityUsageChance = values[i, 3];
-		}
-		return result;
-	}
-
-	/// <summary>One rig per role, each with the same plain tree: read the ship's state, then act on the task force's
-	/// objective: take a zone, hold it, scout, or attack.</summary>
-	static GameObject[] Rigs()
-	{
-		var rigs = new GameObject[4];
-		for (int i = 0; i < rigs.Length; i++)
-		{
-			var role = (ShipAi.ShipRole)i;
-			var rig = new GameObject(role + "Mind").AddComponent<AIRig>();
-			rig.AI.BehaviorTree = BTAsset.Create(role + "Tree", ShipTree());
-			rigs[i] = rig.gameObject;
-		}
-		return rigs;
-	}
-
-	static BTNode ShipTree()
-	{
-		var variables = new DetermineShipVariables
-		{
-			taskForceReady = Expression.Variable("taskForceReady"),
-			enemyThreat = Expression.Variable("enemyThreat"),
-			friendlyThreat = Expression.Variable("friendlyThreat"),
-			enemyTargetThreat = Expression.Variable("enemyTargetThreat"),
-			friendlyTargetThreat = Expression.Variable("friendlyTargetThreat"),
-			taskforceTarget = Expression.Variable("taskforceTarget"),
-			objectiveType = Expression.Variable("objectiveType"),
-			unitStrength = Expression.Variable("unitStrength"),
-			inCombat = Expression.Variable("inCombat"),
-			shieldOnline = Expression.Variable("shieldOnline"),
-		};
-		return new BTSequence(
-			new BTAction(variables),
-			new BTSelector(
-				new BTConstraint(m => Objective(m) == global::Objective.Type.Capture,
-					new BTSelector(new BTAction(new AttemptCapture()), Engage(), Patrol())),
-				new BTConstraint(m => Objective(m) == global::Objective.Type.Defend,
-					new BTSelector(Engage(), Patrol())),
-				new BTConstraint(m => Objective(m) == global::Objective.Type.Scout,
-					new BTAction(new FindScoutingLocation { desiredRange = Expression.Constant(0.8f) })),
-				new BTAction(new AttackBehaviour())));
-	}
-
-	static Objective.Type Objective(WorkingMemory memory)
-	{
-		return (Objective.Type)memory.GetItem<int>("objectiveType");
-	}
-
-	static BTNode Engage()
-	{
-		return new BTAction(new EngageNearestBehaviour { engagementRange = Expression.Constant(8f) });
-	}
-
-	static BTNode Patrol()
-	{
-		return new BTAction(new PatrolAtObjective { patrolRange = Expression.Constant(5f) });
 	}
 
 	/// <summary>The player object: one per side of a battle.</summary>

@@ -23,7 +23,7 @@ public static partial class GameData
 		weaponConfig.weapons = weapons;
 		weaponConfig.weaponIcons = Icons(typeof(ProjectileController.Type));
 
-		go.AddComponent<StatusConfig>().statusData = new StatusData[0];
+		go.AddComponent<StatusConfig>().statusData = statuses;
 
 		var powerConfig = go.AddComponent<PowerConfig>();
 		powerConfig.powers = powers;
@@ -53,7 +53,8 @@ public static partial class GameData
 		layers.alwaysVisibleUILayerName = "MapGraphics";
 		layers.mapVisibleLayerName = "MapGraphics";
 		layers.fogLayerName = "Background";
-		layers.ordnanceLayerName = "Bullet0";
+		layers.ordnanceLayerName = "Ordnance";
+		layers.pointDefenseLayers = LayerMask.GetMask("Ordnance");
 
 		var shipConfig = go.AddComponent<ShipConfig>();
 		shipConfig.weaponRefreshTargetRate = 0.25f;
@@ -99,6 +100,7 @@ public static partial class GameData
 			shipConfig.shieldHitEffect = Effect("ShieldHit", 0.5f);
 			shipConfig.effectiveShieldHitEffect = shipConfig.shieldHitEffect;
 		});
+		CombatConfig(shipConfig);
 
 		var ui = go.AddComponent<UIConfig>();
 		ui.lineInfo = new LineInfo[Enum.GetValues(typeof(Order.Type)).Length];
@@ -111,6 +113,7 @@ public static partial class GameData
 		ui.selectionInfo = new LineInfo { lineWidth = 2, textureScale = 1 };
 		ui.selectionBoxSize = 0.2f;
 		ui.shipClassIcons = Icons(typeof(Ship.Class));
+		ShipSheetEntries(ui);
 		ui.gameEvents = GameEvents();
 		ui.shipTouchScaleCurve = AnimationCurve.Linear(1, 1, 10, 3);
 		ui.selectionBoxCurve = AnimationCurve.Linear(1, 1, 10, 3);
@@ -118,53 +121,7 @@ public static partial class GameData
 		ui.shipUITouchScaleCurve = AnimationCurve.Linear(1, 1, 10, 3);
 		Host.Assets(() => ui.gameEventAlertPrefab = EventAlert());
 
-		var ai = go.AddComponent<AiConfig>();
-		ai.aiDifficulty = aiDifficulty;
-		ai.shipAiPrefabs = shipAiRigs;
-		ai.objectiveWeights = new ObjectiveWeight[Enum.GetValues(typeof(Objective.Type)).Length];
-		for (int i = 0; i < ai.objectiveWeights.Length; i++)
-			ai.objectiveWeights[i] = new ObjectiveWeight { type = (Objective.Type)i, weight = 1, distanceWeight = AnimationCurve.Linear(0, 1, 100, 0.3f) };
-		ai.maxObjectives = 4;
-		ai.numPathfindingTries = 10;
-		ai.playerAiShipManageRate = 0.1f;
-		ai.shipAiRefreshRate = 0.25f;
-		ai.minMoveRangeToMove = 3;
-		ai.moveInertia = 0.1f;
-		ai.ignoreClosestCapturePercent = 0.2f;
-		ai.mothershipObjectiveRange = 20;
-		ai.mothershipObjectiveScoreThreshold = 1;
-		ai.heatmapMinShipThreatRange = 6;
-		ai.minForDefenseThreat = 1;
-		ai.retreatRange = 15;
-		ai.minCombatPercentageForTaskForce = 0.5f;
-		ai.retreatPercentageForTaskForce = 0.4f;
-		ai.newCombatRoleBonus = 0.2f;
-		ai.alreadyInTaskForceBonus = 0.3f;
-		ai.overAssignmentCurve = AnimationCurve.Linear(0, 1, 3, 0);
-		ai.taskAssignmentDistanceWeight = AnimationCurve.Linear(0, 1, 100, 0.2f);
-		ai.scoreForTaskforceDistance = AnimationCurve.Linear(0, 1, 50, 0);
-		ai.distanceWeight = 1;
-		ai.centerDistanceWeight = 0.5f;
-		ai.asteroidWeight = -2;
-		ai.hostileTerrainWeight = -1;
-		ai.beneficalTerrainWeight = 1;
-		ai.enemyThreatEvasionWeight = 1;
-		ai.friendlyThreatEvasionWeight = 0.5f;
-		ai.enemyThreatSnipeWeight = 1;
-		ai.friendlyThreatSnipeWeight = 0.5f;
-		ai.enemyThreatRetreatWeight = 1;
-		ai.friendlyThreatRetreatWeight = 0.5f;
-		ai.enemyThreatMothershipWeight = 1;
-		ai.friendlyThreatMothershipWeight = 0.5f;
-		ai.scoreForDistanceWeight = AnimationCurve.Linear(0, 1, 50, 0);
-		ai.scoreForSnipeWeight = Peak(1);
-		ai.scoreForRetreatWeight = AnimationCurve.Linear(0, 0, 50, 1);
-		ai.scoreForEngagementDistance = Peak(1);
-		ai.bonusFromThreatForCapture = AnimationCurve.Linear(0, 1, 20, 0);
-		ai.bonusFromEnemyMothershipProximity = AnimationCurve.Linear(0, 1, 30, 0);
-		ai.frigatePowerUtility = 1;
-		ai.cruiserPowerUtility = 1.5f;
-		ai.capitalPowerUtility = 2;
+		AiTuning(go.AddComponent<AiConfig>());
 		return go;
 	}
 
@@ -209,6 +166,7 @@ public static partial class GameData
 	static GameObject Effect(string name, float seconds)
 	{
 		var go = Make.Object(name);
+		Make.Sprite(go, name);
 		go.AddComponent<PoolAfterDelay>().timeToLive = seconds;
 		return go;
 	}
@@ -236,6 +194,8 @@ public static partial class GameData
 			e.icon = Sprite.Blank(types[i] + "Icon");
 			e.delay = 1.5f;
 			e.suppressionTime = 3;
+			e.offscreenIndicatorPrefab = indicatorPrefab;
+			e.offscreenDisplayTime = 5;
 			events[i] = e;
 		}
 		return events;

@@ -32,7 +32,7 @@ public static partial class GameData
 		if (playerPrefab != null) return;
 		Host.Assets(() =>
 		{
-			weapons = new[] { MassDriver() };
+			Combat();
 			powers = Powers();
 			races = new List<Race>();
 			for (int i = 0; i < raceNames.Length; i++) races.Add(Race(i));
@@ -42,6 +42,7 @@ public static partial class GameData
 				foreach (GameObject ship in race.availableShips) fleet.shipPrefabs.Add(ship);
 			mapParameters = Maps();
 			gameModeData = Modes();
+			Missions();
 			aiDifficulty = Difficulties();
 			shipAiRigs = Rigs();
 			playerPrefab = Player();

@@ -1,17 +1,17 @@
 // Ship prefabs (frigates, cruisers, motherships, turrets) with the components that Ship.Init and the battle code look
-// up, and the one weapon they carry: a rotating mass driver that fires pooled bullets.
+// up, with a rotating mass driver each; their other combat parts come from Weapons.cs.
 using Pathfinding;
 using UnityEngine;
 
 public static partial class GameData
 {
-	static GameObject bulletPrefab;
-
 	static GameObject ShipPrefab(string name, string id, Ship.Class shipClass, ShipAi.ShipRole role, int cost, float hull, float shieldHealth, float size)
 	{
 		var go = new GameObject(name);
 		var rb = go.AddComponent<Rigidbody2D>();
 		rb.gravityScale = 0;
+		// Drag stops the ship once its vehicle lets go at the end of a path or to turn on the spot.
+		rb.drag = 5;
 		go.AddComponent<CircleCollider2D>().radius = size;
 
 		var forward = Make.Object("Forward", go.transform, new Vector3(1, 0, 0));
@@ -60,7 +60,7 @@ public static partial class GameData
 		var follow = go.AddComponent<AISteering_PathFollow>();
 		follow.path = path;
 		follow.arrivalBehaviour = true;
-		follow.arrivalDistance = 0.5f;
+		follow.arrivalDistance = 1.5f;
 		go.AddComponent<ShipPathfinder>().rotationAccel = 1;
 
 		var sight = go.AddComponent<SightHandler>();
@@ -73,7 +73,8 @@ public static partial class GameData
 		go.AddComponent<StatusHandler>();
 		go.AddComponent<SelectionHandler>();
 		go.AddComponent<ShipBehaviourHandler>().rules = new WeaponComponent.TargetRule[0];
-		go.AddComponent<ShipAi>().role = role;
+		// Motherships and turrets get no mind: the fleet AI moves the mothership itself.
+		if (shipClass != global::Ship.Class.Mothership && shipClass != global::Ship.Class.Turret) go.AddComponent<ShipAi>().role = role;
 		if (shipClass == global::Ship.Class.Mothership) go.AddComponent<MothershipHandler>();
 
 		// The touch area that takes taps and drags for the ship, on the default layer.
@@ -81,9 +82,11 @@ public static partial class GameData
 		var touchCollider = touch.AddComponent<CircleCollider2D>();
 		touchCollider.radius = size + 0.3f;
 		touchCollider.isTrigger = true;
-		touch.AddComponent<ShipInputHandler>();
+		// A drawn path takes no points over the ship itself.
+		touch.AddComponent<ShipInputHandler>().uiOffset = size;
 
 		Gun(go.transform, weapons[0], 0);
+		CombatParts(go, id, shipClass);
 		return go;
 	}
 
@@ -102,36 +105,5 @@ public static partial class GameData
 		component.weapon = weapon;
 		component.weaponSlot = new WeaponSlot { index = slot };
 		return component;
-	}
-
-	static Weapon MassDriver()
-	{
-		bulletPrefab = new GameObject("MassDriverShot");
-		var rb = bulletPrefab.AddComponent<Rigidbody2D>();
-		rb.gravityScale = 0;
-		var col = bulletPrefab.AddComponent<CircleCollider2D>();
-		col.radius = 0.1f;
-		col.isTrigger = true;
-		Make.Sprite(bulletPrefab, "MassDriverShot");
-		var bullet = bulletPrefab.AddComponent<Bullet>();
-		bullet.damage = 10;
-		bullet.lifetime = 2;
-		bulletPrefab.AddComponent<NHNetworkedPoolObject>();
-
-		Weapon weapon = ScriptableObject.CreateInstance<Weapon>();
-		weapon.name = "MassDriver";
-		weapon.weaponId = "mass_driver";
-		weapon.weaponName = "Mass Driver";
-		weapon.weaponType = ProjectileController.Type.Mass;
-		weapon.projectilePrefab = bulletPrefab;
-		weapon.range = 5;
-		weapon.hullDamage = 10;
-		weapon.shieldDamage = 10;
-		weapon.rechargeRate = 1;
-		weapon.shotForce = 5;
-		weapon.numberOfShots = 1;
-		weapon.rotates = true;
-		weapon.rules = new WeaponComponent.TargetRule[0];
-		return weapon;
 	}
 }

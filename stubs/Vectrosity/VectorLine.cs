@@ -1,6 +1,8 @@
-// Stand-in for Vectrosity's VectorLine: a holder of the line's points and looks; nothing is drawn. Written for this
-// project's headless build.
+// Stand-in for Vectrosity's VectorLine: a holder of the line's points and looks; nothing is drawn, but `screen` lists
+// the active lines of the scene. Written for this project's headless build.
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 namespace Vectrosity
@@ -22,7 +24,35 @@ namespace Vectrosity
 
 		static readonly Dictionary<string, EndCapInfo> endCaps = new Dictionary<string, EndCapInfo>();
 
-		static VectorLine() { Host.ResetStatics += () => endCaps.Clear(); }
+		// The lines not yet destroyed, with the scene each was made in.
+		static readonly List<VectorLine> live = new List<VectorLine>();
+
+		static VectorLine()
+		{
+			Host.ResetStatics += () => { endCaps.Clear(); live.Clear(); };
+			ConsoleScreen.sections.Add(Shown);
+		}
+
+		// What `screen` shows: each active line of the active scene, its colour and its points.
+		static IEnumerable<string> Shown()
+		{
+			foreach (VectorLine line in live.ToArray())
+			{
+				if (!line.active || line.scene != Host.activeScene || line.points3 == null || line.points3.Count < 2) continue;
+				yield return "line " + line.name + " (" + ColorName(line.color) + "): " + string.Join(" to ", line.points3.Select(p => F(p.x) + " " + F(p.y)));
+			}
+		}
+
+		static string F(float v) { return v.ToString("0.00", CultureInfo.InvariantCulture); }
+
+		static string ColorName(Color c)
+		{
+			var names = new Dictionary<string, Color> { { "green", Color.green }, { "red", Color.red }, { "cyan", Color.cyan }, { "magenta", Color.magenta },
+				{ "yellow", Color.yellow }, { "white", Color.white }, { "black", Color.black }, { "grey", Color.grey } };
+			foreach (var pair in names)
+				if (pair.Value == c) return pair.Key;
+			return F(c.r) + " " + F(c.g) + " " + F(c.b) + " " + F(c.a);
+		}
 
 		public string name;
 		public List<Vector3> points3;
@@ -37,6 +67,7 @@ namespace Vectrosity
 		public Joins joins { get; private set; }
 		public bool isAutoDrawing { get; private set; }
 		bool destroyed;
+		readonly string scene;
 
 		public VectorLine(string name, List<Vector3> points, float width) : this(name, points, width, LineType.Discrete, Joins.None) { }
 		public VectorLine(string name, List<Vector3> points, float width, LineType lineType) : this(name, points, width, lineType, Joins.None) { }
@@ -48,6 +79,8 @@ namespace Vectrosity
 			lineWidth = width;
 			this.lineType = lineType;
 			this.joins = joins;
+			scene = Host.activeScene;
+			live.Add(this);
 		}
 
 		// A destroyed line compares equal to null, as its GameObject would.
@@ -118,6 +151,7 @@ namespace Vectrosity
 			destroyed = true;
 			active = false;
 			isAutoDrawing = false;
+			live.Remove(this);
 		}
 	}
 }

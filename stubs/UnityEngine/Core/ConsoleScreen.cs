@@ -21,6 +21,7 @@ namespace UnityEngine
 			commands["screen"] = args => Print();
 			commands["wait"] = args => Host.Run(float.Parse(args[0], CultureInfo.InvariantCulture));
 			commands["key"] = args => { Input.Hold(args[0]); Host.Frame(); Input.ReleaseAll(); };
+			commands["scroll"] = args => { Input.Scroll(Number(args[0])); Host.Frame(); Input.ReleaseAll(); };
 			commands["help"] = args => Console.WriteLine("commands: " + string.Join(", ", commands.Keys.OrderBy(k => k)) + ", quit");
 			EventSystems.PointerConsole.Register();
 			sections.Add(Sprites);

@@ -1,6 +1,6 @@
-// Stand-in for Unity's Input: the console's `key` command holds a key for one frame; the pointer commands go through
-// the EventSystems stand-in, and while `tap` or `drag` holds the pointer it is seen here as the first touch and mouse
-// button 0.
+// Stand-in for Unity's Input: the console's `key` command holds a key, and `scroll` turns the mouse wheel, for one
+// frame; the pointer commands go through the EventSystems stand-in, and while `tap` or `drag` holds the pointer it is
+// seen here as the first touch and mouse button 0.
 using System;
 using System.Collections.Generic;
 
@@ -31,8 +31,13 @@ namespace UnityEngine
 			pressed.Add(name);
 		}
 
-		/// <summary>Lets go of every key after a frame.</summary>
-		public static void ReleaseAll() { held.Clear(); pressed.Clear(); }
+		static float scrollWheel;
+
+		/// <summary>Turns the mouse wheel by amount for the next frame (the console's `scroll`).</summary>
+		public static void Scroll(float amount) { scrollWheel = amount; }
+
+		/// <summary>Lets go of every key, and of the wheel, after a frame.</summary>
+		public static void ReleaseAll() { held.Clear(); pressed.Clear(); scrollWheel = 0; }
 
 		/// <summary>The console's pointer while `tap` or `drag` holds it (EventSystems sets it); null when up.</summary>
 		internal static Touch? pointer;
@@ -47,7 +52,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase == TouchPhase.Began; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase == TouchPhase.Ended; }
 		public static Vector3 mousePosition { get { return pointer.HasValue ? (Vector3)pointer.Value.position : Vector3.zero; } }
-		public static float GetAxis(string axisName) { return 0f; }
+		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? scrollWheel : 0f; }
 		public static Touch[] touches { get { return pointer.HasValue ? new[] { pointer.Value } : new Touch[0]; } }
 		public static int touchCount { get { return pointer.HasValue ? 1 : 0; } }
 		public static Touch GetTouch(int index) { return touches[index]; }

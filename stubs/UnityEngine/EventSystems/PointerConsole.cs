@@ -20,8 +20,19 @@ namespace UnityEngine.EventSystems
 			ConsoleScreen.commands["click"] = args => { if (args.Length == 0) throw new FormatException(); Click(string.Join(" ", args)); };
 			ConsoleScreen.commands["set"] = args => Set(args[0], string.Join(" ", args.Skip(1)));
 			ConsoleScreen.commands["tap"] = args => Tap(new Vector2(ConsoleScreen.Number(args[0]), ConsoleScreen.Number(args[1])));
-			ConsoleScreen.commands["drag"] = args => Drag(new Vector2(ConsoleScreen.Number(args[0]), ConsoleScreen.Number(args[1])),
-				new Vector2(ConsoleScreen.Number(args[2]), ConsoleScreen.Number(args[3])), args.Length > 4 ? int.Parse(args[4], CultureInfo.InvariantCulture) : 5);
+			ConsoleScreen.commands["drag"] = args =>
+			{
+				// drag X1 Y1 X2 Y2 [STEPS] [HOLD] at world points (HOLD: seconds held before moving), or drag NAME DX DY
+				// [STEPS]: a UI object by a screen delta.
+				if (!float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+				{
+					DragUi(args[0], new Vector2(ConsoleScreen.Number(args[1]), ConsoleScreen.Number(args[2])), args.Length > 3 ? int.Parse(args[3], CultureInfo.InvariantCulture) : 5);
+					return;
+				}
+				Drag(new Vector2(ConsoleScreen.Number(args[0]), ConsoleScreen.Number(args[1])),
+					new Vector2(ConsoleScreen.Number(args[2]), ConsoleScreen.Number(args[3])), args.Length > 4 ? int.Parse(args[4], CultureInfo.InvariantCulture) : 5,
+					args.Length > 5 ? ConsoleScreen.Number(args[5]) : dragHold);
+			};
 			ConsoleScreen.sections.Add(Lines);
 		}
 
@@ -161,7 +172,8 @@ namespace UnityEngine.EventSystems
 			}
 			if (best == null) return result;
 			result.gameObject = best.gameObject;
-			result.worldPosition = new Vector3(world.x, world.y, best.transform.position.z);
+			// A 2D hit's point is a Vector2, so the world position lies at z 0 whatever the collider's depth.
+			result.worldPosition = new Vector3(world.x, world.y, 0);
 			result.distance = bestDistance;
 			result.sortingOrder = bestOrder;
 			return result;
@@ -181,12 +193,44 @@ namespace UnityEngine.EventSystems
 			return true;
 		}
 
-		// The active scene object of that name (or path), preferring one that takes the event.
+		// The active scene object of that name (or path), preferring one that takes the event. NAME#N is the Nth active
+		// object of that name (or path) in the order that `screen` lists them: one row of several alike.
 		static GameObject FindActive(string name, Func<GameObject, bool> prefer)
 		{
+			int hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out int n))
+			{
+				string[] path = name.Substring(0, hash).Trim('/').Split('/');
+				List<GameObject> roots = Host.SceneObjects().Where(g => g.transform.parent == null).ToList();
+				return Host.SceneObjects().Where(g => g.activeInHierarchy && OnPath(g.transform, path))
+					.OrderBy(g => ScreenOrder(g.transform, roots), Comparer<List<int>>.Create(Lexically)).Skip(n - 1).FirstOrDefault();
+			}
 			if (name.Contains("/")) return GameObject.Find(name);
 			var found = Host.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).ToArray();
 			return found.FirstOrDefault(prefer) ?? found.FirstOrDefault();
+		}
+
+		static bool OnPath(Transform t, string[] path)
+		{
+			for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
+				if (t == null || t.name != path[i]) return false;
+			return true;
+		}
+
+		// The root's place, then the sibling index at each level down: the order of `screen`'s walk.
+		static List<int> ScreenOrder(Transform t, List<GameObject> roots)
+		{
+			var key = new List<int>();
+			for (; t.parent != null; t = t.parent) key.Insert(0, t.GetSiblingIndex());
+			key.Insert(0, roots.IndexOf(t.gameObject));
+			return key;
+		}
+
+		static int Lexically(List<int> a, List<int> b)
+		{
+			for (int i = 0; i < a.Count && i < b.Count; i++)
+				if (a[i] != b[i]) return a[i].CompareTo(b[i]);
+			return a.Count.CompareTo(b.Count);
 		}
 
 		/// <summary>Clicks the active object of that name as a pointer pressed and released on it would, then runs a frame.</summary>
@@ -255,30 +299,56 @@ namespace UnityEngine.EventSystems
 			finally { Input.pointer = null; }
 		}
 
-		/// <summary>Presses at one world point, holds for dragHold seconds, moves to the other in steps with a frame after
-		/// each, and lets go: down, potential drag, begin drag, drags, up, end drag.</summary>
-		public static void Drag(Vector2 from, Vector2 to, int steps)
+		/// <summary>Presses at one world point, holds for hold seconds (dragHold unless given), moves to the other in steps
+		/// with a frame after each, and lets go: down, potential drag, begin drag, drags, up, end drag.</summary>
+		public static void Drag(Vector2 from, Vector2 to, int steps, float hold = -1)
 		{
-			steps = Math.Max(1, steps);
 			RaycastResult hit = Raycast(from);
-			var ped = NewPointer(hit);
 			Console.WriteLine("drag " + F(from.x) + " " + F(from.y) + " to " + F(to.x) + " " + F(to.y) + ": "
 				+ (hit.gameObject == null ? "nothing there" : "from " + hit.gameObject.name));
+			Gesture(hit, t => Raycast(Vector2.Lerp(from, to, t)), steps, hold);
+		}
+
+		/// <summary>Drags the active UI object of that name (or path) by a screen delta, as a finger on it would: the
+		/// pointer stays over the object, and the events go to the first handlers up its parents.</summary>
+		public static void DragUi(string name, Vector2 delta, int steps)
+		{
+			GameObject go = FindActive(name, g => HandlerOf<IDragHandler>(g) != null);
+			if (go == null || !TakesRaycasts(go)) { Console.WriteLine("nothing to drag: " + name); return; }
+			GameObject dragged = HandlerOf<IDragHandler>(go);
+			Console.WriteLine("drag " + go.name + " by " + F(delta.x) + " " + F(delta.y) + ": "
+				+ (dragged == null ? "no drag handler" : Names<IDragHandler>(dragged) + (dragged != go ? " on " + dragged.name : "")));
+			Vector3 p = go.transform.position;
+			Func<float, RaycastResult> at = t => new RaycastResult { gameObject = go, worldPosition = p, screenPosition = new Vector2(p.x, p.y) + delta * t };
+			Gesture(at(0), at, steps);
+		}
+
+		// Down, a hold of hold seconds (dragHold when negative), moves in steps with a frame after each (at(t) for t up
+		// to 1), then up.
+		static void Gesture(RaycastResult hit, Func<float, RaycastResult> at, int steps, float hold = -1)
+		{
+			steps = Math.Max(1, steps);
+			var ped = NewPointer(hit);
 			try
 			{
 				Touch(ped, TouchPhase.Began);
 				Press(ped);
 				Host.Frame();
-				double end = Time.unscaledTimeAsDouble + dragHold;
+				double end = Time.unscaledTimeAsDouble + (hold >= 0 ? hold : dragHold);
 				while (Time.unscaledTimeAsDouble < end - 1e-9)
 				{
 					Touch(ped, TouchPhase.Stationary);
 					Host.Frame();
 				}
-				for (int i = 1; i <= steps; i++)
+				// A finger passes the drag threshold on its way to the first step, so the drag begins there, near the
+				// press, as in Unity.
+				float threshold = EventSystem.current != null ? EventSystem.current.pixelDragThreshold : 10;
+				float first = (at(1f / steps).screenPosition - ped.pressPosition).magnitude;
+				float begin = first > threshold + 1 ? (threshold + 1) / first / steps : 0;
+				for (int i = begin > 0 ? 0 : 1; i <= steps; i++)
 				{
 					Vector2 before = ped.position;
-					Move(ped, Raycast(Vector2.Lerp(from, to, (float)i / steps)));
+					Move(ped, at(i == 0 ? begin : (float)i / steps));
 					Touch(ped, TouchPhase.Moved, ped.position - before);
 					Host.Frame();
 				}
