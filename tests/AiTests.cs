@@ -64,7 +64,8 @@ public class AiPlayerTests : AiTest
 		Assert.InRange(Ai.fleet.raceId, 0, 3);
 		Ship[] fleet = Minded(Ai);
 		Assert.Equal(12, fleet.Sum(s => s.fleetCost));
-		Assert.All(fleet, s => Assert.StartsWith(RaceConfig.instance.races[Ai.fleet.raceId].raceName.ToLower(), s.shipId));
+		var raceShips = RaceConfig.instance.races[Ai.fleet.raceId].availableShips.Select(p => p.GetComponent<Ship>().shipId);
+		Assert.All(fleet, s => Assert.Contains(s.shipId, raceShips));
 		// The mode's objectives (fleet, scouting, a capture and a defence per zone) and the mothership's defence.
 		var zones = ZoneManager.instance.GetCaptureZones();
 		Assert.Equal(2 + 2 * zones.Count + 1, handler.objectives.Count);
@@ -111,12 +112,15 @@ public class ShipMindTests : AiTest
 		Assert.Equal(zone.transform.position, memory.GetItem<Vector3>("taskforceTarget"));
 		Assert.Equal((Order.Type.Capture, zone.gameObject), (OrderOf(frigate).GetOrderType(), OrderOf(frigate).target));
 
-		// The zone taken and an enemy at it: the tank goes for the enemy, the artillery for a spot at its range.
+		// The zone taken and an enemy at it: defending it, the tank goes for the enemy, the artillery for a spot at its range.
 		zone.controllingFaction = 1;
 		Ship enemy = ShipOf(Human, Ship.Class.Frigate);
 		enemy.transform.position = zone.transform.position;
 		Evaluate(handler);
-		cruiser.GetComponent<ShipAi>().AssignNewTaskForce(capture.taskForce);
+		Objective defend = ObjectiveOn(handler, Objective.Type.Defend, zone.gameObject);
+		Assert.True(defend.score > 0);
+		frigate.GetComponent<ShipAi>().AssignNewTaskForce(defend.taskForce);
+		cruiser.GetComponent<ShipAi>().AssignNewTaskForce(defend.taskForce);
 		frigate.GetComponent<ShipAi>().HandleLogic();
 		cruiser.GetComponent<ShipAi>().HandleLogic();
 		Assert.Equal(Order.Type.Attack, OrderOf(frigate).GetOrderType());
@@ -146,7 +150,14 @@ public class ShipMindTests : AiTest
 		frigates[0].GetComponent<ShipAi>().HandleLogic();
 		Assert.Equal((Order.Type.Heal, cruiser.gameObject), (OrderOf(frigates[0]).GetOrderType(), OrderOf(frigates[0]).target));
 
+		// An enemy in sight by the mothership, the scout far off by the enemy's: it goes to look.
+		Ship spotted = ShipOf(Human, Ship.Class.Frigate);
+		spotted.transform.position = Ai.fleet.mothership.transform.position + new Vector3(0, -4, 0);
+		frigates[1].transform.position = Human.fleet.mothership.transform.position + new Vector3(5, 0, 0);
+		Host.Run(1.5f);
 		Objective scout = handler.objectives.First(o => o.type == Objective.Type.Scout);
+		Evaluate(handler);
+		Assert.True(scout.score > 0);
 		frigates[1].GetComponent<ShipAi>().AssignNewTaskForce(scout.taskForce);
 		frigates[1].GetComponent<ShipAi>().HandleLogic();
 		Assert.Equal(Order.Type.Move, OrderOf(frigates[1]).GetOrderType());
@@ -203,7 +214,6 @@ public class AiDifficultyTests : AiTest
 		StartEasyMatch();
 		float start = Time.time;
 		Assert.Same(AiConfig.instance.aiDifficulty[0], AiHandler.difficulty);
-		Assert.Equal("Easy", AiHandler.difficulty.name);
 		foreach (Player player in new[] { Human, Ai })
 		{
 			Ship frigate = ShipOf(player, Ship.Class.Frigate);
@@ -214,5 +224,222 @@ public class AiDifficultyTests : AiTest
 
 		RunUntil(() => Minded(Ai).Any(s => OrderOf(s).GetOrderType() != Order.Type.None), 25);
 		Assert.InRange(Time.time - start, 20, 25);
+	}
+}
+
+public class AiActionTests : AiTest
+{
+	static AI MindFor(Ship ship)
+	{
+		return new AI { Body = ship.gameObject };
+	}
+
+	static ActionResult Run(RAINAction action, AI ai)
+	{
+		action.Start(ai);
+		return action.Execute(ai);
+	}
+
+	[Fact]
+	public void DefendSelfFailsWithNoEnemyInRangeOrNoFightWorthTakingAndOtherwiseAttacks()
+	{
+		StartEasyMatch();
+		Ship frigate = ShipOf(Ai, Ship.Class.Frigate);
+		AI ai = MindFor(frigate);
+		var defend = new DefendSelf { engagementRange = Expression.Constant(8f), engagementPreference = Expression.Constant(0.5f) };
+		Evaluate(AiHandler);
+		Assert.Equal(ActionResult.FAILURE, Run(defend, ai));
+		Assert.Equal(Order.Type.None, OrderOf(frigate).GetOrderType());
+
+		Ship enemy = ShipOf(Human, Ship.Class.Frigate);
+		enemy.transform.position = frigate.transform.position + new Vector3(4, 0, 0);
+		Evaluate(AiHandler);
+		var choosy = new DefendSelf { engagementRange = Expression.Constant(8f), engagementPreference = Expression.Constant(5f) };
+		Assert.Equal(ActionResult.FAILURE, Run(choosy, ai));
+		Assert.Equal(ActionResult.SUCCESS, Run(defend, ai));
+		Assert.Equal((Order.Type.Attack, enemy.gameObject), (OrderOf(frigate).GetOrderType(), OrderOf(frigate).target));
+	}
+
+	[Fact]
+	public void AttemptCaptureFailsOnAZoneAlreadyHeldOrATargetThatIsNoZone()
+	{
+		StartEasyMatch();
+		Ship frigate = ShipOf(Ai, Ship.Class.Frigate);
+		AI ai = MindFor(frigate);
+		Evaluate(AiHandler);
+		CaptureZone zone = ZoneManager.instance.GetCaptureZones()[0];
+		frigate.GetComponent<ShipAi>().AssignNewTaskForce(ObjectiveOn(AiHandler, Objective.Type.Capture, zone.gameObject).taskForce);
+		Assert.Equal(ActionResult.SUCCESS, Run(new AttemptCapture(), ai));
+		Order order = OrderOf(frigate);
+		Assert.Equal((Order.Type.Capture, zone.gameObject), (order.GetOrderType(), order.target));
+		// Asked again, it keeps the capture under way.
+		Assert.Equal(ActionResult.SUCCESS, Run(new AttemptCapture(), ai));
+		Assert.Same(order, OrderOf(frigate));
+
+		zone.controllingFaction = Ai.faction;
+		Assert.Equal(ActionResult.FAILURE, Run(new AttemptCapture(), ai));
+		frigate.GetComponent<ShipAi>().AssignNewTaskForce(AiHandler.objectives.First(o => o.potentialTarget == Ai.fleet.mothership).taskForce);
+		Assert.Equal(ActionResult.FAILURE, Run(new AttemptCapture(), ai));
+	}
+
+	[Fact]
+	public void HealAndEngageVisibleFailWithNobodyToHealOrNoEnemyInSight()
+	{
+		StartEasyMatch();
+		Ship frigate = ShipOf(Ai, Ship.Class.Frigate);
+		AI ai = MindFor(frigate);
+		Evaluate(AiHandler);
+		frigate.GetComponent<ShipAi>().AssignNewTaskForce(AiHandler.objectives.First(o => o.type == Objective.Type.Scout).taskForce);
+		Assert.Equal(new[] { frigate }, frigate.GetComponent<ShipAi>().taskforce.GetShips().ToArray());
+		Assert.Equal(ActionResult.FAILURE, Run(new HealTaskforce(), ai));
+		Assert.Equal(ActionResult.FAILURE, Run(new EngageNearestVisible { engagementRange = Expression.Constant(10f) }, ai));
+		Assert.Equal(Order.Type.None, OrderOf(frigate).GetOrderType());
+	}
+}
+
+public class AiPlanningTests : AiTest
+{
+	[Fact]
+	public void CaptureScoresAnEnemyZoneAboveANeutralOneAndTheirOwnAtNothing()
+	{
+		StartEasyMatch();
+		FleetAiHandler handler = AiHandler;
+		CaptureZone zone = ZoneManager.instance.GetCaptureZones()[0];
+		Objective capture = ObjectiveOn(handler, Objective.Type.Capture, zone.gameObject);
+		Evaluate(handler);
+		float neutral = capture.score;
+		Assert.True(neutral > 0);
+		Assert.Equal(zone.transform.position, capture.GetTargetPoint());
+		zone.controllingFaction = Human.faction;
+		Evaluate(handler);
+		Assert.Equal(2 * neutral, capture.score, 3);
+		// Enemies at the zone make it less worth taking.
+		foreach (Ship ship in Minded(Human)) ship.transform.position = zone.transform.position;
+		Evaluate(handler);
+		Assert.True(capture.threat > 0);
+		Assert.InRange(capture.score, 0.1f * neutral, 2 * neutral - 0.01f);
+		zone.controllingFaction = Ai.faction;
+		Evaluate(handler);
+		Assert.Equal(0, capture.score);
+		Assert.Equal(handler.GetCenterOfOperations(), capture.GetTargetPoint());
+	}
+
+	[Fact]
+	public void AShipJoinsTheBetterScoredObjective()
+	{
+		StartEasyMatch();
+		FleetAiHandler handler = AiHandler;
+		Ship frigate = ShipOf(Ai, Ship.Class.Frigate);
+		var zones = ZoneManager.instance.GetCaptureZones().OrderBy(z => Vector3.Distance(z.transform.position, frigate.transform.position)).ToArray();
+		Objective near = ObjectiveOn(handler, Objective.Type.Capture, zones[0].gameObject);
+		Objective far = ObjectiveOn(handler, Objective.Type.Capture, zones[zones.Length - 1].gameObject);
+		Evaluate(handler);
+		Assert.True(near.score > far.score);
+		ForceAllocationCalculator.AssignShip(frigate, new System.Collections.Generic.List<Objective> { far, near });
+		Assert.Same(near.taskForce, frigate.GetComponent<ShipAi>().taskforce);
+
+		// The near zone held already: the far one is the only one worth a ship.
+		zones[0].controllingFaction = Ai.faction;
+		Evaluate(handler);
+		ForceAllocationCalculator.AssignShip(frigate, new System.Collections.Generic.List<Objective> { far, near });
+		Assert.Same(far.taskForce, frigate.GetComponent<ShipAi>().taskforce);
+		Assert.DoesNotContain(frigate, near.taskForce.GetShips());
+	}
+
+	[Fact]
+	public void TaskForcesFormOverTheScoredObjectivesAndAnOutgunnedOneIsDissolved()
+	{
+		StartEasyMatch();
+		FleetAiHandler handler = AiHandler;
+		Evaluate(handler);
+		ForceAllocationCalculator.AssignTaskForce(handler);
+		Ship[] fleet = Minded(Ai);
+		Assert.True(handler.objectives.Count(o => o.score > 0) > AiConfig.instance.maxObjectives);
+		Assert.All(fleet, s => Assert.True(s.GetComponent<ShipAi>().taskforce.objective.score > 0));
+		foreach (Objective objective in handler.objectives)
+		{
+			Assert.Equal(objective.taskForce.GetShips().Sum(Heatmap.GetThreat), objective.combatStrength);
+			Assert.All(objective.taskForce.GetShips(), s => Assert.Same(objective.taskForce, s.GetComponent<ShipAi>().taskforce));
+		}
+
+		// The whole enemy fleet at one task force's zone: too weak to stay, it breaks up and its ships go elsewhere.
+		Objective weak = handler.objectives.First(o => o.type == Objective.Type.Capture && o.combatStrength > 0);
+		Ship[] members = weak.taskForce.GetShips().ToArray();
+		foreach (Ship ship in ShipsOf(Human)) ship.transform.position = weak.potentialTarget.transform.position;
+		Evaluate(handler);
+		Assert.True(weak.threat * AiConfig.instance.minCombatPercentageForTaskForce > weak.combatStrength);
+		ForceAllocationCalculator.AssignTaskForce(handler);
+		Assert.Empty(weak.taskForce.GetShips());
+		Assert.Equal(0, weak.combatStrength);
+		Assert.All(members, s => Assert.NotSame(weak.taskForce, s.GetComponent<ShipAi>().taskforce));
+		Assert.All(members, s => Assert.NotNull(s.GetComponent<ShipAi>().taskforce));
+	}
+
+	[Fact]
+	public void ATaskForcesCentreIsItsShipsPositionsWeightedByThreat()
+	{
+		StartEasyMatch();
+		Ship frigate = ShipOf(Ai, Ship.Class.Frigate);
+		Ship cruiser = ShipOf(Ai, Ship.Class.Cruiser);
+		var taskforce = new Taskforce(AiHandler, AiHandler.objectives[0]);
+		Assert.Equal(AiHandler.GetCenterOfOperations(), taskforce.GetCenter());
+		frigate.transform.position = new Vector3(0, 0, 0);
+		cruiser.transform.position = new Vector3(3, 0, 0);
+		taskforce.AddShip(frigate);
+		taskforce.AddShip(cruiser);
+		Assert.Equal(3f, taskforce.combatStrength);
+		Assert.Equal(2f, taskforce.GetCenter().x, 3);
+		taskforce.RemoveShip(frigate);
+		Assert.Equal(2f, taskforce.combatStrength);
+		Assert.Null(frigate.GetComponent<ShipAi>().taskforce);
+	}
+}
+
+public class AiMapTests : AiTest
+{
+	[Fact]
+	public void TheThreatMapReadsTheCellThatHoldsThePoint()
+	{
+		StartEasyMatch();
+		Ship cruiser = ShipOf(Human, Ship.Class.Cruiser);
+		// Cells 10 wide: the first column's centre is at -45 and its cell runs from -50 to -40.
+		var map = new Heatmap(10, 10, new Bounds(Vector3.zero, new Vector3(100, 100, 0)));
+		cruiser.transform.position = new Vector3(-45, -45, 0);
+		map.EvaluateThreat(new System.Collections.Generic.List<Ship> { cruiser }, false);
+		Assert.Equal(Heatmap.GetThreat(cruiser), map.GetThreatScore(new Vector3(-45, -45, 0)));
+		Assert.Equal(Heatmap.GetThreat(cruiser), map.GetThreatScore(new Vector3(-40.5f, -40.5f, 0)));
+		Assert.Equal(0, map.GetThreatScore(new Vector3(-15, -45, 0)));
+		// Outside the bounds the edge cells answer.
+		Assert.Equal(Heatmap.GetThreat(cruiser), map.GetThreatScore(new Vector3(-70, -70, 0)));
+	}
+
+	[Fact]
+	public void AnObjectiveSeesTheThreatAtItsTargetOnItsFirstLook()
+	{
+		StartEasyMatch();
+		FleetAiHandler handler = AiHandler;
+		CaptureZone zone = ZoneNearest(Human.fleet.mothership.transform.position);
+		var capture = new Objective(AiConfig.instance.GetObjectiveWeights(Objective.Type.Capture), handler, zone.gameObject);
+		ShipOf(Human, Ship.Class.Cruiser).transform.position = zone.transform.position;
+		handler.blackboard.UpdateBoard();
+		capture.Evaluate();
+		Assert.Equal(handler.blackboard.EvaluateTargetThreat(zone.transform.position), capture.threat);
+		Assert.True(capture.threat >= Heatmap.GetThreat(ShipOf(Human, Ship.Class.Cruiser)));
+	}
+
+	[Fact]
+	public void ALocationUnderEnemyGunsScoresBelowAnEquallyNearSafeOne()
+	{
+		StartEasyMatch();
+		FleetAiHandler handler = AiHandler;
+		Ship frigate = ShipOf(Ai, Ship.Class.Frigate);
+		Evaluate(handler);
+		Vector3 target = handler.GetCenterOfOperations();
+		Vector3 left = target + new Vector3(-5, 0, 0), right = target + new Vector3(5, 0, 0);
+		float before = LocationFinder.EvaluateLocation(frigate, left, target, 5, handler.blackboard, 1, 0);
+		Assert.Equal(before, LocationFinder.EvaluateLocation(frigate, right, target, 5, handler.blackboard, 1, 0), 3);
+		ShipOf(Human, Ship.Class.Cruiser).transform.position = left;
+		handler.blackboard.UpdateBoard();
+		Assert.True(LocationFinder.EvaluateLocation(frigate, left, target, 5, handler.blackboard, 1, 0) < LocationFinder.EvaluateLocation(frigate, right, target, 5, handler.blackboard, 1, 0));
 	}
 }

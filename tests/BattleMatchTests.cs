@@ -184,6 +184,8 @@ public class BattleEndTests : BattleTest
 		StartMatch();
 		Assert.False(Human.aiControlled);
 		Assert.All(ShipsOf(Human).Where(s => s.shipClass != Ship.Class.Mothership), s => Assert.False(s.GetComponent<ShipAi>().initialized));
+		// The HUD offers autoplay from the first frame of the match.
+		Host.Frame();
 		Do("click AutoplayButton");
 		Assert.True(Human.aiControlled);
 		Assert.All(ShipsOf(Human).Where(s => s.shipClass != Ship.Class.Mothership), s => Assert.True(s.GetComponent<ShipAi>().initialized));

@@ -70,6 +70,8 @@ public abstract class BattleTest : EngineTest
 		FinishSetup();
 		ChooseNewFleet();
 		RunUntil(() => GameStateManager.instance.gameInProgress, 5);
+		// A frame more: the order buttons show autoplay once they see the match in progress.
+		Host.Frame();
 	}
 
 	protected static Ship[] ShipsOf(Player player)

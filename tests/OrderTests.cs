@@ -1,6 +1,6 @@
 // Ships under the player's command in a skirmish: selection by tap, box and control group; orders by tap and by a
 // drawn path; orders run on the A* stand-in's paths and are replaced when they finish; movement, turning, strategic
-// speed and knockback; the idle stance; the camera's pan, zoom and map view.
+// speed and knockback; the idle stance; the camera's pan, zoom, map view and shake.
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -63,8 +63,8 @@ public class OrderTests : BattleTest
 		Assert.Null(Find("DeselectButton"));
 		Assert.True(frigate.shipGraphics.normalObject.transform.localScale.x < 1.05f);
 
-		// An enemy ship takes no taps: it is not selected.
-		Tap(ShipOf(Ai, Ship.Class.Cruiser));
+		// An enemy ship, even one in sight, takes no taps: it is not selected.
+		Tap(EnemyAt(0, frigate.transform.position + new Vector3(-4, 1)));
 		Assert.True(Selected());
 	}
 
@@ -147,7 +147,9 @@ public class OrderTests : BattleTest
 	{
 		StartMatch();
 		Ship frigate = Frigate(1);
-		Ship enemy = EnemyAt(0, frigate.transform.position + new Vector3(-4, 1));
+		CaptureZone zone = ZoneManager.instance.GetCaptureZones().OrderBy(z => Vector3.Distance(z.transform.position, frigate.transform.position)).First();
+		// An enemy on a capture point: the tap is on both, and the ship, centred nearer, is attacked.
+		Ship enemy = EnemyAt(0, zone.transform.position + new Vector3(0.5f, 0));
 		Tap(frigate);
 		Tap(enemy);
 		var attack = Assert.IsType<OrderAttack>(OrderOf(frigate));
@@ -155,9 +157,8 @@ public class OrderTests : BattleTest
 		Assert.Equal(enemy.gameObject, frigate.GetComponent<TargetingHandler>().currentTarget);
 		Assert.Equal("Attack", TextOf("OrderText"));
 
-		CaptureZone zone = ZoneManager.instance.GetCaptureZones().OrderBy(z => Vector3.Distance(z.transform.position, frigate.transform.position)).First();
 		Tap(frigate);
-		Tap(zone.transform.position + new Vector3(1, 0));
+		Tap(zone.transform.position + new Vector3(-1.5f, 0));
 		Assert.Equal(zone.gameObject, Assert.IsType<OrderCapture>(OrderOf(frigate)).target);
 
 		Tap(frigate);
@@ -169,8 +170,8 @@ public class OrderTests : BattleTest
 		// A zone the player holds gives no capture: a tap on it moves there.
 		zone.controllingFaction = Human.faction;
 		Tap(frigate);
-		Tap(zone);
-		Assert.Equal(zone.transform.position, Assert.IsType<OrderMove>(OrderOf(frigate)).targetPos);
+		Tap(zone.transform.position + new Vector3(-1.5f, 0));
+		Assert.Equal(zone.transform.position + new Vector3(-1.5f, 0), Assert.IsType<OrderMove>(OrderOf(frigate)).targetPos);
 	}
 
 	[Fact]
@@ -295,7 +296,7 @@ public class OrderTests : BattleTest
 	// ---- camera ----
 
 	[Fact]
-	public void DraggingTheBackgroundPansAndTheWheelZoomsIntoMapView()
+	public void DraggingTheBackgroundPansTheWheelZoomsIntoMapViewAndADeathShakes()
 	{
 		StartMatch();
 		Transform rig = CameraRig.instance.transform;
@@ -317,5 +318,14 @@ public class OrderTests : BattleTest
 		Host.Run(1.5f);
 		Assert.False(CameraRig.instance.inMapView);
 		Assert.True(sprite.activeSelf);
+
+		// A ship's death shakes the camera about its place in the rig for a moment.
+		Vector3 rest = Camera.main.transform.localPosition;
+		Ship enemy = ShipOf(Ai, Ship.Class.Cruiser);
+		enemy.TakeDamage(10000, 10000, null, enemy.transform.position);
+		Host.Frame();
+		Assert.NotEqual(rest, Camera.main.transform.localPosition);
+		Host.Run(1);
+		Assert.Equal(rest, Camera.main.transform.localPosition);
 	}
 }

@@ -46,6 +46,7 @@ public class WeaponFireTests : CombatTest
 		Vector3 p = Spot();
 		Ship gunner = Spawn(Human, "commonwealth_frigate", p);
 		Ship target = Spawn(Ai, "deism_frigate", p + new Vector3(0, 4, 0));
+		// Out of the mass driver's range of 5.
 		Spawn(Ai, "deism_frigate", p + new Vector3(-7, 0, 0));
 		WeaponComponent gun = gunner.GetComponentInChildren<WeaponComponent>();
 
@@ -112,7 +113,8 @@ public class ProjectileTests : CombatTest
 		float hull = target.currentHealth;
 		RunUntil(() => !beam.enabled, 1.5f);
 		Assert.True(beam.damageRampMod > 1.2f);
-		Assert.InRange(target.currentHealth, hull - 21, hull - 10);
+		// About the lance's 20, and a second of fire.
+		Assert.InRange(target.currentHealth, hull - 23, hull - 15);
 		Assert.Equal(target.transform.position.y - 0.5f, beam.endPoint.y, 1);
 		Assert.True(target.statusHandler.HasStatus(Status.Type.Fire));
 		Assert.Equal("Fire", Find("StatusPopup(Clone)").GetComponent<Text>().text);
@@ -229,6 +231,21 @@ public class DamageTests : CombatTest
 		Assert.NotEqual(camera, Camera.main.transform.localPosition);
 		Host.Run(2.1f);
 		Assert.Empty(Object.FindObjectsOfType<DeathEffect>());
+	}
+
+	[Fact]
+	public void AVeteranIsRebuiltWithItsRankBonusOnHullShieldAndDamage()
+	{
+		Ship ship = Spawn(Human, "commonwealth_frigate", Spot());
+		ship.experience = 30;
+		ship.TakeDamage(1000, 1000, null, ship.transform.position);
+		Host.Frame();
+		Human.fleet.AddRespawnPoints(2);
+		Host.Frame();
+		Ship veteran = ShipsOf(Human).Last();
+		Assert.Equal(30, veteran.experience);
+		// Rank 2 of 10, 30, 60 and 100: a tenth more a rank.
+		Assert.Equal((72f, 36f, 1.2f), (veteran.health, veteran.shield.shieldHealth, veteran.GetComponentInChildren<WeaponComponent>().weaponDamageValue));
 	}
 
 	[Fact]

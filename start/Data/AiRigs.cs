@@ -74,7 +74,9 @@ public static partial class GameData
 		ai.friendlyThreatRetreatWeight = 0.2f;
 		ai.enemyThreatMothershipWeight = 0.3f;
 		ai.friendlyThreatMothershipWeight = 0.1f;
-		ai.scoreForDistanceWeight = AnimationCurve.Linear(0, 1, 2, 0);
+		// Highest at the desired range from the target; the mothership pays it for the way it moves, so it moves
+		// only for a clearly better spot.
+		ai.scoreForDistanceWeight = new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(1, 1), new Keyframe(2, 0));
 		ai.scoreForSnipeWeight = Peak(1);
 		ai.scoreForRetreatWeight = AnimationCurve.Linear(0, 0, 1, 1);
 		ai.scoreForEngagementDistance = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1), new Keyframe(2, 0));
