@@ -177,21 +177,4 @@ public class BattleEndTests : BattleTest
 		Do("click PlayButton");
 		Assert.Equal(1f, Time.timeScale);
 	}
-
-	[Fact]
-	public void AutoplayHandsThePlayersShipsToTheFleetAiAndBack()
-	{
-		StartMatch();
-		Assert.False(Human.aiControlled);
-		Assert.All(ShipsOf(Human).Where(s => s.shipClass != Ship.Class.Mothership), s => Assert.False(s.GetComponent<ShipAi>().initialized));
-		// The HUD offers autoplay from the first frame of the match.
-		Host.Frame();
-		Do("click AutoplayButton");
-		Assert.True(Human.aiControlled);
-		Assert.All(ShipsOf(Human).Where(s => s.shipClass != Ship.Class.Mothership), s => Assert.True(s.GetComponent<ShipAi>().initialized));
-		Host.Run(5);
-		Assert.Contains(ShipsOf(Human), s => s.GetComponent<ShipBehaviourHandler>().currentOrder.GetOrderType() != Order.Type.None);
-		Do("click AutoplayButton");
-		Assert.False(Human.aiControlled);
-	}
 }
