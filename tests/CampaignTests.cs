@@ -5,47 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class CampaignTests : EngineTest, IDisposable
+public class CampaignTests : CampaignTest
 {
-	public CampaignTests() { ClearStatics(); }
-
-	public new void Dispose()
-	{
-		ClearStatics();
-		base.Dispose();
-	}
-
-	// The campaign's static events outlive an engine reset (its objects get no OnDestroy then): each test starts and
-	// leaves them empty.
-	static void ClearStatics()
-	{
-		CampaignTurnManager.OnStartOrderPhase = a => { };
-		CampaignTurnManager.OnFinishOrderPhase = a => { };
-		CampaignMapManager.OnCreateRace = a => { };
-		CampaignMapManager.OnFinishMapSetup = () => { };
-		CampaignSightManager.OnSightChanged = () => { };
-		CampaignSaveHandler.OnSave = () => { };
-		CampaignOrderManager.OnPlayerOrderUsed = a => { };
-		SceneStateManager.currentSaveSlot = 0;
-		SceneStateManager.returningToMainMenu = false;
-	}
-
-	static void Run(string command) { Assert.True(ConsoleScreen.Execute(command)); }
-
-	static bool Shown(string name) { return Host.Scene().Any(g => g.name == name && g.activeInHierarchy); }
-
-	static string TextOf(string name) { return Host.Scene().First(g => g.name == name && g.activeInHierarchy).GetComponent<Text>().text; }
-
-	static void RunUntil(Func<bool> done, float seconds = 30)
-	{
-		for (float t = 0; t < seconds && !done(); t += Host.frameTime) Host.Frame();
-		Assert.True(done());
-	}
-
-	static CampaignRace Player { get { return CampaignPlayerManager.instance.GetPlayerRace(); } }
-
-	static CampaignRace RaceOf(Race.Type type) { return CampaignMapManager.instance.GetCampaignRace(type); }
-
 	static List<MapNode> Nodes { get { return CampaignMapManager.instance.mapNodes; } }
 
 	static bool PlayersTurnReady() { return CampaignTurnManager.instance.IsPlayersTurn() && CampaignTurnManager.instance.finishedLoading; }

@@ -305,35 +305,9 @@ public class FleetUiTests : BattleTest
 	}
 }
 
-public class FleetUiCampaignTests : EngineTest, System.IDisposable
+public class FleetUiCampaignTests : CampaignTest
 {
-	public FleetUiCampaignTests() { ClearStatics(); }
-
-	public new void Dispose()
-	{
-		ClearStatics();
-		base.Dispose();
-	}
-
-	// The campaign's static events outlive an engine reset: each test starts and leaves them empty.
-	static void ClearStatics()
-	{
-		CampaignTurnManager.OnStartOrderPhase = a => { };
-		CampaignTurnManager.OnFinishOrderPhase = a => { };
-		CampaignMapManager.OnCreateRace = a => { };
-		CampaignMapManager.OnFinishMapSetup = () => { };
-		CampaignSightManager.OnSightChanged = () => { };
-		CampaignSaveHandler.OnSave = () => { };
-		CampaignOrderManager.OnPlayerOrderUsed = a => { };
-		SceneStateManager.currentSaveSlot = 0;
-		SceneStateManager.returningToMainMenu = false;
-	}
-
 	static void Do(string line) { Assert.True(ConsoleScreen.Execute(line)); }
-
-	static string TextOf(string name) { return Find(name).GetComponent<Text>().text; }
-
-	static CampaignRace Player { get { return CampaignPlayerManager.instance.GetPlayerRace(); } }
 
 	/// <summary>A new campaign at the player's first turn, with the homeworld's fleet building opened in the editor.</summary>
 	static void OpenFleetEditorAtHome()
