@@ -397,3 +397,25 @@ public class FleetPanelTests : BattleTest
 		Assert.All(arrived, s => Assert.True(Vector3.Distance(s.transform.position, Human.fleet.mothership.transform.position) < 8));
 	}
 }
+
+public class EnemyShipInfoTests : BattleTest
+{
+	[Fact]
+	public void PausingPutsAnInfoButtonByTheEnemyShipInSightThatOpensItsSheet()
+	{
+		StartMatch("click PrevDifficultyButton");
+		Ship enemy = ShipOf(Ai, Ship.Class.Frigate);
+		enemy.transform.position = ShipOf(Human, Ship.Class.Cruiser).transform.position + new Vector3(0, 3, 0);
+		RunUntil(() => SightBlackboard.instance.GetFactionTargets(Human.faction, SightInfo.State.InSight).Count == 1, 3);
+		Assert.Null(Find("EnemyShipInfoButton(Clone)"));
+
+		Do("click PauseButton");
+		Assert.Single(Object.FindObjectsOfType<EnemyShipInfoButton>());
+		Do("click EnemyShipInfoButton(Clone)");
+		Assert.Equal(enemy.shipName + " - Small", TextOf("SheetShipName"));
+		Assert.Equal(enemy.health.ToString(), TextOf("HealthStatValue"));
+
+		Do("click PlayButton");
+		Assert.Empty(Object.FindObjectsOfType<EnemyShipInfoButton>());
+	}
+}

@@ -122,6 +122,19 @@ public static partial class GameData
 		RespawnPanel(root);
 		GameObject warp = WarpPanel(root);
 		Ui.Button(hud, "FleetButton", "Fleet", warp, "SetActive", true);
+		ShipInfo(root);
+	}
+
+	/// <summary>The enemy ships' info: while paused, an info button by each enemy ship in sight opens its sheet.</summary>
+	static void ShipInfo(Transform root)
+	{
+		Make.Component<HelpAndInfoManager>("HelpAndInfoManager").shipDisplayPanel = ShipSheet(root, null);
+		Host.Assets(() =>
+		{
+			var button = Ui.Image(null, "EnemyShipInfoButton").gameObject;
+			button.AddComponent<EnemyShipInfoButton>();
+			GameObject.Find("Configs").GetComponent<UIConfig>().enemyShipInfoPrefab = button;
+		});
 	}
 
 	static void RespawnPanel(Transform root)
