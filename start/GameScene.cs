@@ -18,6 +18,7 @@ public static class GameScene
 		CameraRig();
 		Ui(managers);
 		GameData.BattleInput(managers);
+		GameData.Tutorial();
 	}
 
 	static GameObject Managers()

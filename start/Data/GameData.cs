@@ -40,6 +40,7 @@ public static partial class GameData
 			fleet.name = "Fleet";
 			foreach (Race race in races)
 				foreach (GameObject ship in race.availableShips) fleet.shipPrefabs.Add(ship);
+			TutorialShips();
 			mapParameters = Maps();
 			gameModeData = Modes();
 			Missions();
