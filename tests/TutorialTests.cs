@@ -1,6 +1,7 @@
 // The tutorial from the menu: TutorialManager's chain of steps, each shown by its TutorialConfig entry and ended by
 // the live state it waits on, driven as a player would.
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +13,17 @@ public class TutorialTests : BattleTest
 
 	static void Drag(Vector3 from, Vector3 to) { Do("drag " + F(from.x) + " " + F(from.y) + " " + F(to.x) + " " + F(to.y) + " 10"); }
 
-	static void Shows(string task) { RunUntil(() => Find("TutorialTask") != null && TextOf("TutorialTask") == task, 30); }
+	/// <summary>Selects the ships with a box held and dragged around them.</summary>
+	static void BoxSelect(params Ship[] ships)
+	{
+		Vector3 min = ships.Aggregate(Vector3.one * 999, (m, s) => Vector3.Min(m, s.transform.position)) - Vector3.one * 1.5f;
+		Vector3 max = ships.Aggregate(Vector3.one * -999, (m, s) => Vector3.Max(m, s.transform.position)) + Vector3.one * 1.5f;
+		Do("drag " + F(min.x) + " " + F(min.y) + " " + F(max.x) + " " + F(max.y) + " 3 1");
+		Host.Frame();
+	}
+
+	/// <summary>Waits for the entry with this task, or this description where it has no task.</summary>
+	static void Shows(string text) { RunUntil(() => Find("TutorialTask") != null && (TextOf("TutorialTask") == text || TextOf("TutorialDescription") == text), 30); }
 
 	[Fact]
 	public void TutorialWalksFromTheFirstMoveToTheCarrierCombat()
@@ -58,8 +69,14 @@ public class TutorialTests : BattleTest
 		Shows("Wait for your ship to be rebuilt.");
 		Assert.True(ship == null);
 		Assert.NotNull(Find("UiTapHint(Clone)"));
-		Shows("");
+		Shows("Your ship is back in the fight.");
 		ship = ShipOf(Human, Ship.Class.Frigate);
 		Assert.Equal(config.initialSpawnPos, ship.transform.position);
+
+		// Second combat: at the beacon two enemies come; once a shield is down, a command on the ship.
+		Shows("Drag your ship to the beacon.");
+		Drag(ship.transform.position, (config.secondEnemyTarget + config.thirdEnemyTarget) / 2);
+		RunUntil(() => ShipsOf(Ai).Length == 2, 10);
+		Ship[] enemies = ShipsOf(Ai);
 	}
 }

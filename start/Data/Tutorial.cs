@@ -5,9 +5,10 @@ using UnityEngine;
 
 public static partial class GameData
 {
-	static GameObject repairShip;
+	static GameObject repairShip, scoutShip;
 
-	/// <summary>The repair ship and its beam; Build calls it after the catalogue is made.</summary>
+	/// <summary>The repair ship and its beam, and the scout that the player first fights; Build calls it after the
+	/// catalogue is made.</summary>
 	static void TutorialShips()
 	{
 		Weapon beam = NewWeapon("repair_beam", "Repair Beam", ProjectileController.Type.Heal, weapons[1].projectilePrefab, 5, 0, 0, 2);
@@ -18,6 +19,7 @@ public static partial class GameData
 		gun.weapon = beam;
 		gun.targetsEnemy = false;
 		fleet.shipPrefabs.Add(repairShip);
+		scoutShip = ShipPrefab("Deism Scout", "deism_scout", global::Ship.Class.Frigate, ShipAi.ShipRole.Scout, 1, 30, 10, 0.4f);
 	}
 
 	/// <summary>The Game scene's tutorial objects: the config, and the popups wired to TutorialManager. Call after the
@@ -32,21 +34,21 @@ public static partial class GameData
 		config.captureZoneTarget = new Vector3(-2, -4, 0);
 		config.captureTutorialCameraPos = new Vector3(-4, -6, 0);
 		config.captureTutorialCameraZoom = 2;
-		config.firstAsteroidPos = new Vector3(-9, -4, 0);
+		config.firstAsteroidPos = new Vector3(-16, -6, 0);
 		config.firstDustCloudPos = new Vector3(6, -2, 0);
 		config.firstEnemyTarget = new Vector3(9, 3, 0);
-		config.secondEnemyTarget = new Vector3(-16, 2, 0);
-		config.thirdEnemyTarget = new Vector3(-8, 6, 0);
+		config.secondEnemyTarget = new Vector3(-18, 3, 0);
+		config.thirdEnemyTarget = new Vector3(-6, 3, 0);
 		config.multiMoveTutorialTarget = new Vector3(0, 10, 0);
 		config.fourthEnemyTarget = new Vector3(12, 14, 0);
 		config.fifthEnemyTarget = new Vector3(18, 10, 0);
-		config.attackPower = powers[3];
+		config.attackPower = System.Array.Find(powers, p => p.id == "concentrate_firepower");
 		Race commonwealth = races[0], drudge = races[2];
 		config.firstShipPrefab = commonwealth.availableShips[0];
 		config.laserShipPrefab = commonwealth.availableShips[1];
 		config.repairShipPrefab = repairShip;
 		config.carrierShipPrefab = commonwealth.availableShips[1];
-		config.firstEnemyShipPrefab = drudge.availableShips[0];
+		config.firstEnemyShipPrefab = scoutShip;
 		config.secondEnemyShipPrefab = drudge.availableShips[1];
 		config.thirdEnemyShipPrefab = drudge.availableShips[0];
 		config.beaconPrefab = beaconPrefab;

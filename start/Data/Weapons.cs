@@ -227,7 +227,7 @@ public static partial class GameData
 		return new[]
 		{
 			NewStatus(Status.Type.Fire, "Fire", 5, false, "Burns 2% of the hull each second.", s => s.healthPercentChanged = -0.02f),
-			NewStatus(Status.Type.SuperFire, "Inferno", 10, true, "Burns 10% of the hull each second.", s => s.healthPercentChanged = -0.1f),
+			NewStatus(Status.Type.SuperFire, "Inferno", 12, true, "Burns 10% of the hull each second.", s => s.healthPercentChanged = -0.1f),
 			NewStatus(Status.Type.Infected, "Infected", 10, false, "Eats 1% of the hull each second; a ship that dies infected becomes an enemy drone.", s => { s.healthPercentChanged = -0.01f; s.specialInteractionOnDeath = true; }),
 			NewStatus(Status.Type.Slow, "Slowed", 6, true, "Moves at half speed.", s => s.speedMod = -0.5f),
 			NewStatus(Status.Type.Hasted, "Hasted", 6, true, "Moves half again as fast.", s => { s.speedMod = 0.5f; s.isBuff = true; }),
