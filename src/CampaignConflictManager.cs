@@ -100,8 +100,7 @@ public class CampaignConflictManager : MonoBehaviour
 		float maxDefenderStrength = DetermineMaxDefenderStrength(attacker, target);
 
 		float cutoff = defenderStrength * CampaignAiConfig.instance.defenderBonusForAutoresolve[(int)target.type];
-		// Strength is scaled by a per node type autoresolve bonus before comparing, so the display
-		// chance differs from the auto roll.
+		// Strength is scaled by a per node type autoresolve bonus before comparing.
 		float difference = (attacker.strength - cutoff) / cutoff;
 
 		return CampaignConfig.instance.chanceToWinAttack.Evaluate(difference);
@@ -161,7 +160,7 @@ public class CampaignConflictManager : MonoBehaviour
 		float difference = (attacker.strength - defenderStrength) / defenderStrength;
 		result.difference = difference;
 
-		float chance = CampaignConfig.instance.chanceToWinAttack.Evaluate(difference);
+		float chance = DetermineChanceOfAttackerWin(attacker, target);
 		bool winner = UnityEngine.Random.value <= chance;
 
 		bool won = winner && WonTotalVictory(target);
@@ -201,6 +200,8 @@ public class CampaignConflictManager : MonoBehaviour
 
 	public bool CheckHasConflict(CampaignFleet user, MapNode target)
 	{
+		// Each move starts clear of an earlier retreat, also where no conflict UI shows.
+		retreating = false;
 		if (target.owner == user.race)
 			return false;
 		if (target.owner == Race.Type.None)

@@ -63,7 +63,8 @@ public static class CampaignData
 		config.attackDistancePenalty = AnimationCurve.Linear(0, 0, 20, 3);
 		config.strengthDifferencePenalty = new AnimationCurve(new Keyframe(-1, -1), new Keyframe(0, 0), new Keyframe(1, 3));
 		config.chanceToWinAttack = new AnimationCurve(new Keyframe(-1, 0), new Keyframe(0, 0.5f), new Keyframe(1, 1));
-		config.attritionFromDifference = new AnimationCurve(new Keyframe(-1, 0.8f), new Keyframe(0, 0.4f), new Keyframe(1, 0.1f));
+		// Read at the other side's margin over this one: a side facing a much weaker one loses a tenth of its strength.
+		config.attritionFromDifference = new AnimationCurve(new Keyframe(-1, 0.1f), new Keyframe(0, 0.4f), new Keyframe(1, 0.8f));
 		config.fleetBattleDeathSpread = new AnimationCurve(new Keyframe(0, 1));
 		config.pirateStrengthFromHomeworldDistance = AnimationCurve.Linear(0, 3, 40, 12);
 		// MapNode.TerrainType order; empty space has no art of its own.

@@ -80,6 +80,7 @@ public static class CampaignScene
 		uiManager.selectionInfoPanel = ui.selectionInfoPanel;
 		ui.Wire(player, victory);
 		CampaignMovesUi.Build(canvas.transform, ui, uiManager, configs.GetComponent<CampaignUiConfig>());
+		CampaignConflictUi.Build(canvas.transform, uiManager);
 		ui.economy.Wire(uiManager, orders);
 	}
 

@@ -9,17 +9,17 @@ using Xunit;
 
 public class CampaignMovesTests : CampaignTest
 {
-	static Race.Type NextAi { get { return (Race.Type)(((int)Player.type + 1) % 4); } }
+	internal static Race.Type NextAi { get { return (Race.Type)(((int)Player.type + 1) % 4); } }
 
 	static List<MapNode> Nodes { get { return CampaignMapManager.instance.mapNodes; } }
 
-	static bool Processing { get { return CampaignOrderManager.instance.processing; } }
+	internal static bool Processing { get { return CampaignOrderManager.instance.processing; } }
 
-	static bool PlayersTurnReady() { return CampaignTurnManager.instance.IsPlayersTurn() && CampaignTurnManager.instance.finishedLoading; }
+	internal static bool PlayersTurnReady() { return CampaignTurnManager.instance.IsPlayersTurn() && CampaignTurnManager.instance.finishedLoading; }
 
 	/// <summary>The Campaign scene with no save: the race chosen (the one the panel starts on, or the one asked
 	/// for), confirmed, until the player's first turn.</summary>
-	static void NewCampaign(Race.Type? race = null)
+	internal static void NewCampaign(Race.Type? race = null)
 	{
 		Host.LoadScene(Scenes.Campaign);
 		Host.Run(0.1f);
@@ -29,7 +29,7 @@ public class CampaignMovesTests : CampaignTest
 		RunUntil(PlayersTurnReady);
 	}
 
-	static void Tap(Vector3 world)
+	internal static void Tap(Vector3 world)
 	{
 		Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", world.x, world.y));
 	}
@@ -48,12 +48,12 @@ public class CampaignMovesTests : CampaignTest
 	static bool Selected(CampaignFleet fleet) { return fleet.GetComponentInChildren<CampaignFleetSelection>().selected; }
 
 	// A node the fleet can enter without a fight or a distress call.
-	static bool Free(MapNode node)
+	internal static bool Free(MapNode node)
 	{
 		return node.owner == Race.Type.None && node.type != MapNode.Type.Graveyard && !node.hasDistressSignal && node.defensiveStrength == 0 && node.occupiers.Count == 0;
 	}
 
-	static List<MapNode> InReach(MapNode from, float speed)
+	internal static List<MapNode> InReach(MapNode from, float speed)
 	{
 		return Nodes.Where(n => n != from && Vector3.Distance(n.position, from.position) <= speed
 			&& CampaignSightManager.instance.GetVisualSightState(n) != CampaignSightInfo.SightStatus.Undiscovered).ToList();
