@@ -157,4 +157,98 @@ public class CampaignConflictTests : CampaignTest
 		Run("click CloseResultsButton");
 		Assert.True(small == null);
 	}
+
+	[Fact]
+	public void TheRollIsTheShownChanceWithTheDefenderBonusAndAPlayersRetreatSkipsNoLaterConflict()
+	{
+		NewCampaign();
+		// Even odds win for sure, half the defender's bonus strength short loses for sure; a mine's defender counts double.
+		CampaignConfig.instance.chanceToWinAttack = new AnimationCurve(new Keyframe(-1, 0), new Keyframe(-0.5f, 0), new Keyframe(0, 1), new Keyframe(1, 1));
+		CampaignAiConfig.instance.defenderBonusForAutoresolve[(int)MapNode.Type.Mine] = 2;
+		var (fleet, target) = Send(n => { n.owner = NextAi; n.SetType(MapNode.Type.Mine); n.defensiveStrength = 10; });
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		Assert.Equal(0, Find("WinChance").GetComponent<Slider>().value);
+		Autoresolve();
+		Assert.True(Shown("EnemyWonText"));
+		CloseResults();
+		Assert.Equal(NextAi, target.owner);
+
+		// The player retreats; then an AI fleet attacks another AI race's system on its turn, with no panel: it fights.
+		CampaignFleet second = Player.CreateFleet(Player.homeworld, 10);
+		Assert.True(CampaignOrderManager.instance.UseOrder(CampaignConfig.instance.GetOrder("move"), second, target));
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		Run("click RetreatButton");
+		RunUntil(() => !Processing, 5);
+		Odds(1);
+		Race.Type other = (Race.Type)(((int)NextAi + 1) % 4);
+		CampaignFleet aiFleet = RaceOf(other).raceAi.GetFleets()[0];
+		CampaignTurnManager.instance.turn = other;
+		Assert.True(CampaignOrderManager.instance.UseOrder(CampaignConfig.instance.GetOrder("move"), aiFleet, target));
+		RunUntil(() => !Processing, 5);
+		Assert.Equal(other, target.owner);
+		Assert.Equal(target, aiFleet.currentNode);
+	}
+
+	[Fact]
+	public void AfterAWinAnAdPaysTheEnemysLossesOnceTheAdAnswersAndThenWaitsForItsCooldown()
+	{
+		NewCampaign();
+		AdPanel.adChance = 1;
+		Attack(4);
+		Autoresolve();
+		Assert.Equal("20", TextOf("GoldOfferAmount"));
+		int credits = Player.raceEconomy.credits;
+		Run("click GoldOfferWatchButton");
+		Assert.Equal(credits + 20, Player.raceEconomy.credits);
+		Assert.Equal("20", TextOf("GoldRewardAmount"));
+		Assert.False(Shown("AdPanel"));
+		Assert.NotEqual("", PlayerPrefs.GetString("LastAd", ""));
+		CloseResults();
+
+		Attack(4);
+		Autoresolve();
+		Assert.False(Shown("AdPanel"));
+		CloseResults();
+	}
+
+	[Fact]
+	public void WithAdsOffRepairAndVengeanceAreGrantedAtOnce()
+	{
+		NewCampaign();
+		StoreManager.instance.adsOn = false;
+		AdPanel.adChance = 1;
+		MapNode target = InReach(Player.homeworld, 10).First(Free);
+		target.owner = NextAi;
+
+		// Lost: half the enemy's survivors are destroyed too, and the node's defences fall by all its losses.
+		Odds(0);
+		target.defensiveStrength = 12;
+		CampaignFleet fleet = Player.CreateFleet(Player.homeworld, 10);
+		ConflictResult result = Conflicts.ResolveConflict(fleet, target);
+		Conflicts.ShowConflictResults(fleet, target, result);
+		int survivors = result.startingDefenderFleet.customShips.Count - result.defenderDestroyed.Count;
+		Assert.True(survivors > 1);
+		Assert.Equal((survivors / 2).ToString(), TextOf("VengeanceOfferAmount"));
+		Run("click VengeanceOfferWatchButton");
+		Assert.Equal(survivors - survivors / 2, result.startingDefenderFleet.customShips.Count - result.defenderDestroyed.Count);
+		Assert.Equal("(" + result.defenderDamage + ")", TextOf("ResultEnemyLosses"));
+		Run("click CloseResultsButton");
+		Assert.Equal(12 - result.defenderDamage, target.defensiveStrength);
+
+		// Won with losses, past the cooldown: repair is offered half the time (credits otherwise); half the lost ships
+		// come back.
+		PlayerPrefs.SetString("LastAd", "");
+		Odds(1);
+		target.defensiveStrength = 12;
+		fleet = Player.CreateFleet(Player.homeworld, 10);
+		result = Conflicts.ResolveConflict(fleet, target);
+		int lost = result.attackerDestroyed.Count;
+		Assert.True(lost > 1);
+		for (int i = 0; i < 20 && !Shown("RepairOffer"); i++) Conflicts.ShowConflictResults(fleet, target, result);
+		Assert.True(Shown("RepairOffer"));
+		Run("click RepairOfferWatchButton");
+		Assert.Equal(lost / 2, result.attackerDestroyed.Count);
+		Run("click CloseResultsButton");
+		Assert.Equal(10 - result.attackerDamage, fleet.strength);
+	}
 }
