@@ -251,4 +251,108 @@ public class CampaignConflictTests : CampaignTest
 		Run("click CloseResultsButton");
 		Assert.Equal(10 - result.attackerDamage, fleet.strength);
 	}
+
+	// A new fleet of ten at the homeworld ordered to a free node that is made a distress signal, until its panel shows.
+	static (CampaignFleet, MapNode) Distress(bool ambush, float researchChance = 0)
+	{
+		CampaignConfig.instance.distressResearchChance = researchChance;
+		CampaignFleet fleet = Player.CreateFleet(Player.homeworld, 10);
+		MapNode node = CampaignMapManager.instance.mapNodes.First(Free);
+		node.hasDistressSignal = true;
+		node.isAmbush = ambush;
+		Assert.True(CampaignOrderManager.instance.UseOrder(CampaignConfig.instance.GetOrder("move"), fleet, node));
+		RunUntil(() => Shown("DistressChoice"), 5);
+		return (fleet, node);
+	}
+
+	static void Taken(CampaignFleet fleet, MapNode node)
+	{
+		RunUntil(() => !Processing, 5);
+		Assert.Equal((Player.type, false, 0), (node.owner, node.hasDistressSignal, node.defensiveStrength));
+		Assert.Equal(node, fleet.currentNode);
+		Assert.False(Shown("DistressPanel"));
+	}
+
+	[Fact]
+	public void AnAmbushIsFoughtWithNoRetreatAndAWonFightTakesTheSystem()
+	{
+		NewCampaign();
+		Odds(1);
+		var (fleet, node) = Distress(true);
+		Assert.Equal("Ambush!", TextOf("DistressTitle"));
+		Assert.False(Shown("BypassAmbushButton"));
+		Run("click FightAmbushButton");
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		Assert.Equal("8", TextOf("ConflictEnemyStrength"));
+		Assert.False(Find("RetreatButton").GetComponent<Button>().interactable);
+		Run("click AutoresolveButton");
+		RunUntil(() => Shown("DistressResult"), 5);
+		Assert.Equal("Ambush Defeated", TextOf("DistressResultTitle"));
+		Run("click CloseDistressButton");
+		Taken(fleet, node);
+	}
+
+	[Fact]
+	public void EachDistressOutcome()
+	{
+		NewCampaign(Race.Type.Insurgency);
+		// A lost ambush destroys the fleet and ends the signal.
+		Odds(0);
+		var (fleet, node) = Distress(true);
+		Run("click FightAmbushButton");
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		Run("click AutoresolveButton");
+		RunUntil(() => Shown("DistressResult"), 5);
+		Assert.Equal("Fleet Lost", TextOf("DistressResultTitle"));
+		Run("click CloseDistressButton");
+		RunUntil(() => !Processing, 5);
+		Assert.True(fleet == null);
+		Assert.Equal((Race.Type.None, false), (node.owner, node.hasDistressSignal));
+
+		// The Insurgency may bypass an ambush: the fleet takes the system without a fight.
+		(fleet, node) = Distress(true);
+		Run("click BypassAmbushButton");
+		Taken(fleet, node);
+
+		// Research: the current project is finished at once.
+		ResearchEntry size = Player.research.GetResearchEntry(ResearchPath.Type.FleetSize);
+		int level = size.currentUnlockLevel;
+		Player.research.StartResearch(ResearchPath.Type.FleetSize);
+		(fleet, node) = Distress(false, 1);
+		Assert.Equal("Derelict Research Vessel", TextOf("DistressTitle"));
+		Run("click ReceiveResearchButton");
+		Taken(fleet, node);
+		Assert.Equal(level + 1, size.currentUnlockLevel);
+
+		// A convoy helped and saved pays credits by the fleet's strength; lost, or ignored, the fleet takes the system
+		// and no credits.
+		Odds(1);
+		int credits = Player.raceEconomy.credits;
+		(fleet, node) = Distress(false);
+		Run("click HelpConvoyButton");
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		Assert.Equal("6", TextOf("ConflictEnemyStrength"));
+		Assert.True(Find("RetreatButton").GetComponent<Button>().interactable);
+		Run("click AutoresolveButton");
+		RunUntil(() => Shown("DistressResult"), 5);
+		Assert.Equal("Convoy Saved", TextOf("DistressResultTitle"));
+		Run("click CloseDistressButton");
+		Taken(fleet, node);
+		Assert.Equal(credits + 100, Player.raceEconomy.credits);
+
+		Odds(0);
+		(fleet, node) = Distress(false);
+		Run("click HelpConvoyButton");
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		Run("click AutoresolveButton");
+		RunUntil(() => Shown("DistressResult"), 5);
+		Assert.Equal("Convoy Lost", TextOf("DistressResultTitle"));
+		Run("click CloseDistressButton");
+		Taken(fleet, node);
+
+		(fleet, node) = Distress(false);
+		Run("click IgnoreConvoyButton");
+		Taken(fleet, node);
+		Assert.Equal(credits + 100, Player.raceEconomy.credits);
+	}
 }
