@@ -265,6 +265,19 @@ public class CampaignConflictTests : CampaignTest
 		return (fleet, node);
 	}
 
+	// The fight that a distress choice leads to, auto-resolved: the conflict is checked as it shows; the result's title.
+	static string FightDistress(string choice, System.Action atConflict = null)
+	{
+		Run("click " + choice);
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		atConflict?.Invoke();
+		Run("click AutoresolveButton");
+		RunUntil(() => Shown("DistressResult"), 5);
+		string title = TextOf("DistressResultTitle");
+		Run("click CloseDistressButton");
+		return title;
+	}
+
 	static void Taken(CampaignFleet fleet, MapNode node)
 	{
 		RunUntil(() => !Processing, 5);
@@ -281,14 +294,11 @@ public class CampaignConflictTests : CampaignTest
 		var (fleet, node) = Distress(true);
 		Assert.Equal("Ambush!", TextOf("DistressTitle"));
 		Assert.False(Shown("BypassAmbushButton"));
-		Run("click FightAmbushButton");
-		RunUntil(() => Shown("ConflictInfoPanel"), 5);
-		Assert.Equal("8", TextOf("ConflictEnemyStrength"));
-		Assert.False(Find("RetreatButton").GetComponent<Button>().interactable);
-		Run("click AutoresolveButton");
-		RunUntil(() => Shown("DistressResult"), 5);
-		Assert.Equal("Ambush Defeated", TextOf("DistressResultTitle"));
-		Run("click CloseDistressButton");
+		Assert.Equal("Ambush Defeated", FightDistress("FightAmbushButton", () =>
+		{
+			Assert.Equal("8", TextOf("ConflictEnemyStrength"));
+			Assert.False(Find("RetreatButton").GetComponent<Button>().interactable);
+		}));
 		Taken(fleet, node);
 	}
 
@@ -299,12 +309,7 @@ public class CampaignConflictTests : CampaignTest
 		// A lost ambush destroys the fleet and ends the signal.
 		Odds(0);
 		var (fleet, node) = Distress(true);
-		Run("click FightAmbushButton");
-		RunUntil(() => Shown("ConflictInfoPanel"), 5);
-		Run("click AutoresolveButton");
-		RunUntil(() => Shown("DistressResult"), 5);
-		Assert.Equal("Fleet Lost", TextOf("DistressResultTitle"));
-		Run("click CloseDistressButton");
+		Assert.Equal("Fleet Lost", FightDistress("FightAmbushButton"));
 		RunUntil(() => !Processing, 5);
 		Assert.True(fleet == null);
 		Assert.Equal((Race.Type.None, false), (node.owner, node.hasDistressSignal));
@@ -329,25 +334,17 @@ public class CampaignConflictTests : CampaignTest
 		Odds(1);
 		int credits = Player.raceEconomy.credits;
 		(fleet, node) = Distress(false);
-		Run("click HelpConvoyButton");
-		RunUntil(() => Shown("ConflictInfoPanel"), 5);
-		Assert.Equal("6", TextOf("ConflictEnemyStrength"));
-		Assert.True(Find("RetreatButton").GetComponent<Button>().interactable);
-		Run("click AutoresolveButton");
-		RunUntil(() => Shown("DistressResult"), 5);
-		Assert.Equal("Convoy Saved", TextOf("DistressResultTitle"));
-		Run("click CloseDistressButton");
+		Assert.Equal("Convoy Saved", FightDistress("HelpConvoyButton", () =>
+		{
+			Assert.Equal("6", TextOf("ConflictEnemyStrength"));
+			Assert.True(Find("RetreatButton").GetComponent<Button>().interactable);
+		}));
 		Taken(fleet, node);
 		Assert.Equal(credits + 100, Player.raceEconomy.credits);
 
 		Odds(0);
 		(fleet, node) = Distress(false);
-		Run("click HelpConvoyButton");
-		RunUntil(() => Shown("ConflictInfoPanel"), 5);
-		Run("click AutoresolveButton");
-		RunUntil(() => Shown("DistressResult"), 5);
-		Assert.Equal("Convoy Lost", TextOf("DistressResultTitle"));
-		Run("click CloseDistressButton");
+		Assert.Equal("Convoy Lost", FightDistress("HelpConvoyButton"));
 		Taken(fleet, node);
 
 		(fleet, node) = Distress(false);
