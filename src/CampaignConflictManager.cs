@@ -374,9 +374,9 @@ public class CampaignConflictManager : MonoBehaviour
 		if (targetNode != null && attackingFleet != null)
 		{
 			// The campaign is saved before the battle scene loads, since loading replaces the
-			// current scene.
-			CampaignSaveHandler.Save(new CampaignSaveData(CampaignMapManager.instance), CampaignMapManager.instance.saveSlot);
+			// current scene; after PrimeForBattle, so a fleet generated for the battle is saved.
 			SceneData.Instance.PrimeForBattle(targetNode, attackingFleet);
+			CampaignSaveHandler.Save(new CampaignSaveData(CampaignMapManager.instance), CampaignMapManager.instance.saveSlot);
 			SceneStateManager.instance.LoadSingleplayer();
 		}
 		else

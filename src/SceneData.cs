@@ -81,7 +81,7 @@ public class SceneData : MonoBehaviour{
 		aiDifficulty = CampaignPlayerManager.instance.aiDifficulty;
 		SetupSpecialFights(targetNode);
 		playerDamageMods = CampaignPlayerManager.instance.GetPlayerRace().damageMods;
-		aiDamageMods = aiRace == Race.Type.None ? new DamageModifiers() : CampaignMapManager.instance.GetCampaignRace((Race.Type)aiRaceId).damageMods;
+		aiDamageMods = aiRace == Race.Type.None ? new DamageModifiers() : CampaignMapManager.instance.GetCampaignRace(aiRace).damageMods;
 		if (isEscort && !playerIsAttacker){
 			SwitchFleets();
 		}
@@ -151,8 +151,8 @@ public class SceneData : MonoBehaviour{
 	}
 	void ConstructDefendingFleet(MapNode targetNode, CampaignFleet attacker){
 		var defender = CampaignConflictManager.instance.GetDefendingFleet(targetNode);
-		if (defender != null && defender.customFleet != null){
-			defendingFleet = defender.customFleet;
+		if (defender != null){
+			defendingFleet = defender.GetCustomFleet();
 		}
 		else{
 			defendingFleet = targetNode.GetCurrentFleet();

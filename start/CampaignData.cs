@@ -415,7 +415,7 @@ public static class CampaignData
 			alert.icon = Ui.Image(go.transform, "MapAlertIcon");
 			alert.timeToLive = 1.5f;
 			alert.xPath = new AnimationCurve(new Keyframe(0, 0));
-			alert.yPath = AnimationCurve.Linear(0, 0, 1, 40);
+			alert.yPath = AnimationCurve.Linear(0, 0, 1, 1);
 			alert.opacity = AnimationCurve.Linear(0, 1, 1, 0);
 			return go;
 		});

@@ -43,6 +43,7 @@ public static class CampaignScene
 
 		var canvas = Ui.Canvas("CampaignCanvas");
 		canvas.gameObject.AddComponent<PrimaryCanvas>();
+		canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
 		var ui = CampaignUi.Build(canvas.transform, router);
 
 		var managers = Make.Object("CampaignManagers");
@@ -69,6 +70,9 @@ public static class CampaignScene
 		var hints = managers.AddComponent<CampaignEventPopupManager>();
 		foreach (var field in typeof(CampaignEventPopupManager).GetFields())
 			if (field.FieldType == typeof(GameObject)) field.SetValue(hints, ui.Tutorial(field.Name));
+		hints.buildFleetTutorial.AddComponent<FlashCampaignOrderOnEnable>().orderId = "purchase_ships";
+		hints.buildingAvailableTutorial.AddComponent<FlashCampaignOrderOnEnable>().orderId = "purchase_building";
+		Ui.Button(ui.menuPanel.transform, "ShowHintsButton", "Show Hints Again", hints, "RefreshHints");
 		var uiManager = managers.AddComponent<CampaignUIManager>();
 		uiManager.loadingPanel = ui.loadingPanel;
 		uiManager.turnPanel = ui.turnPanel;

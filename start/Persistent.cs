@@ -10,7 +10,8 @@ public static class Persistent
 
 	public static void Build()
 	{
-		Make.Component<GameSetupData>("GameSetupData");
+		// Campaign battle maps by MapNode.TerrainType: Planetary, Asteroid, Nebula, Empty, Blackhole.
+		Make.Component<GameSetupData>("GameSetupData").campaignTerrainMaps = new[] { 2, 0, 1, 2, 2 };
 		Sound();
 		Store();
 	}

@@ -7,12 +7,12 @@ using Xunit;
 
 public class CampaignTests : CampaignTest
 {
-	static List<MapNode> Nodes { get { return CampaignMapManager.instance.mapNodes; } }
+	internal static List<MapNode> Nodes { get { return CampaignMapManager.instance.mapNodes; } }
 
-	static bool PlayersTurnReady() { return CampaignTurnManager.instance.IsPlayersTurn() && CampaignTurnManager.instance.finishedLoading; }
+	internal static bool PlayersTurnReady() { return CampaignTurnManager.instance.IsPlayersTurn() && CampaignTurnManager.instance.finishedLoading; }
 
 	/// <summary>The Campaign scene with no save: the race choice, confirmed, until the player's first turn.</summary>
-	static void NewCampaign()
+	internal static void NewCampaign()
 	{
 		Host.LoadScene(Scenes.Campaign);
 		Host.Run(0.1f);

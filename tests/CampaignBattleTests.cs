@@ -1,0 +1,138 @@
+// A campaign conflict fought as a battle and its result brought back; the campaign's event hints and alerts.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static CampaignTests;
+
+public class CampaignBattleTests : CampaignTest
+{
+	static MapNode EnemyHomeworld { get { return Nodes.First(n => n.type == MapNode.Type.Homeworld && n.owner != Player.type); } }
+
+	// The conflict's Battle choice, as the conflict panel hands it on: the manager's own FightBattle on that conflict.
+	static void FightBattle(CampaignFleet attacker, MapNode target)
+	{
+		const BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+		CampaignConflictManager manager = CampaignConflictManager.instance;
+		typeof(CampaignConflictManager).GetField("targetNode", own).SetValue(manager, target);
+		typeof(CampaignConflictManager).GetField("attackingFleet", own).SetValue(manager, attacker);
+		typeof(CampaignConflictManager).GetMethod("FightBattle", own).Invoke(manager, null);
+	}
+
+	static GameMode.Type ModeFor(MapNode target, CampaignFleet attacker)
+	{
+		SceneData.Instance.PrimeForBattle(target, attacker);
+		GameSetupData.instance.SetCampaignBattle(SceneData.Instance);
+		return GameSetupData.instance.gameModeType;
+	}
+
+	static List<string> Alerts()
+	{
+		return Host.Scene().Where(g => g.activeInHierarchy && g.GetComponent<EventPopupAlert>() != null && g.GetComponentInParent<EventPopupAlertPanel>() != null)
+			.Select(g => g.GetComponent<EventPopupAlert>().popupText.text).ToList();
+	}
+
+	[Fact]
+	public void PerShipDamageGoesToTheShipsHitAndTheSaveBeforeBattleHoldsTheFleetsMadeForIt()
+	{
+		NewCampaign();
+		// Neither fleet has its ships drawn yet: the battle draws them.
+		CampaignFleet fleet = Player.CreateFleet(Player.homeworld, 10);
+		MapNode target = Nodes.First(n => n.owner == Race.Type.None && n.defensiveStrength == 0 && n.occupiers.Count == 0 && !n.hasDistressSignal);
+		Race.Type enemy = EnemyHomeworld.owner;
+		CampaignFleet raider = RaceOf(enemy).CreateFleet(target, 6);
+		Assert.Null(fleet.customFleet);
+		Assert.Null(raider.customFleet);
+		SceneData.Instance.PrimeForBattle(target, fleet);
+		CustomFleet mine = SceneData.Instance.attackingFleet, theirs = SceneData.Instance.defendingFleet;
+		Assert.Same(fleet.customFleet, mine);
+		Assert.Same(raider.customFleet, theirs);
+
+		// Each loss lands on a ship of that type on its own side; a ship with no entry there is dropped.
+		Ship frigate = mine.customShips[0].GetShip();
+		SceneData.Instance.RecordDamage(frigate, true, frigate.fleetCost);
+		Ship other = theirs.customShips[0].GetShip();
+		SceneData.Instance.RecordDamage(other, false, other.fleetCost);
+		SceneData.Instance.RecordDamage(other, true, other.fleetCost);
+		Assert.Equal(frigate.fleetCost, SceneData.Instance.attackerDamage.Sum());
+		Assert.Equal(other.fleetCost, SceneData.Instance.defenderDamage.Sum());
+		ConflictResult result = CampaignConflictManager.instance.ResolveConflict(fleet, target, true, true);
+		Assert.Equal(frigate.shipId, result.attackerDestroyed.Single().shipId);
+		Assert.Equal(other.shipId, result.defenderDestroyed.Single().shipId);
+
+		// The save made before the battle holds both fleets as the battle has them.
+		FightBattle(fleet, target);
+		CampaignSaveData save = CampaignSaveHandler.Load(0);
+		foreach (CampaignFleet f in new[] { fleet, raider })
+		{
+			CampaignFleetSaveData saved = save.races.First(r => r.race == (int)f.race).savedFleets.First(s => s.id == f.id);
+			Assert.Equal(f.customFleet.customShips.Select(s => s.shipId), saved.customFleetData.ships.Select(s => s.shipId));
+		}
+	}
+
+	[Fact]
+	public void TheBattleModeFollowsTheNodeTypeAndADistressCallFightsAnAmbushOrAnEscort()
+	{
+		NewCampaign();
+		CampaignFleet fleet = Player.CreateFleet(Player.homeworld, 10);
+		Assert.Equal(GameMode.Type.Assault, ModeFor(EnemyHomeworld, fleet));
+		Assert.Equal(0, GameSetupData.instance.attackingFaction);
+		Assert.Equal(GameSetupData.instance.campaignTerrainMaps[(int)EnemyHomeworld.terrain], GameSetupData.instance.mapTypeIndex);
+		MapNode node = Nodes.First(n => n.owner == Race.Type.None && n.type != MapNode.Type.Graveyard && n.occupiers.Count == 0 && !n.hasDistressSignal);
+		node.defensiveStrength = 4;
+		foreach (var pair in new[] { (MapNode.Type.Mine, GameMode.Type.Raid), (MapNode.Type.Graveyard, GameMode.Type.Salvage), (MapNode.Type.Empty, GameMode.Type.Battle) })
+		{
+			node.type = pair.Item1;
+			Assert.Equal(pair.Item2, ModeFor(node, fleet));
+		}
+
+		// A distress call at an empty node: an ambush the player attacks out of, or a convoy the player defends.
+		node.hasDistressSignal = true;
+		node.isAmbush = true;
+		Assert.Equal(GameMode.Type.Ambush, ModeFor(node, fleet));
+		Assert.Equal(0, GameSetupData.instance.attackingFaction);
+		node.isAmbush = false;
+		bool raiders = Player.type == Race.Type.Drudge || Player.type == Race.Type.Insurgency;
+		Assert.Equal(GameMode.Type.Escort, ModeFor(node, fleet));
+		Assert.Equal(raiders ? 0 : 1, GameSetupData.instance.attackingFaction);
+		Assert.Same(fleet.customFleet, raiders ? SceneData.Instance.attackingFleet : SceneData.Instance.defendingFleet);
+	}
+
+	[Fact]
+	public void HintsLeadThroughTheFirstTurnAndAlertsTellTheNextTurnsEvents()
+	{
+		NewCampaign();
+		Assert.Equal(new[] { "Select Homeworld" }, Alerts());
+		Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", Player.homeworld.position.x, Player.homeworld.position.y));
+		Host.Run(0.3f);
+		Assert.Equal(new[] { "Construct Fleet" }, Alerts());
+		// The hint opens its tutorial, which points at the order to use.
+		Run("click PopupAlert(Clone)");
+		Assert.True(Shown("BuildFleetTutorial"));
+		Assert.True(Shown("OrderArrow"));
+		Run("click OrderEntry1");
+		Run("click RandomFleetButton");
+		Host.Run(0.3f);
+		Assert.Equal("Fleet Built", TextOf("MapAlertText"));
+		Assert.Equal(new[] { "Research Available" }, Alerts());
+		Run("click PopupAlert(Clone)");
+		Run("click StartResearchButton");
+		Host.Run(0.3f);
+		Assert.Equal(new[] { "All Actions Finished" }, Alerts());
+
+		// Next turn: the idle fleet, the income, a system to build on, an enemy in sight and a system lost.
+		MapNode colony = Nodes.Where(n => n.owner == Race.Type.None && n.CanBuildOn() && n.occupiers.Count == 0).OrderBy(n => Vector3.Distance(n.position, Player.homeworld.position)).First();
+		colony.ChangeRace(Player.type);
+		MapNode seen = Nodes.First(n => n.owner == Race.Type.None && n.mapNodeObject.GetSightStatus() == CampaignSightInfo.SightStatus.Visible && n.occupiers.Count == 0 && n != colony);
+		MapNode lost = Nodes.First(n => n.owner == Race.Type.None && n.terrain == MapNode.TerrainType.Asteroid && n.occupiers.Count == 0);
+		Player.AddLostSystem(lost);
+		Race.Type enemy = EnemyHomeworld.owner;
+		RaceOf(enemy).CreateFleet(seen, 3);
+		Run("click EndTurnButton");
+		RunUntil(() => PlayersTurnReady() && CampaignTurnManager.instance.turnNumber == 2);
+		Host.Run(0.3f);
+		Assert.Equal(new[] { "Fleet Available For Move", "Buildings Available", "Enemy Spotted", "Income Earned", "System Lost" }, Alerts());
+	}
+}
