@@ -189,6 +189,10 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 		if (GetComponent<SightHandler>() != null) {
 			GetComponent<SightHandler>().Init(this);
 		}
+		// Stealth dims the ship's own sight too; camouflage updates it as it comes and goes.
+		if (stealthed && powerHandler != null) {
+			powerHandler.UpdateSight();
+		}
 		if (GetComponent<WeaponComponentHandler>() != null) {
 			GetComponent<WeaponComponentHandler>().Init(this);
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 public class SightBlackboard : MonoBehaviour
 {
@@ -26,7 +27,7 @@ public class SightBlackboard : MonoBehaviour
         }
         if (GameStateManager.instance.gameInProgress)
         {
-            if (GetController(PlayerManager.instance.GetOpposingPlayer(PlayerManager.instance.controllingPlayer).faction).GetShips(SightInfo.State.InSight).Count > 0)
+            if (GetController(PlayerManager.instance.controllingPlayer.faction).GetShips(SightInfo.State.InSight).Count > 0)
                 VocalManager.instance.PlayVocals(VocalEntry.LineName.EnemyContact);
         }
     }
@@ -64,6 +65,9 @@ public class SightBlackboard : MonoBehaviour
 
     public List<GameObject> GetFactionTargets(int faction, SightInfo.State state)
     {
+        // Out of range has no list of its own: the other factions' ships this faction holds no sight of.
+        if (state == SightInfo.State.OutOfRange)
+            return FactionManager.instance.shipDict.Where(p => p.Key != faction).SelectMany(p => p.Value).Where(s => s != null && GetStateFromFaction(s.GetInstanceID(), faction) == state).ToList();
         return GetController(faction).GetShips(state);
     }
 }

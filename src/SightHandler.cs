@@ -100,8 +100,8 @@ public class SightHandler : NetworkBehaviour {
 			if (target.gameObject == gameObject)
 				continue;
 			if (target.gameObject.GetComponent<Ship> () != null) {
-				// Enemies are listed only if the ship is currently in sight; friendlies always.
-				if (target.gameObject.GetComponent<Ship> ().faction == ship.faction || target.gameObject.GetComponent<Ship> ().sightState == SightInfo.State.InSight)
+				// Enemies are listed only if this ship's faction has them in sight; friendlies always.
+				if (target.gameObject.GetComponent<Ship> ().faction == ship.faction || target.gameObject.GetComponent<Ship> ().CheckSight(ship.faction) == SightInfo.State.InSight)
 					list.Add (target.gameObject.GetComponent<Ship> ());
 			}
 		}

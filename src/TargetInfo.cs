@@ -65,8 +65,8 @@ public class TargetInfo{
 	void CheckSight(){
 		angles = new float[points.Length];
 		canSee = new bool[points.Length];
-		// Validity is reset here: now at least one point must be unblocked and inside the fire
-		// arc.
+		// Validity is reset here: now at least one point must be unblocked, inside the fire arc and
+		// in range.
 		validTarget = false;
 		for (int i = 0; i < points.Length; i++){
 			Vector3 point = weapon.transform.position;
@@ -76,7 +76,7 @@ public class TargetInfo{
 			// The ray stops at the point, so blockers behind the target do not count.
 			RaycastHit2D hit = Physics2D.Raycast(point, checkPoint - point, ranges[i], LayerConfig.instance.losBlockingLayers);
 			canSee[i] = hit.collider == null;
-			if (canSee[i] && angles[i] < weapon.fireArc){
+			if (canSee[i] && angles[i] < weapon.fireArc && ranges[i] < weapon.range){
 				validTarget = true;
 			}
 		}

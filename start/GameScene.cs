@@ -27,7 +27,7 @@ public static class GameScene
 		go.AddComponent<PlayerManager>();
 		go.AddComponent<ZoneManager>();
 		go.AddComponent<TimeManager>();
-		go.AddComponent<RadarManager>();
+		go.AddComponent<RadarManager>().radarBlipPrefab = GameData.RadarBlip();
 		go.AddComponent<SelectionManager>().cancelSelectionRange = 1;
 
 		var sight = go.AddComponent<SightBlackboard>();
