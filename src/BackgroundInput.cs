@@ -32,6 +32,10 @@ public class BackgroundInput : MonoBehaviour, IPointerClickHandler, IDragHandler
     public void OnPointerClick(PointerEventData eventData)
     {
         inputUsed = true;
+        if (!eventData.dragging && InputManager.instance.UsePower(eventData.pointerCurrentRaycast.worldPosition))
+        {
+            return;
+        }
         if (!eventData.dragging)
         {
             GameObject overlapped = UIConfig.instance.CheckOverlapInput(eventData.pointerCurrentRaycast.worldPosition, forgivenessSize);

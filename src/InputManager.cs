@@ -13,8 +13,37 @@ public class InputManager : MonoBehaviour {
 	/// </summary>
 	public float orderTargetRange = 0.5f;
 
+	PowerHandler powerUser;
+	PowerButton powerUserButton;
+
 	void Awake() {
 		instance = this;
+	}
+
+	/// <summary>
+	/// While a power is chosen, a tap picks the own ship that uses it, or anything else cancels it; a
+	/// power that needs a target takes the next tap as its target. True when the tap went to the power.
+	/// </summary>
+	public bool UsePower(Vector3 position) {
+		PowerManager powers = PowerManager.instance;
+		if (powers == null || powers.current == null) {
+			return false;
+		}
+		position.z = 0;
+		if (powerUser != null && powerUserButton == powers.current) {
+			powers.ApplyPower(powerUser, position);
+			powerUser = null;
+			return true;
+		}
+		GameObject overlapped = UIConfig.instance.CheckOverlapInput(position, orderTargetRange);
+		PowerHandler handler = overlapped != null ? overlapped.GetComponentInParent<PowerHandler>() : null;
+		if (handler != null && powers.current.power.requiresSpecialInput) {
+			powerUser = handler;
+			powerUserButton = powers.current;
+			return true;
+		}
+		powers.ApplyPower(handler);
+		return true;
 	}
 
 	public void StartWatchForOrder(TemporaryOrder order) {

@@ -174,7 +174,10 @@ public class PowerHandler : NetworkBehaviour
                 return;
             }
             else
+            {
                 activePower.FinishPower();
+                activePower = null;
+            }
         }
 
         if (power.instantEffect)

@@ -147,6 +147,7 @@ public static class GameScene
 		powers.overlay.SetActive(false);
 		powers.explainationText = global::Ui.Text(root, "PowerExplanation");
 		powers.explainationText.gameObject.SetActive(false);
+		GameData.CommandPanel(root);
 
 		var alerts = global::Ui.Object("Alerts", root);
 		Make.Component<GameEventManager>("GameEventManager").eventObjectParent = alerts;

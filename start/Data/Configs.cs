@@ -101,6 +101,7 @@ public static partial class GameData
 			shipConfig.effectiveShieldHitEffect = shipConfig.shieldHitEffect;
 		});
 		CombatConfig(shipConfig);
+		PowerPrefabs(powerConfig, shipConfig);
 
 		var ui = go.AddComponent<UIConfig>();
 		ui.lineInfo = new LineInfo[Enum.GetValues(typeof(Order.Type)).Length];

@@ -68,7 +68,8 @@ public static partial class GameData
 		string n = raceNames[id];
 		race.description = "The " + n + " fleet.";
 		race.playDescription = "Hold the capture points and bring down the enemy mothership.";
-		race.abilityDescription = powers[id * 2].powerName + " and " + powers[id * 2 + 1].powerName;
+		race.racialPowers = RacialPowers(id);
+		race.abilityDescription = race.racialPowers[0].powerName + " and " + race.racialPowers[1].powerName;
 		race.availableShips = new[]
 		{
 			ShipPrefab(n + " Frigate", n.ToLower() + "_frigate", global::Ship.Class.Frigate, ShipAi.ShipRole.Tank, 2, 60, 30, 0.5f),
@@ -78,44 +79,12 @@ public static partial class GameData
 		GameObject turret = ShipPrefab(n + " Turret", n.ToLower() + "_turret", global::Ship.Class.Turret, ShipAi.ShipRole.Tank, 0, 100, 50, 0.6f);
 		race.mothershipPrefabs = new[] { mothership, mothership, mothership };
 		race.turretPrefabs = new[] { turret, turret, turret };
-		race.racialPowers = new[] { powers[id * 2], powers[id * 2 + 1] };
+		ShipPowers(race, mothership);
 		race.fleetNameRandomizer = ScriptableObject.CreateInstance<NameRandomizer>();
 		race.fleetNameRandomizer.prefixes = new[] { new RandomTextEntry { value = n, useSuffix = true } };
 		race.fleetNameRandomizer.suffixes = new[] { new RandomTextEntry { value = "Vanguard" }, new RandomTextEntry { value = "Armada" }, new RandomTextEntry { value = "Strike Group" } };
 		race.bonusLootMod = new float[System.Enum.GetValues(typeof(MapNode.Type)).Length];
 		for (int i = 0; i < race.bonusLootMod.Length; i++) race.bonusLootMod[i] = 1f;
 		return race;
-	}
-
-	static Power[] Powers()
-	{
-		string[,] list =
-		{
-			{ "maximum_shields", "Shields to Full", "Refills the shields of a ship." },
-			{ "weapons_to_full", "Weapons to Full", "A ship's weapons recharge faster for a while." },
-			{ "emp_pulse", "EMP Pulse", "Knocks out the shields of enemies around a ship." },
-			{ "concentrate_firepower", "Concentrate Firepower", "A ship deals more damage for a while." },
-			{ "adrenal_glands", "Adrenal Glands", "Ships around one move and fire faster for a while." },
-			{ "crystal_web", "Crystal Web", "Slows the enemies around a ship." },
-			{ "vent_engines", "Vent Engines", "A ship moves faster for a while." },
-			{ "hack_attack", "Hack", "Takes over the weapons of an enemy ship for a while." },
-		};
-		var result = new Power[list.GetLength(0)];
-		for (int i = 0; i < result.Length; i++)
-		{
-			Power power = ScriptableObject.CreateInstance<Power>();
-			power.name = list[i, 1];
-			power.id = list[i, 0];
-			power.powerName = list[i, 1];
-			power.description = list[i, 2];
-			power.effects = new PowerEffect[0];
-			power.requiredTraits = new List<Ship.Trait>();
-			power.icon = Sprite.Blank(list[i, 0]);
-			power.orderCost = 2;
-			power.duration = 10;
-			power.cooldown = 20;
-			result[i] = power;
-		}
-		return result;
 	}
 }
