@@ -15,6 +15,7 @@ public class InputManager : MonoBehaviour {
 
 	PowerHandler powerUser;
 	PowerButton powerUserButton;
+	ShowWarpGateTargets warpGateTargets;
 
 	void Awake() {
 		instance = this;
@@ -25,6 +26,9 @@ public class InputManager : MonoBehaviour {
 	/// power that needs a target takes the next tap as its target. True when the tap went to the power.
 	/// </summary>
 	public bool UsePower(Vector3 position) {
+		if (warpGateTargets != null) {
+			Destroy(warpGateTargets);
+		}
 		PowerManager powers = PowerManager.instance;
 		if (powers == null || powers.current == null) {
 			return false;
@@ -40,6 +44,11 @@ public class InputManager : MonoBehaviour {
 		if (handler != null && powers.current.power.requiresSpecialInput) {
 			powerUser = handler;
 			powerUserButton = powers.current;
+			// A jump goes through a warp gate: their ranges show until the target is tapped.
+			if (System.Array.Exists(powers.current.power.effects, e => e.type == Power.Type.Teleport)) {
+				warpGateTargets = gameObject.AddComponent<ShowWarpGateTargets>();
+				warpGateTargets.Init(PlayerManager.instance.controllingPlayer);
+			}
 			return true;
 		}
 		powers.ApplyPower(handler);

@@ -113,9 +113,18 @@ public class PowerTests : CombatTest
 		Spawn(Human, "deism_cruiser", p + new Vector3(0, -12, 0));
 		Host.Run(1);
 		Human.orderPool = 5;
-		// Through the gate nearest the tap, at most warpgateRange (3) from it.
-		Use(ship, "warp_gate", gate.transform.position + new Vector3(10, 0, 0));
+		// The power picked, the ship tapped shows the gates' ranges; then, through the gate nearest the next tap, at
+		// most warpgateRange (3) from it.
+		PowerManager.instance.AddPower(PowerOf("warp_gate"));
+		Do("click warp_gate");
+		Tap(ship.transform.position);
+		Host.Frame();
+		var ranges = Object.FindObjectsOfType<FollowTransform>().Where(f => f.name.StartsWith("WarpGateRange")).ToArray();
+		Assert.Equal(2, ranges.Length);
+		Assert.All(ranges, r => Assert.Equal(6, r.transform.localScale.x));
+		Tap(gate.transform.position + new Vector3(10, 0, 0));
 		Host.Run(0.5f);
+		Assert.Empty(Object.FindObjectsOfType<FollowTransform>().Where(f => f.name.StartsWith("WarpGateRange")));
 		Assert.True(Vector3.Distance(gate.transform.position + new Vector3(3, 0, 0), ship.transform.position) < 0.2f);
 		Assert.InRange(Human.orderPool, 4, 4.1f);
 

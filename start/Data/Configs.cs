@@ -101,7 +101,6 @@ public static partial class GameData
 			shipConfig.effectiveShieldHitEffect = shipConfig.shieldHitEffect;
 		});
 		CombatConfig(shipConfig);
-		PowerPrefabs(powerConfig, shipConfig);
 
 		var ui = go.AddComponent<UIConfig>();
 		ui.lineInfo = new LineInfo[Enum.GetValues(typeof(Order.Type)).Length];
@@ -121,6 +120,7 @@ public static partial class GameData
 		ui.shipDisplayCurve = AnimationCurve.Linear(1, 1, 10, 3);
 		ui.shipUITouchScaleCurve = AnimationCurve.Linear(1, 1, 10, 3);
 		Host.Assets(() => ui.gameEventAlertPrefab = EventAlert());
+		PowerPrefabs(powerConfig, shipConfig, ui);
 
 		AiTuning(go.AddComponent<AiConfig>());
 		return go;

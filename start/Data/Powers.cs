@@ -100,8 +100,9 @@ public static partial class GameData
 		}
 	}
 
-	/// <summary>The powers' tuning, the mine, the effects and the power bar; call inside the Configs builder.</summary>
-	static void PowerPrefabs(PowerConfig config, ShipConfig ships)
+	/// <summary>The powers' tuning, the mine, the effects, the power bar and the warp gate's range; call inside the
+	/// Configs builder.</summary>
+	static void PowerPrefabs(PowerConfig config, ShipConfig ships, UIConfig ui)
 	{
 		config.sabotageForgiveness = 1;
 		config.sabotageRadius = 2;
@@ -126,6 +127,10 @@ public static partial class GameData
 			display.icon = Make.Sprite(Make.Object("PowerIcon", bar.transform, new Vector3(0, 1, 0)), "PowerIcon");
 			display.icon.enabled = false;
 			ships.shipPowerBarPrefab = bar;
+
+			ui.warpgateTeleportIndicatorPrefab = Make.Object("WarpGateRange");
+			Make.Sprite(ui.warpgateTeleportIndicatorPrefab);
+			ui.warpgateTeleportIndicatorPrefab.AddComponent<FollowTransform>();
 		});
 	}
 
