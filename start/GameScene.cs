@@ -28,7 +28,7 @@ public static class GameScene
 		go.AddComponent<PlayerManager>();
 		go.AddComponent<ZoneManager>();
 		go.AddComponent<TimeManager>();
-		go.AddComponent<RadarManager>();
+		go.AddComponent<RadarManager>().radarBlipPrefab = GameData.RadarBlip();
 		go.AddComponent<SelectionManager>().cancelSelectionRange = 1;
 
 		var sight = go.AddComponent<SightBlackboard>();
@@ -148,6 +148,7 @@ public static class GameScene
 		powers.overlay.SetActive(false);
 		powers.explainationText = global::Ui.Text(root, "PowerExplanation");
 		powers.explainationText.gameObject.SetActive(false);
+		GameData.CommandPanel(root);
 
 		var alerts = global::Ui.Object("Alerts", root);
 		Make.Component<GameEventManager>("GameEventManager").eventObjectParent = alerts;

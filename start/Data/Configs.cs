@@ -120,6 +120,7 @@ public static partial class GameData
 		ui.shipDisplayCurve = AnimationCurve.Linear(1, 1, 10, 3);
 		ui.shipUITouchScaleCurve = AnimationCurve.Linear(1, 1, 10, 3);
 		Host.Assets(() => ui.gameEventAlertPrefab = EventAlert());
+		PowerPrefabs(powerConfig, shipConfig, ui);
 
 		AiTuning(go.AddComponent<AiConfig>());
 		return go;
