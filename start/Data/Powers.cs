@@ -91,7 +91,7 @@ public static partial class GameData
 			{ "adrenal_glands", null },
 			{ "vent_engines", "stealth_generator" },
 		};
-		for (int i = 0; i < race.availableShips.Length; i++)
+		for (int i = 0; i < ids.GetLength(1); i++)
 			if (ids[race.raceId, i] != null) race.availableShips[i].GetComponent<Ship>().power = PowerOf(ids[race.raceId, i]);
 		if (race.type == global::Race.Type.Deism)
 		{
