@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 /// <summary>
 /// Launches one kind of strikecraft from its ship, one every launchDelay seconds up to its count.
 /// Lost craft are replaced; craft out of fuel land here and are relaunched after refuelTime.
-/// Craft follow the bay's flight path when it has one.
+/// Craft follow the bay's flight path when it has one, and die with their carrier.
 /// </summary>
 public class CarrierBay : MonoBehaviour {
 
@@ -30,7 +30,16 @@ public class CarrierBay : MonoBehaviour {
 		this.ship = ship;
 		this.maxCraft = maxCraft;
 		if (ship.isServer && maxCraft > 0 && prefab != null) {
+			ship.deathCallbacks += CarrierDied;
 			StartCoroutine(LaunchCraft());
+		}
+	}
+
+	void CarrierDied(Ship carrier) {
+		foreach (Strikecraft craft in crafts.ToArray()) {
+			if (craft != null) {
+				craft.Die();
+			}
 		}
 	}
 

@@ -140,6 +140,7 @@ public static class GameScene
 		global::Ui.Button(hud.transform, "AutoplayButton", "Autoplay", managers.GetComponent<PlayerManager>(), "SwitchAiControl");
 		MenuButton(hud.transform, "MenuButton");
 		GameData.ModePanels(root, hud.transform);
+		GameData.CarrierPanel(root, hud.transform);
 
 		var powers = Make.Component<PowerManager>("PowerManager");
 		powers.currentPowers = new System.Collections.Generic.List<Power>();

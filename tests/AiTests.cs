@@ -135,7 +135,7 @@ public class ShipMindTests : AiTest
 	{
 		StartEasyMatch();
 		FleetAiHandler handler = AiHandler;
-		Ship[] frigates = Minded(Ai).Where(s => s.shipClass == Ship.Class.Frigate).ToArray();
+		Ship[] frigates = Minded(Ai).Where(s => s.shipClass != Ship.Class.Cruiser).ToArray();
 		Ship cruiser = Minded(Ai).First(s => s.shipClass == Ship.Class.Cruiser);
 		Evaluate(handler);
 		Recast(frigates[0], ShipAi.ShipRole.Support, handler);

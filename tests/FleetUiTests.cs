@@ -73,7 +73,7 @@ public class FleetUiTests : BattleTest
 		Do("click NewFleetButton");
 		Assert.StartsWith("Commonwealth ", Find("FleetNameInput").GetComponent<InputField>().text);
 		string[] Listed() { return Object.FindObjectsOfType<FleetShipChoiceEntry>().Where(e => e.gameObject.activeInHierarchy).Select(e => e.ship.shipId).ToArray(); }
-		Assert.Equal(new[] { Frigate, Cruiser }, Listed());
+		Assert.Equal(new[] { Frigate, Cruiser, "commonwealth_carrier" }, Listed());
 		Do("set CruisersToggle on");
 		Assert.Equal(new[] { Cruiser }, Listed());
 		Do("click ShipChoice(Clone)");

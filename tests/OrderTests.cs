@@ -30,10 +30,10 @@ public class OrderTests : BattleTest
 		return SelectionManager.instance.selected.Count == ships.Length && ships.All(s => s.IsSelected());
 	}
 
-	/// <summary>An enemy frigate put at a point near the player's ships, and seen there.</summary>
+	/// <summary>An enemy ship other than the mothership put at a point near the player's ships, and seen there.</summary>
 	static Ship EnemyAt(int i, Vector3 position)
 	{
-		Ship enemy = ShipsOf(Ai).Where(s => s.shipClass == Ship.Class.Frigate).ElementAt(i);
+		Ship enemy = ShipsOf(Ai).Where(s => s.shipClass != Ship.Class.Mothership).ElementAt(i);
 		enemy.transform.position = position;
 		RunUntil(() => enemy.CheckSight(Human.faction) == SightInfo.State.InSight, 1);
 		return enemy;

@@ -54,7 +54,8 @@ public static partial class GameData
 		layers.mapVisibleLayerName = "MapGraphics";
 		layers.fogLayerName = "Background";
 		layers.ordnanceLayerName = "Ordnance";
-		layers.pointDefenseLayers = LayerMask.GetMask("Ordnance");
+		layers.pointDefenseLayers = LayerMask.GetMask("Ordnance", "Strikecraft");
+		layers.strikecraftLayers = LayerMask.GetMask("Strikecraft");
 
 		var shipConfig = go.AddComponent<ShipConfig>();
 		shipConfig.weaponRefreshTargetRate = 0.25f;
@@ -95,6 +96,7 @@ public static partial class GameData
 			shipConfig.shipDeathExplosionPrefab = Effect("ShipExplosion", 2);
 			shipConfig.sporeShipDeathExplosionPrefab = shipConfig.shipDeathExplosionPrefab;
 			shipConfig.deathExplosionPrefab = shipConfig.shipDeathExplosionPrefab;
+			shipConfig.smallDeathExplosionPrefab = Effect("SmallExplosion", 0.5f);
 			shipConfig.hullHitEffect = Effect("HullHit", 0.5f);
 			shipConfig.effectiveHullHitEffect = shipConfig.hullHitEffect;
 			shipConfig.shieldHitEffect = Effect("ShieldHit", 0.5f);

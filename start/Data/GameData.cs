@@ -73,6 +73,7 @@ public static partial class GameData
 		{
 			ShipPrefab(n + " Frigate", n.ToLower() + "_frigate", global::Ship.Class.Frigate, ShipAi.ShipRole.Tank, 2, 60, 30, 0.5f),
 			ShipPrefab(n + " Cruiser", n.ToLower() + "_cruiser", global::Ship.Class.Cruiser, ShipAi.ShipRole.Artillery, 4, 120, 60, 0.8f),
+			Carrier(n),
 		};
 		GameObject mothership = ShipPrefab(n + " Mothership", n.ToLower() + "_mothership", global::Ship.Class.Mothership, ShipAi.ShipRole.Tank, 0, 600, 200, 1.5f);
 		GameObject turret = ShipPrefab(n + " Turret", n.ToLower() + "_turret", global::Ship.Class.Turret, ShipAi.ShipRole.Tank, 0, 100, 50, 0.6f);

@@ -13,7 +13,7 @@ public static partial class GameData
 	/// <summary>Weapons, statuses and the drone ship; Build calls it before the races, whose ships carry the weapons.</summary>
 	static void Combat()
 	{
-		weapons = new[] { MassDriver(), HeatLance(), IonCannon(), SporeLauncher() };
+		weapons = new[] { MassDriver(), HeatLance(), IonCannon(), SporeLauncher(), StrikeWing() };
 		statuses = Statuses();
 		droneShip = DroneShip();
 	}

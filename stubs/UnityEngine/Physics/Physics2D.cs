@@ -20,7 +20,18 @@ namespace UnityEngine
 		/// <summary>Whether a cast that starts inside a collider hits it (at distance 0).</summary>
 		public static bool queriesStartInColliders { get; set; } = true;
 
-		internal static void ResetSettings() { queriesHitTriggers = true; queriesStartInColliders = true; }
+		internal static void ResetSettings() { queriesHitTriggers = true; queriesStartInColliders = true; Array.Clear(ignoredLayers, 0, 32); }
+
+		// The layer collision matrix: a bit per pair of layers whose colliders never touch.
+		static readonly int[] ignoredLayers = new int[32];
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+			else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (ignoredLayers[layer1] & (1 << layer2)) != 0; }
 
 		static IEnumerable<(Collider2D collider, Shape2D shape)> Candidates(int layerMask)
 		{

@@ -94,6 +94,7 @@ namespace UnityEngine
 					Entry2D a = live[i], b = live[j];
 					if (ReferenceEquals(a.collider.gameObject, b.collider.gameObject)) continue;
 					if (a.body != null && ReferenceEquals(a.body, b.body)) continue;
+					if (Physics2D.GetIgnoreLayerCollision(a.collider.gameObject.layer, b.collider.gameObject.layer)) continue;
 					bool trigger = a.collider.isTrigger || b.collider.isTrigger;
 					if (trigger ? !Moves(a.body) && !Moves(b.body) : !Dynamic(a.body) && !Dynamic(b.body)) continue;
 					if (!a.shape.Overlaps(b.shape)) continue;
