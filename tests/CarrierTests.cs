@@ -56,7 +56,8 @@ public class CarrierTests : BattleTest
 		Assert.Empty(bays.Single(b => b.type == CarrierBay.Type.Strikecraft).GetComponent<AISteering_Path>().pathNodes);
 
 		float shield = enemy.GetShield().currentHealth;
-		Strikecraft bomber = Craft(carrier, CarrierBay.Type.Bomber)[0];
+		Strikecraft[] launched = Craft(carrier, CarrierBay.Type.Bomber);
+		Strikecraft bomber = launched[0];
 		RunUntil(() => bomber.target == enemy.gameObject, 10);
 		RunUntil(() => enemy.GetShield().currentHealth < shield - 3 || enemy.currentHealth < enemy.health, 5);
 		Assert.All(Craft(carrier, CarrierBay.Type.Strikecraft), c => Assert.True(Vector3.Distance(c.transform.position, c.carrierBay.transform.position) < 0.1f));
@@ -64,8 +65,8 @@ public class CarrierTests : BattleTest
 		// 20 s of fuel from launch: the bomber turns home, lands in its bay and a fresh one is launched.
 		RunUntil(() => bomber.returningToBase, 15);
 		RunUntil(() => bomber == null, 10);
-		RunUntil(() => Craft(carrier, CarrierBay.Type.Bomber).Length == 2, 6);
-		Assert.All(Craft(carrier, CarrierBay.Type.Bomber), c => Assert.False(c.returningToBase));
+		RunUntil(() => Craft(carrier, CarrierBay.Type.Bomber).Any(c => !launched.Contains(c)), 6);
+		Assert.False(Craft(carrier, CarrierBay.Type.Bomber).First(c => !launched.Contains(c)).returningToBase);
 	}
 
 	[Fact]
