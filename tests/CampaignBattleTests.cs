@@ -35,6 +35,52 @@ public class CampaignBattleTests : CampaignTest
 	}
 
 	[Fact]
+	public void ABattleFoughtForAConflictComesBackToTheCampaignWithItsResultAndLosses()
+	{
+		NewCampaign();
+		Race.Type race = Player.type;
+		CampaignFleet fleet = Player.CreateFleet(Player.homeworld, 10);
+		MapNode target = EnemyHomeworld;
+		Race.Type enemy = target.owner;
+		CampaignFleet defender = CampaignConflictManager.instance.GetDefendingFleet(target);
+		int defenderId = defender.id, defenderShips = defender.GetCustomFleet().customShips.Count;
+		FightBattle(fleet, target);
+		int ships = fleet.customFleet.customShips.Count;
+		RunUntil(() => Host.activeScene == Scenes.Game && GameStateManager.instance.gameInProgress, 10);
+
+		// The two campaign fleets meet in the mode of the node, the player attacking with the campaign fleet.
+		Player human = PlayerManager.instance.controllingPlayer;
+		Player ai = PlayerManager.instance.GetOpposingPlayer(human);
+		Assert.Equal(GameMode.Type.Assault, GameStateManager.instance.gameMode.gameModeData.type);
+		Assert.Equal(human.faction, GameStateManager.instance.attackerFaction);
+		Assert.Equal((int)race, human.fleet.raceId);
+		Assert.Equal((int)enemy, ai.fleet.raceId);
+		Assert.Equal(ships, human.fleet.ships.Count(s => s.shipClass != Ship.Class.Mothership));
+		Assert.Equal(defenderShips, ai.fleet.ships.Count(s => s.shipClass == Ship.Class.Frigate || s.shipClass == Ship.Class.Cruiser));
+
+		// A frigate lost on each side, then the enemy mothership: the battle is won and goes back to the campaign.
+		foreach (Player side in new[] { human, ai })
+		{
+			Ship frigate = side.fleet.ships.First(s => s.shipClass == Ship.Class.Frigate);
+			frigate.TakeDamage(10000, 10000, null, frigate.transform.position);
+		}
+		Ship mothership = ai.fleet.mothership.GetComponent<Ship>();
+		mothership.TakeDamage(10000, 10000, null, mothership.transform.position);
+		RunUntil(() => Shown("ReturnToCampaignButton"), 10);
+		Run("click ReturnToCampaignButton");
+		RunUntil(() => Host.activeScene == Scenes.Campaign && Shown("CloseResultsButton"), 10);
+		Run("click CloseResultsButton");
+		RunUntil(PlayersTurnReady, 10);
+
+		// Won, but the homeworld's defences stand: the fleet is back home a frigate down, the defender a frigate down.
+		CampaignFleet back = Player.raceAi.GetFleets().Single();
+		Assert.Equal(enemy, CampaignMapManager.instance.mapNodeDict[target.id].owner);
+		Assert.Equal(Player.homeworld, back.currentNode);
+		Assert.Equal(ships - 1, back.customFleet.customShips.Count);
+		Assert.Equal(defenderShips - 1, CampaignPlayerManager.instance.GetFleetById(defenderId).customFleet.customShips.Count);
+	}
+
+	[Fact]
 	public void PerShipDamageGoesToTheShipsHitAndTheSaveBeforeBattleHoldsTheFleetsMadeForIt()
 	{
 		NewCampaign();
