@@ -32,12 +32,13 @@ public class BackgroundInput : MonoBehaviour, IPointerClickHandler, IDragHandler
     public void OnPointerClick(PointerEventData eventData)
     {
         inputUsed = true;
-        if (!eventData.dragging && InputManager.instance.UsePower(eventData.pointerCurrentRaycast.worldPosition))
-        {
-            return;
-        }
         if (!eventData.dragging)
         {
+            // While a power is chosen, the tap goes to it.
+            if (InputManager.instance.UsePower(eventData.pointerCurrentRaycast.worldPosition))
+            {
+                return;
+            }
             GameObject overlapped = UIConfig.instance.CheckOverlapInput(eventData.pointerCurrentRaycast.worldPosition, forgivenessSize);
 
             GameObject potentialTarget = SelectionManager.instance.GetPotentialClickOrder(eventData.pointerCurrentRaycast.worldPosition);
