@@ -13,7 +13,7 @@ public static partial class GameData
 		Weapon beam = NewWeapon("repair_beam", "Repair Beam", ProjectileController.Type.Heal, weapons[1].projectilePrefab, 5, 0, 0, 2);
 		beam.beamDuration = 1;
 		weapons = weapons.Append(beam).ToArray();
-		repairShip = ShipPrefab("Commonwealth Repair Ship", "commonwealth_repair_ship", global::Ship.Class.Frigate, ShipAi.ShipRole.Support, 3, 70, 30, 0.5f);
+		repairShip = ShipPrefab("Commonwealth Repair Ship", "commonwealth_repair_ship", global::Ship.Class.Frigate, ShipAi.ShipRole.Support, 2, 70, 30, 0.5f);
 		var gun = repairShip.GetComponentInChildren<WeaponComponent>();
 		gun.weapon = beam;
 		gun.targetsEnemy = false;
