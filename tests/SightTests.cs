@@ -44,6 +44,14 @@ public class SightTests : CombatTest
 		Assert.Contains(enemy.gameObject, SightBlackboard.instance.GetFactionTargets(Human.faction, SightInfo.State.InSight));
 		RunUntil(() => enemy.GetComponent<SightHandler>().enemy.Contains(mine.gameObject), 0.5f);
 		RunUntil(() => gun.GetFireTarget() == enemy.gameObject, 1);
+
+		// The light of sight, a little short of the range, shrinks away when its ship dies.
+		GameObject light = mine.GetComponent<SightHandler>().lightObject;
+		Assert.Equal(6.8f, light.transform.localScale.x, 3);
+		mine.TakeDamage(1000, 1000, null, p);
+		Host.Run(0.75f);
+		Assert.InRange(light.transform.localScale.x, 3, 4);
+		RunUntil(() => light == null, 1);
 	}
 
 	[Fact]
@@ -60,6 +68,7 @@ public class SightTests : CombatTest
 		Assert.Null(enemy.GetComponent<TargetingHandler>().GetTargetInRange(enemy.transform.position, 6));
 		// The player sees the enemy, which has the player only on radar: the contact line plays.
 		RunUntil(() => Find("EnemyContact").GetComponent<StudioEventEmitter>().IsPlaying(), 5);
+		Assert.Equal(5.4f, mine.GetComponent<SightHandler>().lightObject.transform.localScale.x, 3);
 
 		Ship raider = Spawn(Human, "insurgency_raider", p + new Vector3(0, -8, 0));
 		Host.Run(1);
