@@ -150,10 +150,9 @@ public class ShipMindTests : AiTest
 		frigates[0].GetComponent<ShipAi>().HandleLogic();
 		Assert.Equal((Order.Type.Heal, cruiser.gameObject), (OrderOf(frigates[0]).GetOrderType(), OrderOf(frigates[0]).target));
 
-		// An enemy in sight by the mothership, the scout far off by the enemy's: it goes to look.
+		// An enemy in sight by the mothership, the rest of the enemy's fleet unseen: the scout goes to look.
 		Ship spotted = ShipOf(Human, Ship.Class.Frigate);
 		spotted.transform.position = Ai.fleet.mothership.transform.position + new Vector3(0, -4, 0);
-		frigates[1].transform.position = Human.fleet.mothership.transform.position + new Vector3(5, 0, 0);
 		Host.Run(1.5f);
 		Objective scout = handler.objectives.First(o => o.type == Objective.Type.Scout);
 		Evaluate(handler);
