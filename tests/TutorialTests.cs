@@ -78,5 +78,50 @@ public class TutorialTests : BattleTest
 		Drag(ship.transform.position, (config.secondEnemyTarget + config.thirdEnemyTarget) / 2);
 		RunUntil(() => ShipsOf(Ai).Length == 2, 10);
 		Ship[] enemies = ShipsOf(Ai);
+		Tap(ship.transform.position);
+		Tap(enemies[0].transform.position);
+		Shows("Choose Concentrate Firepower in the commands, then tap your ship.");
+		Do("click concentrate_firepower");
+		Tap(ship.transform.position);
+		Assert.NotNull(ship.GetComponent<PowerHandler>().activePower);
+		Assert.Equal(1f, Time.timeScale);
+		foreach (Ship target in enemies)
+		{
+			Tap(ship.transform.position);
+			Tap(target.transform.position);
+			RunUntil(() => target == null, 30);
+		}
+		Shows("Well fought.");
+
+		// Multi-move: the repair ship mends the ship; then all three ships, boxed together, go to the beacon.
+		Shows("Tap the repair ship, then tap your ship.");
+		Ship repair = ShipsOf(Human).Last();
+		Tap(repair.transform.position);
+		Tap(ship.transform.position);
+		Assert.Equal(Order.Type.Heal, repair.GetComponent<ShipBehaviourHandler>().currentOrder.GetOrderType());
+		Shows("Hold and drag over your ships to select them all, then drag them to the beacon.");
+		Host.Run(3);
+		BoxSelect(ship, repair, ShipsOf(Human).Last());
+		Assert.Equal(3, SelectionManager.instance.selected.Count);
+		Tap(config.multiMoveTutorialTarget);
+
+		// Carrier combat: a carrier joins, and the fleet takes out the two enemies by the attack beacon.
+		Shows("Destroy both enemy ships.");
+		Assert.NotNull(Find("AttackMark"));
+		Assert.Contains(ShipsOf(Human), s => s.GetComponent<CarrierBayHandler>() != null);
+		enemies = ShipsOf(Ai);
+		Assert.Equal(2, enemies.Length);
+		Host.Run(2);
+		foreach (Ship target in enemies)
+		{
+			BoxSelect(ShipsOf(Human).Where(s => s.shipClass != Ship.Class.Turret).ToArray());
+			Tap(target.transform.position);
+			RunUntil(() => target == null, 60);
+		}
+		Shows("Return to the main menu when you are ready.");
+		Assert.Equal(Find("MenuButton").transform, Find("UiTapHint(Clone)").transform.parent);
+		Do("click ContinueButton");
+		Do("click MenuButton");
+		RunUntil(() => Host.activeScene == Scenes.MainMenu, 2);
 	}
 }

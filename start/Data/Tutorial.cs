@@ -47,7 +47,7 @@ public static partial class GameData
 		config.firstShipPrefab = commonwealth.availableShips[0];
 		config.laserShipPrefab = commonwealth.availableShips[1];
 		config.repairShipPrefab = repairShip;
-		config.carrierShipPrefab = commonwealth.availableShips[1];
+		config.carrierShipPrefab = commonwealth.availableShips[2];
 		config.firstEnemyShipPrefab = scoutShip;
 		config.secondEnemyShipPrefab = drudge.availableShips[1];
 		config.thirdEnemyShipPrefab = drudge.availableShips[0];
@@ -75,7 +75,7 @@ public static partial class GameData
 			Entry("second_status_entry", "Lost ships are rebuilt; the respawn panel shows the progress.", "Wait for your ship to be rebuilt."),
 			Entry("third_status_entry", "Your ship is back in the fight.", ""),
 			Entry("first_second_combat_entry", "Two more enemies are closing in.", "Drag your ship to the beacon."),
-			Entry("second_second_combat_entry", "Commands turn a fight. They cost orders, which build up over time.", "Open the commands, choose Concentrate Firepower, then tap your ship.", true),
+			Entry("second_second_combat_entry", "Commands turn a fight. They cost orders, which build up over time.", "Choose Concentrate Firepower in the commands, then tap your ship.", true),
 			Entry("third_second_combat_entry", "Well fought.", ""),
 			Entry("first_repair_ship_entry", "A repair ship has joined you. It mends friendly ships instead of firing.", "Tap the repair ship, then tap your ship."),
 			Entry("second_repair_ship_entry", "Your ship is being repaired.", ""),
@@ -98,9 +98,12 @@ public static partial class GameData
 		manager.multiSelectButton = canvas.Find("OrderButtons/MultiSelectButton").gameObject;
 		manager.multiSelectPanel = canvas.Find("MultiSelectPanel").gameObject;
 		manager.respawnPanel = canvas.Find("RespawnPanel").gameObject;
+		manager.commandUi = canvas.Find("CommandPanel").gameObject;
+		manager.commandUiButton = manager.commandUi;
+		manager.commandUiGrid = canvas.Find("CommandPanel/PowerGrid").gameObject;
 		manager.commandUiOverlay = canvas.Find("PowerOverlay").gameObject;
 		manager.cameraUpAmount = 1;
-		manager.objectsToDisableAtStart = new[] { canvas.Find("Hud/FleetButton").gameObject, canvas.Find("Hud/MatchClock").gameObject };
+		manager.objectsToDisableAtStart = new[] { canvas.Find("Hud/FleetButton").gameObject, canvas.Find("Hud/MatchClock").gameObject, manager.commandUi };
 		manager.objectsToEnableAtStart = new GameObject[0];
 	}
 
