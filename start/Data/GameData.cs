@@ -76,6 +76,8 @@ public static partial class GameData
 			ShipPrefab(n + " Frigate", n.ToLower() + "_frigate", global::Ship.Class.Frigate, ShipAi.ShipRole.Tank, 2, 60, 30, 0.5f),
 			ShipPrefab(n + " Cruiser", n.ToLower() + "_cruiser", global::Ship.Class.Cruiser, ShipAi.ShipRole.Artillery, 4, 120, 60, 0.8f),
 			Carrier(n),
+			// One point: node defences grow by one a turn, and a garrison of this race adds up to any of them.
+			ShipPrefab(n + " Scout", n.ToLower() + "_scout", global::Ship.Class.Frigate, ShipAi.ShipRole.Scout, 1, 30, 15, 0.4f),
 		};
 		if (race.type == global::Race.Type.Insurgency) race.availableShips = SightShips(n, race.availableShips);
 		GameObject mothership = ShipPrefab(n + " Mothership", n.ToLower() + "_mothership", global::Ship.Class.Mothership, ShipAi.ShipRole.Tank, 0, 600, 200, 1.5f);
