@@ -82,7 +82,13 @@ public class AiPlayerTests : AiTest
 
 		Vector3 spawn = Ai.fleet.mothership.transform.position;
 		RunUntil(() => ZoneManager.instance.GetZonesOwned(1) > 0, 40);
-		RunUntil(() => Vector3.Distance(spawn, Ai.fleet.mothership.transform.position) > 3, 30);
+		// The mothership is sent further than the AI's least move, and goes there.
+		ShipBehaviourHandler orders = Ai.fleet.mothership.GetComponent<ShipBehaviourHandler>();
+		RunUntil(() => orders.currentOrder.GetOrderType() == Order.Type.Move, 30);
+		Vector3 target = orders.currentOrder.targetPos;
+		Assert.True(Vector3.Distance(spawn, target) > AiConfig.instance.minMoveRangeToMove);
+		RunUntil(() => orders.currentOrder.GetOrderType() != Order.Type.Move, 30);
+		Assert.True(Vector3.Distance(target, Ai.fleet.mothership.transform.position) < Vector3.Distance(spawn, Ai.fleet.mothership.transform.position));
 		Bounds map = MapController.instance.levelBounds.GetComponent<Collider2D>().bounds;
 		Host.Run(10);
 		Assert.True(map.Contains(new Vector3(Ai.fleet.mothership.transform.position.x, Ai.fleet.mothership.transform.position.y, map.center.z)));

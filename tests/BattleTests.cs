@@ -56,8 +56,8 @@ public abstract class BattleTest : EngineTest
 	{
 		Do("click NewFleetButton");
 		Do("set FrigatesToggle on");
-		Do("click ShipChoice(Clone)");
-		Do("click ShipChoice(Clone)");
+		Do("click ShipChoice(Clone)#2");
+		Do("click ShipChoice(Clone)#2");
 		Do("set CruisersToggle on");
 		Do("click ShipChoice(Clone)");
 		Do("click ShipChoice(Clone)");
@@ -175,7 +175,7 @@ public class BattleFleetTests : BattleTest
 		Do("click ShipChoice(Clone)");
 		Do("click ShipChoice(Clone)");
 		Do("set FrigatesToggle on");
-		Do("click ShipChoice(Clone)");
+		Do("click ShipChoice(Clone)#2");
 		Assert.Equal("10/12", TextOf("FleetPoints"));
 		Assert.False(finish.interactable);
 		Do("click FinishFleetButton");
@@ -188,7 +188,7 @@ public class BattleFleetTests : BattleTest
 		Assert.Equal("10/12", TextOf("FleetPoints"));
 
 		Do("set FrigatesToggle on");
-		Do("click ShipChoice(Clone)");
+		Do("click ShipChoice(Clone)#2");
 		Assert.Equal("12/12", TextOf("FleetPoints"));
 		Assert.True(finish.interactable);
 		Do("click FinishFleetButton");

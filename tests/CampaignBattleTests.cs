@@ -40,6 +40,7 @@ public class CampaignBattleTests : CampaignTest
 		NewCampaign();
 		Race.Type race = Player.type;
 		CampaignFleet fleet = Player.CreateFleet(Player.homeworld, 10);
+		fleet.SetCustomFleet(Frigates(5));
 		MapNode target = EnemyHomeworld;
 		Race.Type enemy = target.owner;
 		CampaignFleet defender = CampaignConflictManager.instance.GetDefendingFleet(target);

@@ -31,9 +31,9 @@ public class CampaignConflictTests : CampaignTest
 	}
 
 	// An attack on a node of the next AI race with these defences, until the conflict shows.
-	static (CampaignFleet, MapNode) Attack(int defences)
+	static (CampaignFleet, MapNode) Attack(int defences, CampaignFleet fleet = null)
 	{
-		var sent = Send(n => { n.owner = NextAi; n.defensiveStrength = defences; });
+		var sent = Send(n => { n.owner = NextAi; n.defensiveStrength = defences; }, fleet);
 		RunUntil(() => Shown("ConflictInfoPanel"), 5);
 		return sent;
 	}
@@ -57,8 +57,8 @@ public class CampaignConflictTests : CampaignTest
 		var (fleet, target) = Attack(4);
 		Assert.Equal("10", TextOf("ConflictPlayerStrength"));
 		Assert.Equal("4", TextOf("ConflictEnemyStrength"));
-		Assert.Equal(5, ShipsShown("ConflictPlayer"));
-		Assert.Equal(2, ShipsShown("ConflictEnemy"));
+		Assert.Equal(fleet.customFleet.customShips.Count, ShipsShown("ConflictPlayer"));
+		Assert.Equal(target.GetCurrentFleet().customShips.Count, ShipsShown("ConflictEnemy"));
 		Assert.Equal(Conflicts.DetermineChanceOfAttackerWin(fleet, target), Find("WinChance").GetComponent<Slider>().value);
 		Assert.True(Find("RetreatButton").GetComponent<Button>().interactable);
 		Assert.True(Shown("BattleButton"));
@@ -101,10 +101,12 @@ public class CampaignConflictTests : CampaignTest
 		Assert.True(lost > 0 && killed > 0);
 		Assert.Equal((10 - lost).ToString(), TextOf("ResultPlayerStrength"));
 		Assert.Equal((12 - killed).ToString(), TextOf("ResultEnemyStrength"));
-		Assert.Equal(lost / 2, Host.Scene().Count(g => g.name == "FleetShipDestroyed" && g.activeInHierarchy && g.transform.parent.parent.name == "ResultPlayerShips"));
+		int shownLost = Host.Scene().Count(g => g.name == "FleetShipDestroyed" && g.activeInHierarchy && g.transform.parent.parent.name == "ResultPlayerShips");
+		int ships = fleet.customFleet.customShips.Count;
 		Assert.Equal(10, fleet.strength);
 
 		CloseResults();
+		Assert.Equal(ships - fleet.customFleet.customShips.Count, shownLost);
 		Assert.False(Shown("ConflictResultScreen"));
 		Assert.Equal(10 - lost, fleet.strength);
 		Assert.Equal(10 - lost, fleet.customFleet.cost);
@@ -118,16 +120,18 @@ public class CampaignConflictTests : CampaignTest
 	public void ALostOrUnconqueredAttackBouncesBackAndTheLossesFallOnTheFleetsAndDefences()
 	{
 		NewCampaign();
-		// Lost against the node's defences: both sides lose ships, the node's defences fall by its losses.
+		// Lost against the node's defences: both sides lose ships, the node's defences fall by its losses (an odd
+		// defence too: its garrison adds up to it with scouts).
 		Odds(0);
-		var (fleet, target) = Attack(12);
+		var (fleet, target) = Attack(13);
 		Autoresolve();
 		Assert.True(Shown("EnemyWonText"));
 		int lost = int.Parse(TextOf("ResultPlayerLosses").Trim('(', ')'));
 		int killed = int.Parse(TextOf("ResultEnemyLosses").Trim('(', ')'));
+		Assert.True(killed > 0);
 		CloseResults();
 		Assert.Equal(10 - lost, fleet.strength);
-		Assert.Equal(12 - killed, target.defensiveStrength);
+		Assert.Equal(13 - killed, target.defensiveStrength);
 		Assert.Equal(NextAi, target.owner);
 		Assert.Equal(Player.homeworld, fleet.currentNode);
 		Assert.True(AtNode(fleet, Player.homeworld));
@@ -151,6 +155,7 @@ public class CampaignConflictTests : CampaignTest
 		CampaignConfig.instance.cutoffForDestruction = 0.5f;
 		Odds(0);
 		CampaignFleet small = Player.CreateFleet(Player.homeworld, 2);
+		small.SetCustomFleet(Frigates(1));
 		ConflictResult result = Conflicts.ResolveConflict(small, target);
 		Conflicts.ShowConflictResults(small, target, result);
 		Assert.Single(result.attackerDestroyed);
@@ -194,13 +199,18 @@ public class CampaignConflictTests : CampaignTest
 	{
 		NewCampaign();
 		AdPanel.adChance = 1;
-		Attack(4);
+		// Frigates come through a weak defence unharmed, so the win offers credits.
+		CampaignFleet fleet = Player.CreateFleet(Player.homeworld, 10);
+		fleet.SetCustomFleet(Frigates(5));
+		Attack(4, fleet);
 		Autoresolve();
-		Assert.Equal("20", TextOf("GoldOfferAmount"));
+		int paid = 10 * int.Parse(TextOf("ResultEnemyLosses").Trim('(', ')'));
+		Assert.True(paid > 0);
+		Assert.Equal(paid.ToString(), TextOf("GoldOfferAmount"));
 		int credits = Player.raceEconomy.credits;
 		Run("click GoldOfferWatchButton");
-		Assert.Equal(credits + 20, Player.raceEconomy.credits);
-		Assert.Equal("20", TextOf("GoldRewardAmount"));
+		Assert.Equal(credits + paid, Player.raceEconomy.credits);
+		Assert.Equal(paid.ToString(), TextOf("GoldRewardAmount"));
 		Assert.False(Shown("AdPanel"));
 		Assert.NotEqual("", PlayerPrefs.GetString("LastAd", ""));
 		CloseResults();

@@ -298,7 +298,7 @@ public class CampaignEconomyTests : CampaignTest
 		Run("click ChooseShipsButton");
 		Assert.False(Shown("BuildFleetPanel"));
 		Assert.Equal("0/10", TextOf("FleetPoints"));
-		for (int i = 0; i < 5; i++) Run("click ShipChoice(Clone)");
+		for (int i = 0; i < 5; i++) Run("click ShipChoice(Clone)#2");
 		Run("click FinishFleetButton");
 		Assert.False(Shown("EditFleetPanel"));
 
@@ -346,6 +346,7 @@ public class CampaignEconomyTests : CampaignTest
 	{
 		NewCampaign();
 		CampaignFleet fleet = BuildRandomFleet();
+		fleet.SetCustomFleet(Frigates(5));
 		fleet.customFleet.ApplyExperience(50);
 		fleet.Damage(4);
 		Assert.Equal(6f, fleet.strength);
@@ -369,7 +370,7 @@ public class CampaignEconomyTests : CampaignTest
 		Assert.Equal(fleet.customFleet.fleetName, TextOf("ViewFleetName"));
 		Assert.Equal("10", TextOf("ViewFleetStrength"));
 		List<string> ranks = TextsOf("ShipRank");
-		Assert.Equal(5, ranks.Count);
+		Assert.Equal(fleet.customFleet.customShips.Count, ranks.Count);
 		// The three survivors kept the 50 split among five (10 each, over a cost of 2: 5, rank 0); the new ships have none.
 		Assert.All(ranks, r => Assert.Equal("0", r));
 		Assert.Equal(3, fleet.customFleet.customShips.Count(s => s.experience == 5));

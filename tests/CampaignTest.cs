@@ -45,4 +45,11 @@ public abstract class CampaignTest : EngineTest, IDisposable
 	protected static CampaignRace Player { get { return CampaignPlayerManager.instance.GetPlayerRace(); } }
 
 	protected static CampaignRace RaceOf(Race.Type type) { return CampaignMapManager.instance.GetCampaignRace(type); }
+
+	/// <summary>A custom fleet of that many of the player's frigates, for a fleet whose ships a test counts.</summary>
+	protected static CustomFleet Frigates(int count)
+	{
+		Ship frigate = RaceConfig.instance.GetRace(Player.type).availableShips[0].GetComponent<Ship>();
+		return new CustomFleet((int)Player.type, "Frigates", Enumerable.Range(0, count).Select(i => new CustomShip(frigate, (int)Player.type, null, 0, 0)).ToList());
+	}
 }

@@ -18,7 +18,7 @@ public class CarrierTests : BattleTest
 		Do("set BattleshipsToggle on");
 		Do("click ShipChoice(Clone)");
 		Do("set FrigatesToggle on");
-		for (int i = 0; i < 3; i++) Do("click ShipChoice(Clone)");
+		for (int i = 0; i < 3; i++) Do("click ShipChoice(Clone)#2");
 		Do("click FinishFleetButton");
 		RunUntil(() => GameStateManager.instance.gameInProgress, 5);
 		return ShipOf(Human, Ship.Class.Battleship);

@@ -8,7 +8,7 @@ using Xunit;
 
 public class FleetUiTests : BattleTest
 {
-	const string Frigate = "commonwealth_frigate", Cruiser = "commonwealth_cruiser";
+	const string Frigate = "commonwealth_frigate", Cruiser = "commonwealth_cruiser", Scout = "commonwealth_scout";
 
 	/// <summary>A saved Commonwealth fleet, as an earlier skirmish left it.</summary>
 	static CustomFleet Saved(string name, params (string id, int experience)[] ships)
@@ -73,15 +73,15 @@ public class FleetUiTests : BattleTest
 		Do("click NewFleetButton");
 		Assert.StartsWith("Commonwealth ", Find("FleetNameInput").GetComponent<InputField>().text);
 		string[] Listed() { return Object.FindObjectsOfType<FleetShipChoiceEntry>().Where(e => e.gameObject.activeInHierarchy).Select(e => e.ship.shipId).ToArray(); }
-		Assert.Equal(new[] { Frigate, Cruiser, "commonwealth_carrier" }, Listed());
+		Assert.Equal(new[] { Scout, Frigate, Cruiser, "commonwealth_carrier" }, Listed());
 		Do("set CruisersToggle on");
 		Assert.Equal(new[] { Cruiser }, Listed());
 		Do("click ShipChoice(Clone)");
 		Do("click ShipChoice(Clone)");
 		Do("set FrigatesToggle on");
-		Assert.Equal(new[] { Frigate }, Listed());
-		Do("click ShipChoice(Clone)");
-		Do("click ShipChoice(Clone)");
+		Assert.Equal(new[] { Scout, Frigate }, Listed());
+		Do("click ShipChoice(Clone)#2");
+		Do("click ShipChoice(Clone)#2");
 		Assert.Equal("12/12", TextOf("FleetPoints"));
 
 		// A swipe removes the first cruiser and gives its points back.
@@ -103,8 +103,8 @@ public class FleetUiTests : BattleTest
 		Assert.Equal(1f, cruiser.groupText.transform.parent.GetComponent<CanvasGroup>().alpha);
 
 		Do("set AllToggle on");
-		Do("click ShipChoice(Clone)");
-		Do("click ShipChoice(Clone)");
+		Do("click ShipChoice(Clone)#2");
+		Do("click ShipChoice(Clone)#2");
 
 		Do("set FleetNameInput Home Guard");
 		Do("click FinishFleetButton");
@@ -146,7 +146,7 @@ public class FleetUiTests : BattleTest
 		FinishSetup();
 		Do("click NewFleetButton");
 		Do("set FrigatesToggle on");
-		Do("click ShipChoice(Clone)");
+		Do("click ShipChoice(Clone)#2");
 		Do("set CruisersToggle on");
 		Do("click ShipChoice(Clone)");
 
@@ -329,8 +329,8 @@ public class FleetUiCampaignTests : CampaignTest
 	{
 		OpenFleetEditorAtHome();
 		Assert.Equal("0/10", TextOf("FleetPoints"));
-		Assert.Equal(new[] { "commonwealth_frigate" }, Object.FindObjectsOfType<FleetShipChoiceEntry>().Select(e => e.ship.shipId));
-		for (int i = 0; i < 5; i++) Do("click ShipChoice(Clone)");
+		Assert.Equal(new[] { "commonwealth_scout", "commonwealth_frigate" }, Object.FindObjectsOfType<FleetShipChoiceEntry>().Select(e => e.ship.shipId));
+		for (int i = 0; i < 5; i++) Do("click ShipChoice(Clone)#2");
 		Assert.Equal("10/10", TextOf("FleetPoints"));
 		Do("click ShipSheetButton");
 		Assert.Equal("Commonwealth Frigate - Small", TextOf("SheetShipName"));
@@ -352,6 +352,6 @@ public class FleetUiCampaignTests : CampaignTest
 		Do("click RandomizeFleetButton");
 		Assert.Null(Find("EditFleetPanel"));
 		Assert.Equal(10, Built.customFleet.cost);
-		Assert.All(Built.customFleet.customShips, s => Assert.Equal("commonwealth_frigate", s.shipId));
+		Assert.All(Built.customFleet.customShips, s => Assert.Equal(Ship.Class.Frigate, s.GetShip().shipClass));
 	}
 }

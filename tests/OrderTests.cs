@@ -98,8 +98,8 @@ public class OrderTests : BattleTest
 		FinishSetup();
 		Do("click NewFleetButton");
 		Do("set FrigatesToggle on");
-		Do("click ShipChoice(Clone)");
-		Do("click ShipChoice(Clone)");
+		Do("click ShipChoice(Clone)#2");
+		Do("click ShipChoice(Clone)#2");
 		Do("set CruisersToggle on");
 		Do("click ShipChoice(Clone)");
 		Do("click ShipChoice(Clone)");

@@ -25,6 +25,8 @@ public class TutorialTests : BattleTest
 		Assert.True(TutorialManager.instance.inTutorial);
 		Assert.Equal("Tap Continue to begin.", TextOf("TutorialTask"));
 		Assert.Equal(0f, Time.timeScale);
+		// Seeded again past the AI's fleet draw, so the close first fight doesn't hang on the catalogue's size.
+		UnityEngine.Random.InitState(1);
 		Do("click ContinueButton");
 
 		// Move: drag the ship to the beacon.
