@@ -1,7 +1,6 @@
 // A campaign conflict fought as a battle and its result brought back; the campaign's event hints and alerts.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,14 +10,12 @@ public class CampaignBattleTests : CampaignTest
 {
 	static MapNode EnemyHomeworld { get { return Nodes.First(n => n.type == MapNode.Type.Homeworld && n.owner != Player.type); } }
 
-	// The conflict's Battle choice, as the conflict panel hands it on: the manager's own FightBattle on that conflict.
+	// The conflict opened on the panel, and its Battle choice.
 	static void FightBattle(CampaignFleet attacker, MapNode target)
 	{
-		const BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
-		CampaignConflictManager manager = CampaignConflictManager.instance;
-		typeof(CampaignConflictManager).GetField("targetNode", own).SetValue(manager, target);
-		typeof(CampaignConflictManager).GetField("attackingFleet", own).SetValue(manager, attacker);
-		typeof(CampaignConflictManager).GetMethod("FightBattle", own).Invoke(manager, null);
+		CampaignConflictManager.instance.ShowConflict(attacker, target);
+		RunUntil(() => Shown("BattleButton"), 5);
+		Run("click BattleButton");
 	}
 
 	static GameMode.Type ModeFor(MapNode target, CampaignFleet attacker)

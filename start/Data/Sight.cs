@@ -8,7 +8,6 @@ public static partial class GameData
 	/// <summary>The ships given with the Insurgency's hiding ships, made like the others and given their traits.</summary>
 	static GameObject[] SightShips(string n, GameObject[] ships)
 	{
-		// Even costs like the rest of the catalogue: a random fleet draws until its points are spent exactly.
 		GameObject stealth = ShipPrefab(n + " Infiltrator", n.ToLower() + "_infiltrator", global::Ship.Class.Frigate, ShipAi.ShipRole.Scout, 2, 50, 20, 0.5f);
 		stealth.GetComponent<Ship>().traits.Add(global::Ship.Trait.PermaStealth);
 		GameObject camo = ShipPrefab(n + " Raider", n.ToLower() + "_raider", global::Ship.Class.Cruiser, ShipAi.ShipRole.Tank, 4, 110, 50, 0.8f);
