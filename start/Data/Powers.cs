@@ -141,51 +141,13 @@ public static partial class GameData
 		var panel = go.AddComponent<CommandPanel>();
 		panel.orderPoolText = Ui.Text(go.transform, "OrderPool");
 		panel.grid = Ui.Object("PowerGrid", go.transform).transform;
-	}
-}
-
-/// <summary>Lays out a PowerButton for each of PowerManager's powers whenever they change, and shows the player's
-/// order pool, as the battle canvas's command panel would.</summary>
-public class CommandPanel : MonoBehaviour
-{
-	public Transform grid;
-	public Text orderPoolText;
-	readonly List<PowerButton> buttons = new List<PowerButton>();
-
-	void Awake()
-	{
-		PowerManager.OnUpdatePowers += UpdatePowers;
-	}
-
-	void OnDestroy()
-	{
-		PowerManager.OnUpdatePowers -= UpdatePowers;
-	}
-
-	void UpdatePowers()
-	{
-		List<Power> powers = PowerManager.instance.currentPowers;
-		while (buttons.Count < powers.Count)
+		Host.Assets(() =>
 		{
-			Button button = Ui.Button(grid, "PowerButton", "");
+			Button button = Ui.Button(null, "PowerButton", "");
 			var powerButton = button.gameObject.AddComponent<PowerButton>();
 			powerButton.iconImage = Ui.Image(button.transform, "Icon");
-			button.onClick.AddListener(powerButton.OnClick);
-			buttons.Add(powerButton);
-		}
-		for (int i = 0; i < buttons.Count; i++)
-		{
-			buttons[i].gameObject.SetActive(i < powers.Count);
-			if (i >= powers.Count) continue;
-			buttons[i].SetPower(powers[i]);
-			buttons[i].name = powers[i].id;
-			buttons[i].GetComponentInChildren<Text>().text = powers[i].powerName + " (" + powers[i].orderCost + ")";
-		}
-	}
-
-	void Update()
-	{
-		Player player = PlayerManager.instance != null ? PlayerManager.instance.controllingPlayer : null;
-		orderPoolText.text = player != null && PowerManager.instance.currentPowers.Count > 0 ? "Orders " + player.orderPool.ToString("0.0") : "";
+			button.onClick.AddPersistentListener(powerButton, "OnClick");
+			panel.powerButtonPrefab = button.gameObject;
+		});
 	}
 }
