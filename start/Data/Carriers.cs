@@ -1,6 +1,5 @@
 // Carriers: a carrier per race with a bay of interceptors and a bay of bombers, the strikecraft and the bombers'
 // shot, the bay weapon, and the battle's carrier draw panel with the buttons that open it.
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -138,12 +137,10 @@ public static partial class GameData
 
 	static void PathButton(Transform hud, string name, string label, CarrierDrawPanel panel, CarrierBay.Type type)
 	{
-		Ui.Button(hud, name, label).onClick.AddListener(() =>
-		{
-			var bays = new List<CarrierBayHandler>();
-			foreach (SelectionHandler selected in SelectionManager.instance.selected)
-				if (selected != null && selected.GetComponentInParent<CarrierBayHandler>() != null) bays.Add(selected.GetComponentInParent<CarrierBayHandler>());
-			panel.StartWatchingDrawPath(bays, type);
-		});
+		Button button = Ui.Button(hud, name, label);
+		var pathButton = button.gameObject.AddComponent<CarrierPathButton>();
+		pathButton.panel = panel;
+		pathButton.type = type;
+		button.onClick.AddPersistentListener(pathButton, "OnClick");
 	}
 }
