@@ -38,7 +38,7 @@ public abstract class BattleTest : EngineTest
 
 	protected static Player Ai { get { return PlayerManager.instance.GetPlayer(1); } }
 
-	protected static void RunUntil(Func<bool> done, float maxSeconds)
+	internal static void RunUntil(Func<bool> done, float maxSeconds)
 	{
 		for (float t = 0; t < maxSeconds && !done(); t += Time.deltaTime > 0 ? Time.deltaTime : Host.frameTime) Host.Frame();
 		Assert.True(done(), "not reached in " + maxSeconds + " s");
@@ -52,7 +52,7 @@ public abstract class BattleTest : EngineTest
 	}
 
 	/// <summary>A new fleet of two frigates and two cruisers (12 points), chosen with the class filters.</summary>
-	protected static void ChooseNewFleet()
+	internal static void ChooseNewFleet()
 	{
 		Do("click NewFleetButton");
 		Do("set FrigatesToggle on");

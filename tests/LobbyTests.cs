@@ -51,6 +51,22 @@ public class LobbyTests : EngineTest
 		Assert.False(players[1].canControl);
 		Assert.Same(players[0], PlayerManager.instance.controllingPlayer);
 
+		// At 12 points the local player chooses a fleet; the remote seat's stand-in sends its own, and both fleets spawn.
+		ConsoleScreen.Execute("click PrevGameSizeButton");
+		ConsoleScreen.Execute("click StartBattleButton");
+		BattleTest.RunUntil(() => Find("ChooseFleetPanel") != null, 5);
+		BattleTest.ChooseNewFleet();
+		BattleTest.RunUntil(() => GameStateManager.instance.gameInProgress, 5);
+		foreach (Player player in players)
+		{
+			Ship[] ships = player.fleet.ships.ToArray();
+			Assert.Same(player.fleet.mothership, ships.Single(s => s.shipClass == Ship.Class.Mothership).gameObject);
+			Assert.Equal(12, ships.Sum(s => s.fleetCost));
+			Assert.All(ships, s => Assert.Equal(player.faction, s.faction));
+		}
+		Assert.False(players[1].aiControlled);
+		Assert.All(players[1].fleet.ships, s => Assert.IsType<OrderNone>(s.GetComponent<ShipBehaviourHandler>().currentOrder));
+
 		// The game's Main Menu button: the lobby's session is cleaned up and destroyed, then the menu loads.
 		SceneStateManager.instance.LoadMainMenu();
 		ConsoleScreen.Execute("wait 0.3");

@@ -14,7 +14,7 @@ namespace Prototype.NetworkLobby
 	{
 		public static LobbyManager s_Singleton;
 
-		public string playScene = "Game";
+		public string playScene;
 		public int maxPlayers = 2;
 		public GameObject lobbyPlayerPrefab;
 		public GameObject gamePlayerPrefab;
