@@ -43,6 +43,7 @@ public class ShieldComponent : NetworkBehaviour {
 		if (!shieldOnline && currentHealth >= shieldHealth) {
 			shieldOnline = true;
 		}
+		ship.UpdateDisplay();
 	}
 
 	/// <summary>

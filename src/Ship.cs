@@ -90,6 +90,8 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 
 	private bool respawned;
 	private SelectionHandler selectionHandler;
+	private DisplayBar hullBar;
+	private DisplayBar shieldBar;
 
 	/// <summary>
 	/// How the local player sees this ship: own and allied ships are always in sight, others read
@@ -160,6 +162,7 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 		if (shield != null) {
 			shield.Init(this);
 		}
+		CreateShipDisplay();
 
 		stealthed = traits.Contains(Trait.PermaStealth);
 
@@ -237,6 +240,44 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 	}
 
 	/// <summary>
+	/// The display prefab holds the hull bar, then the shield bar; a ship without a shield shows no shield bar.
+	/// </summary>
+	void CreateShipDisplay() {
+		GameObject prefab = ShipConfig.instance != null ? ShipConfig.instance.shipDisplayPrefab : null;
+		if (prefab == null) {
+			return;
+		}
+		GameObject display = Instantiate(prefab, transform.position, prefab.transform.rotation);
+		display.transform.parent = transform;
+		DisplayBar[] bars = display.GetComponentsInChildren<DisplayBar>();
+		hullBar = bars[0];
+		hullBar.Init();
+		hullBar.SetColor(ShipConfig.instance.healthColor);
+		if (shield != null && shield.shieldHealth > 0) {
+			shieldBar = bars[1];
+			shieldBar.Init();
+		} else {
+			bars[1].gameObject.SetActive(false);
+		}
+		UpdateDisplay();
+	}
+
+	/// <summary>
+	/// Sets the bars to the current hull and shield; a shield that is down and recharging keeps its bar in view.
+	/// </summary>
+	public void UpdateDisplay() {
+		if (hullBar == null) {
+			return;
+		}
+		hullBar.SetPercent(currentHealth / health);
+		if (shieldBar != null) {
+			shieldBar.SetPercent(shield.currentHealth / shield.shieldHealth);
+			shieldBar.SetColor(shield.shieldOnline ? ShipConfig.instance.shieldColor : ShipConfig.instance.rechargingShieldColor);
+			shieldBar.SetCanFade(shield.shieldOnline);
+		}
+	}
+
+	/// <summary>
 	/// Camoflauge hides the ship while it is within camoRange of terrain.
 	/// </summary>
 	IEnumerator WatchCamoflauge() {
@@ -281,6 +322,7 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 		}
 
 		ShowHitEffect(location, shieldHit, extraEffective);
+		UpdateDisplay();
 
 		if (pathfinder != null) {
 			pathfinder.DisruptStrategicMove();
@@ -301,6 +343,7 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 			return;
 		}
 		currentHealth = Mathf.Min(this.health, currentHealth + health);
+		UpdateDisplay();
 	}
 
 	/// <summary>
@@ -315,6 +358,7 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 		if (shield != null && shieldChange != 0) {
 			shield.ChangeHealth(shieldChange);
 		}
+		UpdateDisplay();
 		if (hullChange < 0 && pathfinder != null) {
 			pathfinder.DisruptStrategicMove();
 		}

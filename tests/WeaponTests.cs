@@ -210,6 +210,19 @@ public class DamageTests : CombatTest
 	}
 
 	[Fact]
+	public void HitsLowerTheShieldBarThenTheHullBar()
+	{
+		Ship ship = Spawn(Human, "commonwealth_frigate", Spot());
+		DisplayBar[] bars = ship.GetComponentsInChildren<DisplayBar>();
+		ship.TakeDamage(15, 15, null, ship.transform.position);
+		Assert.Equal((1f, 0.5f), (bars[0].transform.localScale.x, bars[1].transform.localScale.x));
+		// The breaking hit lets half through to the hull; the empty shield's bar turns to the recharging colour.
+		ship.TakeDamage(30, 30, null, ship.transform.position);
+		Assert.Equal((0.75f, 0f), (bars[0].transform.localScale.x, bars[1].transform.localScale.x));
+		Assert.Equal(Color.blue, bars[1].GetComponent<SpriteRenderer>().color);
+	}
+
+	[Fact]
 	public void ShipAtZeroHullDiesWithItsEffectsAndIsQueuedToRespawn()
 	{
 		Vector3 p = Spot();

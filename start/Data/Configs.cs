@@ -91,6 +91,7 @@ public static partial class GameData
 			shipConfig.weaponDrawerPrefab = Make.Object("FireArc");
 			shipConfig.weaponDrawerPrefab.AddComponent<FireArc>();
 			shipConfig.shipLightPrefab = Make.Object("ShipLight");
+			shipConfig.shipDisplayPrefab = ShipDisplay();
 			shipConfig.smallTrailPrefab = Trail("SmallTrail");
 			shipConfig.largeTrailPrefab = Trail("LargeTrail");
 			shipConfig.shipDeathExplosionPrefab = Effect("ShipExplosion", 2);
@@ -162,6 +163,20 @@ public static partial class GameData
 	{
 		var go = Make.Object(name);
 		go.AddComponent<TrailRenderer>().time = 0.5f;
+		return go;
+	}
+
+	/// <summary>The hull bar and the shield bar above a ship: sprites a unit wide at full, shown for two seconds after a
+	/// change, then fading out.</summary>
+	static GameObject ShipDisplay()
+	{
+		var go = Make.Object("ShipDisplay");
+		foreach (var (name, y) in new[] { ("HullBar", 0.9f), ("ShieldBar", 1f) })
+		{
+			var bar = Make.Object(name, go.transform, new Vector3(0, y, 0));
+			Make.Sprite(bar).sprite.rect = new Rect(0, 0, 100, 8);
+			bar.AddComponent<DisplayBar>().fadeRate = new AnimationCurve(new Keyframe(0, 1), new Keyframe(2, 1), new Keyframe(3, 0));
+		}
 		return go;
 	}
 
