@@ -12,6 +12,7 @@ public class CaptureZone : OccupiableZone {
 
 	private int lastControllingFaction = -1;
 	private bool lastEnemyCapturing;
+	private bool lastCapturing;
 
 	void Start() {
 		if (ZoneManager.instance != null) {
@@ -102,8 +103,10 @@ public class CaptureZone : OccupiableZone {
 		if (controllingFaction != lastControllingFaction) {
 			if (controllingFaction == localFaction) {
 				RaiseEvent(GameEvent.Type.Capture);
+				VocalManager.instance.PlayVocals(VocalEntry.LineName.ObjectiveCaptured);
 			} else if (lastControllingFaction == localFaction) {
 				RaiseEvent(GameEvent.Type.LosePoint);
+				VocalManager.instance.PlayVocals(VocalEntry.LineName.ObjectiveLost);
 			} else if (controllingFaction != -1) {
 				RaiseEvent(GameEvent.Type.EnemyCapture);
 			}
@@ -113,8 +116,15 @@ public class CaptureZone : OccupiableZone {
 		bool enemyCapturing = capturing && controllingFaction == localFaction;
 		if (enemyCapturing && !lastEnemyCapturing) {
 			RaiseEvent(GameEvent.Type.EnemyCapturingYourPoint);
+			VocalManager.instance.PlayVocals(VocalEntry.LineName.ObjectiveLosing);
 		}
 		lastEnemyCapturing = enemyCapturing;
+
+		bool localCapturing = capturing && capturingFaction == localFaction && controllingFaction != localFaction;
+		if (localCapturing && !lastCapturing) {
+			VocalManager.instance.PlayVocals(VocalEntry.LineName.ObjectiveCapturing);
+		}
+		lastCapturing = localCapturing;
 
 		if (hasTurret && turret == null) {
 			hasTurret = false;

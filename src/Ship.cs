@@ -323,6 +323,14 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 
 		ShowHitEffect(location, shieldHit, extraEffective);
 		UpdateDisplay();
+		if (controllingPlayer != null && controllingPlayer.IsControllingPlayer()) {
+			if (shipClass == Class.Mothership) {
+				GameEventManager.instance.AddEvent(UIConfig.instance.GetGameEvent(GameEvent.Type.MothershipAttacked, transform.position, "", null, gameObject));
+				VocalManager.instance.PlayVocals(VocalEntry.LineName.MothershipAttacked);
+			} else {
+				VocalManager.instance.PlayVocals(VocalEntry.LineName.UnderAttack);
+			}
+		}
 
 		if (pathfinder != null) {
 			pathfinder.DisruptStrategicMove();
@@ -433,6 +441,9 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 
 		if (controllingPlayer != null) {
 			controllingPlayer.fleet.RemoveShip(this);
+			if (controllingPlayer.IsControllingPlayer()) {
+				GameEventManager.instance.AddEvent(UIConfig.instance.GetGameEvent(GameEvent.Type.ShipDestroyed, transform.position));
+			}
 		}
 		FactionManager.instance.UnregisterShip(this);
 		if (SelectionManager.instance != null && selectionHandler != null) {

@@ -62,6 +62,7 @@ public static class GameScene
 			entry.AddComponent<VocalEntry>().type = line;
 			entry.GetComponent<VocalEntry>().delayBetweenCalls = 5;
 			entry.AddComponent<StudioEventEmitter>().Event = "event:/Vocals/" + line;
+			RuntimeManager.eventLengths["event:/Vocals/" + line] = 2;
 		}
 
 		var astar = Make.Component<AstarPath>("A*");

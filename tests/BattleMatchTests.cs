@@ -1,6 +1,7 @@
 // A skirmish match: deployment and respawn, capture points and Battle mode's end, the game over screen with restart
 // and the way back to the menu, time controls, and autoplay.
 using System.Linq;
+using FMODUnity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -74,6 +75,7 @@ public class BattleModeTests : BattleTest
 		Assert.Equal(-1, zone.controllingFaction);
 		RunUntil(() => zone.controllingFaction == 0, 5);
 		Assert.False(zone.capturing);
+		Assert.True(Find("ObjectiveCaptured").GetComponent<StudioEventEmitter>().IsPlaying());
 		Ship turret = zone.GetTurret().GetComponent<Ship>();
 		Assert.Equal((Ship.Class.Turret, 0), (turret.shipClass, turret.faction));
 		Assert.Equal(zone.transform.position, turret.transform.position);

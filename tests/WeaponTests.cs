@@ -239,6 +239,7 @@ public class DamageTests : CombatTest
 		Host.Frame();
 		Assert.True(ship == null);
 		Assert.True(Shown("ShipExplosion(Clone)"));
+		Assert.Equal("Ship Destroyed", TextOf("AlertText"));
 		// The sprite and the map icon stay behind to break up, then go.
 		Assert.Equal(new[] { "Commonwealth Frigate", "Commonwealth Frigate Icon" }, Object.FindObjectsOfType<DeathEffect>().Select(d => d.name).OrderBy(n => n));
 		Assert.NotEqual(camera, Camera.main.transform.localPosition);
