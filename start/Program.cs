@@ -9,6 +9,7 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		Scenes.Register();
+		ConsoleScreen.cameraNote = () => CameraRig.instance == null ? "" : ", map view " + (CameraRig.instance.inMapView ? "on" : "off");
 		string scene = args.FirstOrDefault(a => Host.sceneNames.Contains(a)) ?? Scenes.First;
 		string file = args.FirstOrDefault(a => a != scene && File.Exists(a));
 		string unknown = args.FirstOrDefault(a => a != scene && a != file);

@@ -39,20 +39,11 @@ namespace Vectrosity
 			foreach (VectorLine line in live.ToArray())
 			{
 				if (!line.active || line.scene != Host.activeScene || line.points3 == null || line.points3.Count < 2) continue;
-				yield return "line " + line.name + " (" + ColorName(line.color) + "): " + string.Join(" to ", line.points3.Select(p => F(p.x) + " " + F(p.y)));
+				yield return "line " + line.name + " (" + ConsoleScreen.ColorName(line.color) + "): " + string.Join(" to ", line.points3.Select(p => F(p.x) + " " + F(p.y)));
 			}
 		}
 
 		static string F(float v) { return v.ToString("0.00", CultureInfo.InvariantCulture); }
-
-		static string ColorName(Color c)
-		{
-			var names = new Dictionary<string, Color> { { "green", Color.green }, { "red", Color.red }, { "cyan", Color.cyan }, { "magenta", Color.magenta },
-				{ "yellow", Color.yellow }, { "white", Color.white }, { "black", Color.black }, { "grey", Color.grey } };
-			foreach (var pair in names)
-				if (pair.Value == c) return pair.Key;
-			return F(c.r) + " " + F(c.g) + " " + F(c.b) + " " + F(c.a);
-		}
 
 		public string name;
 		public List<Vector3> points3;

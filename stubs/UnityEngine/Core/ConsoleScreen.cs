@@ -20,20 +20,45 @@ namespace UnityEngine
 		{
 			commands["screen"] = args => Print();
 			commands["wait"] = args => Host.Run(float.Parse(args[0], CultureInfo.InvariantCulture));
-			commands["key"] = args => { Input.Hold(args[0]); Host.Frame(); Input.ReleaseAll(); };
+			commands["key"] = args => { if (!Input.Hold(args[0])) { Console.WriteLine("unknown key: " + args[0]); return; } Host.Frame(); Input.ReleaseAll(); };
 			commands["scroll"] = args => { Input.Scroll(Number(args[0])); Host.Frame(); Input.ReleaseAll(); };
 			commands["help"] = args => Console.WriteLine("commands: " + string.Join(", ", commands.Keys.OrderBy(k => k)) + ", quit");
+			sections.Add(CameraLine);
 			EventSystems.PointerConsole.Register();
 			sections.Add(Sprites);
+			sections.Add(LineRenderers);
 		}
 
+		/// <summary>What the host adds to the camera's line: the game's own view of it, such as a map view.</summary>
+		public static Func<string> cameraNote = () => "";
+
 		public static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
+
+		static string F(float v) { return v.ToString("0.00", CultureInfo.InvariantCulture); }
+
+		/// <summary>A colour's name where it has one, else its components.</summary>
+		public static string ColorName(Color c)
+		{
+			var names = new Dictionary<string, Color> { { "green", Color.green }, { "red", Color.red }, { "cyan", Color.cyan }, { "magenta", Color.magenta },
+				{ "yellow", Color.yellow }, { "white", Color.white }, { "black", Color.black }, { "grey", Color.grey } };
+			foreach (var pair in names)
+				if (pair.Value == c) return pair.Key;
+			return F(c.r) + " " + F(c.g) + " " + F(c.b) + " " + F(c.a);
+		}
 
 		public static void Print()
 		{
 			Console.WriteLine("== scene " + Host.activeScene + " at " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s ==");
 			foreach (var section in sections)
 				foreach (string line in section()) Console.WriteLine(line);
+		}
+
+		static IEnumerable<string> CameraLine()
+		{
+			Camera cam = Camera.main;
+			if (cam == null) yield break;
+			Vector3 p = cam.transform.position;
+			yield return "camera at " + F(p.x) + " " + F(p.y) + " size " + F(cam.orthographicSize) + cameraNote();
 		}
 
 		static IEnumerable<string> Sprites()
@@ -45,7 +70,20 @@ namespace UnityEngine
 				// A renderer with no sprite draws nothing; a sprite named other than its object is named too.
 				if (sr == null || !sr.enabled || sr.sprite == null) continue;
 				Vector3 p = go.transform.position;
-				yield return "sprite " + go.name + (sr.sprite.name != go.name ? " (" + sr.sprite.name + ")" : "") + " at " + p.x.ToString("0.00", CultureInfo.InvariantCulture) + " " + p.y.ToString("0.00", CultureInfo.InvariantCulture);
+				// A sprite whose width alone is scaled down is a bar: its fill shows.
+				Vector3 s = go.transform.localScale;
+				string fill = s.x < s.y ? " fill " + Mathf.RoundToInt(100 * s.x / s.y) + "%" : "";
+				yield return "sprite " + go.name + (sr.sprite.name != go.name ? " (" + sr.sprite.name + ")" : "") + " at " + F(p.x) + " " + F(p.y) + fill;
+			}
+		}
+
+		static IEnumerable<string> LineRenderers()
+		{
+			foreach (GameObject go in Host.SceneObjects())
+			{
+				var lr = go.GetComponent<LineRenderer>();
+				if (lr == null || !lr.enabled || !go.activeInHierarchy || lr.positionCount < 2) continue;
+				yield return "line " + go.name + " (" + ColorName(lr.startColor) + "): " + string.Join(" to ", Enumerable.Range(0, lr.positionCount).Select(i => F(lr.GetPosition(i).x) + " " + F(lr.GetPosition(i).y)));
 			}
 		}
 

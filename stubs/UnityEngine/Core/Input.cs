@@ -22,13 +22,15 @@ namespace UnityEngine
 		static readonly HashSet<string> held = new HashSet<string>();
 		static readonly HashSet<string> pressed = new HashSet<string>();
 
-		/// <summary>Holds a key (a KeyCode name or the key's own name, such as "1") for the next frame.</summary>
-		public static void Hold(string key)
+		/// <summary>Holds a key (a KeyCode name or the key's own name, such as "1") for the next frame; false when the name
+		/// is no key.</summary>
+		public static bool Hold(string key)
 		{
-			string name = key.Length == 1 && char.IsDigit(key[0]) ? "Alpha" + key : key;
-			if (Enum.TryParse(name, true, out KeyCode code)) name = code.ToString();
-			held.Add(name);
-			pressed.Add(name);
+			KeyCode code = Parse(key);
+			if (code == KeyCode.None) return false;
+			held.Add(code.ToString());
+			pressed.Add(code.ToString());
+			return true;
 		}
 
 		static float scrollWheel;

@@ -400,6 +400,10 @@ namespace UnityEngine.EventSystems
 					case Text text when text.enabled && OneLine(text.text) != "" && !IsPartOfControl(text):
 						lines.Add("text " + go.name + ": " + OneLine(text.text));
 						break;
+					// A graphic that takes clicks itself, without a control: a button all the same.
+					case Image image when image.enabled && go.GetComponent<Selectable>() == null && Handlers<IPointerClickHandler>(go).Length > 0:
+						lines.Add("button " + go.name);
+						break;
 				}
 			}
 			foreach (Transform child in go.transform.children.ToArray()) Walk(child.gameObject, lines);
