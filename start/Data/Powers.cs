@@ -50,7 +50,6 @@ public static partial class GameData
 		power.icon = Sprite.Blank(id);
 		power.orderCost = cost;
 		power.duration = duration;
-		power.cooldown = 20;
 		power.instantEffect = duration == 0;
 		power.requiresSpecialInput = id == "warp_gate" || id == "sabotage";
 		power.vocalLine = vocal;
