@@ -37,6 +37,8 @@ public class SightTests : CombatTest
 
 		enemy.transform.position = p + new Vector3(0, 4, 0);
 		RunUntil(() => Visible(enemy), 3);
+		// Fading in, the ship shows its sprites but not the empty power bar.
+		Assert.False(enemy.GetComponentInChildren<ActivePowerDisplay>().icon.enabled);
 		Assert.Equal(SightInfo.State.InSight, enemy.sightState);
 		Assert.Equal(SightInfo.State.InSight, mine.CheckSight(Ai.faction));
 		Host.Frame();
