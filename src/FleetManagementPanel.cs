@@ -88,7 +88,8 @@ public class FleetManagementPanel : MonoBehaviour
 
     bool CheckChanged()
     {
-        return false;
+        PlayerFleetController fleet = PlayerManager.instance.controllingPlayer.fleet;
+        return currentMaxSize != fleet.maxFleetSize || currentFleetPoints != Mathf.FloorToInt(fleet.fleetPoints);
     }
 
     public bool AvailableForInteraction(FleetShipEntry shipEntry)
@@ -103,7 +104,7 @@ public class FleetManagementPanel : MonoBehaviour
 
     public bool CanAddToWarp(Ship ship)
     {
-        return true;
+        return currentFleetCost + ship.fleetCost <= currentFleetPoints;
     }
 
     public void AddToWarp(Ship ship)
@@ -160,6 +161,7 @@ public class FleetManagementPanel : MonoBehaviour
 
     public void WarpIn()
     {
+        PlayerManager.instance.controllingPlayer.fleet.fleetPoints -= currentFleetCost;
         PlayerManager.instance.controllingPlayer.fleet.SpawnShips(GetWarpInShips());
 
         this.gameObject.SetActive(false);
@@ -214,6 +216,6 @@ public class FleetManagementPanel : MonoBehaviour
 
     public bool CanWarpShips()
     {
-        return true;
+        return currentFleetCost > 0 && currentFleetCost <= currentFleetPoints;
     }
 }

@@ -366,14 +366,19 @@ public class FleetPanelTests : BattleTest
 	public void ShipsPickedForWarpInCostPointsAndWarpInBringsThemBeside()
 	{
 		StartMatch("click PrevDifficultyButton");
-		Human.fleet.fleetPoints = 7.6f;
 		Do("click FleetButton");
 		Host.Frame();
 		Assert.Equal(GameData.fleet.shipPrefabs.Count, Find("AvailableShips").transform.childCount);
 		Assert.Equal("Commonwealth Frigate", TextOf("AvailableShipName"));
 		Assert.Equal("2", TextOf("AvailableShipCost"));
 		Assert.Equal("Supply: 12", TextOf("Supply"));
+		Assert.Equal("Resources: 0", TextOf("FleetPoints"));
+		Assert.False(Find("AvailableShip(Clone)").GetComponent<Button>().interactable);
+		// The panel follows the fleet's points as they change; with nothing picked there is nothing to warp.
+		Human.fleet.fleetPoints = 7.6f;
+		Host.Frame();
 		Assert.Equal("Resources: 7", TextOf("FleetPoints"));
+		Assert.True(Find("AvailableShip(Clone)").GetComponent<Button>().interactable);
 		Assert.False(Find("WarpInButton").GetComponent<Button>().interactable);
 
 		Do("click AvailableShip(Clone)");
@@ -382,11 +387,13 @@ public class FleetPanelTests : BattleTest
 		Assert.Equal("Resources: 1", TextOf("FleetPoints"));
 		Assert.Equal(Color.white, Find("FleetPoints").GetComponent<Text>().color);
 		Assert.True(Find("WarpInButton").GetComponent<Button>().interactable);
-		Do("click AvailableShip(Clone)");
-		Assert.Equal("Resources: -1", TextOf("FleetPoints"));
-		Assert.Equal(Color.red, Find("FleetPoints").GetComponent<Text>().color);
-		Do("click WarpShip(Clone)");
+		// A frigate more would pass the points: its row is disabled and adds nothing.
+		Assert.False(Find("AvailableShip(Clone)").GetComponent<Button>().interactable);
+		Find("AvailableShip(Clone)").GetComponent<AvailableFleetShipEntry>().AddShipToWarp();
 		Assert.Equal("Resources: 1", TextOf("FleetPoints"));
+		Do("click WarpShip(Clone)");
+		Assert.Equal("Resources: 3", TextOf("FleetPoints"));
+		Do("click AvailableShip(Clone)");
 		Assert.Equal(new[] { "Commonwealth Cruiser", "Commonwealth Frigate" }, Find("WarpShips").GetComponentsInChildren<WarpFleetShipEntry>().Select(e => e.ship.shipName));
 
 		int before = ShipsOf(Human).Length;
@@ -395,6 +402,7 @@ public class FleetPanelTests : BattleTest
 		Ship[] arrived = ShipsOf(Human).Skip(before).ToArray();
 		Assert.Equal(new[] { "commonwealth_cruiser", "commonwealth_frigate" }, arrived.Select(s => s.shipId));
 		Assert.All(arrived, s => Assert.True(Vector3.Distance(s.transform.position, Human.fleet.mothership.transform.position) < 8));
+		Assert.Equal(1.6f, Human.fleet.fleetPoints, 3);
 	}
 }
 
