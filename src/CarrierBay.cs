@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 /// <summary>
 /// Launches one kind of strikecraft from its ship, one every launchDelay seconds up to its count.
 /// Lost craft are replaced; craft out of fuel land here and are relaunched after refuelTime.
-/// Craft follow the bay's flight path when it has one, and die with their carrier.
+/// Craft follow the bay's flight path, at first from the carrier to the enemy's homeworld, and die with their carrier.
 /// </summary>
 public class CarrierBay : MonoBehaviour {
 
@@ -31,8 +31,20 @@ public class CarrierBay : MonoBehaviour {
 		this.maxCraft = maxCraft;
 		if (ship.isServer && maxCraft > 0 && prefab != null) {
 			ship.deathCallbacks += CarrierDied;
+			SetFlightPath(new[] { ship.transform.position, EnemyHomeworld() });
 			StartCoroutine(LaunchCraft());
 		}
+	}
+
+	/// <summary>
+	/// The enemy's mothership, or its spawn point when it has none.
+	/// </summary>
+	Vector3 EnemyHomeworld() {
+		Player enemy = PlayerManager.instance.GetOpposingPlayer(ship.controllingPlayer);
+		if (enemy.fleet.mothership != null) {
+			return enemy.fleet.mothership.transform.position;
+		}
+		return MapController.instance.GetSpawnPoint(enemy.playerNum).transform.position;
 	}
 
 	void CarrierDied(Ship carrier) {

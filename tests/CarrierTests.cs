@@ -1,5 +1,5 @@
-// Carriers in a skirmish: their bays launch strikecraft, a path drawn on the carrier panel sends them out, they attack,
-// run out of fuel, come back and are launched again; then the rules they rest on: bombers take only ships and
+// Carriers in a skirmish: their bays launch strikecraft, which fly for the enemy's mothership (the AI's too) until a
+// path drawn on the carrier panel sends them elsewhere; they attack, run out of fuel, come back and are launched again; then the rules they rest on: bombers take only ships and
 // interceptors craft, returning craft head home whatever they see, point defence shoots craft down and the bay
 // replaces them, and craft die with their carrier.
 using System.Globalization;
@@ -37,9 +37,12 @@ public class CarrierTests : BattleTest
 		Ship carrier = StartCarrierMatch();
 		RunUntil(() => Craft(carrier, CarrierBay.Type.Bomber).Length == 2 && Craft(carrier, CarrierBay.Type.Strikecraft).Length == 2, 3);
 		Host.Run(1);
-		// Without a path the craft keep to their bays.
+		// Before a path is drawn the bays' paths run to the enemy's mothership, and the craft leave their bays.
+		CarrierBay[] bays = carrier.GetComponentsInChildren<CarrierBay>();
+		Vector3[] home = { carrier.transform.position, Ai.fleet.mothership.transform.position };
+		Assert.All(bays, b => Assert.Equal(home, b.GetComponent<AISteering_Path>().pathNodes));
 		Assert.All(Object.FindObjectsOfType<Strikecraft>().Where(c => c.faction == Human.faction),
-			c => Assert.True(Vector3.Distance(c.transform.position, c.carrierBay.transform.position) < 0.1f));
+			c => Assert.True(Vector3.Distance(c.transform.position, c.carrierBay.transform.position) > 0.1f));
 
 		Vector3 centre = Camera.main.transform.position;
 		GameObject frigate = RaceConfig.instance.races[Ai.fleet.raceId].availableShips.First(s => s.GetComponent<Ship>().shipClass == Ship.Class.Frigate);
@@ -49,24 +52,36 @@ public class CarrierTests : BattleTest
 		Vector3 drag = (enemy.transform.position - centre) * Screen.height / (2 * Camera.main.orthographicSize);
 		Do("drag CarrierDrawPanel " + F(drag.x) + " " + F(drag.y) + " 8");
 		Assert.Null(Find("CarrierDrawPanel"));
-		CarrierBay[] bays = carrier.GetComponentsInChildren<CarrierBay>();
 		Vector3[] path = bays.Single(b => b.type == CarrierBay.Type.Bomber).GetComponent<AISteering_Path>().pathNodes;
 		Assert.InRange(path.Length, 3, 8);
 		Assert.True(Vector3.Distance(path.Last(), enemy.transform.position) < 1.5f);
-		Assert.Empty(bays.Single(b => b.type == CarrierBay.Type.Strikecraft).GetComponent<AISteering_Path>().pathNodes);
+		Assert.Equal(home, bays.Single(b => b.type == CarrierBay.Type.Strikecraft).GetComponent<AISteering_Path>().pathNodes);
 
 		float shield = enemy.GetShield().currentHealth;
 		Strikecraft[] launched = Craft(carrier, CarrierBay.Type.Bomber);
 		Strikecraft bomber = launched[0];
 		RunUntil(() => bomber.target == enemy.gameObject, 10);
 		RunUntil(() => enemy.GetShield().currentHealth < shield - 3 || enemy.currentHealth < enemy.health, 5);
-		Assert.All(Craft(carrier, CarrierBay.Type.Strikecraft), c => Assert.True(Vector3.Distance(c.transform.position, c.carrierBay.transform.position) < 0.1f));
+		Assert.All(Craft(carrier, CarrierBay.Type.Strikecraft), c => Assert.Contains(c.pathfinder.GetNextNode(), home));
 
 		// 20 s of fuel from launch: the bomber turns home, lands in its bay and a fresh one is launched.
 		RunUntil(() => bomber.returningToBase, 15);
 		RunUntil(() => bomber == null, 10);
 		RunUntil(() => Craft(carrier, CarrierBay.Type.Bomber).Any(c => !launched.Contains(c)), 6);
 		Assert.False(Craft(carrier, CarrierBay.Type.Bomber).First(c => !launched.Contains(c)).returningToBase);
+	}
+
+	[Fact]
+	public void AnAiCarriersBombersLeaveTheBayForTheEnemyWithNoPathDrawn()
+	{
+		StartMatch("click PrevDifficultyButton");
+		GameObject prefab = RaceConfig.instance.races[Ai.fleet.raceId].availableShips.First(s => s.GetComponent<CarrierBayHandler>() != null);
+		Vector3 home = Human.fleet.mothership.transform.position;
+		Ship carrier = Ai.fleet.SpawnShipAtLocation(Vector3.Lerp(Ai.fleet.mothership.transform.position, home, 0.15f), prefab).GetComponent<Ship>();
+		RunUntil(() => Craft(carrier, CarrierBay.Type.Bomber).Length == 2, 3);
+		float start = Vector3.Distance(carrier.transform.position, home);
+		Host.Run(3);
+		Assert.All(Craft(carrier, CarrierBay.Type.Bomber), c => Assert.True(Vector3.Distance(c.transform.position, home) < start - 3));
 	}
 
 	[Fact]
