@@ -161,8 +161,8 @@ public class FleetManagementPanel : MonoBehaviour
 
     public void WarpIn()
     {
-        PlayerManager.instance.controllingPlayer.fleet.fleetPoints -= currentFleetCost;
         PlayerManager.instance.controllingPlayer.fleet.SpawnShips(GetWarpInShips());
+        PlayerManager.instance.controllingPlayer.fleet.fleetPoints -= currentFleetCost;
 
         this.gameObject.SetActive(false);
     }
