@@ -34,6 +34,7 @@ public static class SteeringScene
 		follow.path = path;
 		follow.arrivalBehaviour = true;
 		follow.arrivalDistance = 0.5f;
+		path.gameObject.AddComponent<LineDrawer>().path.AddRange(path.pathNodes);
 
 		var flock = new[] { new Vector2(2, 0), new Vector2(2.7f, 0.2f), new Vector2(2.1f, 0.9f), new Vector2(3.2f, 1.1f) };
 		for (int i = 0; i < flock.Length; i++)
@@ -46,6 +47,7 @@ public static class SteeringScene
 
 		var leader = Vehicle("FormationLeader", -9, -5, 1f);
 		leader.AddComponent<AISteering_Seek>().target = Marker("FormationTarget", -3, -5).transform;
+		Arrive(leader);
 		var formation = leader.AddComponent<AISteering_DynamicFormation>();
 		formation.formationType = AISteering_DynamicFormation.FormationTypes.Line;
 		formation.rowSize = 1;
@@ -70,6 +72,7 @@ public static class SteeringScene
 
 		var followed = Vehicle("Leader", -9, -11, 1f);
 		followed.AddComponent<AISteering_Seek>().target = Marker("LeaderTarget", 1, -11).transform;
+		Arrive(followed);
 		var follower = Vehicle("LeaderFollower", -12, -11).AddComponent<AISteering_FollowLeader>();
 		follower.leader = followed;
 		follower.followDistance = 1f;
@@ -108,6 +111,42 @@ public static class SteeringScene
 		avoid.avoidanceForce = 1f;
 		avoid.maxAvoidanceForce = 2f;
 		avoid.sideFeelerLength = 0.5f;
+
+		// A group kept together by cohesion, apart by separation, and heading alike by alignment.
+		var group = new[] { new Vector2(-8, -15), new Vector2(-6.5f, -14.6f), new Vector2(-7.2f, -16.2f) };
+		for (int i = 0; i < group.Length; i++)
+		{
+			var member = Vehicle("GroupMember" + (i + 1), group[i].x, group[i].y, 1f);
+			member.AddComponent<CircleCollider2D>().radius = 0.2f;
+			member.AddComponent<AISteering_Vision>().visionDistance = 3f;
+			member.AddComponent<AISteering_Separation>();
+			member.AddComponent<AISteering_Cohesion>();
+			member.AddComponent<AISteering_Alignment>();
+		}
+
+		// A marker circling its centre, and a vehicle that holds its place but gives way to it.
+		var orbit = Marker("Orbit", 3, -15);
+		var spin = orbit.AddComponent<RotateContinious>();
+		spin.minSpeed = spin.maxSpeed = 20;
+		var mover = Marker("Mover", 0, 0);
+		mover.transform.SetParent(orbit.transform, false);
+		mover.transform.localPosition = new Vector3(-2, 0, 0);
+		var dodger = Vehicle("Dodger", 5, -15, 1f);
+		var home = dodger.AddComponent<AISteering_Seek>();
+		home.target = Marker("DodgerHome", 5, -15).transform;
+		Arrive(dodger);
+		var dodge = dodger.AddComponent<AISteering_Avoid>();
+		dodge.target = mover.transform;
+		dodge.infiniteRange = false;
+		dodge.range = 2f;
+	}
+
+	// A seeking leader slows inside a unit of its target and rests there.
+	static void Arrive(GameObject vehicle)
+	{
+		var seek = vehicle.GetComponent<AISteering_Seek>();
+		seek.arrivalBehaviour = true;
+		seek.arrivalDistance = 1f;
 	}
 
 	static GameObject Marker(string name, float x, float y)

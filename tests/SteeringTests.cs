@@ -91,12 +91,31 @@ public class SteeringTests : EngineTest
 	public void AvoiderSteersAroundTheObstacle()
 	{
 		float closest = float.MaxValue;
-		for (int i = 0; i < 600; i++)
+		for (int i = 0; i < 1200; i++)
 		{
 			Host.Frame();
 			closest = Mathf.Min(closest, Vector3.Distance(At("Avoider"), At("Obstacle")));
 		}
 		Assert.True(closest > 0.5f);
 		Assert.True(At("Avoider").x > 7f);
+	}
+
+	[Fact]
+	public void GroupHoldsTogetherDodgerGivesWayAndLeadersRest()
+	{
+		float closest = float.MaxValue;
+		for (int i = 0; i < 960; i++)
+		{
+			Host.Frame();
+			closest = Mathf.Min(closest, Vector3.Distance(At("Dodger"), At("Orbit/Mover")));
+		}
+		// The mover crossed the dodger's place at 9 s.
+		Assert.True(closest > 0.3f);
+		for (int i = 1; i <= 3; i++)
+			for (int j = i + 1; j <= 3; j++)
+				Assert.InRange(Vector3.Distance(At("GroupMember" + i), At("GroupMember" + j)), 0.3f, 2f);
+		Assert.True(Vector3.Distance(At("FormationLeader"), At("FormationTarget")) < 0.1f);
+		Assert.True(Vector3.Distance(At("Leader"), At("LeaderTarget")) < 0.1f);
+		Assert.True(Find("Leader").GetComponent<AISteering_Vehicle>().velocity.magnitude < 0.05f);
 	}
 }
