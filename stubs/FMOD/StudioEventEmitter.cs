@@ -1,5 +1,6 @@
 // Stand-in for FMODUnity's StudioEventEmitter, as this project's locally modified FMOD has it (static attenuation
-// distances): plays nothing and keeps whether it is playing. Written for this project's headless build.
+// distances): plays nothing, keeps whether it is playing and logs each sound it plays. Written for this project's
+// headless build.
 using UnityEngine;
 
 namespace FMODUnity
@@ -19,6 +20,7 @@ namespace FMODUnity
 		{
 			playing = true;
 			startTime = Time.unscaledTime;
+			Debug.Log("sound " + Event);
 		}
 
 		public void Stop() { playing = false; }
