@@ -346,6 +346,7 @@ public static class CampaignData
 			go.AddComponent<CampaignFleet>();
 			var view = go.AddComponent<CampaignFleetView>();
 			view.fleetAppearance = SpriteObject("Fleet", go.transform, "Frigate").GetComponent<SpriteRenderer>();
+			view.fleetAppearance.gameObject.AddComponent<ScaleWithCampaignZoom>().type = AnimationCurve.Linear(0, 0.6f, 1, 1.5f);
 			view.strengthBackground = SpriteObject("StrengthBackground", go.transform, null).GetComponent<SpriteRenderer>();
 			view.strengthText = Make.Object("Strength", go.transform, new Vector3(0, -0.6f)).AddComponent<TextMesh>();
 			view.actionAvailableObject = SpriteObject("ActionAvailable", go.transform);

@@ -105,6 +105,12 @@ public static class GameScene
 		shake.reduceSpeed = 10;
 		shake.shakeAmountCurve = AnimationCurve.Linear(0, 0, 12, 0.5f);
 		shake.zoomIntensityCurve = AnimationCurve.Linear(0, 1, 10, 1);
+		// The effects' volume and reach follow the zoom; the contrast stretch flickers on its call.
+		camera.gameObject.AddComponent<CameraAudioProbe>().zoomTo3DVolume = AnimationCurve.Linear(1, 1, 10, 0.3f);
+		camera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ContrastEnhance>();
+		var flicker = camera.gameObject.AddComponent<FlickerContrastStretch>();
+		flicker.limitMaximumCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+		flicker.timeToFlicker = 0.5f;
 		rig.minZoom = 1;
 		rig.maxZoom = 10;
 		rig.inGameZoom = 3;
@@ -138,6 +144,8 @@ public static class GameScene
 		global::Ui.Button(hud.transform, "PauseButton", "Pause", time, "SetTime", 0f);
 		global::Ui.Button(hud.transform, "PlayButton", "Play", time, "SetTime", 1f);
 		global::Ui.Button(hud.transform, "FastButton", "Fast", time, "SetTime", 2f);
+		foreach (string button in new[] { "PauseButton", "PlayButton", "FastButton" })
+			hud.transform.Find(button).gameObject.AddComponent<PlaySoundOnClick>().type = SoundConfig.Type.OrderSelect;
 		global::Ui.Button(hud.transform, "AutoplayButton", "Autoplay", managers.GetComponent<PlayerManager>(), "SwitchAiControl");
 		MenuButton(hud.transform, "MenuButton");
 		GameData.ModePanels(root, hud.transform);
@@ -241,6 +249,13 @@ public static class GameScene
 		var fade = global::Ui.Image(root, "GameOverFade");
 		var won = global::Ui.Text(fade.transform, "WonText", "Victory!");
 		var lost = global::Ui.Text(fade.transform, "LostText", "Defeated");
+		// Over the ended battle the background only moves the camera; the fade flashes in.
+		var fadeInput = fade.gameObject.AddComponent<CameraOnlyInput>();
+		fadeInput.moveRate = 1;
+		fadeInput.doubleClickTime = 0.3f;
+		var flash = fade.gameObject.AddComponent<FlashImageEffect>();
+		flash.opacityFlash = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.3f, 0.6f));
+		flash.sizeFlash = new AnimationCurve(new Keyframe(0, 1.2f), new Keyframe(0.3f, 1));
 		fade.gameObject.SetActive(false);
 
 		var go = global::Ui.Object("GameOverScreen", root);

@@ -56,6 +56,7 @@ public static class MainMenuScene
 	{
 		button.onClick.AddPersistentListener(from, "SetActive", false);
 		button.onClick.AddPersistentListener(to, "SetActive", true);
+		button.gameObject.AddComponent<PlaySoundOnClick>().type = SoundConfig.Type.SwitchPanels;
 		return button;
 	}
 
@@ -93,6 +94,7 @@ public static class MainMenuScene
 			var drag = slot.panel.AddComponent<UiFollowMouse>();
 			drag.minMove = new Vector2(-200, 0);
 			drag.maxMove = Vector2.zero;
+			slot.panel.AddComponent<ChangeColorOnDrag>().colorToUse = new Color(1, 0.4f, 0.4f);
 
 			slot.usedPanel = Ui.Object("Used", slot.panel.transform);
 			slot.factionIcon = Ui.Image(slot.usedPanel.transform, "FactionIcon");

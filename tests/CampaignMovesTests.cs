@@ -456,4 +456,16 @@ public class CampaignMovesTests : CampaignTest
 		neutral.owner = race;
 		Assert.Null(CampaignPathfinding.FindIdealAttackLocation(fleet, new List<CampaignFleet> { fleet, other }));
 	}
+
+	[Fact]
+	public void FleetIconsScaleWithTheCampaignZoom()
+	{
+		NewCampaign();
+		Transform icon = UnityEngine.Object.FindObjectOfType<CampaignFleet>().transform.Find("Fleet");
+		Assert.Equal(0.6f + 0.9f * CameraRig.instance.currentZoom, icon.localScale.x, 3);
+		Run("scroll 1");
+		Host.Run(1);
+		Assert.True(CameraRig.instance.currentZoom > 0.8f);
+		Assert.Equal(0.6f + 0.9f * CameraRig.instance.currentZoom, icon.localScale.x, 3);
+	}
 }

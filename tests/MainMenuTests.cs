@@ -144,6 +144,18 @@ public class MainMenuTests : EngineTest
 	}
 
 	[Fact]
+	public void APanelButtonPlaysItsSoundOnlyWhenItCanBeClicked()
+	{
+		StudioEventEmitter sound = SoundConfig.instance.uiSounds[(int)SoundConfig.Type.SwitchPanels];
+		Find("OptionsButton").GetComponent<Button>().interactable = false;
+		Run("click OptionsButton");
+		Assert.False(sound.IsPlaying());
+		Find("OptionsButton").GetComponent<Button>().interactable = true;
+		Run("click OptionsButton");
+		Assert.True(sound.IsPlaying());
+	}
+
+	[Fact]
 	public void OptionTabsShowOnePanelAndTheSettingsAreKeptForTheNextRun()
 	{
 		Run("click OptionsButton");

@@ -57,6 +57,16 @@ public static partial class GameData
 		col.isTrigger = trigger;
 		Make.Sprite(go, name);
 		go.AddComponent<T>().radius = radius;
+		if (typeof(T) == typeof(Asteroid)) go.AddComponent<SpawnPoolPrefabOnDisable>().prefab = AsteroidBreak();
+		return go;
+	}
+
+	/// <summary>The sound an asteroid leaves as it breaks up, gone when its clip has played.</summary>
+	static GameObject AsteroidBreak()
+	{
+		var go = new GameObject("AsteroidBreak");
+		go.AddComponent<AudioSource>().clip = AudioClip.Create("AsteroidBreak", 44100, 1, 44100, false);
+		go.AddComponent<DestroyAfterAudioClip>();
 		return go;
 	}
 
@@ -76,6 +86,12 @@ public static partial class GameData
 		bar.AddComponent<SpriteRenderer>().enabled = false;
 		bar.AddComponent<_2dxFX_EnergyBar>();
 		bar.AddComponent<CaptureZoneUI>();
+		// In map view an icon stands in for the ring and its bar.
+		go.AddComponent<DisableOnMapView>();
+		var view = go.AddComponent<SwitchObjectOnMapView>();
+		view.normalObject = bar;
+		view.mapObject = Make.Object("CaptureIcon", go.transform);
+		Make.Sprite(view.mapObject);
 		return go;
 	}
 

@@ -94,6 +94,8 @@ public static partial class GameData
 			shipConfig.smallTrailPrefab = Trail("SmallTrail");
 			shipConfig.largeTrailPrefab = Trail("LargeTrail");
 			shipConfig.shipDeathExplosionPrefab = Effect("ShipExplosion", 2);
+			shipConfig.shipDeathExplosionPrefab.AddComponent<FMODUnity.StudioEventEmitter>().Event = "event:/SFX/ShipExplosion";
+			shipConfig.shipDeathExplosionPrefab.AddComponent<PlayFModEmitterOnEnable>();
 			shipConfig.sporeShipDeathExplosionPrefab = shipConfig.shipDeathExplosionPrefab;
 			shipConfig.deathExplosionPrefab = shipConfig.shipDeathExplosionPrefab;
 			shipConfig.smallDeathExplosionPrefab = Effect("SmallExplosion", 0.5f);
@@ -136,6 +138,12 @@ public static partial class GameData
 	static AnimationCurve Peak(float at)
 	{
 		return new AnimationCurve(new Keyframe(0, 0), new Keyframe(at, 1), new Keyframe(at * 2, 0));
+	}
+
+	/// <summary>A curve that repeats each second: from 1 to the value and back.</summary>
+	static AnimationCurve Pulse(float value)
+	{
+		return new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, value), new Keyframe(1, 1)) { postWrapMode = WrapMode.Loop };
 	}
 
 	static Sprite[] Icons(Type enumType)

@@ -293,5 +293,12 @@ public static partial class GameData
 		Toggle toggle = Ui.Toggle(group.transform, name, label, on);
 		toggle.group = group;
 		toggle.onValueChanged.AddPersistentListener(selection, method);
+		var look = toggle.gameObject.AddComponent<ToggleTextAppearance>();
+		look.graphicToChange = toggle.GetComponentInChildren<Text>();
+		look.enabledColor = Color.white;
+		look.disabledColor = Color.grey;
+		look.enabledSize = 1.1f;
+		look.disabledSize = 1;
+		toggle.onValueChanged.AddPersistentListener(look, "UpdateToggleAppearance");
 	}
 }

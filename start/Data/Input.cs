@@ -56,6 +56,9 @@ public static partial class GameData
 		indicator.icon = Ui.Image(go.transform, "OrderIcon");
 		indicator.text = Ui.Text(go.transform, "OrderText");
 		go.AddComponent<PoolAfterDelay>().timeToLive = 1.5f;
+		var pulse = go.AddComponent<PulseOnEnable>();
+		pulse.timeToPulse = 0.3f;
+		pulse.pulseCurve = Pulse(1.3f);
 		return go;
 	}
 
@@ -71,11 +74,17 @@ public static partial class GameData
 		handler.autoplayButton = canvas.Find("Hud/AutoplayButton").gameObject;
 		handler.multiSelectButton = Ui.Image(go.transform, "MultiSelectButton").gameObject;
 		handler.aiControllingInfo = Ui.Text(go.transform, "AiControllingText", "Autoplay is in control").gameObject;
+		handler.aiControllingInfo.AddComponent<PulseContinousOpacityOnEnable>().pulseCurve = Pulse(0.4f);
+		// Held, the multi-select button shows how to use it.
+		var hint = Ui.Text(handler.multiSelectButton.transform, "MultiSelectHint", "Drag over your ships to select them").gameObject;
+		hint.SetActive(false);
+		handler.multiSelectButton.AddComponent<TemporaryEnableOnPointerDown>().toEnable = hint;
 		handler.shipDisplayPanel = ShipSheet(canvas, null);
 
 		handler.controlGroupObj = Ui.Object("ControlGroups", go.transform);
 		handler.controlGroups = new GameObject[4];
 		for (int i = 0; i < handler.controlGroups.Length; i++)
 			handler.controlGroups[i] = Ui.Button(handler.controlGroupObj.transform, "ControlGroup" + (i + 1) + "Button", (i + 1).ToString(), handler, "SelectControlGroup", i + 1).gameObject;
+		foreach (GameObject group in handler.controlGroups) group.AddComponent<ChangeColorOnPointerDown>().colorToUse = Color.cyan;
 	}
 }

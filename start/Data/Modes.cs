@@ -72,6 +72,7 @@ public static partial class GameData
 		col.isTrigger = true;
 		Make.Sprite(go, name);
 		go.AddComponent<T>();
+		Make.Sprite(Make.Object(name + "Icon", go.transform)).gameObject.AddComponent<DisableOnGameView>();
 		return go;
 	}
 
@@ -81,6 +82,7 @@ public static partial class GameData
 		var go = new GameObject("OffscreenIndicator");
 		go.AddComponent<PoolObject>();
 		var indicator = go.AddComponent<OffscreenIndicator>();
+		go.AddComponent<PulseContinousOpacityOnEnableOnTime>().pulseCurve = Pulse(0.4f);
 		Make.Sprite(Make.Object("IndicatorArrow", go.transform), "IndicatorArrow");
 		indicator.icon = Make.Sprite(Make.Object("IndicatorIcon", go.transform, new Vector3(-0.6f, 0, 0)), "IndicatorIcon");
 		return go;
@@ -91,6 +93,7 @@ public static partial class GameData
 	{
 		var go = new GameObject("MoveBeacon");
 		var beacon = go.AddComponent<MoveBeacon>();
+		go.AddComponent<PulseOnEnableOnTime>().pulseCurve = Pulse(1.2f);
 		beacon.moveOrder = Make.Object("MoveMark", go.transform);
 		Make.Sprite(beacon.moveOrder);
 		beacon.hideOrder = Make.Object("HideMark", go.transform);
@@ -121,6 +124,10 @@ public static partial class GameData
 
 		RespawnPanel(root);
 		GameObject warp = WarpPanel(root);
+		// The open warp-in panel covers the respawn queue.
+		var suppress = root.gameObject.AddComponent<SuppressObjectOnOtherActive>();
+		suppress.suppressed = root.Find("RespawnPanel").gameObject;
+		suppress.suppressor = warp;
 		Ui.Button(hud, "FleetButton", "Fleet", warp, "SetActive", true);
 		ShipInfo(root);
 	}
@@ -176,6 +183,7 @@ public static partial class GameData
 		Ui.Button(go.transform, "WarpInButton", "Warp In", panel, "WarpIn").gameObject.AddComponent<FleetWarpButton>();
 		Ui.Button(go.transform, "CloseFleetButton", "Close", go, "SetActive", false);
 		go.SetActive(false);
+		go.AddComponent<PlaySoundOnEnable>().type = SoundConfig.Type.SwitchPanels;
 		return go;
 	}
 

@@ -82,6 +82,7 @@ public static partial class GameData
 		var touchCollider = touch.AddComponent<CircleCollider2D>();
 		touchCollider.radius = size + 0.3f;
 		touchCollider.isTrigger = true;
+		touch.AddComponent<ScaleWithZoom>().type = ScaleWithZoom.Type.Ship;
 		// A drawn path takes no points over the ship itself.
 		touch.AddComponent<ShipInputHandler>().uiOffset = size;
 

@@ -23,6 +23,7 @@ public static partial class GameData
 	{
 		GameObject blip = null;
 		Host.Assets(() => Make.Sprite(blip = Make.Object("RadarBlip"), "RadarBlip"));
+		blip.AddComponent<PulseSpriteContinousOpacityOnEnable>().pulseCurve = Pulse(0.4f);
 		return blip;
 	}
 }

@@ -64,6 +64,12 @@ public static partial class GameData
 		{
 			// No sprite: the ship's fade would not cover a bubble made after it, and it would show hidden enemies.
 			config.bubbleShieldPrefab = Make.Object("ShieldBubble");
+			// The shield coming up flashes about the ship.
+			var shieldUp = config.bubbleShieldPrefab.AddComponent<SpawnPoolPrefabOnEnable>();
+			shieldUp.prefab = Make.Object("ShieldUp");
+			shieldUp.prefab.AddComponent<PoolAfterDelay>().timeToLive = 0.5f;
+			shieldUp.prefab.AddComponent<FollowTransform>();
+			shieldUp.followOnEnable = true;
 			config.bubbleShieldDeathPrefab = Effect("ShieldPop", 0.5f);
 			config.positiveStatusPrefab = Effect("BuffEffect", 1);
 			config.positiveStatusPrefab.AddComponent<FollowTransform>();
