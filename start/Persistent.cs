@@ -11,7 +11,12 @@ public static class Persistent
 	public static void Build()
 	{
 		// Campaign battle maps by MapNode.TerrainType: Planetary, Asteroid, Nebula, Empty, Blackhole.
-		Make.Component<GameSetupData>("GameSetupData").campaignTerrainMaps = new[] { 2, 0, 1, 2, 2 };
+		var setup = Make.Component<GameSetupData>("GameSetupData");
+		setup.campaignTerrainMaps = new[] { 2, 0, 1, 2, 2 };
+		// The first battle's settings, as the setup panel starts them: the middle sizes at the second difficulty.
+		setup.gameSize = 12;
+		setup.conflictSize = 1;
+		setup.difficulty = 1;
 		Sound();
 		Store();
 	}

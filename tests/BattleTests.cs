@@ -14,6 +14,13 @@ public abstract class BattleTest : EngineTest
 		LoadGame();
 	}
 
+	/// <summary>Starts in that scene instead, as the program does: no setup panel has run.</summary>
+	protected BattleTest(string scene)
+	{
+		Host.LoadScene(scene);
+		Host.Frame();
+	}
+
 	/// <summary>Loads the Game scene, as the menu's skirmish button does, and waits for the setup panel.</summary>
 	protected static void LoadGame()
 	{

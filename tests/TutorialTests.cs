@@ -1,5 +1,5 @@
-// The tutorial from the menu: TutorialManager's chain of steps, each shown by its TutorialConfig entry and ended by
-// the live state it waits on, driven as a player would.
+// The tutorial from the menu of a fresh start: TutorialManager's chain of steps, each shown by its TutorialConfig entry
+// and ended by the live state it waits on, driven as a player would.
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -25,11 +25,11 @@ public class TutorialTests : BattleTest
 	/// <summary>Waits for the entry with this task, or this description where it has no task.</summary>
 	static void Shows(string text) { RunUntil(() => Find("TutorialTask") != null && (TextOf("TutorialTask") == text || TextOf("TutorialDescription") == text), 30); }
 
+	public TutorialTests() : base(Scenes.MainMenu) { }
+
 	[Fact]
 	public void TutorialWalksFromTheFirstMoveToTheCarrierCombat()
 	{
-		Do("click MenuButton");
-		RunUntil(() => Host.activeScene == Scenes.MainMenu, 2);
 		Do("click TutorialButton");
 		TutorialConfig config = null;
 		RunUntil(() => (config = TutorialConfig.instance) != null && Find("ContinueButton") != null, 5);
