@@ -167,9 +167,6 @@ public class CampaignOrderManager : MonoBehaviour {
 				// turn.
 				attacker.SetActionAvailable(true);
 			}
-		} else if (attacker != null) {
-			// A beaten attacker that survives goes back to its node too.
-			attacker.ShowMoveToNode(attacker.currentNode);
 		}
 		// The null check covers fleets destroyed during the battle.
 		while (attacker != null && attacker.moving) {

@@ -176,11 +176,13 @@ public class CustomFleet
 	/// <summary>
 	/// Picks the ships lost to an amount of damage in fleet points, without removing them: random
 	/// ships are taken while they fit in the damage left; a remainder of at least
-	/// cutoffForDestruction of the cheapest survivor's cost takes that ship too. A side that did not
-	/// lose keeps at least one ship.
+	/// cutoffForDestruction of the cheapest survivor's cost takes that ship too. A side that lost
+	/// gives every ship; one that did not keeps at least one ship.
 	/// </summary>
 	public static List<CustomShip> DamageFleet(CustomFleet fleet, float damage, bool lost)
 	{
+		if (fleet != null && lost)
+			return fleet.GetShips();
 		List<CustomShip> destroyed = new List<CustomShip>();
 		if (fleet == null || damage <= 0f)
 			return destroyed;
@@ -212,17 +214,19 @@ public class CustomFleet
 				destroyed.Add(cheapest);
 		}
 
-		KeepSurvivor(fleet, destroyed, lost);
+		KeepSurvivor(fleet, destroyed);
 		return destroyed;
 	}
 
 	/// <summary>
 	/// Picks the ships lost in a fought battle, without removing them: damageSpread is index-aligned
 	/// with customShips, and a ship is lost when its damage reaches cutoffForDestruction of its
-	/// fleet cost. A side that did not lose keeps at least one ship.
+	/// fleet cost. A side that lost gives every ship; one that did not keeps at least one ship.
 	/// </summary>
 	public static List<CustomShip> DamageFleet(CustomFleet fleet, float[] damageSpread, bool lost)
 	{
+		if (fleet != null && lost)
+			return fleet.GetShips();
 		List<CustomShip> destroyed = new List<CustomShip>();
 		if (fleet == null || damageSpread == null)
 			return destroyed;
@@ -234,7 +238,7 @@ public class CustomFleet
 				destroyed.Add(fleet.customShips[i]);
 		}
 
-		KeepSurvivor(fleet, destroyed, lost);
+		KeepSurvivor(fleet, destroyed);
 		return destroyed;
 	}
 
@@ -245,9 +249,9 @@ public class CustomFleet
 		return 1f;
 	}
 
-	static void KeepSurvivor(CustomFleet fleet, List<CustomShip> destroyed, bool lost)
+	static void KeepSurvivor(CustomFleet fleet, List<CustomShip> destroyed)
 	{
-		if (!lost && destroyed.Count > 0 && destroyed.Count >= fleet.customShips.Count)
+		if (destroyed.Count > 0 && destroyed.Count >= fleet.customShips.Count)
 			destroyed.RemoveAt(destroyed.Count - 1);
 	}
 }

@@ -70,12 +70,12 @@ public class CampaignBattleTests : CampaignTest
 		Run("click CloseResultsButton");
 		RunUntil(PlayersTurnReady, 10);
 
-		// Won, but the homeworld's defences stand: the fleet is back home a frigate down, the defender a frigate down.
+		// Won, but the homeworld's defences stand: the fleet is back home a frigate down, the beaten defender is gone.
 		CampaignFleet back = Player.raceAi.GetFleets().Single();
 		Assert.Equal(enemy, CampaignMapManager.instance.mapNodeDict[target.id].owner);
 		Assert.Equal(Player.homeworld, back.currentNode);
 		Assert.Equal(ships - 1, back.customFleet.customShips.Count);
-		Assert.Equal(defenderShips - 1, CampaignPlayerManager.instance.GetFleetById(defenderId).customFleet.customShips.Count);
+		Assert.Null(CampaignPlayerManager.instance.GetFleetById(defenderId));
 	}
 
 	[Fact]
@@ -94,7 +94,8 @@ public class CampaignBattleTests : CampaignTest
 		Assert.Same(fleet.customFleet, mine);
 		Assert.Same(raider.customFleet, theirs);
 
-		// Each loss lands on a ship of that type on its own side; a ship with no entry there is dropped.
+		// Each loss lands on a ship of that type on its own side; a ship with no entry there is dropped. The winner loses
+		// the ships hit, the beaten side every ship.
 		Ship frigate = mine.customShips[0].GetShip();
 		SceneData.Instance.RecordDamage(frigate, true, frigate.fleetCost);
 		Ship other = theirs.customShips[0].GetShip();
@@ -104,7 +105,7 @@ public class CampaignBattleTests : CampaignTest
 		Assert.Equal(other.fleetCost, SceneData.Instance.defenderDamage.Sum());
 		ConflictResult result = CampaignConflictManager.instance.ResolveConflict(fleet, target, true, true);
 		Assert.Equal(frigate.shipId, result.attackerDestroyed.Single().shipId);
-		Assert.Equal(other.shipId, result.defenderDestroyed.Single().shipId);
+		Assert.Equal(theirs.customShips, result.defenderDestroyed);
 
 		// The save made before the battle holds both fleets as the battle has them.
 		FightBattle(fleet, target);

@@ -117,50 +117,52 @@ public class CampaignConflictTests : CampaignTest
 	}
 
 	[Fact]
-	public void ALostOrUnconqueredAttackBouncesBackAndTheLossesFallOnTheFleetsAndDefences()
+	public void ALostAttackLosesTheFleetAnUnconqueredOneBouncesBackAndTheLossesFallOnTheFleetsAndDefences()
 	{
 		NewCampaign();
-		// Lost against the node's defences: both sides lose ships, the node's defences fall by its losses (an odd
-		// defence too: its garrison adds up to it with scouts).
+		// Lost against the node's defences: the attacker loses every ship, the node's defences fall by its losses (an
+		// odd defence too: its garrison adds up to it with scouts).
 		Odds(0);
 		var (fleet, target) = Attack(13);
 		Autoresolve();
 		Assert.True(Shown("EnemyWonText"));
-		int lost = int.Parse(TextOf("ResultPlayerLosses").Trim('(', ')'));
+		Assert.Equal("(10)", TextOf("ResultPlayerLosses"));
 		int killed = int.Parse(TextOf("ResultEnemyLosses").Trim('(', ')'));
 		Assert.True(killed > 0);
 		CloseResults();
-		Assert.Equal(10 - lost, fleet.strength);
+		Assert.True(fleet == null);
 		Assert.Equal(13 - killed, target.defensiveStrength);
 		Assert.Equal(NextAi, target.owner);
-		Assert.Equal(Player.homeworld, fleet.currentNode);
-		Assert.True(AtNode(fleet, Player.homeworld));
 
-		// Won against a fleet on a defended node: not conquered, the enemy fleet loses ships and the attacker goes back.
+		// Won against a fleet on a defended node: not conquered, the beaten enemy fleet is destroyed and the attacker
+		// goes back.
 		Odds(1);
 		CampaignFleet enemy = RaceOf(NextAi).raceAi.GetFleets()[0];
 		enemy.SetStartNode(target);
-		float enemyStrength = enemy.strength;
 		CampaignFleet second = Player.CreateFleet(Player.homeworld, 10);
 		Assert.True(CampaignOrderManager.instance.UseOrder(CampaignConfig.instance.GetOrder("move"), second, target));
 		RunUntil(() => Shown("ConflictInfoPanel"), 5);
 		Autoresolve();
 		Assert.True(Shown("PlayerWonText"));
 		CloseResults();
-		Assert.True(enemy.strength < enemyStrength);
+		Assert.True(enemy == null);
 		Assert.Equal(NextAi, target.owner);
 		Assert.True(AtNode(second, Player.homeworld));
+	}
 
-		// A fleet left with no ships is destroyed.
-		CampaignConfig.instance.cutoffForDestruction = 0.5f;
-		Odds(0);
-		CampaignFleet small = Player.CreateFleet(Player.homeworld, 2);
-		small.SetCustomFleet(Frigates(1));
-		ConflictResult result = Conflicts.ResolveConflict(small, target);
-		Conflicts.ShowConflictResults(small, target, result);
-		Assert.Single(result.attackerDestroyed);
-		Run("click CloseResultsButton");
-		Assert.True(small == null);
+	[Fact]
+	public void ConqueringANodeHeldByOneFleetLeavesOnlyTheVictorOnIt()
+	{
+		NewCampaign();
+		Odds(1);
+		CampaignFleet enemy = RaceOf(NextAi).raceAi.GetFleets()[0];
+		var (fleet, target) = Send(n => { n.owner = NextAi; enemy.SetStartNode(n); });
+		RunUntil(() => Shown("ConflictInfoPanel"), 5);
+		Autoresolve();
+		CloseResults();
+		Assert.True(enemy == null);
+		Assert.Equal(Player.type, target.owner);
+		Assert.Equal(new[] { fleet }, target.occupiers);
 	}
 
 	[Fact]
