@@ -68,7 +68,11 @@ public class CampaignUi
 
 		foreach (var screen in new[] { raceLostScreen.gameObject, playerLostScreen, playerWonScreen })
 		{
-			Ui.Button(screen.transform, "ContinueButton", "Continue", victory, "RestartGame");
+			// A fallen AI race's screen only closes and lets the turns run on; the player's own end screens stop the checks.
+			if (screen == raceLostScreen.gameObject)
+				Close(Ui.Button(screen.transform, "ContinueButton", "Continue", victory.GetComponent<CampaignTurnManager>(), "SetPause", false), screen);
+			else
+				Ui.Button(screen.transform, "ContinueButton", "Continue", victory, "RestartGame");
 			Ui.Button(screen.transform, "MainMenuButton", "Main Menu", router, "LoadMainMenu");
 		}
 

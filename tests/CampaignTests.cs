@@ -268,7 +268,7 @@ public class CampaignTests : CampaignTest
 	}
 
 	[Fact]
-	public void ARaceWithNoWorldAndNoFleetIsLostButAPlanetOrAFleetKeepsItAlive()
+	public void ARaceWithNoWorldAndNoFleetIsLostButAPlanetOrAFleetKeepsItAliveAndTheChecksGoOnPastItsScreen()
 	{
 		NewCampaign();
 		Race.Type ai = (Race.Type)(((int)Player.type + 1) % 4);
@@ -291,6 +291,13 @@ public class CampaignTests : CampaignTest
 		Assert.False(Shown("PlayerLostScreen"));
 		Run("click ContinueButton");
 		Assert.False(Shown("RaceLostScreen"));
+		Assert.False(CampaignTurnManager.instance.paused);
+
+		// A later victory of the player still shows.
+		RunUntil(PlayersTurnReady);
+		foreach (MapNode home in Nodes.Where(n => n.type == MapNode.Type.Homeworld)) home.owner = Player.type;
+		CampaignPlayerManager.instance.FinishTurn();
+		RunUntil(() => Shown("PlayerWonScreen"));
 	}
 
 	[Fact]
