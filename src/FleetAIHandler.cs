@@ -67,8 +67,8 @@ public class FleetAiHandler : MonoBehaviour
     private void EndThinking()
     {
         thinking = false;
-        // The loops stop now, so an autoplay switched off and on again does not leave them running
-        // twice.
+        // The loops stop now, so an autoplay switched off gives no more orders, and one switched on
+        // again does not leave them running twice.
         StopAllCoroutines();
     }
 
