@@ -22,9 +22,9 @@ public class BuildCampaignStructurePanel : MonoBehaviour {
     CampaignStructureBuildEntry[] entries;
 
     public void DisplayMapNode(MapNode mapNode, Race.Type buyer) {
-        // Entries are gathered once and reused on later calls; the panel is still hidden on the first call.
+        // Entries are gathered once and reused on later calls.
         if (entries == null) {
-            entries = GetComponentsInChildren<CampaignStructureBuildEntry>(true);
+            entries = GetComponentsInChildren<CampaignStructureBuildEntry>();
         }
 
         selectedEntry = null;

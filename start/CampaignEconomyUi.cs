@@ -186,10 +186,11 @@ public class CampaignEconomyUi
 	}
 
 	/// <summary>One entry per buildable type (hidden where the terrain or research forbids it), the terrain's
-	/// allowances, and the confirmation to overwrite another structure.</summary>
+	/// allowances, and the confirmation to overwrite another structure. The panel starts shown, and its call for no node
+	/// gathers its entries and hides it.</summary>
 	BuildCampaignStructurePanel BuildStructurePanel()
 	{
-		var go = Panel("BuildStructurePanel");
+		var go = Ui.Image(canvas, "BuildStructurePanel").gameObject;
 		var panel = go.AddComponent<BuildCampaignStructurePanel>();
 		panel.terrainImage = Ui.Image(go.transform, "StructureTerrainImage");
 		panel.types = buildable;
@@ -204,6 +205,7 @@ public class CampaignEconomyUi
 		Close(Ui.Button(panel.overwritePopup.transform, "CancelOverwriteButton", "Cancel"), panel.overwritePopup);
 		panel.overwritePopup.SetActive(false);
 		Close(Ui.Button(go.transform, "CloseStructureButton", "Close"), go);
+		panel.DisplayMapNode(null, Race.Type.None);
 		return panel;
 	}
 
