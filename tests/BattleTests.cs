@@ -58,8 +58,9 @@ public abstract class BattleTest : EngineTest
 		RunUntil(() => Find("ChooseFleetPanel") != null, 5);
 	}
 
-	/// <summary>A new fleet of two frigates and two cruisers (12 points), chosen with the class filters.</summary>
-	internal static void ChooseNewFleet()
+	/// <summary>A new fleet of two frigates and two cruisers (12 points), chosen with the class filters; the lines
+	/// given run before it is finished.</summary>
+	internal static void ChooseNewFleet(params string[] beforeFinishing)
 	{
 		Do("click NewFleetButton");
 		Do("set FrigatesToggle on");
@@ -68,6 +69,7 @@ public abstract class BattleTest : EngineTest
 		Do("set CruisersToggle on");
 		Do("click ShipChoice(Clone)");
 		Do("click ShipChoice(Clone)");
+		foreach (string line in beforeFinishing) Do(line);
 		Do("click FinishFleetButton");
 	}
 

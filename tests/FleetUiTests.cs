@@ -226,47 +226,32 @@ public class FleetUiTests : BattleTest
 	[Fact]
 	public void WeaponSlotsGoBySideAndACarrierShowsItsCraftWithTheBonusAndItsModule()
 	{
-		Weapon wing = ScriptableObject.CreateInstance<Weapon>();
-		wing.weaponId = "strike_wing";
-		wing.weaponName = "Strike Wing";
-		wing.weaponType = ProjectileController.Type.Carrier;
-		wing.range = 8;
-		wing.numFighters = 4;
-		wing.numBombers = 2;
-		wing.rules = new WeaponComponent.TargetRule[0];
-		GameData.weapons = GameData.weapons.Append(wing).ToArray();
-		GameObject cruiser = GameData.races[0].availableShips[1];
+		GameObject carrier = GameData.races[0].availableShips[2];
 		Host.Assets(() =>
 		{
-			// A broadside battery of one slot on both sides, and a carrier bay of bombers.
+			// A broadside battery of one slot on both sides.
 			foreach (float side in new[] { 1f, -1f })
 			{
-				var mount = Make.Object("Broadside", cruiser.transform, new Vector3(0, side * 0.5f, 0)).AddComponent<WeaponComponent>();
+				var mount = Make.Object("Broadside", carrier.transform, new Vector3(0, side * 0.5f, 0)).AddComponent<WeaponComponent>();
 				mount.weapon = GameData.weapons[0];
 				mount.direction = WeaponComponent.Direction.Broadside;
 				mount.weaponSlot = new WeaponSlot { index = 1 };
 				mount.fireArc = 60;
 			}
-			cruiser.AddComponent<CarrierBayHandler>().weapon = wing;
-			var bomber = Make.Object("Bomber");
-			bomber.AddComponent<StrikecraftWeapon>().shotPrefab = Make.Object("BomberShot");
-			var bay = Make.Object("BomberBay", cruiser.transform).AddComponent<CarrierBay>();
-			bay.type = CarrierBay.Type.Bomber;
-			bay.prefab = bomber;
 		});
 		BackToMenuAndSkirmish();
 		FinishSetup();
 		Human.SetDamageMod(new DamageModifiers { strikecraftMod = 1 });
 		Do("click NewFleetButton");
-		Do("set CruisersToggle on");
+		Do("set BattleshipsToggle on");
 		Do("click ShipChoice(Clone)");
 		Do("click ShipSheetButton");
 
 		Assert.Equal(1, Find("BroadsideUpper").transform.childCount);
 		Assert.Equal(1, Find("BroadsideLower").transform.childCount);
-		Assert.Equal(FrontWeapons(cruiser).Length, Find("FrontWeapons").transform.childCount);
+		Assert.Equal(FrontWeapons(carrier).Length, Find("FrontWeapons").transform.childCount);
 		Assert.Equal("Strike Wing", TextOf("CarrierName"));
-		Assert.Equal("Interceptors: 5\nBombers: 3\n", TextOf("CarrierCraft"));
+		Assert.Equal("Interceptors: 3\nBombers: 3\n", TextOf("CarrierCraft"));
 		Assert.Equal(Color.green, Find("CarrierCraft").GetComponent<Text>().color);
 
 		Do("click BroadsideLower/WeaponSlot(Clone)");
@@ -274,7 +259,7 @@ public class FleetUiTests : BattleTest
 		Assert.Equal(ShipConfig.instance.GetWeaponColor(GameData.weapons[0]), Find("FireArcImage").GetComponent<Image>().color);
 		Do("click ModuleSlot(Clone)");
 		Assert.Equal("Strike Wing - Carrier", TextOf("WeaponTitle"));
-		Assert.Equal(("Fighters", "4"), (TextOf("WeaponStat1Name"), TextOf("WeaponStat1Value")));
+		Assert.Equal(("Fighters", "2"), (TextOf("WeaponStat1Name"), TextOf("WeaponStat1Value")));
 		Assert.Equal(("Bombers", "2"), (TextOf("WeaponStat2Name"), TextOf("WeaponStat2Value")));
 		Assert.False(Shown("WeaponStat4"));
 	}

@@ -100,23 +100,11 @@ public class MainMenuTests : EngineTest
 		Assert.True(SceneData.Instance.usingSave);
 	}
 
-	// A scene's menu button, as the other scenes hold it.
-	static void MenuButton()
-	{
-		Host.Build(() =>
-		{
-			var button = Ui.Button(Ui.Canvas("Canvas").transform, "MenuButton", "Menu");
-			button.onClick.AddPersistentListener(button.gameObject.AddComponent<SceneStateButton>(), "OnClick");
-		});
-		Host.Frame();
-	}
-
 	[Fact]
 	public void MenuButtonShutsALocalSessionDownBeforeReturning()
 	{
 		Host.LoadScene(Scenes.Game);
-		if (GameNetworkManager.instance == null) Host.Build(() => Make.Component<GameNetworkManager>("GameNetworkManager"));
-		MenuButton();
+		Host.Frame();
 		var session = GameNetworkManager.instance;
 		Assert.True(session.isLocalGame);
 		Assert.Same(session, NetworkManager.singleton);
@@ -137,8 +125,9 @@ public class MainMenuTests : EngineTest
 	public void MenuButtonWithoutANetworkReturnsAtOnce()
 	{
 		Host.LoadScene(Scenes.Campaign);
-		MenuButton();
-		Run("click MenuButton");
+		Host.Frame();
+		Run("click CampaignMenuButton");
+		Run("click MainMenuButton");
 		Assert.Equal(Scenes.MainMenu, Host.activeScene);
 		Assert.False(SceneStateManager.returningToMainMenu);
 	}
@@ -229,17 +218,15 @@ public class MainMenuTests : EngineTest
 		Assert.Equal(1, leaves);
 		Assert.False(Shown("CampaignPanel"));
 		Assert.True(Shown("MainPanel"));
-	}
 
-	[Fact]
-	public void EscapeClicksAButtonThatStaysShownOnlyOnce()
-	{
+		// A button that stays shown is clicked once a press.
 		Button toggle = null;
 		Host.Build(() =>
 		{
 			toggle = Ui.Button(Find("MainPanel").transform, "DescriptionToggle", "Description");
 			toggle.gameObject.AddComponent<BackButton>();
 		});
+		Host.Frame();
 		int clicks = 0;
 		toggle.onClick.AddListener(() => clicks++);
 		Run("key Escape");

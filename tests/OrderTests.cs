@@ -96,16 +96,7 @@ public class OrderTests : BattleTest
 	public void ControlGroupButtonSelectsTheShipsOfThatGroup()
 	{
 		FinishSetup();
-		Do("click NewFleetButton");
-		Do("set FrigatesToggle on");
-		Do("click ShipChoice(Clone)#2");
-		Do("click ShipChoice(Clone)#2");
-		Do("set CruisersToggle on");
-		Do("click ShipChoice(Clone)");
-		Do("click ShipChoice(Clone)");
-		Do("click GroupButton");
-		Do("click GroupButton#3");
-		Do("click FinishFleetButton");
+		ChooseNewFleet("click GroupButton", "click GroupButton#3");
 		RunUntil(() => GameStateManager.instance.gameInProgress, 5);
 		Host.Frame();
 		Assert.Null(Find("ControlGroup2Button"));
