@@ -21,7 +21,7 @@ public class Laser : ProjectileController {
 
 	public GameObject laserDrawerPrefab;
 	public LaserRenderer laserDrawer { get; private set; }
-	private LayerMask hitLayers;
+	protected LayerMask hitLayers;
 	private int skippedFrames;
 	private float timeBuiltUp = 0;
 	private float timeExisted = 0;
@@ -92,7 +92,7 @@ public class Laser : ProjectileController {
 					// Each shot deals the share of full damage matching the time since the last
 					// shot. Example: lifetime 2s with 0.1s built up gives 5% of hullDamage, before
 					// the other modifiers.
-					hit.collider.GetComponentInChildren<IDamageable>().TakeDamage(weapon.hullDamage*(timeBuiltUp/lifetime)*weaponDamageMod*ShipConfig.instance.globalDamageMod*effectiveDamage*damageRampMod,
+					DealDamage(hit.collider.GetComponentInChildren<IDamageable>(), weapon.hullDamage*(timeBuiltUp/lifetime)*weaponDamageMod*ShipConfig.instance.globalDamageMod*effectiveDamage*damageRampMod,
 																				  weapon.shieldDamage*(timeBuiltUp/lifetime)*weaponDamageMod*ShipConfig.instance.globalDamageMod*effectiveDamage*damageRampMod, this.gameObject, hit.point, effectiveDamage > 1);
 
 					// The push scales with build-up time and the ramp, but not with the damage
@@ -106,7 +106,7 @@ public class Laser : ProjectileController {
 						firer.ship.HealDamage(weapon.hullDamage*(timeBuiltUp/lifetime)*weaponDamageMod*ShipConfig.instance.globalDamageMod*effectiveDamage*damageRampMod*weapon.vampirism);
 					}
 				} else {
-					hit.collider.GetComponentInChildren<IDamageable>().TakeDamage(damage*(timeBuiltUp/lifetime)*weaponDamageMod*ShipConfig.instance.globalDamageMod*damageRampMod,
+					DealDamage(hit.collider.GetComponentInChildren<IDamageable>(), damage*(timeBuiltUp/lifetime)*weaponDamageMod*ShipConfig.instance.globalDamageMod*damageRampMod,
 																				  damage*(timeBuiltUp/lifetime)*weaponDamageMod*ShipConfig.instance.globalDamageMod*damageRampMod, this.gameObject, hit.point, false);
 				}
 			}
@@ -118,6 +118,10 @@ public class Laser : ProjectileController {
 		// charged for the same time twice.
 		timeBuiltUp = 0;
 		skippedFrames = 0;
+	}
+
+	protected virtual void DealDamage(IDamageable target, float hullDamage, float shieldDamage, GameObject source, Vector3 location, bool extraEffective) {
+		target.TakeDamage(hullDamage, shieldDamage, source, location, extraEffective);
 	}
 
 	private void DrawLaser(Vector3 start, Vector3 end) {

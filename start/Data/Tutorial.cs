@@ -11,7 +11,7 @@ public static partial class GameData
 	/// catalogue is made.</summary>
 	static void TutorialShips()
 	{
-		Weapon beam = NewWeapon("repair_beam", "Repair Beam", ProjectileController.Type.Heal, weapons[1].projectilePrefab, 5, 0, 0, 2);
+		Weapon beam = NewWeapon("repair_beam", "Repair Beam", ProjectileController.Type.Heal, BeamShot<HealLaser>("Repair"), 5, 20, 0, 2);
 		beam.beamDuration = 1;
 		weapons = weapons.Append(beam).ToArray();
 		repairShip = ShipPrefab("Commonwealth Repair Ship", "commonwealth_repair_ship", global::Ship.Class.Frigate, ShipAi.ShipRole.Support, 2, 70, 30, 0.5f);

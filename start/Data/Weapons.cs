@@ -132,19 +132,24 @@ public static partial class GameData
 	/// <summary>A beam that sets the hull on fire; its damage ramps up over the beam from half to one and a half.</summary>
 	static Weapon HeatLance()
 	{
-		var go = new GameObject("HeatLance");
-		var laser = go.AddComponent<Laser>();
-		laser.lifetime = 1;
-		go.AddComponent<NHNetworkedPoolObject>();
-		laser.laserDrawerPrefab = Beam("HeatLanceBeam");
-
-		Weapon weapon = NewWeapon("heat_lance", "Heat Lance", ProjectileController.Type.Laser, go, 5, 20, 20, 2);
+		Weapon weapon = NewWeapon("heat_lance", "Heat Lance", ProjectileController.Type.Laser, BeamShot<Laser>("HeatLance"), 5, 20, 20, 2);
 		weapon.beamDuration = 1;
 		weapon.statuses = new[] { Status.Type.Fire };
 		weapon.useDamageRamp = true;
 		weapon.damageRamp = AnimationCurve.Linear(0, 0.5f, 1, 1.5f);
 		weapon.effectiveAgainst.Add(Weapon.SizeClass.Large);
 		return weapon;
+	}
+
+	/// <summary>A pooled beam shot of a second, drawn by its own beam renderer.</summary>
+	static GameObject BeamShot<T>(string name) where T : Laser
+	{
+		var go = new GameObject(name);
+		var laser = go.AddComponent<T>();
+		laser.lifetime = 1;
+		go.AddComponent<NHNetworkedPoolObject>();
+		laser.laserDrawerPrefab = Beam(name + "Beam");
+		return go;
 	}
 
 	/// <summary>The beam's look: one line, and a glow along it that `screen` shows at the beam's middle.</summary>
