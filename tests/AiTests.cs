@@ -91,7 +91,9 @@ public class AiPlayerTests : AiTest
 		Assert.True(Vector3.Distance(target, Ai.fleet.mothership.transform.position) < Vector3.Distance(spawn, Ai.fleet.mothership.transform.position));
 		Bounds map = MapController.instance.levelBounds.GetComponent<Collider2D>().bounds;
 		Host.Run(10);
-		Assert.True(map.Contains(new Vector3(Ai.fleet.mothership.transform.position.x, Ai.fleet.mothership.transform.position.y, map.center.z)));
+		Vector3 at = Ai.fleet.mothership.transform.position;
+		at.z = map.center.z;
+		Assert.Equal(at, map.ClosestPoint(at));
 	}
 }
 

@@ -94,7 +94,7 @@ public class CampaignTests : CampaignTest
 		Action<string> output = Debug.output;
 		Debug.output = s => { log.Add(s); output(s); };
 		// A seed whose first maps fail the spawn links, so the map is made again.
-		UnityEngine.Random.InitState(8);
+		Seed(8);
 		try { NewCampaign(); }
 		finally { Debug.output = output; }
 		Assert.True(log.Count(l => l.StartsWith("generating nodes")) > 1);

@@ -17,7 +17,7 @@ public abstract class EngineTest : IDisposable
 		Host.Reset();
 		DropStaleHandlers();
 		Host.throwExceptions = true;
-		UnityEngine.Random.InitState(1);
+		Seed(1);
 		Scenes.Register();
 	}
 
@@ -36,6 +36,12 @@ public abstract class EngineTest : IDisposable
 					if (!(d.Target is UnityEngine.Object o) || (o is Component c ? c != null && c.gameObject != null : o != null)) kept = Delegate.Combine(kept, d);
 				field.SetValue(null, kept);
 			}
+	}
+
+	/// <summary>Seeds the stand-in's Random, which nothing in src/ or start/ seeds.</summary>
+	protected static void Seed(int seed)
+	{
+		typeof(UnityEngine.Random).GetField("s_Generator", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Random(seed));
 	}
 
 	protected static GameObject Find(string name) { return GameObject.Find(name); }

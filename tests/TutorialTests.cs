@@ -16,9 +16,9 @@ public class TutorialTests : BattleTest
 	/// <summary>Selects the ships with a box held and dragged around them.</summary>
 	static void BoxSelect(params Ship[] ships)
 	{
-		Vector3 min = ships.Aggregate(Vector3.one * 999, (m, s) => Vector3.Min(m, s.transform.position)) - Vector3.one * 1.5f;
-		Vector3 max = ships.Aggregate(Vector3.one * -999, (m, s) => Vector3.Max(m, s.transform.position)) + Vector3.one * 1.5f;
-		Do("drag " + F(min.x) + " " + F(min.y) + " " + F(max.x) + " " + F(max.y) + " 3 1");
+		float x0 = ships.Min(s => s.transform.position.x) - 1.5f, y0 = ships.Min(s => s.transform.position.y) - 1.5f;
+		float x1 = ships.Max(s => s.transform.position.x) + 1.5f, y1 = ships.Max(s => s.transform.position.y) + 1.5f;
+		Do("drag " + F(x0) + " " + F(y0) + " " + F(x1) + " " + F(y1) + " 3 1");
 		Host.Frame();
 	}
 
@@ -37,7 +37,7 @@ public class TutorialTests : BattleTest
 		Assert.Equal("Tap Continue to begin.", TextOf("TutorialTask"));
 		Assert.Equal(0f, Time.timeScale);
 		// Seeded again past the AI's fleet draw, so the close first fight doesn't hang on the catalogue's size.
-		UnityEngine.Random.InitState(1);
+		Seed(1);
 		Do("click ContinueButton");
 
 		// Move: drag the ship to the beacon.

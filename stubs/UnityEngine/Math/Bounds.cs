@@ -27,37 +27,6 @@ namespace UnityEngine
 			m_Center = min + m_Extents;
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x
-				&& point.y >= lo.y && point.y <= hi.y
-				&& point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public void Encapsulate(Vector3 point)
-		{
-			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		}
-
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.center - bounds.extents);
-			Encapsulate(bounds.center + bounds.extents);
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 aMin = min;
-			Vector3 aMax = max;
-			Vector3 bMin = bounds.min;
-			Vector3 bMax = bounds.max;
-			return aMin.x <= bMax.x && aMax.x >= bMin.x
-				&& aMin.y <= bMax.y && aMax.y >= bMin.y
-				&& aMin.z <= bMax.z && aMax.z >= bMin.z;
-		}
-
 		public Vector3 ClosestPoint(Vector3 point)
 		{
 			Vector3 lo = min;
@@ -66,22 +35,6 @@ namespace UnityEngine
 				Mathf.Clamp(point.x, lo.x, hi.x),
 				Mathf.Clamp(point.y, lo.y, hi.y),
 				Mathf.Clamp(point.z, lo.z, hi.z));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		public void Expand(float amount)
-		{
-			amount *= 0.5f;
-			m_Extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
 		}
 	}
 }

@@ -218,14 +218,6 @@ namespace UnityEngine
 				(float)(a.w * wa + b.w * wb)));
 		}
 
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f)
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return LerpRaw(a, b, t);
-		}
-
 		private static Quaternion LerpRaw(Quaternion a, Quaternion b, float t)
 		{
 			return NormalizeSafe(new Quaternion(
@@ -233,22 +225,6 @@ namespace UnityEngine
 				a.y + (b.y - a.y) * t,
 				a.z + (b.z - a.z) * t,
 				a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-				return to;
-			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-		}
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(NormalizeSafe(a), NormalizeSafe(b))), 1f);
-			if (dot > 1f - kEpsilon)
-				return 0f;
-			return (float)(Math.Acos(dot) * 2.0 * (180.0 / Math.PI));
 		}
 
 		public static float Dot(Quaternion a, Quaternion b)

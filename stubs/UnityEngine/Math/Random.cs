@@ -5,11 +5,6 @@ namespace UnityEngine
 	{
 		private static System.Random s_Generator = new System.Random();
 
-		public static void InitState(int seed)
-		{
-			s_Generator = new System.Random(seed);
-		}
-
 		public static float value
 		{
 			get { return (float)(s_Generator.Next() / (double)(int.MaxValue - 1)); }
@@ -27,19 +22,6 @@ namespace UnityEngine
 			return s_Generator.Next(minInclusive, maxExclusive);
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f)
-						return v;
-				}
-			}
-		}
-
 		public static Vector3 insideUnitSphere
 		{
 			get
@@ -49,20 +31,6 @@ namespace UnityEngine
 					Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
 					if (v.sqrMagnitude <= 1f)
 						return v;
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = insideUnitSphere;
-					float sqrMag = v.sqrMagnitude;
-					if (sqrMag > 1e-6f)
-						return v / Mathf.Sqrt(sqrMag);
 				}
 			}
 		}
