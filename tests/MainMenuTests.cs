@@ -242,7 +242,7 @@ public class MainMenuTests : EngineTest
 		Run("click RemoveAdsButton");
 		Host.Frame();
 		Assert.True(StoreManager.instance.adsOn);
-		Assert.False(PlayerPrefs.HasKey("ads_enabled_id"));
+		Assert.Equal(1, PlayerPrefs.GetInt("ads_enabled_id", 1));
 		Assert.True(Shown("RemoveAdsButton"));
 
 		StartGame();

@@ -12,8 +12,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
 
 		public static string persistentDataPath
 		{
@@ -30,10 +28,6 @@ namespace UnityEngine
 
 		[Obsolete("Use SceneManager.LoadScene")]
 		public static void LoadLevel(string name) { Host.RequestScene(name); }
-
-		public static string loadedLevelName { get { return Host.activeScene; } }
-
-		public static void Quit() { Host.quitRequested = true; }
 	}
 
 	public static class PlayerPrefs
@@ -90,9 +84,5 @@ namespace UnityEngine
 		{
 			return Values.TryGetValue(key, out string v) && v[0] == 's' ? v.Substring(1) : defaultValue;
 		}
-
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 }

@@ -10,18 +10,9 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		internal sealed class Invocation
-		{
-			internal readonly string method;
-			internal double time;
-			internal readonly float repeat;
-			internal Invocation(string method, double time, float repeat) { this.method = method; this.time = time; this.repeat = repeat; }
-		}
-
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<Component> pendingAwake = new List<Component>();
-		static readonly HashSet<MonoBehaviour> invoking = new HashSet<MonoBehaviour>();
 		static readonly List<Object> endOfFrameDestroys = new List<Object>();
 		static readonly List<(Object obj, double time)> timedDestroys = new List<(Object, double)>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -88,7 +79,7 @@ namespace UnityEngine
 				go.destroyed = true;
 				foreach (Component c in go.components) c.destroyed = true;
 			}
-			objects.Clear(); behaviours.Clear(); pendingAwake.Clear(); invoking.Clear();
+			objects.Clear(); behaviours.Clear(); pendingAwake.Clear();
 			endOfFrameDestroys.Clear(); timedDestroys.Clear(); pendingScene = null; fixedAccumulator = 0;
 			buildingAssets = deferAwake = 0;
 			activeScene = "";
@@ -223,12 +214,10 @@ namespace UnityEngine
 
 		static void Forget(Component c)
 		{
-			if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+			if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 			c.destroyed = true;
 			c.Removed();
 		}
-
-		internal static void Track(MonoBehaviour mb) { invoking.Add(mb); }
 
 		internal static void Report(Exception e)
 		{
@@ -272,24 +261,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void RunInvokes()
-		{
-			foreach (MonoBehaviour mb in invoking.ToArray())
-			{
-				if (mb.destroyed) { invoking.Remove(mb); continue; }
-				foreach (Invocation inv in mb.invokes.ToArray())
-				{
-					if (inv.time > Time.timeAsDouble || !mb.invokes.Contains(inv)) continue;
-					if (inv.repeat > 0) inv.time += inv.repeat; else mb.invokes.Remove(inv);
-					var m = Messages.Find(mb.GetType(), inv.method);
-					if (m == null) Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.method + " couldn't be called.");
-					else if (mb.gameObject.activeInHierarchy) Messages.Invoke(mb, m, null);
-				}
-				if (mb.invokes.Count == 0) invoking.Remove(mb);
-			}
-		}
-
-		/// <summary>Runs one frame: Start, fixed steps with physics, Update, Invoke, coroutines, LateUpdate, end of frame,
+		/// <summary>Runs one frame: Start, fixed steps with physics, Update, coroutines, LateUpdate, end of frame,
 		/// destroys, then a requested scene load.</summary>
 		public static void Frame()
 		{
@@ -313,7 +285,6 @@ namespace UnityEngine
 			}
 			RunStarts();
 			Broadcast("Update");
-			RunInvokes();
 			StepCoroutines(Coroutine.Wait.Frame);
 			Broadcast("LateUpdate");
 			StepCoroutines(Coroutine.Wait.EndOfFrame);

@@ -11,7 +11,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public TouchPhase phase;
@@ -49,10 +48,7 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held.Contains(key.ToString()); }
 		public static bool GetKey(string name) { return GetKey(Parse(name)); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key.ToString()); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
 		public static bool GetMouseButton(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase != TouchPhase.Ended; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase == TouchPhase.Began; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && pointer.HasValue && pointer.Value.phase == TouchPhase.Ended; }
 		public static Vector3 mousePosition { get { return pointer.HasValue ? (Vector3)pointer.Value.position : Vector3.zero; } }
 		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? scrollWheel : 0f; }
 		public static Touch[] touches { get { return pointer.HasValue ? new[] { pointer.Value } : new Touch[0]; } }
@@ -78,6 +74,5 @@ namespace UnityEngine
 	{
 		public static int width = 1280;
 		public static int height = 720;
-		public static float dpi = 96;
 	}
 }

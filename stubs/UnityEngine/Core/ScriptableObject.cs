@@ -24,9 +24,6 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static T Load<T>(string path) where T : Object { return LoadAll<T>(path).FirstOrDefault(); }
-		public static Object Load(string path) { return Load<Object>(path); }
-
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			path = path.TrimEnd('/');
@@ -43,8 +40,6 @@ namespace UnityEngine
 
 		[SerializeField] int m_Mask;
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int value) { return new LayerMask { m_Mask = value }; }
 
@@ -59,7 +54,6 @@ namespace UnityEngine
 		static LayerMask() { ResetNames(); }
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] : ""; }
 
 		public static int GetMask(params string[] layerNames)
 		{
@@ -79,7 +73,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public bool isLoaded { get { return true; } }
 	}
 
 	public static class SceneManager

@@ -10,16 +10,11 @@ namespace UnityEngine
 
 		public static float time { get { return inFixedStep ? (float)fixedTimeAsDouble : (float)timeAsDouble; } }
 		public static float unscaledTime { get { return (float)unscaledTimeAsDouble; } }
-		public static float fixedTime { get { return (float)fixedTimeAsDouble; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
 		public static float unscaledDeltaTime { get { return unscaledFrameDelta; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-		public static float smoothDeltaTime { get { return frameDelta; } }
 		public static float realtimeSinceStartup { get { return (float)realtimeSinceStartupAsDouble; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
 		public static float timeScale
 		{

@@ -362,7 +362,7 @@ namespace UnityEngine.EventSystems
 		// What Input shows of the pointer: the first touch, and mouse button 0.
 		static void Touch(PointerEventData ped, TouchPhase phase, Vector2 delta = default(Vector2))
 		{
-			Input.pointer = new Touch { fingerId = ped.pointerId, position = ped.position, deltaPosition = delta, phase = phase };
+			Input.pointer = new Touch { position = ped.position, deltaPosition = delta, phase = phase };
 		}
 
 		// ---- what `screen` shows of the UI ----
