@@ -76,6 +76,5 @@ namespace UnityEngine
 		}
 
 		public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
-
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 		[SerializeField] Vector2 m_Offset;
 
 		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
-		public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
 
 		/// <summary>The nearest Rigidbody2D on this object or up its parents.</summary>
 		public Rigidbody2D attachedRigidbody
@@ -33,9 +32,6 @@ namespace UnityEngine
 				return new Bounds(new Vector3(mid.x, mid.y, transform.position.z), new Vector3(size.x, size.y, 0f));
 			}
 		}
-
-		public Vector2 ClosestPoint(Vector2 position) { return WorldShape().ClosestPoint(position); }
-		public bool OverlapPoint(Vector2 point) { return PhysicsWorld.Live(this) && WorldShape().Contains(point); }
 
 		/// <summary>A local point of the collider (offset applied) in world space.</summary>
 		internal Vector2 World(Vector2 local) { return transform.TransformPoint(new Vector3(local.x + m_Offset.x, local.y + m_Offset.y, 0f)); }

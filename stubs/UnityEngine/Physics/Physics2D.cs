@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		static Physics2D() { PhysicsWorld.Init(); }
 
@@ -57,31 +56,24 @@ namespace UnityEngine
 				if (inside)
 				{
 					if (!queriesStartInColliders) continue;
-					hits.Add(new RaycastHit2D(c, radius > 0 ? s.ClosestPoint(origin) : origin, -dir, origin, 0f, 0f));
+					hits.Add(new RaycastHit2D(c, radius > 0 ? s.ClosestPoint(origin) : origin, 0f));
 					continue;
 				}
 				if (dir == Vector2.zero) continue;
 				float t;
-				Vector2 normal;
 				if (radius > 0)
 				{
 					if (!s.CircleCast(origin, radius, dir, out t) || t > distance) continue;
-					Vector2 centre = origin + dir * t;
-					Vector2 point = s.ClosestPoint(centre);
-					normal = (centre - point).sqrMagnitude > 0 ? (centre - point).normalized : -dir;
-					hits.Add(new RaycastHit2D(c, point, normal, centre, t, Fraction(t, distance)));
+					hits.Add(new RaycastHit2D(c, s.ClosestPoint(origin + dir * t), t));
 				}
 				else
 				{
-					if (!s.Raycast(origin, dir, out t, out normal) || t > distance) continue;
-					Vector2 point = origin + dir * t;
-					hits.Add(new RaycastHit2D(c, point, normal, point, t, Fraction(t, distance)));
+					if (!s.Raycast(origin, dir, out t) || t > distance) continue;
+					hits.Add(new RaycastHit2D(c, origin + dir * t, t));
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToList();
 		}
-
-		static float Fraction(float t, float distance) { return float.IsInfinity(distance) || distance <= 0 ? 0f : t / distance; }
 
 		static RaycastHit2D First(List<RaycastHit2D> hits) { return hits.Count > 0 ? hits[0] : default(RaycastHit2D); }
 
@@ -95,11 +87,6 @@ namespace UnityEngine
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return First(Cast(origin, 0f, direction, distance, layerMask));
-		}
-
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Cast(origin, 0f, direction, distance, layerMask).ToArray();
 		}
 
 		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -147,13 +134,6 @@ namespace UnityEngine
 		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
 		{
 			return Fill(Overlap(s => s.OverlapsCircle(point, radius), layerMask), results);
-		}
-
-		/// <summary>The colliders that overlap the axis-aligned rectangle with corners pointA and pointB.</summary>
-		public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers)
-		{
-			Shape2D area = Shape2D.Rect(pointA, pointB);
-			return Overlap(s => s.Overlaps(area), layerMask).FirstOrDefault();
 		}
 
 		public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers)

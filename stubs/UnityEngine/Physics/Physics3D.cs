@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Vector3 velocity { get { return linearVelocity; } set { linearVelocity = value; } }
 		public float mass { get { return m_Mass; } set { m_Mass = Math.Max(1e-7f, value); } }
 		public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
-		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
 
 		internal void Step(float dt)
 		{
@@ -57,7 +56,6 @@ namespace UnityEngine
 		[SerializeField] Vector3 m_Center;
 
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 
 		internal override Shape3D WorldShape()
 		{
@@ -72,7 +70,6 @@ namespace UnityEngine
 		[SerializeField] Vector3 m_Center;
 
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 
 		internal override Shape3D WorldShape()
 		{
@@ -85,17 +82,14 @@ namespace UnityEngine
 	/// <summary>One hit of a 3D ray.</summary>
 	public struct RaycastHit
 	{
-		internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+		internal RaycastHit(Collider collider, Vector3 point, float distance)
 		{
-			this.collider = collider; this.point = point; this.normal = normal; this.distance = distance;
+			this.collider = collider; this.point = point; this.distance = distance;
 		}
 
 		public Collider collider { get; private set; }
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.Body() : null; } }
 	}
 
 	/// <summary>Queries over the enabled 3D colliders of the scene; a collider counts when its object's layer is in
@@ -133,17 +127,12 @@ namespace UnityEngine
 			Vector3 d = direction.normalized;
 			bool any = false;
 			foreach (var (c, s) in Candidates(layerMask))
-				if (s.Raycast(origin, d, out float t, out Vector3 normal) && t <= maxDistance && (!any || t < hitInfo.distance))
+				if (s.Raycast(origin, d, out float t) && t <= maxDistance && (!any || t < hitInfo.distance))
 				{
 					any = true;
-					hitInfo = new RaycastHit(c, origin + d * t, normal, t);
+					hitInfo = new RaycastHit(c, origin + d * t, t);
 				}
 			return any;
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(origin, direction, out RaycastHit hit, maxDistance, layerMask);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -202,10 +191,9 @@ namespace UnityEngine
 		}
 
 		/// <summary>Where a ray from outside (d of unit length) enters; false when it misses or starts inside.</summary>
-		internal bool Raycast(Vector3 o, Vector3 d, out float t, out Vector3 normal)
+		internal bool Raycast(Vector3 o, Vector3 d, out float t)
 		{
 			t = 0;
-			normal = -d;
 			if (isSphere)
 			{
 				Vector3 m = o - center;
@@ -214,7 +202,6 @@ namespace UnityEngine
 				float disc = b * b - c;
 				if (disc < 0) return false;
 				t = -b - (float)Math.Sqrt(disc);
-				normal = (o + d * t - center).normalized;
 				return true;
 			}
 			float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
@@ -228,9 +215,8 @@ namespace UnityEngine
 					continue;
 				}
 				float t1 = (e + half[i]) / f, t2 = (e - half[i]) / f;
-				Vector3 n = axes[i] * (f > 0 ? -1f : 1f);
 				if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-				if (t1 > enter) { enter = t1; normal = n; }
+				if (t1 > enter) enter = t1;
 				exit = Math.Min(exit, t2);
 				if (enter > exit || exit < 0) return false;
 			}

@@ -139,8 +139,8 @@ namespace UnityEngine
 
 		static void SendCollision(Contact2D c, string message)
 		{
-			Send(c.a.gameObject, c.a.attachedRigidbody, message, new Collision2D(c.a, c.b));
-			Send(c.b.gameObject, c.b.attachedRigidbody, message, new Collision2D(c.b, c.a));
+			Send(c.a.gameObject, c.a.attachedRigidbody, message, new Collision2D(c.b));
+			Send(c.b.gameObject, c.b.attachedRigidbody, message, new Collision2D(c.a));
 		}
 
 		// To the collider's object, and to its body's object when that is another one, as Unity does.

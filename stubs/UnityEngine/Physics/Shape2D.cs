@@ -167,19 +167,12 @@ namespace UnityEngine
 			return t >= 0 && u >= -Touch && u <= 1 + Touch;
 		}
 
-		/// <summary>Where a ray from outside (d of unit length) first meets the outline, and the outline's normal there.</summary>
-		internal bool Raycast(Vector2 o, Vector2 d, out float t, out Vector2 normal)
+		/// <summary>Where a ray from outside (d of unit length) first meets the outline.</summary>
+		internal bool Raycast(Vector2 o, Vector2 d, out float t)
 		{
 			t = float.PositiveInfinity;
-			normal = -d;
 			if (empty) return false;
-			if (isCircle)
-			{
-				if (!RayCircle(o, d, center, radius, out t)) return false;
-				Vector2 n = o + d * t - center;
-				normal = n.sqrMagnitude > 0 ? n.normalized : -d;
-				return true;
-			}
+			if (isCircle) return RayCircle(o, d, center, radius, out t);
 			bool any = false;
 			foreach (Vector2[] loop in loops)
 				for (int i = 0; i < loop.Length; i++)
@@ -188,9 +181,6 @@ namespace UnityEngine
 					if (!RaySegment(o, d, a, b, out float s) || s >= t) continue;
 					any = true;
 					t = s;
-					Vector2 e = b - a;
-					Vector2 n = new Vector2(-e.y, e.x).normalized;
-					normal = Vector2.Dot(n, d) > 0 ? -n : n;
 				}
 			return any;
 		}
