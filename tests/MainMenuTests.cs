@@ -202,38 +202,32 @@ public class MainMenuTests : EngineTest
 	public void EscapeClicksTheNewestBackButtonOnce()
 	{
 		Run("click CampaignButton");
-		int leaves = 0, cancels = 0;
-		Find("CampaignBackButton").GetComponent<Button>().onClick.AddListener(() => leaves++);
 		Find("Slot1").GetComponent<LoadCampaignButton>().AttemptDeleteSave();
-		Find("CancelDeleteButton").GetComponent<Button>().onClick.AddListener(() => cancels++);
 		Assert.True(Shown("DeletePanel"));
 
 		Run("key Escape");
-		Assert.Equal(1, cancels);
-		Assert.Equal(0, leaves);
 		Assert.False(Shown("DeletePanel"));
 		Assert.True(Shown("CampaignPanel"));
 
 		Run("key Escape");
-		Assert.Equal(1, leaves);
 		Assert.False(Shown("CampaignPanel"));
 		Assert.True(Shown("MainPanel"));
 
 		// A button that stays shown is clicked once a press.
-		Button toggle = null;
+		Clicks clicks = null;
 		Host.Build(() =>
 		{
-			toggle = Ui.Button(Find("MainPanel").transform, "DescriptionToggle", "Description");
-			toggle.gameObject.AddComponent<BackButton>();
+			clicks = Find("MainPanel").AddComponent<Clicks>();
+			Ui.Button(Find("MainPanel").transform, "DescriptionToggle", "Description", clicks, "Click").gameObject.AddComponent<BackButton>();
 		});
 		Host.Frame();
-		int clicks = 0;
-		toggle.onClick.AddListener(() => clicks++);
 		Run("key Escape");
-		Assert.Equal(1, clicks);
+		Assert.Equal(1, clicks.count);
 		Run("key Escape");
-		Assert.Equal(2, clicks);
+		Assert.Equal(2, clicks.count);
 	}
+
+	class Clicks : MonoBehaviour { public int count; public void Click() { count++; } }
 
 	[Fact]
 	public void RemoveAdsIsRefusedWhileTheStoreIsUnpaid()

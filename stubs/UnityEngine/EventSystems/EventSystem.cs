@@ -15,15 +15,10 @@ namespace UnityEngine.EventSystems
 		static EventSystem() { Host.ResetStatics += () => systems.Clear(); }
 
 		public int pixelDragThreshold = 10;
-		GameObject selected;
 
 		public static EventSystem current { get { return systems.Count > 0 ? systems[0] : null; } }
 
-		public GameObject currentSelectedGameObject { get { return selected; } }
-
-		public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, null); }
-
-		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { this.selected = selected; }
+		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { }
 
 		void OnEnable() { systems.Add(this); }
 		void OnDisable() { systems.Remove(this); }

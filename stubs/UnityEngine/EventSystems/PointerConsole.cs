@@ -95,13 +95,9 @@ namespace UnityEngine.EventSystems
 			ped.useDragThreshold = true;
 			ped.pressPosition = ped.position;
 			ped.pointerPressRaycast = ped.pointerCurrentRaycast;
-			ped.pointerEnter = over;
 			GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(ped));
 			if (pressed == null) pressed = HandlerOf<IPointerClickHandler>(over);
-			ped.clickCount = 1;
-			ped.clickTime = Time.unscaledTime;
 			ped.pointerPress = pressed;
-			ped.rawPointerPress = over;
 			ped.pointerDrag = HandlerOf<IDragHandler>(over);
 			if (ped.pointerDrag != null) Execute<IInitializePotentialDragHandler>(ped.pointerDrag, h => h.OnInitializePotentialDrag(ped));
 		}
@@ -127,7 +123,6 @@ namespace UnityEngine.EventSystems
 				Execute<IPointerUpHandler>(ped.pointerPress, h => h.OnPointerUp(ped));
 				ped.eligibleForClick = false;
 				ped.pointerPress = null;
-				ped.rawPointerPress = null;
 			}
 			Execute<IDragHandler>(ped.pointerDrag, h => h.OnDrag(ped));
 		}
@@ -142,11 +137,9 @@ namespace UnityEngine.EventSystems
 				Execute<IPointerClickHandler>(ped.pointerPress, h => h.OnPointerClick(ped));
 			ped.eligibleForClick = false;
 			ped.pointerPress = null;
-			ped.rawPointerPress = null;
 			if (ped.pointerDrag != null && ped.dragging) Execute<IEndDragHandler>(ped.pointerDrag, h => h.OnEndDrag(ped));
 			ped.dragging = false;
 			ped.pointerDrag = null;
-			ped.pointerEnter = null;
 		}
 
 		// ---- the raycast at a world point, as a Physics2DRaycaster on the main camera would make it ----
@@ -174,8 +167,6 @@ namespace UnityEngine.EventSystems
 			result.gameObject = best.gameObject;
 			// A 2D hit's point is a Vector2, so the world position lies at z 0 whatever the collider's depth.
 			result.worldPosition = new Vector3(world.x, world.y, 0);
-			result.distance = bestDistance;
-			result.sortingOrder = bestOrder;
 			return result;
 		}
 

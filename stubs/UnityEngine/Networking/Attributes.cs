@@ -6,7 +6,6 @@ namespace UnityEngine.Networking
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SyncVarAttribute : Attribute
 	{
-		public string hook;
 	}
 
 	[AttributeUsage(AttributeTargets.Method)] public sealed class CommandAttribute : Attribute { }

@@ -20,10 +20,8 @@ namespace UnityEngine.Networking
 		NetworkIdentity identity { get { return GetComponent<NetworkIdentity>(); } }
 
 		public bool isServer { get { return NetworkServer.active; } }
-		public bool isClient { get { return NetworkClient.active; } }
 		public bool hasAuthority { get { return true; } }
 		public bool isLocalPlayer { get { var i = identity; return i != null && i.isLocalPlayer; } }
-		public NetworkInstanceId netId { get { var i = identity; return i != null ? i.netId : default(NetworkInstanceId); } }
 		public NetworkConnection connectionToClient { get { var i = identity; return i != null ? i.connectionToClient : null; } }
 
 		protected uint syncVarDirtyBits { get { return dirtyBits; } }

@@ -10,8 +10,6 @@ namespace UnityEngine.Networking
 		public uint Value { get { return value; } }
 		public bool IsEmpty() { return value == 0; }
 
-		public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) { return a.value == b.value; }
-		public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) { return a.value != b.value; }
 		public override bool Equals(object obj) { return obj is NetworkInstanceId other && other.value == value; }
 		public override int GetHashCode() { return (int)value; }
 		public override string ToString() { return value.ToString(); }

@@ -7,7 +7,6 @@ namespace UnityEngine.Networking
 		public static NetworkManager singleton;
 
 		public bool dontDestroyOnLoad = true;
-		public bool isNetworkActive;
 
 		static NetworkManager() { Host.ResetStatics += () => singleton = null; }
 
@@ -23,16 +22,13 @@ namespace UnityEngine.Networking
 		public virtual NetworkClient StartHost()
 		{
 			InitializeSingleton();
-			isNetworkActive = true;
 			return new NetworkClient();
 		}
 
-		public void StopHost() { isNetworkActive = false; }
+		public void StopHost() { }
 
 		public static void Shutdown()
 		{
-			if (singleton == null) return;
-			singleton.isNetworkActive = false;
 			singleton = null;
 		}
 	}

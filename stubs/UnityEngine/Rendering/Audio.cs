@@ -18,12 +18,5 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
-		double startedAt = -1;
-
-		public bool isPlaying { get { return startedAt >= 0 && clip != null && isActiveAndEnabled && Time.timeAsDouble - startedAt < clip.length; } }
-
-		public void Play() { startedAt = Time.timeAsDouble; }
-		public void Stop() { startedAt = -1; }
 	}
 }

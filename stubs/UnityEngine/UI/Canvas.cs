@@ -2,14 +2,9 @@
 // is honoured by the UI's Selectables. Written for this project's headless build.
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
 	[RequireComponent(typeof(RectTransform))]
 	public sealed class Canvas : Behaviour
 	{
-		public RenderMode renderMode;
-		public Camera worldCamera;
-		public int sortingOrder;
 	}
 
 	public sealed class CanvasGroup : Behaviour

@@ -32,7 +32,7 @@ namespace UnityEngine.UI
 	{
 		public bool ignoreLayout;
 		public float minWidth = -1, minHeight = -1;
-		public float preferredWidth = -1, preferredHeight = -1;
+		public float preferredHeight = -1;
 	}
 }
 
@@ -41,12 +41,10 @@ namespace UnityEngine
 	[Serializable]
 	public class RectOffset
 	{
-		public int left, right, top, bottom;
+		public int top, bottom;
 
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 
-		public int horizontal { get { return left + right; } }
 		public int vertical { get { return top + bottom; } }
 	}
 }

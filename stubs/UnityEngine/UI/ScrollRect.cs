@@ -16,7 +16,6 @@ namespace UnityEngine.UI
 		public bool horizontal = true;
 		public bool vertical = true;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-		[NonSerialized] public Vector2 velocity;
 
 		Vector2 pointerStart, contentStart;
 		bool dragging;
@@ -60,9 +59,7 @@ namespace UnityEngine.UI
 			onValueChanged.Invoke(normalizedPosition);
 		}
 
-		public void StopMovement() { velocity = Vector2.zero; }
-
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { velocity = Vector2.zero; }
+		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
 
 		public virtual void OnBeginDrag(PointerEventData eventData)
 		{
@@ -79,7 +76,6 @@ namespace UnityEngine.UI
 			Vector2 overflow = Overflow();
 			if (horizontal) SetContent(0, Mathf.Clamp(target.x, -overflow.x, 0));
 			if (vertical) SetContent(1, Mathf.Clamp(target.y, 0, overflow.y));
-			if (Time.unscaledDeltaTime > 0) velocity = eventData.delta / Time.unscaledDeltaTime;
 		}
 
 		public virtual void OnEndDrag(PointerEventData eventData) { dragging = false; }

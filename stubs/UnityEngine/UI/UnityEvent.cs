@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEvent and UnityAction: inspector (persistent) listeners kept as serialized records that
-// Instantiate copies, and runtime listeners that it does not; written for this project's headless build.
+// Stand-in for Unity's UnityEvent: inspector (persistent) listeners kept as serialized records that Instantiate
+// copies; written for this project's headless build.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -7,9 +7,6 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
-
 	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
 
 	/// <summary>One inspector listener: a target, a method name and, unless the event's own argument is passed, the
@@ -78,7 +75,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		[SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
-		[NonSerialized] readonly List<Delegate> runtimeCalls = new List<Delegate>();
 
 		/// <summary>Adds an inspector listener, as start/ wires a scene: the method is given the event's own argument if
 		/// it takes one, else it is called with none.</summary>
@@ -104,18 +100,9 @@ namespace UnityEngine.Events
 			persistentCalls.Add(call);
 		}
 
-		public int GetPersistentEventCount() { return persistentCalls.Count; }
-		public Object GetPersistentTarget(int index) { return persistentCalls[index].target; }
-		public string GetPersistentMethodName(int index) { return persistentCalls[index].methodName; }
-
-		protected void AddCall(Delegate call) { if (call != null) runtimeCalls.Add(call); }
-		protected void RemoveCall(Delegate call) { runtimeCalls.Remove(call); }
-		public void RemoveAllListeners() { runtimeCalls.Clear(); }
-
 		protected void InvokeCalls(params object[] args)
 		{
 			foreach (PersistentCall call in persistentCalls.ToArray()) call.Invoke(args);
-			foreach (Delegate call in runtimeCalls.ToArray()) Call(() => call.DynamicInvoke(args));
 		}
 
 		// A listener's exception reaches the caller of Invoke as itself, as in Unity.
@@ -129,16 +116,12 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
-		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void Invoke() { InvokeCalls(); }
 	}
 
 	[Serializable]
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0) { InvokeCalls(arg0); }
 	}
 }
