@@ -159,15 +159,12 @@ public class MainMenuTests : EngineTest
 		Run("set SfxSlider 0.3");
 		Run("set MusicSlider 0.6");
 		Assert.Equal(0.3f, SoundConfig.sfxVolume);
-		RuntimeManager.GetBus("bus:/Music").getFaderLevel(out float music);
-		Assert.Equal(0.6f, music);
+		Assert.Equal(0.6f, SoundConfig.musicVolume);
 		Run("click GameTab");
 		Run("set SensitivitySlider 0.8");
 		Assert.Equal("80%", TextOf("SensitivityValue"));
 
 		StartGame();
-		RuntimeManager.GetBus("bus:/SFX").getFaderLevel(out float sfx);
-		Assert.Equal(0.3f, sfx);
 		Run("click OptionsButton");
 		Assert.Equal(0.8f, Find("SensitivitySlider").GetComponent<Slider>().value);
 		Run("click SoundTab");

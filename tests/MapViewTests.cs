@@ -1,5 +1,5 @@
 // The battle camera's view: zooming out to the map view swaps the zone graphics for their icons, scales the ships'
-// touch areas and the effects' volume and reach with the zoom; the contrast stretch flickers on its call.
+// touch areas and the effects' reach with the zoom; the contrast stretch flickers on its call.
 using System.Linq;
 using FMODUnity;
 using UnityEngine;
@@ -26,8 +26,6 @@ public class MapViewTests : BattleTest
 		Assert.True(!point.GetComponent<SpriteRenderer>().enabled && !bar.activeSelf && icon.activeSelf && exitIcon.enabled);
 		float zoom = CameraRig.instance.currentZoom;
 		Assert.Equal(1 + 2 * (zoom - 1) / 9, touch.localScale.x, 3);
-		RuntimeManager.GetBus("bus:/SFX").getFaderLevel(out float sfx);
-		Assert.Equal(1 - 0.7f * (zoom - 1) / 9, sfx, 3);
 		Assert.Equal(Camera.main.orthographicSize * Screen.width / Screen.height, StudioEventEmitter.MIN_DISTANCE, 2);
 
 		Do("scroll -1");

@@ -3,6 +3,5 @@ using UnityEngine;
 
 public class ArcReactorHitInfo
 {
-	public ArcReactor_Launcher launcher;
 	public RaycastHit raycastHit;
 }

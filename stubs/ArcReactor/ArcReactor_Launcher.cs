@@ -23,7 +23,7 @@ public class ArcReactor_Launcher : MonoBehaviour
 		if (Physics.Raycast(new Ray(start, direction), out hit, distance, layers))
 		{
 			lastRayEnd = hit.point;
-			lastHit = new ArcReactorHitInfo { launcher = this, raycastHit = hit };
+			lastHit = new ArcReactorHitInfo { raycastHit = hit };
 		}
 		else
 		{

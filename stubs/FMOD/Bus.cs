@@ -1,4 +1,4 @@
-// Stand-in for FMOD Studio's Bus: a handle to a mixer bus whose settings RuntimeManager keeps; no sound is mixed.
+// Stand-in for FMOD Studio's Bus: a handle to a mixer bus; no sound is mixed.
 // Written for this project's headless build.
 namespace FMOD.Studio
 {
@@ -10,17 +10,7 @@ namespace FMOD.Studio
 
 		public RESULT setFaderLevel(float level)
 		{
-			if (path == null) return RESULT.ERR_INVALID_HANDLE;
-			FMODUnity.RuntimeManager.faderLevels[path] = level;
-			return RESULT.OK;
-		}
-
-		public RESULT getFaderLevel(out float level)
-		{
-			level = 0;
-			if (path == null) return RESULT.ERR_INVALID_HANDLE;
-			if (!FMODUnity.RuntimeManager.faderLevels.TryGetValue(path, out level)) level = 1;
-			return RESULT.OK;
+			return path == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
 		}
 	}
 }

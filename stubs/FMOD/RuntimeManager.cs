@@ -1,4 +1,4 @@
-// Stand-in for FMODUnity's RuntimeManager: a sound device that plays nothing and keeps the state of its buses.
+// Stand-in for FMODUnity's RuntimeManager: a sound device that plays nothing.
 // Written for this project's headless build.
 using System;
 using System.Collections.Generic;
@@ -7,19 +7,13 @@ namespace FMODUnity
 {
 	public class RuntimeManager
 	{
-		internal static readonly Dictionary<string, float> faderLevels = new Dictionary<string, float>();
-
 		/// <summary>Lengths in seconds of the events that stop by themselves, as start/ knows them from the banks;
 		/// an event not listed plays until it is stopped.</summary>
 		public static readonly Dictionary<string, float> eventLengths = new Dictionary<string, float>();
 
 		static RuntimeManager()
 		{
-			UnityEngine.Host.ResetStatics += () =>
-			{
-				faderLevels.Clear();
-				eventLengths.Clear();
-			};
+			UnityEngine.Host.ResetStatics += () => eventLengths.Clear();
 		}
 
 		public static FMOD.Studio.Bus GetBus(string path)

@@ -24,8 +24,6 @@ namespace Prototype.NetworkLobby
 
 		static LobbyManager() { Host.ResetStatics += () => s_Singleton = null; }
 
-		public IReadOnlyList<LobbyPlayer> lobbyPlayers { get { return players; } }
-
 		void Start()
 		{
 			s_Singleton = this;

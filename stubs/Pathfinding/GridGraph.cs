@@ -20,7 +20,6 @@ namespace Pathfinding
 		/// mask overlaps a circle of collisionDiameter × nodeSize at its centre.</summary>
 		public GridGraph(Vector3 center, int width, int depth, float nodeSize, float collisionDiameter, int mask)
 		{
-			name = "Grid Graph";
 			this.center = center;
 			this.width = Math.Max(0, width);
 			this.depth = Math.Max(0, depth);

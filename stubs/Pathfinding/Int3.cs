@@ -6,7 +6,6 @@ namespace Pathfinding
 {
 	public struct Int3
 	{
-		public const int Precision = 1000;
 		public const float FloatPrecision = 1000f;
 		public const float PrecisionFactor = 0.001f;
 

@@ -7,14 +7,11 @@ namespace Pathfinding
 	public class Path
 	{
 		public Vector3 startPoint, endPoint;
-		public List<GraphNode> path = new List<GraphNode>();
 		/// <summary>The result as points: the start point, the cells between, and the end point (or the reachable cell
 		/// nearest to it); the seeker's modifiers then simplify and smooth it.</summary>
 		public List<Vector3> vectorPath = new List<Vector3>();
 		public OnPathDelegate callback;
 		public bool error { get; private set; }
-		public string errorLog { get; private set; } = "";
-		public PathCompleteState CompleteState { get; internal set; }
 		internal PathState state;
 		internal Seeker seeker;
 		internal int requestFrame;
@@ -26,15 +23,11 @@ namespace Pathfinding
 			this.callback = callback;
 		}
 
-		public PathState GetState() { return state; }
-
 		public bool IsDone() { return state > PathState.Processing; }
 
 		internal void Error(string message)
 		{
 			error = true;
-			errorLog += message;
-			CompleteState = PathCompleteState.Error;
 		}
 
 		// The search on the grid: from the walkable cell nearest the start to the cell nearest the end that the start
@@ -48,12 +41,10 @@ namespace Pathfinding
 			GraphNode end = graph.GetNearest(endPoint, start.Area);
 			List<GraphNode> nodes = graph.FindPath(start, end);
 			if (nodes == null) { Error("Searched the whole area but could not find the target."); return; }
-			path = nodes;
 			vectorPath = new List<Vector3>();
 			vectorPath.Add(startPoint);
 			for (int i = 1; i < nodes.Count - 1; i++) vectorPath.Add((Vector3)nodes[i].position);
 			vectorPath.Add(graph.Contains(end, endPoint) ? endPoint : (Vector3)end.position);
-			CompleteState = PathCompleteState.Complete;
 		}
 	}
 }

@@ -31,10 +31,6 @@ public class Seeker : MonoBehaviour
 		return path;
 	}
 
-	public bool IsDone() { return path == null || path.IsDone(); }
-
-	public Path GetCurrentPath() { return path; }
-
 	internal void OnPathComplete(Path p)
 	{
 		if (p != path || this == null) return;

@@ -15,21 +15,12 @@ namespace Vectrosity
 
 	public class VectorLine
 	{
-		class EndCapInfo
-		{
-			public EndCap type;
-			public float offsetFront, offsetBack, scaleFront = 1, scaleBack = 1;
-			public Texture2D[] textures;
-		}
-
-		static readonly Dictionary<string, EndCapInfo> endCaps = new Dictionary<string, EndCapInfo>();
-
 		// The lines not yet destroyed, with the scene each was made in.
 		static readonly List<VectorLine> live = new List<VectorLine>();
 
 		static VectorLine()
 		{
-			Host.ResetStatics += () => { endCaps.Clear(); live.Clear(); };
+			Host.ResetStatics += () => live.Clear();
 			ConsoleScreen.sections.Add(Shown);
 		}
 
@@ -55,8 +46,6 @@ namespace Vectrosity
 		public int layer;
 		public bool active = true;
 		public LineType lineType { get; private set; }
-		public Joins joins { get; private set; }
-		public bool isAutoDrawing { get; private set; }
 		bool destroyed;
 		readonly string scene;
 
@@ -69,7 +58,6 @@ namespace Vectrosity
 			points3 = points;
 			lineWidth = width;
 			this.lineType = lineType;
-			this.joins = joins;
 			scene = Host.activeScene;
 			live.Add(this);
 		}
@@ -92,9 +80,9 @@ namespace Vectrosity
 
 		public void Draw3D() { }
 
-		public void Draw3DAuto() { if (!destroyed) isAutoDrawing = true; }
+		public void Draw3DAuto() { }
 
-		public void StopDrawing3DAuto() { isAutoDrawing = false; }
+		public void StopDrawing3DAuto() { }
 
 		/// <summary>Puts a rectangle in the XY plane with the given opposite corners into the line's points: a
 		/// closed outline of five points, or four two-point segments for a discrete line.</summary>
@@ -113,16 +101,9 @@ namespace Vectrosity
 				points3.AddRange(new[] { a, b, c, d, a });
 		}
 
-		public static void SetEndCap(string name, EndCap capType, params Texture2D[] textures)
-		{
-			SetEndCap(name, capType, 0, 0, 1, 1, textures);
-		}
+		public static void SetEndCap(string name, EndCap capType, params Texture2D[] textures) { }
 
-		public static void SetEndCap(string name, EndCap capType, float offsetFront, float offsetBack, float scaleFront, float scaleBack, params Texture2D[] textures)
-		{
-			if (capType == EndCap.None) { endCaps.Remove(name); return; }
-			endCaps[name] = new EndCapInfo { type = capType, offsetFront = offsetFront, offsetBack = offsetBack, scaleFront = scaleFront, scaleBack = scaleBack, textures = textures };
-		}
+		public static void SetEndCap(string name, EndCap capType, float offsetFront, float offsetBack, float scaleFront, float scaleBack, params Texture2D[] textures) { }
 
 		public static void Destroy(ref VectorLine line)
 		{
@@ -141,7 +122,6 @@ namespace Vectrosity
 		{
 			destroyed = true;
 			active = false;
-			isAutoDrawing = false;
 			live.Remove(this);
 		}
 	}

@@ -11,9 +11,7 @@ namespace RAIN.Action
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class RAINActionAttribute : Attribute
 	{
-		public readonly string actionName;
 		public RAINActionAttribute() { }
-		public RAINActionAttribute(string actionName) { this.actionName = actionName; }
 	}
 
 	public class RAINAction

@@ -26,11 +26,6 @@ namespace RAIN.Core
 			return Convert<T>(GetItem(name));
 		}
 
-		public bool ItemExists(string name)
-		{
-			return name != null && items.ContainsKey(name);
-		}
-
 		internal static T Convert<T>(object value)
 		{
 			if (value == null) return default(T);

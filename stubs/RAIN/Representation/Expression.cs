@@ -18,8 +18,6 @@ namespace RAIN.Representation
 
 		public bool IsVariable { get { return !string.IsNullOrEmpty(VariableName); } }
 
-		public bool IsValid { get { return IsVariable || Value != null; } }
-
 		/// <summary>The variable's value from working memory, or the constant, as T; default(T) for an empty expression.</summary>
 		public T Evaluate<T>(float deltaTime, WorkingMemory workingMemory)
 		{

@@ -1,6 +1,5 @@
 // Stand-in for Unity's ScriptableObject, Resources, LayerMask and scene loading.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine

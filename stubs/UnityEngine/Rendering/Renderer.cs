@@ -1,6 +1,4 @@
 // Stand-in for Unity's renderers, sprites, materials and textures: holders of their values; nothing is drawn.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class Texture : Object
