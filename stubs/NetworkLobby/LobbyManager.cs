@@ -16,7 +16,6 @@ namespace Prototype.NetworkLobby
 
 		public string playScene;
 		public int maxPlayers = 2;
-		public GameObject lobbyPlayerPrefab;
 		public GameObject gamePlayerPrefab;
 
 		readonly List<LobbyPlayer> players = new List<LobbyPlayer>();
@@ -38,10 +37,9 @@ namespace Prototype.NetworkLobby
 
 		LobbyPlayer AddLobbyPlayer()
 		{
-			GameObject go = lobbyPlayerPrefab != null ? Instantiate(lobbyPlayerPrefab, transform) : new GameObject("LobbyPlayer");
-			if (lobbyPlayerPrefab == null) go.transform.SetParent(transform, false);
-			LobbyPlayer player = go.GetComponent<LobbyPlayer>();
-			if (player == null) player = go.AddComponent<LobbyPlayer>();
+			var go = new GameObject("LobbyPlayer");
+			go.transform.SetParent(transform, false);
+			LobbyPlayer player = go.AddComponent<LobbyPlayer>();
 			player.playerNum = players.Count;
 			go.name = "LobbyPlayer " + player.playerNum;
 			players.Add(player);

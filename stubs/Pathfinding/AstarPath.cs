@@ -15,7 +15,6 @@ public class AstarPath : MonoBehaviour
 	public float nodeSize = 1f;
 	public float collisionDiameter = 1f;
 	public LayerMask obstacleLayers;
-	public bool scanOnStartup = true;
 
 	public GridGraph graph { get; private set; }
 
@@ -29,7 +28,7 @@ public class AstarPath : MonoBehaviour
 	void Awake()
 	{
 		active = this;
-		if (scanOnStartup) Scan();
+		Scan();
 	}
 
 	void OnDestroy()

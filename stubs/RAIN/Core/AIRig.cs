@@ -7,25 +7,6 @@ namespace RAIN.Core
 	{
 		public AI AI = new AI();
 
-		/// <summary>When set, Awake, Start and Update drive the AI; otherwise its owner calls AIAwake, AIStart and
-		/// AIUpdate itself, as the game's ShipAi and CampaignFleetAi do.</summary>
-		public bool UseUnityMessages;
-
-		void Awake()
-		{
-			if (UseUnityMessages) AIAwake();
-		}
-
-		void Start()
-		{
-			if (UseUnityMessages) AIStart();
-		}
-
-		void Update()
-		{
-			if (UseUnityMessages) AIUpdate();
-		}
-
 		public void AIAwake()
 		{
 			AI.AIInit();

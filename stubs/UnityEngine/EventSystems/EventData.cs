@@ -31,8 +31,6 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
 		{
 			pointerId = -1;
@@ -49,7 +47,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 pressPosition { get; set; }
 		public bool useDragThreshold { get; set; }
 		public bool dragging { get; set; }
-		public InputButton button { get; set; }
 		public GameObject pointerPress { get; set; }
 
 		public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's EventSystem and UIBehaviour: the current event system and its selected object; the console's
-// pointer commands (PointerConsole) do the input module's work. Written for this project's headless build.
+// Stand-in for Unity's EventSystem and UIBehaviour: the current event system; the console's pointer commands
+// (PointerConsole) do the input module's work. Written for this project's headless build.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -17,8 +17,6 @@ namespace UnityEngine.EventSystems
 		public int pixelDragThreshold = 10;
 
 		public static EventSystem current { get { return systems.Count > 0 ? systems[0] : null; } }
-
-		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { }
 
 		void OnEnable() { systems.Add(this); }
 		void OnDisable() { systems.Remove(this); }

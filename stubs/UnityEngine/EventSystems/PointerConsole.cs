@@ -179,7 +179,6 @@ namespace UnityEngine.EventSystems
 				{
 					if (!group.enabled) continue;
 					if (!group.blocksRaycasts) return false;
-					if (group.ignoreParentGroups) return true;
 				}
 			return true;
 		}
@@ -259,7 +258,6 @@ namespace UnityEngine.EventSystems
 					break;
 				case InputField input:
 					input.text = value;
-					input.onEndEdit.Invoke(input.text);
 					Console.WriteLine("input " + input.name + ": " + input.text);
 					break;
 				case Toggle toggle:
@@ -400,13 +398,13 @@ namespace UnityEngine.EventSystems
 			foreach (Transform child in go.transform.children.ToArray()) Walk(child.gameObject, lines);
 		}
 
-		// A Button's label is shown on the button's line, an InputField's text and placeholder on the input's line.
+		// A Button's label is shown on the button's line, an InputField's text on the input's line.
 		static bool IsPartOfControl(Text text)
 		{
 			foreach (Button b in text.GetComponentsInParent<Button>())
 				if (b.enabled && b.GetComponentInChildren<Text>() == text) return true;
 			foreach (InputField input in text.GetComponentsInParent<InputField>())
-				if (input.enabled && (input.textComponent == text || input.placeholder == text)) return true;
+				if (input.enabled && input.textComponent == text) return true;
 			return false;
 		}
 	}

@@ -6,8 +6,6 @@ namespace UnityEngine.Networking
 	{
 		public static NetworkManager singleton;
 
-		public bool dontDestroyOnLoad = true;
-
 		static NetworkManager() { Host.ResetStatics += () => singleton = null; }
 
 		void Awake() { InitializeSingleton(); }
@@ -16,7 +14,7 @@ namespace UnityEngine.Networking
 		{
 			if (singleton != null) return;
 			singleton = this;
-			if (dontDestroyOnLoad) DontDestroyOnLoad(gameObject);
+			DontDestroyOnLoad(gameObject);
 		}
 
 		public virtual NetworkClient StartHost()

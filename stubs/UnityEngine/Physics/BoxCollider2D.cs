@@ -1,7 +1,7 @@
 // Stand-in for Unity's BoxCollider2D: written for this project's headless build.
 namespace UnityEngine
 {
-	/// <summary>A box of the given size around the offset, turned and scaled with the transform.</summary>
+	/// <summary>A box of the given size, turned and scaled with the transform.</summary>
 	public sealed class BoxCollider2D : Collider2D
 	{
 		[SerializeField] Vector2 m_Size = Vector2.one;

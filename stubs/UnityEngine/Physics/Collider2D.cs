@@ -1,11 +1,10 @@
 // Stand-in for Unity's Collider2D: written for this project's headless build.
 namespace UnityEngine
 {
-	/// <summary>The base of the 2D colliders: trigger flag, offset, world bounds and point tests over its world shape.</summary>
+	/// <summary>The base of the 2D colliders: trigger flag and world bounds over its world shape.</summary>
 	public abstract class Collider2D : Behaviour
 	{
 		[SerializeField] bool m_IsTrigger;
-		[SerializeField] Vector2 m_Offset;
 
 		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
@@ -33,8 +32,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A local point of the collider (offset applied) in world space.</summary>
-		internal Vector2 World(Vector2 local) { return transform.TransformPoint(new Vector3(local.x + m_Offset.x, local.y + m_Offset.y, 0f)); }
+		/// <summary>A local point of the collider in world space.</summary>
+		internal Vector2 World(Vector2 local) { return transform.TransformPoint(local); }
 
 		internal abstract Shape2D WorldShape();
 

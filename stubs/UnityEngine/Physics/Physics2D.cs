@@ -14,12 +14,7 @@ namespace UnityEngine
 
 		static Physics2D() { PhysicsWorld.Init(); }
 
-		/// <summary>Whether queries see trigger colliders.</summary>
-		public static bool queriesHitTriggers { get; set; } = true;
-		/// <summary>Whether a cast that starts inside a collider hits it (at distance 0).</summary>
-		public static bool queriesStartInColliders { get; set; } = true;
-
-		internal static void ResetSettings() { queriesHitTriggers = true; queriesStartInColliders = true; Array.Clear(ignoredLayers, 0, 32); }
+		internal static void ResetSettings() { Array.Clear(ignoredLayers, 0, 32); }
 
 		// The layer collision matrix: a bit per pair of layers whose colliders never touch.
 		static readonly int[] ignoredLayers = new int[32];
@@ -38,7 +33,7 @@ namespace UnityEngine
 			for (int i = 0; i < list.Count; i++)
 			{
 				Collider2D c = list[i];
-				if (c.destroyed || ((1 << c.gameObject.layer) & layerMask) == 0 || (!queriesHitTriggers && c.isTrigger) || !PhysicsWorld.Live(c)) continue;
+				if (c.destroyed || ((1 << c.gameObject.layer) & layerMask) == 0 || !PhysicsWorld.Live(c)) continue;
 				yield return (c, c.WorldShape());
 			}
 		}
@@ -55,7 +50,6 @@ namespace UnityEngine
 				bool inside = radius > 0 ? s.Distance(origin) <= radius : s.Contains(origin);
 				if (inside)
 				{
-					if (!queriesStartInColliders) continue;
 					hits.Add(new RaycastHit2D(c, radius > 0 ? s.ClosestPoint(origin) : origin, 0f));
 					continue;
 				}

@@ -5,12 +5,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	/// <summary>A 3D body: at each fixed step gravity (when useGravity) and its velocity move it, unless kinematic.</summary>
+	/// <summary>A 3D body: at each fixed step gravity (when useGravity) and its velocity move it.</summary>
 	public sealed class Rigidbody : Component
 	{
 		[SerializeField] float m_Mass = 1f;
 		[SerializeField] bool m_UseGravity = true;
-		[SerializeField] bool m_IsKinematic;
 		Vector3 linearVelocity;
 
 		public Vector3 velocity { get { return linearVelocity; } set { linearVelocity = value; } }
@@ -19,7 +18,6 @@ namespace UnityEngine
 
 		internal void Step(float dt)
 		{
-			if (m_IsKinematic) return;
 			if (m_UseGravity) linearVelocity += PhysicsWorld.gravity3D * dt;
 			if (linearVelocity != Vector3.zero) transform.position += linearVelocity * dt;
 		}
@@ -30,10 +28,8 @@ namespace UnityEngine
 
 	public abstract class Collider : Component
 	{
-		[SerializeField] bool m_Enabled = true;
 		[SerializeField] bool m_IsTrigger;
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
 		internal Rigidbody Body()
@@ -53,21 +49,19 @@ namespace UnityEngine
 	public sealed class SphereCollider : Collider
 	{
 		[SerializeField] float m_Radius = 0.5f;
-		[SerializeField] Vector3 m_Center;
 
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 
 		internal override Shape3D WorldShape()
 		{
 			Vector3 s = transform.lossyScale;
-			return Shape3D.Sphere(transform.TransformPoint(m_Center), Math.Abs(m_Radius) * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))));
+			return Shape3D.Sphere(transform.position, Math.Abs(m_Radius) * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))));
 		}
 	}
 
 	public sealed class BoxCollider : Collider
 	{
 		[SerializeField] Vector3 m_Size = Vector3.one;
-		[SerializeField] Vector3 m_Center;
 
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 
@@ -75,7 +69,7 @@ namespace UnityEngine
 		{
 			Vector3 s = transform.lossyScale;
 			var half = new Vector3(Math.Abs(s.x * m_Size.x) * 0.5f, Math.Abs(s.y * m_Size.y) * 0.5f, Math.Abs(s.z * m_Size.z) * 0.5f);
-			return Shape3D.Box(transform.TransformPoint(m_Center), transform.rotation, half);
+			return Shape3D.Box(transform.position, transform.rotation, half);
 		}
 	}
 

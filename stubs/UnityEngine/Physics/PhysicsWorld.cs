@@ -52,14 +52,9 @@ namespace UnityEngine
 
 		static bool LiveObject(GameObject go) { return !Object.IsNull(go) && go.inScene && go.activeInHierarchy; }
 
-		internal static bool Live(Collider2D c)
-		{
-			if (c.destroyed || !c.enabled || !LiveObject(c.gameObject)) return false;
-			Rigidbody2D rb = c.attachedRigidbody;
-			return rb == null || rb.simulated;
-		}
+		internal static bool Live(Collider2D c) { return !c.destroyed && c.enabled && LiveObject(c.gameObject); }
 
-		internal static bool Live(Collider c) { return !c.destroyed && c.enabled && LiveObject(c.gameObject); }
+		internal static bool Live(Collider c) { return !c.destroyed && LiveObject(c.gameObject); }
 
 		static void Step(float dt)
 		{
@@ -96,7 +91,7 @@ namespace UnityEngine
 					if (a.body != null && ReferenceEquals(a.body, b.body)) continue;
 					if (Physics2D.GetIgnoreLayerCollision(a.collider.gameObject.layer, b.collider.gameObject.layer)) continue;
 					bool trigger = a.collider.isTrigger || b.collider.isTrigger;
-					if (trigger ? !Moves(a.body) && !Moves(b.body) : !Dynamic(a.body) && !Dynamic(b.body)) continue;
+					if (a.body == null && b.body == null) continue;
 					if (!a.shape.Overlaps(b.shape)) continue;
 					Entry2D lo = a.collider.GetInstanceID() < b.collider.GetInstanceID() ? a : b, hi = ReferenceEquals(lo.collider, a.collider) ? b : a;
 					long key = Key(lo.collider, hi.collider);
@@ -127,9 +122,6 @@ namespace UnityEngine
 				else if (contact.trigger) SendTrigger(contact, "OnTriggerStay2D");
 			}
 		}
-
-		static bool Moves(Rigidbody2D rb) { return rb != null && rb.bodyType != RigidbodyType2D.Static; }
-		static bool Dynamic(Rigidbody2D rb) { return rb != null && rb.bodyType == RigidbodyType2D.Dynamic; }
 
 		static void SendTrigger(Contact2D c, string message)
 		{

@@ -3,17 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-	public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-
-	/// <summary>A body that moves its transform at each fixed step: a dynamic body by gravity (scaled by
-	/// gravityScale), drag and its velocity; a kinematic body by its velocity only; a static body not at all.</summary>
+	/// <summary>A dynamic body that moves its transform at each fixed step by gravity (scaled by gravityScale), drag
+	/// and its velocity.</summary>
 	public sealed class Rigidbody2D : Component
 	{
 		[SerializeField] float m_Mass = 1f;
 		[SerializeField] float m_LinearDrag;
 		[SerializeField] float m_GravityScale = 1f;
-		[SerializeField] RigidbodyType2D m_BodyType;
-		[SerializeField] bool m_Simulated = true;
 
 		Vector2 linearVelocity;
 
@@ -21,16 +17,12 @@ namespace UnityEngine
 		public float mass { get { return m_Mass; } set { m_Mass = Math.Max(0.0001f, value); } }
 		public float drag { get { return m_LinearDrag; } set { m_LinearDrag = Math.Max(0f, value); } }
 		public float gravityScale { get { return m_GravityScale; } set { m_GravityScale = value; } }
-		public RigidbodyType2D bodyType { get { return m_BodyType; } set { m_BodyType = value; } }
-		public bool simulated { get { return m_Simulated; } set { m_Simulated = value; } }
 
-		internal bool Live() { return !destroyed && m_Simulated && gameObject.inScene && gameObject.activeInHierarchy; }
+		internal bool Live() { return !destroyed && gameObject.inScene && gameObject.activeInHierarchy; }
 
 		internal void Step(float dt)
 		{
-			if (m_BodyType == RigidbodyType2D.Static) linearVelocity = Vector2.zero;
-			if (m_BodyType == RigidbodyType2D.Dynamic)
-				linearVelocity = (linearVelocity + PhysicsWorld.gravity2D * m_GravityScale * dt) * (1f / (1f + dt * m_LinearDrag));
+			linearVelocity = (linearVelocity + PhysicsWorld.gravity2D * m_GravityScale * dt) * (1f / (1f + dt * m_LinearDrag));
 			if (linearVelocity != Vector2.zero) transform.position += (Vector3)(linearVelocity * dt);
 		}
 

@@ -24,17 +24,12 @@ namespace UnityEngine.UI
 				{
 					if (!group.enabled) continue;
 					if (!group.interactable) return false;
-					if (group.ignoreParentGroups) return true;
 				}
 			}
 			return true;
 		}
 
-		public virtual void OnPointerDown(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left) return;
-			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-		}
+		public virtual void OnPointerDown(PointerEventData eventData) { }
 
 		public virtual void OnPointerUp(PointerEventData eventData) { }
 	}
@@ -49,7 +44,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left) return;
 			if (!IsActive() || !IsInteractable()) return;
 			m_OnClick.Invoke();
 		}
@@ -83,7 +77,7 @@ namespace UnityEngine.UI
 			m_IsOn = value;
 			if (m_Group != null && m_Group.isActiveAndEnabled && IsActive())
 			{
-				if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+				if (m_IsOn || !m_Group.AnyTogglesOn())
 				{
 					m_IsOn = true;
 					m_Group.NotifyToggleOn(this);
@@ -97,7 +91,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left) return;
 			if (!IsActive() || !IsInteractable()) return;
 			isOn = !isOn;
 		}
@@ -105,7 +98,6 @@ namespace UnityEngine.UI
 
 	public class ToggleGroup : UIBehaviour
 	{
-		public bool allowSwitchOff;
 		readonly List<Toggle> toggles = new List<Toggle>();
 
 		internal void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
@@ -126,18 +118,16 @@ namespace UnityEngine.UI
 
 		[SerializeField] float m_MinValue;
 		[SerializeField] float m_MaxValue = 1f;
-		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] float m_Value;
 		public SliderEvent onValueChanged = new SliderEvent();
 
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-		public float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
+		public float value { get { return m_Value; } set { Set(value, true); } }
 
 		void Set(float input, bool sendCallback)
 		{
 			float newValue = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-			if (m_WholeNumbers) newValue = Mathf.Round(newValue);
 			if (m_Value == newValue) return;
 			m_Value = newValue;
 			if (sendCallback) onValueChanged.Invoke(newValue);
@@ -146,14 +136,8 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
-		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
 		public Text textComponent;
-		public Graphic placeholder;
 		[SerializeField] string m_Text = "";
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
 
 		public string text
 		{
@@ -164,8 +148,6 @@ namespace UnityEngine.UI
 				if (m_Text == v) return;
 				m_Text = v;
 				if (textComponent != null) textComponent.text = v;
-				if (placeholder != null) placeholder.enabled = v.Length == 0;
-				onValueChanged.Invoke(v);
 			}
 		}
 	}
