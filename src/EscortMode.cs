@@ -151,12 +151,11 @@ public class EscortMode : GameMode
         if (defendingFaction == (int)Player.Faction.Left)
         {
             // The first x bound reuses the 0.1 constant, giving an x band of 0.1 to 0.2 near the
-            // Left edge, mirroring 0.8 to 0.9 on the other side. The convoy keeps the exit point's
-            // clearance: 15 more than that is farther than this band reaches from the defender's
-            // spawn band on these maps, so the search never ended.
-            return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(MIN_DISTANCE_BETWEEN_TREASURE, 0.2f, 0.3f, 0.7f), parameters, 0);
+            // Left edge, mirroring 0.8 to 0.9 on the other side. The final argument of 15 differs
+            // from the 0 used for the exit point.
+            return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(MIN_DISTANCE_BETWEEN_TREASURE, 0.2f, 0.3f, 0.7f), parameters, 15);
         }
-        return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(0.8f, 0.9f, 0.3f, 0.7f), parameters, 0);
+        return map.FindLegalPositionNotInSpawn(map.GetSpawnBounds(0.8f, 0.9f, 0.3f, 0.7f), parameters, 15);
     }
 
     public override void Cleanup()

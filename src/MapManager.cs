@@ -42,12 +42,10 @@ public class MapManager : NetworkBehaviour
 
         RpcSetMapBoundSize(conflictSize);
         yield return null;
-
-        // The spawn points move first, so the mission objects keep their clearance from where the
-        // fleets will start.
-        GenerateSpawnPoints();
-        yield return null;
         GameStateManager.instance.gameMode.GenerateMissionPreTerrain(map, parameters);
+        yield return null;
+
+        GenerateSpawnPoints();
         yield return null;
 
         GenerateCapturePoints();

@@ -65,8 +65,8 @@ public static class GameScene
 		}
 
 		var astar = Make.Component<AstarPath>("A*");
-		astar.width = 100;
-		astar.depth = 70;
+		astar.width = 190;
+		astar.depth = 130;
 		astar.nodeSize = 1;
 		astar.obstacleLayers = LayerMask.GetMask("Terrain");
 
@@ -75,7 +75,8 @@ public static class GameScene
 		return go;
 	}
 
-	/// <summary>The map: level bounds 60 by 40 at medium size, scaled by conflict size, and the two spawn points.</summary>
+	/// <summary>The map: level bounds 150 by 100 at medium size, scaled by conflict size, and the two spawn points. The
+	/// first map's mission objects are placed clear of the spawn points where they stand here, at every size.</summary>
 	static void Map()
 	{
 		var map = Make.Object("Map");
@@ -83,13 +84,13 @@ public static class GameScene
 		controller.levelBounds = Make.Object("LevelBounds", map.transform);
 		controller.levelBounds.layer = LayerMask.NameToLayer("MapGraphics");
 		var bounds = controller.levelBounds.AddComponent<BoxCollider2D>();
-		bounds.size = new Vector2(60, 40);
+		bounds.size = new Vector2(150, 100);
 		bounds.isTrigger = true;
-		controller.conflictScales = new[] { new Vector3(0.8f, 0.8f, 1), new Vector3(1, 1, 1), new Vector3(1.25f, 1.25f, 1) };
+		controller.conflictScales = new[] { new Vector3(0.9f, 0.9f, 1), new Vector3(1, 1, 1), new Vector3(1.25f, 1.25f, 1) };
 		controller.spawnPoints = new[]
 		{
-			Make.Object("Spawnpoint0", map.transform, new Vector3(0, -12, 0)).AddComponent<Spawnpoint>(),
-			Make.Object("Spawnpoint1", map.transform, new Vector3(0, 12, 0)).AddComponent<Spawnpoint>(),
+			Make.Object("Spawnpoint0", map.transform, new Vector3(0, -25, 0)).AddComponent<Spawnpoint>(),
+			Make.Object("Spawnpoint1", map.transform, new Vector3(0, 25, 0)).AddComponent<Spawnpoint>(),
 		};
 		var manager = Make.Component<MapManager>("MapManager");
 		manager.map = controller;

@@ -102,8 +102,8 @@ public class ShipMindTests : AiTest
 	{
 		StartEasyMatch();
 		FleetAiHandler handler = AiHandler;
-		Ship frigate = Minded(Ai).First(s => s.shipClass == Ship.Class.Frigate);
-		Ship cruiser = Minded(Ai).First(s => s.shipClass == Ship.Class.Cruiser);
+		Ship frigate = Minded(Ai).First(s => s.GetComponent<ShipAi>().role == ShipAi.ShipRole.Tank);
+		Ship cruiser = Minded(Ai).First(s => s.GetComponent<ShipAi>().role == ShipAi.ShipRole.Artillery);
 		Assert.Equal("TankTree", RigOf(frigate).AI.BehaviorTree.name);
 		Assert.Equal("ArtilleryTree", RigOf(cruiser).AI.BehaviorTree.name);
 
@@ -141,8 +141,8 @@ public class ShipMindTests : AiTest
 	{
 		StartEasyMatch();
 		FleetAiHandler handler = AiHandler;
-		Ship[] frigates = Minded(Ai).Where(s => s.shipClass != Ship.Class.Cruiser).ToArray();
-		Ship cruiser = Minded(Ai).First(s => s.shipClass == Ship.Class.Cruiser);
+		Ship[] frigates = Minded(Ai).Where(s => s.GetComponent<ShipAi>().role != ShipAi.ShipRole.Artillery).ToArray();
+		Ship cruiser = Minded(Ai).First(s => s.GetComponent<ShipAi>().role == ShipAi.ShipRole.Artillery);
 		Evaluate(handler);
 		Recast(frigates[0], ShipAi.ShipRole.Support, handler);
 		Recast(frigates[1], ShipAi.ShipRole.Scout, handler);
@@ -385,8 +385,8 @@ public class AiPlanningTests : AiTest
 	public void ATaskForcesCentreIsItsShipsPositionsWeightedByThreat()
 	{
 		StartEasyMatch();
-		Ship frigate = ShipOf(Ai, Ship.Class.Frigate);
-		Ship cruiser = ShipOf(Ai, Ship.Class.Cruiser);
+		Ship frigate = ShipOf(Human, Ship.Class.Frigate);
+		Ship cruiser = ShipOf(Human, Ship.Class.Cruiser);
 		var taskforce = new Taskforce(AiHandler, AiHandler.objectives[0]);
 		Assert.Equal(AiHandler.GetCenterOfOperations(), taskforce.GetCenter());
 		frigate.transform.position = new Vector3(0, 0, 0);

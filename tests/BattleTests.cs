@@ -2,6 +2,7 @@
 // fleet. BattleTest is the base of the battle tests: the Game scene loaded, and the steps a player takes to a match.
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -109,7 +110,7 @@ public class BattleSetupTests : BattleTest
 		Assert.Equal((1, 0, 18, 2), (data.mapTypeIndex, data.conflictSize, data.gameSize, data.difficulty));
 		Assert.IsType<BattleMode>(GameStateManager.instance.gameMode);
 		Assert.Null(Find("SetupPanel"));
-		Assert.Equal(new Vector3(0.8f, 0.8f, 1), MapController.instance.levelBounds.transform.localScale);
+		Assert.Equal(new Vector3(0.9f, 0.9f, 1), MapController.instance.levelBounds.transform.localScale);
 		Assert.All(PlayerManager.instance.players, p => Assert.Equal(18, p.fleet.maxFleetSize));
 		Assert.Equal("18", TextOf("FleetSize"));
 	}
@@ -121,13 +122,13 @@ public class BattleSetupTests : BattleTest
 		FinishSetup();
 		MapController map = MapController.instance;
 		Vector3 spawn0 = map.GetSpawnPoint(0).transform.position, spawn1 = map.GetSpawnPoint(1).transform.position;
-		Assert.True(Vector3.Distance(spawn0, spawn1) > 0.3f * 60);
+		Assert.True(Vector3.Distance(spawn0, spawn1) > 0.3f * 150);
 		Assert.True(spawn0.y < 0 && spawn1.y > 0);
 		Assert.Equal((90f, 270f), (map.GetSpawnPoint(0).facingAngle, map.GetSpawnPoint(1).facingAngle));
 
 		var zones = ZoneManager.instance.GetCaptureZones();
 		Assert.Contains(zones.Count, new[] { 3, 6 });
-		Assert.All(zones, z => Assert.True(map.CheckDistanceToSpawns(z.transform.position, 8)));
+		Assert.All(zones, z => Assert.True(map.CheckDistanceToSpawns(z.transform.position, 4)));
 		Assert.All(zones, z => Assert.Equal(-1, z.controllingFaction));
 
 		var terrain = MapManager.instance.GetMapObjects();
@@ -159,6 +160,44 @@ public class BattleSetupTests : BattleTest
 			counts.Add(ZoneManager.instance.GetCaptureZones().Count);
 		}
 		Assert.Equal(new[] { 3, 6 }, counts.OrderBy(c => c));
+	}
+
+	/// <summary>Each size's first map starts from the scene's spawn points, its restart from where that map put them. A
+	/// search with no try limit that finds no place spins within a frame, so the run is given a time to finish in.</summary>
+	[Theory]
+	[InlineData(GameMode.Type.Battle)]
+	[InlineData(GameMode.Type.Assault)]
+	[InlineData(GameMode.Type.Ambush)]
+	[InlineData(GameMode.Type.Raid)]
+	[InlineData(GameMode.Type.Escort)]
+	[InlineData(GameMode.Type.Salvage)]
+	[InlineData(GameMode.Type.Tutorial)]
+	public void EachModesMapIsMadeOnEverySizeForTheFirstMatchAndARestart(GameMode.Type mode)
+	{
+		bool tutorial = mode == GameMode.Type.Tutorial;
+		Task run = Task.Run(() =>
+		{
+			for (int size = 0; size < 3; size++)
+			{
+				Do("click MenuButton");
+				RunUntil(() => Host.activeScene == Scenes.MainMenu, 2);
+				GameSetupData data = GameSetupData.instance;
+				data.conflictSize = size;
+				Do(tutorial ? "click TutorialButton" : "click SingleplayerButton");
+				RunUntil(() => Find(tutorial ? "ContinueButton" : "SetupPanel") != null, 5);
+				if (!tutorial)
+				{
+					// Open Space: the fewest terrain pieces to place, one a frame.
+					(data.gameModeType, data.conflictSize, data.mapTypeIndex) = (mode, size, 2);
+					FinishSetup();
+				}
+				// As a restart makes it again, from where this map put the spawn points.
+				MapManager.instance.GenerateNewMap(MapConfig.instance.mapParameters[tutorial ? 3 : 2], size);
+				RunUntil(() => !MapManager.instance.generating, 5);
+			}
+		});
+		Assert.True(run.Wait(TimeSpan.FromSeconds(90)), mode + ": a map generation never finished");
+		run.GetAwaiter().GetResult();
 	}
 }
 

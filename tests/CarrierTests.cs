@@ -41,6 +41,9 @@ public class CarrierTests : BattleTest
 		Assert.All(Object.FindObjectsOfType<Strikecraft>().Where(c => c.faction == Human.faction),
 			c => Assert.True(Vector3.Distance(c.transform.position, c.carrierBay.transform.position) < 0.1f));
 
+		// The view taken over the carrier, which starts off the screen's centre on this map.
+		CameraRig.instance.SetTarget(carrier.transform.position);
+		Host.Run(1);
 		Vector3 centre = Camera.main.transform.position;
 		GameObject frigate = RaceConfig.instance.races[Ai.fleet.raceId].availableShips.First(s => s.GetComponent<Ship>().shipClass == Ship.Class.Frigate);
 		Ship enemy = Ai.fleet.SpawnShipAtLocation(new Vector3(centre.x - 6, centre.y + 4, 0), frigate).GetComponent<Ship>();

@@ -56,7 +56,7 @@ public class AssaultModeTests : ModeTest
 		Ship station = mode.spaceBase.GetComponent<Ship>();
 		Assert.Equal(("defence_station", 0), (station.shipId, station.faction));
 		Assert.Contains(station, Human.fleet.ships);
-		Assert.InRange(station.transform.position.y, -16.8f, -13.2f);
+		Assert.InRange(station.transform.position.y, -42f, -33f);
 		Assert.All(ZoneManager.instance.GetCaptureZones(), z => Assert.Equal(0, z.GetTurret().GetComponent<Ship>().faction));
 		Assert.Equal("Defend", mode.GetObjectiveDescription(0));
 		Assert.Contains(mode.GetObjectives(Human.GetComponent<FleetAiHandler>()), o => o.potentialTarget == mode.spaceBase && o.type == Objective.Type.Defend);
@@ -105,7 +105,7 @@ public class AmbushModeTests : ModeTest
 		StartMode("Ambush");
 		AmbushMode mode = Mode<AmbushMode>();
 		GameObject exit = mode.exitPoint.gameObject;
-		Assert.InRange(exit.transform.position.x, -12f, -6f);
+		Assert.InRange(exit.transform.position.x, -30f, -15f);
 		AssertClearOfSpawns(exit);
 		Assert.Equal(("Enemy Escape Point", "Your Escape Point"), (mode.GetObjectiveDescription(0), mode.GetObjectiveDescription(1)));
 		Assert.Contains(Ai.GetComponent<FleetAiHandler>().objectives, o => o.potentialTarget == exit && o.type == Objective.Type.Attack);
@@ -148,7 +148,7 @@ public class RaidModeTests : ModeTest
 		foreach (GameObject treasure in mode.treasures)
 		{
 			Assert.Equal(0, treasure.GetComponent<TreasureZone>().controllingFaction);
-			Assert.InRange(treasure.transform.position.x, -24f, -12f);
+			Assert.InRange(treasure.transform.position.x, -60f, -30f);
 			AssertClearOfSpawns(treasure);
 		}
 		GameObject first = mode.treasures[0], second = mode.treasures[1];
@@ -181,8 +181,8 @@ public class EscortModeTests : ModeTest
 		StartMode("Escort");
 		Ship convoy = Convoy();
 		var exit = Object.FindObjectOfType<EscortExitPoint>();
-		Assert.InRange(convoy.transform.position.x, -24f, -18f);
-		Assert.InRange(exit.transform.position.x, 12f, 18f);
+		Assert.InRange(convoy.transform.position.x, -60f, -45f);
+		Assert.InRange(exit.transform.position.x, 30f, 45f);
 		AssertClearOfSpawns(convoy.gameObject);
 		AssertClearOfSpawns(exit.gameObject);
 		Assert.Null(Find("TimeLeft"));

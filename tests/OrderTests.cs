@@ -8,8 +8,8 @@ using Xunit;
 
 public class OrderTests : BattleTest
 {
-	// With seed 1 the player's frigates start at (-7.8, -12.1) and (-7.8, -8.8), facing up; a capture point lies at
-	// (-9.8, -3.0) and the space left of the frigates is open.
+	// With seed 1 the player's frigates start at (-14.6, -30.3) and (-14.6, -27.0), facing up, with open space to their
+	// left; the nearest capture point lies some 20 away, so the tests on zones take a frigate beside one.
 	static Ship Frigate(int i) { return ShipsOf(Human).Where(s => s.shipClass == Ship.Class.Frigate).ElementAt(i); }
 
 	static string F(float v) { return v.ToString(CultureInfo.InvariantCulture); }
@@ -148,6 +148,7 @@ public class OrderTests : BattleTest
 		StartMatch();
 		Ship frigate = Frigate(1);
 		CaptureZone zone = ZoneManager.instance.GetCaptureZones().OrderBy(z => Vector3.Distance(z.transform.position, frigate.transform.position)).First();
+		frigate.transform.position = zone.transform.position + new Vector3(-5, -3);
 		// An enemy on a capture point: the tap is on both, and the ship, centred nearer, is attacked.
 		Ship enemy = EnemyAt(0, zone.transform.position + new Vector3(0.5f, 0));
 		Tap(frigate);
@@ -203,6 +204,7 @@ public class OrderTests : BattleTest
 	{
 		StartMatch();
 		Ship frigate = Frigate(1);
+		frigate.transform.position = ZoneManager.instance.GetCaptureZones().OrderBy(z => Vector3.Distance(z.transform.position, frigate.transform.position)).First().transform.position + new Vector3(4, -4);
 		Ship first = EnemyAt(0, frigate.transform.position + new Vector3(-3, 0));
 		Ship second = EnemyAt(1, frigate.transform.position + new Vector3(-3, -2.5f));
 		Tap(frigate);
@@ -321,7 +323,7 @@ public class OrderTests : BattleTest
 
 		// A ship's death shakes the camera about its place in the rig for a moment.
 		Vector3 rest = Camera.main.transform.localPosition;
-		Ship enemy = ShipOf(Ai, Ship.Class.Cruiser);
+		Ship enemy = ShipOf(Ai, Ship.Class.Frigate);
 		enemy.TakeDamage(10000, 10000, null, enemy.transform.position);
 		Host.Frame();
 		Assert.NotEqual(rest, Camera.main.transform.localPosition);

@@ -44,7 +44,7 @@ public static partial class GameData
 		ai.minMoveRangeToMove = 3;
 		ai.moveInertia = 0.1f;
 		ai.ignoreClosestCapturePercent = 0.2f;
-		ai.mothershipObjectiveRange = 8;
+		ai.mothershipObjectiveRange = 16;
 		ai.mothershipObjectiveScoreThreshold = 1;
 		ai.heatmapMinShipThreatRange = 6;
 		ai.minForDefenseThreat = 1;

@@ -32,7 +32,7 @@ public static partial class GameData
 		MapParameters map = ScriptableObject.CreateInstance<MapParameters>();
 		map.name = name;
 		map.mapName = name;
-		map.spawnZoneClearingSize = 4;
+		map.spawnZoneClearingSize = 2;
 		map.minCapturePointsPerPlayer = minPoints;
 		map.maxCapturePointsPerPlayer = maxPoints;
 		map.minMapPercentBetweenCapture = 0.12f;
