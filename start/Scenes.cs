@@ -9,7 +9,7 @@ public static class Scenes
 	/// <summary>The scene the program starts in when it is given none.</summary>
 	public static string First = MainMenu;
 
-	static readonly string[] layers = { "Ship0", "Ship1", "Ship2", "Ship3", "Bullet0", "Bullet1", "Bullet2", "Bullet3", "Terrain", "MovementBlocker", "Background", "MapGraphics", "Zone", "Ordnance", "Strikecraft", "StrikecraftShot" };
+	static readonly string[] layers = { "Ship0", "Ship1", "Ship2", "Ship3", "Bullet0", "Bullet1", "Bullet2", "Bullet3", "Terrain", "MovementBlocker", "Background", "MapGraphics", "Zone", "Ordnance", "Strikecraft", "StrikecraftShot", "Cloud" };
 
 	public static void Register()
 	{

@@ -133,7 +133,7 @@ public class BattleSetupTests : BattleTest
 
 		var terrain = MapManager.instance.GetMapObjects();
 		Assert.NotEmpty(terrain);
-		Assert.All(terrain, t => Assert.Equal(LayerMask.NameToLayer("Terrain"), t.layer));
+		Assert.All(terrain, t => Assert.Equal(LayerMask.NameToLayer(t.GetComponent<Asteroid>() != null ? "Terrain" : "Cloud"), t.layer));
 		Assert.All(terrain, t => Assert.True(map.CheckDistanceToSpawns(t.transform.position, 4 + t.GetComponent<ITerrain>().GetRadius())));
 		Assert.Contains(AstarPath.active.graph.nodes, n => !n.Walkable);
 	}

@@ -200,6 +200,21 @@ public class OrderTests : BattleTest
 	}
 
 	[Fact]
+	public void AMoveOrderIntoADustCloudEndsInsideIt()
+	{
+		StartMatch();
+		Ship frigate = Frigate(1);
+		Vector3 cloud = frigate.transform.position + new Vector3(-7, 0);
+		Object.Instantiate(GameData.terrain[1].entries[0], cloud, Quaternion.identity);
+		AstarPath.active.Scan();
+
+		Tap(frigate);
+		Tap(cloud);
+		Host.Run(4);
+		Assert.True(Vector3.Distance(frigate.transform.position, cloud) < 1.5f);
+	}
+
+	[Fact]
 	public void AFinishedAttackIsReplacedByTheNearestEnemyThenByANearbyCapturePoint()
 	{
 		StartMatch();

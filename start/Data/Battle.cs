@@ -51,7 +51,8 @@ public static partial class GameData
 	static GameObject Terrain<T>(string name, float radius, bool trigger) where T : TerrainPiece
 	{
 		var go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer("Terrain");
+		// A cloud, a trigger, has its own layer, which the A* graph does not block: ships fly into it.
+		go.layer = LayerMask.NameToLayer(trigger ? "Cloud" : "Terrain");
 		var col = go.AddComponent<CircleCollider2D>();
 		col.radius = radius;
 		col.isTrigger = trigger;

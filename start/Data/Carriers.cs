@@ -124,7 +124,7 @@ public static partial class GameData
 	public static void CarrierPanel(Transform root, Transform hud)
 	{
 		int shot = LayerMask.NameToLayer("StrikecraftShot");
-		int hits = LayerMask.GetMask("Ship0", "Ship1", "Ship2", "Ship3", "Strikecraft", "Ordnance", "Terrain");
+		int hits = LayerMask.GetMask("Ship0", "Ship1", "Ship2", "Ship3", "Strikecraft", "Ordnance", "Terrain", "Cloud");
 		for (int i = 0; i < 32; i++) Physics2D.IgnoreLayerCollision(shot, i, (hits & (1 << i)) == 0);
 
 		var image = Ui.Image(root, "CarrierDrawPanel");
