@@ -32,7 +32,7 @@ public static partial class GameData
 		MapParameters map = ScriptableObject.CreateInstance<MapParameters>();
 		map.name = name;
 		map.mapName = name;
-		map.spawnZoneClearingSize = 4;
+		map.spawnZoneClearingSize = 2;
 		map.minCapturePointsPerPlayer = minPoints;
 		map.maxCapturePointsPerPlayer = maxPoints;
 		map.minMapPercentBetweenCapture = 0.12f;
@@ -51,7 +51,8 @@ public static partial class GameData
 	static GameObject Terrain<T>(string name, float radius, bool trigger) where T : TerrainPiece
 	{
 		var go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer("Terrain");
+		// A cloud, a trigger, has its own layer, which the A* graph does not block: ships fly into it.
+		go.layer = LayerMask.NameToLayer(trigger ? "Cloud" : "Terrain");
 		var col = go.AddComponent<CircleCollider2D>();
 		col.radius = radius;
 		col.isTrigger = trigger;
