@@ -71,7 +71,7 @@ public static class SteeringScene
 			Vehicle("SlotFollower" + (i + 1), 1 + i, -9).AddComponent<AISteering_FollowFormationObject>().formation = slots;
 
 		var followed = Vehicle("Leader", -9, -11, 1f);
-		followed.AddComponent<AISteering_Seek>().target = Marker("LeaderTarget", 1, -11).transform;
+		followed.AddComponent<AISteering_Seek>().target = Marker("LeaderTarget", -3, -11).transform;
 		Arrive(followed);
 		var follower = Vehicle("LeaderFollower", -12, -11).AddComponent<AISteering_FollowLeader>();
 		follower.leader = followed;
