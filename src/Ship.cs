@@ -90,6 +90,7 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 
 	private bool respawned;
 	private SelectionHandler selectionHandler;
+	private GameObject display;
 	private DisplayBar hullBar;
 	private DisplayBar shieldBar;
 
@@ -241,14 +242,15 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 
 	/// <summary>
 	/// The display prefab holds the hull bar, then the shield bar; a ship without a shield shows no shield bar.
+	/// It is not a child of the ship, so the ship's fades leave the bars' own fading alone; it follows the ship
+	/// and is shown only while the ship's sprite is drawn.
 	/// </summary>
 	void CreateShipDisplay() {
 		GameObject prefab = ShipConfig.instance != null ? ShipConfig.instance.shipDisplayPrefab : null;
 		if (prefab == null) {
 			return;
 		}
-		GameObject display = Instantiate(prefab, transform.position, prefab.transform.rotation);
-		display.transform.parent = transform;
+		display = Instantiate(prefab, transform.position, prefab.transform.rotation);
 		DisplayBar[] bars = display.GetComponentsInChildren<DisplayBar>();
 		hullBar = bars[0];
 		hullBar.Init();
@@ -260,6 +262,17 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 			bars[1].gameObject.SetActive(false);
 		}
 		UpdateDisplay();
+	}
+
+	void LateUpdate() {
+		if (display != null) {
+			display.transform.position = transform.position;
+			display.SetActive(shipGraphics.normalObject.GetComponent<SpriteRenderer>().enabled);
+		}
+	}
+
+	void OnDestroy() {
+		Destroy(display);
 	}
 
 	/// <summary>
@@ -441,7 +454,7 @@ public class Ship : NetworkBehaviour, IDamageable, IOrderTarget, IFactionMember,
 
 		if (controllingPlayer != null) {
 			controllingPlayer.fleet.RemoveShip(this);
-			if (controllingPlayer.IsControllingPlayer()) {
+			if (controllingPlayer.IsControllingPlayer() && shipClass != Class.Turret) {
 				GameEventManager.instance.AddEvent(UIConfig.instance.GetGameEvent(GameEvent.Type.ShipDestroyed, transform.position));
 			}
 		}

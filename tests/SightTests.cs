@@ -57,6 +57,21 @@ public class SightTests : CombatTest
 	}
 
 	[Fact]
+	public void AShipsBarsShowOnlyWhileTheShipIsInSight()
+	{
+		Face("commonwealth_frigate", "deism_frigate", new Vector3(0, 9, 0));
+		RunUntil(() => !Visible(enemy), 5);
+		enemy.TakeDamage(40, 40, null, enemy.transform.position);
+		Host.Run(0.5f);
+		Assert.Empty(BarsOf(enemy));
+
+		enemy.transform.position = p + new Vector3(0, 4, 0);
+		RunUntil(() => Visible(enemy), 3);
+		Host.Frame();
+		Assert.Equal(new[] { "HullBar", "ShieldBar" }, BarsOf(enemy).Select(b => b.name));
+	}
+
+	[Fact]
 	public void StealthShrinksTheRangesItIsSeenAtAndSeesAt()
 	{
 		foreach (StudioEventEmitter emitter in Object.FindObjectsOfType<StudioEventEmitter>()) emitter.Stop();

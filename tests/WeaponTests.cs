@@ -36,6 +36,12 @@ public abstract class CombatTest : BattleTest
 	}
 
 	protected static bool Shown(string name) { return Find(name) != null; }
+
+	/// <summary>The hull bar, then the shield bar, shown over a ship.</summary>
+	protected static DisplayBar[] BarsOf(Ship ship)
+	{
+		return Object.FindObjectsOfType<DisplayBar>().Where(b => b.GetComponent<SpriteRenderer>().enabled && Vector3.Distance(b.transform.position, ship.transform.position) < 1.5f).OrderBy(b => b.name).ToArray();
+	}
 }
 
 public class WeaponFireTests : CombatTest
@@ -241,7 +247,7 @@ public class DamageTests : CombatTest
 	public void HitsLowerTheShieldBarThenTheHullBar()
 	{
 		Ship ship = Spawn(Human, "commonwealth_frigate", Spot());
-		DisplayBar[] bars = ship.GetComponentsInChildren<DisplayBar>();
+		DisplayBar[] bars = BarsOf(ship);
 		ship.TakeDamage(15, 15, null, ship.transform.position);
 		Assert.Equal((1f, 0.5f), (bars[0].transform.localScale.x, bars[1].transform.localScale.x));
 		// The breaking hit lets half through to the hull; the empty shield's bar turns to the recharging colour.
