@@ -73,13 +73,13 @@ public class FleetUiTests : BattleTest
 		Do("click NewFleetButton");
 		Assert.StartsWith("Commonwealth ", Find("FleetNameInput").GetComponent<InputField>().text);
 		string[] Listed() { return Object.FindObjectsOfType<FleetShipChoiceEntry>().Where(e => e.gameObject.activeInHierarchy).Select(e => e.ship.shipId).ToArray(); }
-		Assert.Equal(new[] { Scout, Frigate, Cruiser, "commonwealth_carrier" }, Listed());
+		Assert.Equal(new[] { Scout, Frigate, "commonwealth_repair_ship", Cruiser, "commonwealth_carrier" }, Listed());
 		Do("set CruisersToggle on");
 		Assert.Equal(new[] { Cruiser }, Listed());
 		Do("click ShipChoice(Clone)");
 		Do("click ShipChoice(Clone)");
 		Do("set FrigatesToggle on");
-		Assert.Equal(new[] { Scout, Frigate }, Listed());
+		Assert.Equal(new[] { Scout, Frigate, "commonwealth_repair_ship" }, Listed());
 		Do("click ShipChoice(Clone)#2");
 		Do("click ShipChoice(Clone)#2");
 		Assert.Equal("12/12", TextOf("FleetPoints"));
@@ -314,7 +314,7 @@ public class FleetUiCampaignTests : CampaignTest
 	{
 		OpenFleetEditorAtHome();
 		Assert.Equal("0/10", TextOf("FleetPoints"));
-		Assert.Equal(new[] { "commonwealth_scout", "commonwealth_frigate" }, Object.FindObjectsOfType<FleetShipChoiceEntry>().Select(e => e.ship.shipId));
+		Assert.Equal(new[] { "commonwealth_scout", "commonwealth_frigate", "commonwealth_repair_ship" }, Object.FindObjectsOfType<FleetShipChoiceEntry>().Select(e => e.ship.shipId));
 		for (int i = 0; i < 5; i++) Do("click ShipChoice(Clone)#2");
 		Assert.Equal("10/10", TextOf("FleetPoints"));
 		Do("click ShipSheetButton");

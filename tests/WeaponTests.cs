@@ -130,30 +130,37 @@ public class ProjectileTests : CombatTest
 	}
 
 	[Fact]
-	public void RepairBeamUnderAHealOrderMendsTheAllyButNotAnEnemyInItsLine()
+	public void RepairBeamMendsADamagedAllyBesideItThenUnderAHealOrderButNotAnEnemyInItsLine()
 	{
 		Vector3 p = Spot();
 		GameObject prefab = GameData.fleet.shipPrefabs.First(s => s.GetComponent<Ship>().shipId == "commonwealth_repair_ship");
 		Ship repair = Human.fleet.SpawnShipAtLocation(p, prefab).GetComponent<Ship>();
-		Ship ally = Spawn(Human, "commonwealth_frigate", p + new Vector3(4, 0, 0));
-		Ship enemy = Spawn(Ai, "deism_frigate", p + new Vector3(2, 0, 0));
-		foreach (Ship s in new[] { ally, enemy })
+		System.Func<Player, Vector3, Ship> silent = (player, offset) =>
 		{
+			Ship s = Spawn(player, player == Human ? "commonwealth_frigate" : "deism_frigate", p + offset);
 			foreach (WeaponComponent gun in s.GetComponentsInChildren<WeaponComponent>()) gun.enabled = false;
 			s.shield.SufferEmp();
-			s.TakeDamage(30, 30, null, s.transform.position);
-		}
-		float enemyHull = enemy.currentHealth;
-		Do(System.FormattableString.Invariant($"tap {p.x} {p.y}"));
-		Do(System.FormattableString.Invariant($"tap {p.x + 4} {p.y}"));
-		Assert.Equal(Order.Type.Heal, repair.GetComponent<ShipBehaviourHandler>().currentOrder.GetOrderType());
+			return s;
+		};
+		// The nearest ally, unharmed, holds the repair ship facing it; the damaged one beside it turns the gun sideways.
+		silent(Human, new Vector3(2, 0, 0));
+		Ship ally = silent(Human, new Vector3(0, 4, 0));
+		ally.TakeDamage(30, 30, null, ally.transform.position);
 		RunUntil(() => Object.FindObjectsOfType<HealLaser>().Length > 0, 3);
 		HealLaser beam = Object.FindObjectsOfType<HealLaser>().Single();
 		float hull = ally.currentHealth;
 		RunUntil(() => !beam.enabled, 1.5f);
 		// The repair beam's 20 over its second.
 		Assert.InRange(ally.currentHealth, hull + 15, hull + 20.1f);
-		Assert.Equal(ally.transform.position.x - 0.5f, beam.endPoint.x, 1);
+		Assert.Equal(ally.transform.position.y - 0.5f, beam.endPoint.y, 1);
+
+		Ship enemy = silent(Ai, new Vector3(0, 2, 0));
+		enemy.TakeDamage(30, 30, null, enemy.transform.position);
+		float enemyHull = enemy.currentHealth;
+		Do(System.FormattableString.Invariant($"tap {p.x} {p.y}"));
+		Do(System.FormattableString.Invariant($"tap {p.x} {p.y + 4}"));
+		Assert.Equal(Order.Type.Heal, repair.GetComponent<ShipBehaviourHandler>().currentOrder.GetOrderType());
+		RunUntil(() => ally.currentHealth == ally.health, 4);
 		Assert.Equal(enemyHull, enemy.currentHealth);
 	}
 

@@ -1,5 +1,6 @@
-// The tutorial: its ships (the repair ship with its repair beam joins the fleet catalogue), its config with the
-// positions, prefabs and text entries that TutorialManager names, its hints, and its popups on the battle screen.
+// The tutorial: its ships (the repair ship with its repair beam joins the Commonwealth's ships and the fleet catalogue),
+// its config with the positions, prefabs and text entries that TutorialManager names, its hints, and its popups on the
+// battle screen.
 using System.Linq;
 using UnityEngine;
 
@@ -13,11 +14,16 @@ public static partial class GameData
 	{
 		Weapon beam = NewWeapon("repair_beam", "Repair Beam", ProjectileController.Type.Heal, BeamShot<HealLaser>("Repair"), 5, 20, 0, 2);
 		beam.beamDuration = 1;
+		// It mends damaged allies, never itself.
+		beam.rules = new[] { WeaponComponent.TargetRule.Damaged, WeaponComponent.TargetRule.IgnoreSelf };
 		weapons = weapons.Append(beam).ToArray();
 		repairShip = ShipPrefab("Commonwealth Repair Ship", "commonwealth_repair_ship", global::Ship.Class.Frigate, ShipAi.ShipRole.Support, 2, 70, 30, 0.5f);
 		var gun = repairShip.GetComponentInChildren<WeaponComponent>();
 		gun.weapon = beam;
 		gun.targetsEnemy = false;
+		// The beam hits friendly ships: its shot point lies beyond its own hull (0.5) whichever way the gun turns.
+		gun.shotPoint.localPosition = new Vector3(0.8f, 0, 0);
+		races[0].availableShips = races[0].availableShips.Append(repairShip).ToArray();
 		fleet.shipPrefabs.Add(repairShip);
 		scoutShip = ShipPrefab("Deism Scout", "deism_scout", global::Ship.Class.Frigate, ShipAi.ShipRole.Scout, 1, 30, 10, 0.4f);
 	}
