@@ -42,6 +42,9 @@ public class LoadCampaignButton : MonoBehaviour, IPointerClickHandler
 
     public void DeleteSave()
     {
+        // The save is removed from disk first, so the enable logic rerun below finds the slot empty.
+        CampaignSaveHandler.DeleteSave(saveSlot);
+
         usedPanel.SetActive(false);
         openPanel.SetActive(true);
         panel.GetComponent<RectTransform>().anchoredPosition = startPos;
@@ -52,9 +55,6 @@ public class LoadCampaignButton : MonoBehaviour, IPointerClickHandler
         panel.SetActive(true);
 
         SoundConfig.instance.PlayUiSound(SoundConfig.Type.OrderCancel);
-
-        // The save is removed from disk last, after the button already shows the empty state.
-        CampaignSaveHandler.DeleteSave(saveSlot);
     }
 
     public void AttemptDeleteSave()

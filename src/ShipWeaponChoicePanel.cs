@@ -47,8 +47,8 @@ public class ShipWeaponChoicePanel : MonoBehaviour
 
     public void SetupShip(Ship ship, DamageModifiers damageMods)
     {
-        // The previous damageBonus is kept, so a plain ship shown after a custom one uses the old
-        // bonus.
+        // A plain ship has no rank, so no bonus.
+        damageBonus = 0f;
         customShip = null;
         this.ship = ship;
         this.damageMods = damageMods;
