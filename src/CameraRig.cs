@@ -88,29 +88,29 @@ public class CameraRig : MonoBehaviour
 	public void SnapToTargetIfOutsideViewingBox(Vector3 position)
 	{
 		var viewportPos = Camera.main.WorldToViewportPoint(position);
-		var centerPos = Vector3.one * .5f;
+		var centerPos = new Vector3(.5f, .5f, viewportPos.z);
 
 		if(viewportPos.x < this.cameraSnapBounds.x)
 		{
-			viewportPos.x = centerPos.x + viewportPos.x - this.cameraSnapBounds.x;
+			centerPos.x += viewportPos.x - this.cameraSnapBounds.x;
 		}
 		else if(viewportPos.x > 1f - this.cameraSnapBounds.x)
 		{
-			viewportPos.x = centerPos.x + viewportPos.x - (1f - this.cameraSnapBounds.x);
+			centerPos.x += viewportPos.x - (1f - this.cameraSnapBounds.x);
 		}
 
 		if(viewportPos.y < this.cameraSnapBounds.y)
 		{
-			viewportPos.y = centerPos.y + viewportPos.y - this.cameraSnapBounds.y;
+			centerPos.y += viewportPos.y - this.cameraSnapBounds.y;
 		}
 		else if(viewportPos.y > 1f - this.cameraSnapBounds.y)
 		{
-			viewportPos.y = centerPos.y + viewportPos.y - (1f - this.cameraSnapBounds.y);
+			centerPos.y += viewportPos.y - (1f - this.cameraSnapBounds.y);
 		}
 
-		var newTarget = Camera.main.ViewportToWorldPoint(viewportPos);
+		var newTarget = Camera.main.ViewportToWorldPoint(centerPos);
 		// Tiny shifts are ignored to avoid jitter.
-		if(Vector3.Distance(newTarget, position) > .05f)
+		if(Vector3.Distance(newTarget, this.transform.position) > .05f)
 		{
 			this.SetTarget(newTarget);
 		}

@@ -151,7 +151,7 @@ public class CameraTouchControls : MonoBehaviour {
 		// Fingers spreading gives a negative difference, zooming in; the amount is a
 		// screen-percent change so it is resolution independent.
 		float deltaMagnitudeDiff = prevDist - currDist;
-		this.camRig.Zoom(deltaMagnitudeDiff * this.zoomRate * Time.unscaledDeltaTime);
+		this.camRig.Zoom(deltaMagnitudeDiff * this.zoomRate);
 		// Cleared so releasing after a pinch leaves no leftover pan velocity.
 		this.lastMoveDelta = Vector2.zero;
 	}

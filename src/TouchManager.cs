@@ -187,8 +187,8 @@ public class TouchManager : MonoBehaviour
 			center += Camera.main.ScreenToWorldPoint(touch.position);
 		}
 		
-		// With no touches this divides by zero.
-		center /= Input.touches.Length;
+		// With no touches (the mouse wheel on desktop) the mouse pointer is the centre.
+		center = Input.touches.Length == 0 ? Camera.main.ScreenToWorldPoint(Input.mousePosition) : center / Input.touches.Length;
 		center.z = 0;
 		return center;
 	}

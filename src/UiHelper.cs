@@ -57,13 +57,13 @@ public class UiHelper {
 	/// </summary>
 	/// <returns>The othagraphic size needed.</returns>
 	public static float CalculateOrthoForBounds(Bounds worldBounds) {
-		// A tall bounds fits by height. A wide bounds converts its width through height/width. For
-		// a width of 20 on 16:9, the size is 5.625.
+		// A tall bounds fits by height. A wide bounds converts its width through height/width and
+		// still fits its height. For a width of 20 and a height up to 11.25 on 16:9, the size is 5.625.
 		if (worldBounds.size.y >= worldBounds.size.x) {
 			return worldBounds.size.y/2;
 		} else {
 			float aspectRatio = (float)Screen.height / (float)Screen.width;
-			return (worldBounds.size.x * aspectRatio)/2;
+			return Mathf.Max(worldBounds.size.x * aspectRatio, worldBounds.size.y)/2;
 		}
 	}
 

@@ -468,4 +468,20 @@ public class CampaignMovesTests : CampaignTest
 		Assert.True(CameraRig.instance.currentZoom > 0.8f);
 		Assert.Equal(0.6f + 0.9f * CameraRig.instance.currentZoom, icon.localScale.x, 3);
 	}
+
+	[Fact]
+	public void TheCameraShiftsOnlyOnTheAxisWhereASystemIsInTheEdgeBandAndATeleportFrameFitsItsHeight()
+	{
+		Host.LoadScene(Scenes.Campaign);
+		Host.Run(0.1f);
+		CameraRig.instance.SetStartingPosition(Vector3.zero);
+		// 5% across, in the edge band; 62% up, outside it.
+		CameraRig.instance.SnapToTargetIfOutsideViewingBox(new Vector3(-20, 3));
+		Assert.True(CameraRig.instance.target.x < -1);
+		Host.Run(1);
+		Assert.Equal(0f, Camera.main.transform.position.y, 1);
+
+		// A frame a little wider than tall on the 16:9 screen.
+		Assert.Equal(4.5f, UiHelper.CalculateOrthoForBounds(new Bounds(Vector3.zero, new Vector3(10, 9))), 3);
+	}
 }

@@ -21,6 +21,7 @@ public class MapViewTests : BattleTest
 		Assert.Equal(1.44f, touch.localScale.x, 2);
 
 		Do("scroll 1");
+		Assert.False(float.IsNaN(CameraRig.instance.zoomPosTarget.x));
 		Host.Run(1.5f);
 		Assert.True(CameraRig.instance.inMapView);
 		Assert.True(!point.GetComponent<SpriteRenderer>().enabled && !bar.activeSelf && icon.activeSelf && exitIcon.enabled);

@@ -21,7 +21,7 @@ public static partial class GameData
 		var camera = GameObject.Find("CameraRig").AddComponent<CameraTouchControls>();
 		camera.screenPercentForSelectDrag = 0.15f;
 		camera.moveRate = 1;
-		camera.zoomRate = 200;
+		camera.zoomRate = 3.3f;
 		camera.zoomMoveRate = 1;
 		camera.multiSelectPanel = Ui.Image(canvas, "MultiSelectPanel").gameObject.AddComponent<MultiSelectPanel>();
 		camera.multiSelectPanel.gameObject.SetActive(false);
