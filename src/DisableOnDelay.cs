@@ -36,7 +36,7 @@ public class DisableOnDelay : MonoBehaviour {
         timeLeft = delay;
         // A coroutine cannot start on an inactive object, so an inactive one only gets timeLeft
         // set.
-        if (gameObject.activeInHierarchy) {
+        if (gameObject.activeInHierarchy && !countingDown) {
             StartCoroutine(Disable());
         }
     }

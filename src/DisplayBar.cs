@@ -24,6 +24,7 @@ public class DisplayBar : MonoBehaviour
 		// The scale at Init is taken as 100%, so Init must run before SetPercent and while the bar
 		// is at full width.
 		maxX = transform.localScale.x;
+		lastPercent = 1;
 	}
 
 	void Update()

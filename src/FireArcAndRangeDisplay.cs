@@ -21,8 +21,8 @@ public class FireArcAndRangeDisplay : MonoBehaviour
 
     public void Init(CarrierBayHandler bay, Color color)
     {
-        // Carrier bays are drawn with a full circle: 360 is above every bucket, so it gets sprite
-        // 0.
+        // Carrier bays are drawn with a full circle: 360 is above every bucket, so it gets the
+        // last, widest sprite.
         fireArcImage.sprite = fireArcSprites[ChooseFireArc(360f)];
         degreeText.text = "360 degrees";
         fireArcImage.color = color;
@@ -44,6 +44,6 @@ public class FireArcAndRangeDisplay : MonoBehaviour
             return 5;
 
         //fallback
-        return 0;
+        return fireArcSprites.Length - 1;
     }
 }

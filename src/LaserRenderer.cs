@@ -23,10 +23,8 @@ public class LaserRenderer : MonoBehaviour
         // not only on first creation.
         timePassed = 0;
         cleaningUp = false;
-        UpdateAppearance();
-        // The width is reset after the first appearance update, so that update still uses the
-        // width left over from the previous use of this pooled object.
         widthModifier = 1;
+        UpdateAppearance();
     }
 
     public void SetColor(Color color)

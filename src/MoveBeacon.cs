@@ -55,7 +55,7 @@ public class MoveBeacon : MonoBehaviour, IOffScreenUser
     public bool ShowIndicator()
     {
         // WE HAVE TO CHECK FOR NULL IN THIS WAY BECAUSE THIS GAME OBJECT COULD BE POOLED IMMEDIATELY FOLLOWING THIS FUNCTION CALL!!!
-        if (this.gameObject == null)
+        if (this == null)
         {
             return false;
         }

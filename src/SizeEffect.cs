@@ -48,7 +48,7 @@ public class SizeEffect : MonoBehaviour {
         }
 
         currentSize = targetSize;
-        transform.localScale = Vector3.one * currentSize;
+        transform.localScale = new Vector3(1 * currentSize, 1 * currentSize, 1f);
 
         changing = false;
     }
