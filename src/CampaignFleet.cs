@@ -229,8 +229,11 @@ public class CampaignFleet : MonoBehaviour
 	public CustomFleet GetCustomFleet()
 	{
 		if(customFleet == null || customFleet.cost != strength)
+		{
 			customFleet = CustomFleet.GenerateCustomFleet(RaceConfig.instance.GetRace(race), strength,
 			                                              campaignRace.research.CanUseCruisers(), campaignRace.research.CanUseCapital());
+			customFleet.SetMinExperience(experienceModifier);
+		}
 		return customFleet;
 	}
 

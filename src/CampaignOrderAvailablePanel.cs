@@ -48,11 +48,11 @@ public class CampaignOrderAvailablePanel : MonoBehaviour {
     selected = null;
     selectedMapNode = mapNode;
     ClearOld();
-    ResizeGrid();
 
     if (selectedMapNode != null) {
       AddEntries(selectedMapNode);
     }
+    ResizeGrid();
 
     SelectFirstAvailable(false);
   }
@@ -68,7 +68,7 @@ public class CampaignOrderAvailablePanel : MonoBehaviour {
 
   void ResizeGrid() {
     Vector2 size = grid.GetComponent<RectTransform>().sizeDelta;
-    // Runs after ClearOld, so with entries empty this sets the width to zero.
+    // Runs after AddEntries, so the width fits the new entries.
     size.x = entries.Count * CampaignUiConfig.instance.OrderAvailableEntryPrefab.GetComponent<LayoutElement>().minWidth;
     grid.GetComponent<RectTransform>().sizeDelta = size;
   }

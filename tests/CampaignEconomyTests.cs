@@ -379,6 +379,11 @@ public class CampaignEconomyTests : CampaignTest
 		Run("click BackToFleetButton");
 		Run("click CloseViewFleetButton");
 		Assert.False(Shown("ViewFleetPanel"));
+
+		// Made again for a new strength, the fleet keeps its experience floor.
+		fleet.SetExperienceModifier(30);
+		fleet.IncreaseStrength(2);
+		Assert.All(fleet.GetCustomFleet().customShips, s => Assert.Equal(30, s.experience));
 	}
 
 	[Fact]
@@ -539,6 +544,7 @@ public class CampaignEconomyTests : CampaignTest
 		CampaignOrderAvailablePanel strip = CampaignOrderManager.instance.availablePanel;
 		strip.DisplayAvailable(Player.homeworld);
 		Assert.Equal(new[] { "10", "6" }, TextsOf("AvailableFleetStrength"));
+		Assert.Equal(160, strip.grid.GetComponent<RectTransform>().sizeDelta.x);
 		Assert.Equal(2, TextsOf("AvailableFleetReady").Count);
 		Assert.Equal("No Name", TextOf("FleetNameText"));
 
