@@ -14,8 +14,8 @@ public class CampaignSightManager : MonoBehaviour
     public CampaignSightVisualHandler visualHandler;
 
     /// <summary>
-    /// Filled once from the map's node list; nodes added after setup have no entry and read as
-    /// Undiscovered.
+    /// Filled from the map's node list at setup; a node added later gets its entry at the next
+    /// sight pass and reads as Undiscovered until then.
     /// </summary>
     Dictionary<MapNode, CampaignSightInfo> sightMap = new Dictionary<MapNode, CampaignSightInfo>();
 
@@ -93,6 +93,10 @@ public class CampaignSightManager : MonoBehaviour
 
         for (int i = 0; i < CampaignMapManager.instance.mapNodes.Count; i++)
         {
+            if (!sightMap.ContainsKey(CampaignMapManager.instance.mapNodes[i]))
+            {
+                sightMap.Add(CampaignMapManager.instance.mapNodes[i], new CampaignSightInfo());
+            }
             // Any owned node with terrain is always visible to its owner, whatever the range.
             if (CampaignMapManager.instance.mapNodes[i].owner == race && CampaignMapManager.instance.mapNodes[i].terrain != MapNode.TerrainType.Empty)
             {

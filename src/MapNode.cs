@@ -48,6 +48,7 @@ public class MapNode
         this.id = mapNodeData.id;
         this.position = new Vector3(mapNodeData.xPos, mapNodeData.yPos);
         this.owner = (Race.Type)mapNodeData.owner;
+        this.raceStrength = new float[System.Enum.GetNames(typeof(Race.Type)).Length];
         this.type = (MapNode.Type)mapNodeData.type;
         this.terrain = (MapNode.TerrainType)mapNodeData.terrain;
         this.defensiveStrength = mapNodeData.defensiveStrength;

@@ -230,6 +230,12 @@ public class CampaignTests : CampaignTest
 		foreach (CampaignRace race in CampaignMapManager.instance.races.Where(r => r != Player))
 			foreach (CampaignFleet fleet in race.raceAi.GetFleets())
 				Assert.Equal(CampaignSightManager.instance.GetVisualSightState(fleet.currentNode) == CampaignSightInfo.SightStatus.Visible, fleet.view.fleetAppearance.enabled);
+
+		// A node added to the map after setup is seen from the next sight pass on.
+		var added = new MapNode(Nodes.Count, Player.homeworld.position + Vector3.right);
+		Nodes.Add(added);
+		CampaignSightManager.instance.DetermineCurrentSight();
+		Assert.Equal(CampaignSightInfo.SightStatus.Visible, CampaignSightManager.instance.GetVisualSightState(added));
 	}
 
 	[Fact]
@@ -329,6 +335,10 @@ public class CampaignTests : CampaignTest
 		Assert.Equal(2, CampaignTurnManager.instance.turnNumber);
 		Assert.Single(Player.raceAi.GetFleets());
 		Assert.Equal(before.races.First(r => r.race == (int)Player.type).credits, Player.raceEconomy.credits);
+		// A restored node takes race strengths and is owned by the strongest.
+		Player.homeworld.SetStrength(Player.type, 100);
+		Player.homeworld.DetermineRace();
+		Assert.Equal(Player.type, Player.homeworld.owner);
 
 		Run("click CampaignMenuButton");
 		Run("click MainMenuButton");
