@@ -335,8 +335,8 @@ public class CampaignFleetMovePanel : MonoBehaviour, IPointerClickHandler, IDrag
   void CleanVisuals() {
     Destroy(moveRangeDisplay);
     moveRangeDisplay = null;
-    // The lists are replaced rather than reused after VectorLine.Destroy, so the running DrawLine
-    // coroutines see their line as null and stop.
+    // The running DrawLine coroutines are stopped with their lines.
+    StopAllCoroutines();
     VectorLine.Destroy(drawnPath);
     VectorLine.Destroy(lines);
     lines = new List<VectorLine>();
