@@ -119,7 +119,6 @@ public class CampaignMapManager : MonoBehaviour {
 			}
 
 			CampaignPlayerManager.instance.difficultyEconomyModifier = CampaignAiConfig.instance.aiDifficultyEconomyMod[CampaignPlayerManager.instance.aiCampaignDifficulty];
-			startedGame = true;
 			CampaignTurnManager.instance.turn = CampaignPlayerManager.instance.playerRace;
 			
 			// Loop to find a grid we can be sure works without re-loading the scene first
@@ -151,6 +150,7 @@ public class CampaignMapManager : MonoBehaviour {
 			mapHandler.DisplayNodes(mapNodes);
 			yield return null;
 			SetupStartingMap();
+			startedGame = true;
 		}
 		yield return null;
 		OnFinishMapSetup();

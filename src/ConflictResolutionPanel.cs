@@ -64,10 +64,13 @@ public class ConflictResolutionPanel : MonoBehaviour
 
         
         // Reads the banner state set just above, so this must stay after the SetActive calls; it
-        // also fires again on every refresh.
+        // is sent for the first display only, not on a refresh.
         var parameters = new Dictionary<string, object> { { "won", playerWon.gameObject.activeInHierarchy }, { "turn", CampaignTurnManager.instance.turnNumber } };
 
-        Analytics.CustomEvent(eventName, parameters);
+        if (isFirst)
+        {
+            Analytics.CustomEvent(eventName, parameters);
+        }
 
 
         ///////////////////////////

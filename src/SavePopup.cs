@@ -25,6 +25,7 @@ public class SavePopup : MonoBehaviour
 	void OnDisable()
 	{
 		CampaignSaveHandler.OnSave -= ShowSave;
+		fading = false;
 	}
 
 	void ShowSave()
