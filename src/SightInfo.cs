@@ -26,10 +26,10 @@ public class SightInfo
 
     public void AttemptUpdateState(State newState)
     {
-        if (Time.time - lastUpdate > UPDATE_TIME || newState < state)
+        if (Time.time - lastUpdate > UPDATE_TIME || newState <= state)
         {
             state = newState;
+            lastUpdate = Time.time;
         }
-        lastUpdate = Time.time;
     }
 }

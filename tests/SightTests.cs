@@ -57,6 +57,18 @@ public class SightTests : CombatTest
 	}
 
 	[Fact]
+	public void AnEnemyLeavingTheSightOfTwoShipsFallsBackToRadar()
+	{
+		// The second ship reports out of step with the first, so reports come more often than the update time.
+		Face("commonwealth_frigate", "deism_frigate", new Vector3(0, 4, 0));
+		Host.Run(0.1f);
+		Spawn(Human, "commonwealth_frigate", p + new Vector3(1, 0, 0));
+		RunUntil(() => enemy.sightState == SightInfo.State.InSight, 2);
+		enemy.transform.position = p + new Vector3(0, 9, 0);
+		RunUntil(() => enemy.sightState == SightInfo.State.InRadar, 2);
+	}
+
+	[Fact]
 	public void AShipsBarsShowOnlyWhileTheShipIsInSight()
 	{
 		Face("commonwealth_frigate", "deism_frigate", new Vector3(0, 9, 0));
