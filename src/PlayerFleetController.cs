@@ -409,6 +409,8 @@ public class PlayerFleetController : NetworkBehaviour {
 		player.finishedSetup = false;
 		fleetPoints = 0;
 		respawnOrder.Clear();
+		respawningExperience.Clear();
+		respawningControlGroups.Clear();
 		fleetChoices.Clear();
 		respawningShip = null;
 	}

@@ -57,6 +57,23 @@ public class BattleDeploymentTests : BattleTest
 		Host.Frame();
 		Assert.Empty(Human.fleet.respawnOrder);
 	}
+
+	[Fact]
+	public void AResetFleetRebuildsItsNextLostShipWithThatShipsGroup()
+	{
+		StartMatch("click PrevDifficultyButton");
+		Ship[] frigates = ShipsOf(Human).Where(s => s.shipClass == Ship.Class.Frigate).ToArray();
+		frigates[0].controlGroup = 3;
+		frigates[0].TakeDamage(1000, 1000, null, frigates[0].transform.position);
+		Host.Frame();
+		// As a new match does, while that ship still waits to be rebuilt.
+		Human.fleet.Reset();
+		frigates[1].controlGroup = 1;
+		frigates[1].TakeDamage(1000, 1000, null, frigates[1].transform.position);
+		Host.Frame();
+		RunUntil(() => ShipsOf(Human).Length == 4, 20);
+		Assert.Equal(1, ShipsOf(Human).Last().controlGroup);
+	}
 }
 
 public class BattleModeTests : BattleTest
