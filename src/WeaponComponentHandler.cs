@@ -210,9 +210,9 @@ public class WeaponComponentHandler : NetworkBehaviour
 	public WeaponComponent.Direction GetBestDirectionInRange(float range)
 	{
 		if(preferredDirection == WeaponComponent.Direction.Broadside)
-			return maxRangeSide < range || range > maxRangeFront ? WeaponComponent.Direction.Broadside : WeaponComponent.Direction.Front;
+			return maxRangeSide >= range || range > maxRangeFront ? WeaponComponent.Direction.Broadside : WeaponComponent.Direction.Front;
 		else
-			return maxRangeFront < range || range > maxRangeSide ? WeaponComponent.Direction.Front : WeaponComponent.Direction.Broadside;
+			return maxRangeFront >= range || range > maxRangeSide ? WeaponComponent.Direction.Front : WeaponComponent.Direction.Broadside;
 	}
 
 	public float GetOptimalRange()

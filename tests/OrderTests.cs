@@ -290,6 +290,20 @@ public class OrderTests : BattleTest
 	}
 
 	[Fact]
+	public void AShipPreferringItsSideTurnsItToAnEnemyBothItsSidesReach()
+	{
+		StartMatch();
+		Ship cruiser = ShipOf(Human, Ship.Class.Cruiser);
+		var handler = cruiser.GetComponent<WeaponComponentHandler>();
+		handler.preferredDirection = WeaponComponent.Direction.Broadside;
+		cruiser.GetComponentsInChildren<WeaponComponent>()[1].direction = WeaponComponent.Direction.Broadside;
+		typeof(WeaponComponentHandler).GetMethod("FindMaxRange", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(handler, null);
+		// Both guns reach 5; the enemy ahead at 4 is turned to the side.
+		Ship enemy = EnemyAt(0, cruiser.transform.position + new Vector3(0, 4));
+		RunUntil(() => Mathf.Abs(cruiser.pathfinder.CheckFacing(enemy.transform.position - cruiser.transform.position) - 90) < 5, 3);
+	}
+
+	[Fact]
 	public void ASideWeaponsStanceTurnsAcrossTheLineToTheTarget()
 	{
 		StartMatch();
