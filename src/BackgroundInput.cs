@@ -190,8 +190,8 @@ public class BackgroundInput : MonoBehaviour, IPointerClickHandler, IDragHandler
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        // The ship is only released when it was grabbed, and it is never grabbed under AI control.
-        if(attached != null && !PlayerManager.instance.controllingPlayer.aiControlled)
+        // The ship is released whenever it was grabbed, also when AI control began during the drag.
+        if(attached != null)
         {
             attached.SendMessageUpwards("OnEndDrag", eventData, SendMessageOptions.DontRequireReceiver);
             attached = null; 

@@ -180,9 +180,9 @@ public class ShipGraphics : MonoBehaviour {
         }
         // raceId indexes shipSpriteInfo directly, so there must be an entry for every race id.
         ShipSpriteInfo info = shipSpriteInfo[ship.controllingPlayer.fleet.raceId];
-        // Mirrors players of the same race get the alternate sprite so the two sides look
-        // different.
-        if (ship.controllingPlayer.fleet.raceId == PlayerManager.instance.GetOpposingPlayer(ship.controllingPlayer).fleet.raceId && factionSpecificSprites.Length > 1)
+        // In a mirror match the second side gets the race set's alternate sprite so the two sides
+        // look different.
+        if (ship.controllingPlayer.faction > 0 && ship.controllingPlayer.fleet.raceId == PlayerManager.instance.GetOpposingPlayer(ship.controllingPlayer).fleet.raceId && info.sprites.Length > 1)
         {
             normalObject.GetComponent<SpriteRenderer>().sprite = info.sprites[1];
         }

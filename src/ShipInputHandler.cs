@@ -119,6 +119,7 @@ public class ShipInputHandler : InputHandler, IPointerClickHandler, IBeginDragHa
 		if (potentialOrder.drawnPath.Count < 2 || CheckMinDistance(eventData.position)) {
 			lastPointAddedPos = eventData.position;
 			Vector3 worldPos = Camera.main.ScreenToWorldPoint(eventData.position);
+			worldPos.z = 0;
 			AddPoint(worldPos);
 			SelectionManager.instance.PassOrder(potentialOrder, this, worldPos, (worldPos - potentialOrder.GetTargetedPosition()).magnitude);
 		}

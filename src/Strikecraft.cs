@@ -112,6 +112,8 @@ public class Strikecraft : NetworkBehaviour, IFactionMember, IStrikeDamageable {
 	public void Die() {
 		if (carrierBay != null)
 			carrierBay.RemoveCraft (this);
+		// Update stops, so the death is not repeated while the RPC that destroys the craft is on its way.
+		enabled = false;
 		RpcShowDeath ();
 	}
 

@@ -138,7 +138,7 @@ public class WeaponComponent : ShipComponent, ISaveableComponent {
 				gun.transform.rotation = Quaternion.Slerp(gun.transform.rotation, targetRot, Time.deltaTime * 15);
 				// A gun within 10 degrees of its target rotation counts as aimed. Non-rotating
 				// guns are always aimed.
-				if(Mathf.Abs(targetRot.eulerAngles.z - gun.transform.eulerAngles.z) < 10)
+				if(Mathf.Abs(Mathf.Repeat(targetRot.eulerAngles.z - gun.transform.eulerAngles.z + 180, 360) - 180) < 10)
 					aimed = true;
 				else
 					aimed = false;
