@@ -27,8 +27,8 @@ public class GameEventManager : MonoBehaviour {
 	{
 		while (true) {
 			if (eventQueue.Count > 0) {
-				// Waits for the event's delay before the next event, but a zero-delay event at the
-				// head is never removed and blocks the queue with no wait.
+				// Waits for the event's delay before the next event; a zero-delay event is dropped
+				// unshown and the next one follows a frame later.
 				yield return new WaitForSeconds(ProcessEvent(eventQueue[0]));
 			}
 			else {
@@ -40,9 +40,8 @@ public class GameEventManager : MonoBehaviour {
 	private float ProcessEvent(GameEvent gameEvent)
 	{
 
+		eventQueue.RemoveAt(0);
 		if (gameEvent.delay > 0) {
-			eventQueue.RemoveAt(0);
-
 			// After the game ends events are dequeued but not shown.
 			if (!GameStateManager.instance.gameFinished) {
 				Vector2 offset = UIConfig.instance.gameEventAlertPrefab.GetComponent<RectTransform>().anchoredPosition;

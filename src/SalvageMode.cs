@@ -190,8 +190,8 @@ public class SalvageMode : GameMode {
         //spawn capture points
         for (int i = 0; i < captureSpawns.Length; i++) {
 
-            //skipped placements are marked with z == 1
-            if(captureSpawns[i].z == 0)
+            //skipped placements are marked with z == 1; a wave stops at the cap
+            if(captureSpawns[i].z == 0 && treasures.Count < maxTreasures)
             {
                 GameObject treasurePrefab = GameObject.Instantiate(MapConfig.instance.treasurePrefab, captureSpawns[i], Quaternion.identity);
                 // The controller is set before NetworkServer.Spawn so clients receive a neutral

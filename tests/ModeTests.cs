@@ -231,6 +231,11 @@ public class SalvageModeTests : ModeTest
 		mode.HandleLogic(25);
 		Assert.Single(mode.treasures);
 		RunUntil(() => mode.treasures.Count == 3, 6);
+		// One short of the cap, a wave of two only tops it up.
+		Object.Destroy(mode.treasures[0]);
+		RunUntil(() => mode.treasures.Count == 2, 1);
+		mode.HandleLogic(30);
+		Assert.Equal(3, mode.treasures.Count);
 
 		mode.TickTime(300);
 		WaitForGameOver("Victory", "Captured More Salvage");
@@ -286,6 +291,17 @@ public class GameEventAlertTests : BattleTest
 		Raise(GameEvent.Type.Capture, zone);
 		Host.Frame();
 		Assert.Equal(new[] { "Point Captured" }, Alerts().Select(a => a.text.text));
+	}
+
+	[Fact]
+	public void AnEventWithNoDelayHoldsNoLaterEventBack()
+	{
+		GameEvent instant = UIConfig.instance.GetGameEvent(GameEvent.Type.Hacked, Vector3.zero, "", null, null);
+		instant.delay = 0;
+		GameEventManager.instance.AddEvent(instant);
+		Raise(GameEvent.Type.ShipDestroyed, null);
+		Host.Run(0.5f);
+		Assert.Contains("Ship Destroyed", Alerts().Select(a => a.text.text));
 	}
 
 	[Fact]
