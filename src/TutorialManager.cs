@@ -181,6 +181,7 @@ public class TutorialManager : MonoBehaviour
         Destroy(tapHintZone);
 
         StartEntry("second_capture_entry");
+        yield return new WaitForSeconds(2);
     }
 
     IEnumerator FirstCombatTutorial()
@@ -264,6 +265,7 @@ public class TutorialManager : MonoBehaviour
         CameraRig.instance.SetZoomTarget(TutorialConfig.instance.captureTutorialCameraZoom + 4);
         yield return new WaitForSeconds(0.5f);
         StartEntry("third_status_entry");
+        yield return new WaitForSeconds(2);
     }
 
     IEnumerator SecondCombatTutorial()

@@ -50,6 +50,9 @@ public class TutorialTests : BattleTest
 		Shows("Tap your ship, then tap the capture point.");
 		Tap(ship.transform.position);
 		Tap(config.captureZoneTarget);
+		Shows("The point is yours.");
+		Host.Run(1);
+		Assert.Equal("The point is yours.", TextOf("TutorialDescription"));
 		Shows("Move your ship into the dust cloud.");
 		Assert.Equal(0, ZoneManager.instance.GetCaptureZones()[0].controllingFaction);
 
@@ -72,6 +75,8 @@ public class TutorialTests : BattleTest
 		Assert.True(ship == null);
 		Assert.NotNull(Find("UiTapHint(Clone)"));
 		Shows("Your ship is back in the fight.");
+		Host.Run(1);
+		Assert.Equal("Your ship is back in the fight.", TextOf("TutorialDescription"));
 		ship = ShipOf(Human, Ship.Class.Frigate);
 		Assert.Equal(config.initialSpawnPos, ship.transform.position);
 
