@@ -375,7 +375,8 @@ public class FleetAiBlackboard
         }
         else if (unseenEnemyShips.Count > 0)
         {
-            return unseenEnemyShips[Random.Range(0, unseenEnemyShips.Count)].transform.position;
+            currentScoutLocation = unseenEnemyShips[Random.Range(0, unseenEnemyShips.Count)].transform.position;
+            return currentScoutLocation;
         }
         else
         {

@@ -166,9 +166,8 @@ public class Heatmap
             for (int y = minY; y < maxY; y++)
             {
                 // Falloff is linear, from the full score at the target to 0 at 15 units. Corner
-                // cells of the square lie further out than 15, where the factor turns negative and
-                // lowers the cell.
-                grid[x, y] += objective.score * (1f - Mathf.Max(0f, Vector3.Distance(objective.potentialTarget.transform.position, positions[x, y]) / OBJECTIVE_RANGE));
+                // cells of the square lie further out than 15, where the factor stays at 0.
+                grid[x, y] += objective.score * Mathf.Max(0f, 1f - Vector3.Distance(objective.potentialTarget.transform.position, positions[x, y]) / OBJECTIVE_RANGE);
             }
         }
     }

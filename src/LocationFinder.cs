@@ -17,9 +17,9 @@ public class LocationFinder {
 
     public static Vector3 FindBestLocation(Vector3 defaultLocation, Ship ship, Taskforce taskforce, FleetAiBlackboard blackboard, float enemyWeight, float friendlyWeight, float range) {
         // The default location gets a 10 percent bonus, so a random point must beat it clearly
-        // before the ship moves. When the score is negative the bonus instead makes it easier to
-        // beat.
-        float highestScore = EvaluateLocation(ship, defaultLocation, taskforce.objective.GetTargetPoint(), range, blackboard, enemyWeight, friendlyWeight) * 1.1f;
+        // before the ship moves, whether its score is positive or negative.
+        float highestScore = EvaluateLocation(ship, defaultLocation, taskforce.objective.GetTargetPoint(), range, blackboard, enemyWeight, friendlyWeight);
+        highestScore += Mathf.Abs(highestScore) * 0.1f;
         Vector3 highestScoringLocation = defaultLocation;
         for (int i = 0; i < AiConfig.instance.numPathfindingTries; i++) {
             Vector3 toCheck = new Vector3(Random.Range(defaultLocation.x - range, defaultLocation.x + range), Random.Range(defaultLocation.y - range, defaultLocation.y + range));

@@ -78,9 +78,7 @@ public class Objective {
                             // minForDefenseThreat.
                             score = handler.blackboard.GetMothershipPeril() * Mathf.Max(AiConfig.instance.minForDefenseThreat, threat - Heatmap.GetThreat(potentialTarget.GetComponent<Ship>()));
                         }
-                        // This check runs after the mothership branch and overwrites its score
-                        // when it also matches.
-                        if (potentialTarget.GetComponent<CaptureZone>() != null && potentialTarget.GetComponent<CaptureZone>().GetTurret() != null) {
+                        else if (potentialTarget.GetComponent<CaptureZone>() != null && potentialTarget.GetComponent<CaptureZone>().GetTurret() != null) {
                             score = handler.blackboard.EvaluateDefenseScore(potentialTarget) * Mathf.Max(AiConfig.instance.minForDefenseThreat, threat * threat - Heatmap.GetThreat(potentialTarget.GetComponent<CaptureZone>().GetTurret().GetComponent<Ship>()));
                         }
                         else if (potentialTarget.GetComponent<Ship>() != null) {

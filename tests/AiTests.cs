@@ -436,6 +436,29 @@ public class AiMapTests : AiTest
 	}
 
 	[Fact]
+	public void AnObjectivesMapFallsToNothingBeyondItsRange()
+	{
+		StartEasyMatch();
+		// Cells 4 wide, one centred on the target: the square's corner cells lie 22 units out.
+		var map = new Heatmap(25, 25, new Bounds(Vector3.zero, new Vector3(100, 100, 0)));
+		var objective = new Objective(AiConfig.instance.GetObjectiveWeights(Objective.Type.Capture), AiHandler, new GameObject("Target"));
+		objective.score = 1;
+		map.EvaluateObjectives(new System.Collections.Generic.List<Objective> { objective });
+		Assert.Equal(1f, map.GetThreatScore(Vector3.zero));
+		Assert.Equal(0f, map.GetThreatScore(new Vector3(16, 16, 0)));
+	}
+
+	[Fact]
+	public void AMothershipOutOfCombatScoresNoDefence()
+	{
+		StartEasyMatch();
+		Objective defend = ObjectiveOn(AiHandler, Objective.Type.Defend, Ai.fleet.mothership);
+		Evaluate(AiHandler);
+		Assert.True(Ai.fleet.mothership.GetComponent<Ship>().pathfinder.outOfCombat);
+		Assert.Equal(0f, defend.score);
+	}
+
+	[Fact]
 	public void ALocationUnderEnemyGunsScoresBelowAnEquallyNearSafeOne()
 	{
 		StartEasyMatch();
