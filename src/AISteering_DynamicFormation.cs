@@ -12,7 +12,7 @@ public class AISteering_DynamicFormation : MonoBehaviour {
 	public FormationTypes formationType;
 
 	//For the Box formation - how many units in a row (1,2) currently
-	public int rowSize;
+	public int rowSize = 1;
 
 	//Agents in formation and the list of local positions based on agent count
 	int numberAgents;

@@ -51,6 +51,10 @@ public class AISteering_Evade : MonoBehaviour {
 			
 			targetP = Vector3.Scale(target.position, vehicle.fixingVector);
 			position = Vector3.Scale(transform.position, vehicle.fixingVector);
+			// A new target's first prediction starts from where it is, not from the origin.
+			if(previousTargetPosition == Vector3.zero) {
+				previousTargetPosition = targetP;
+			}
 			
 			distance = Vector3.Distance(targetP, position);
 			
@@ -60,7 +64,7 @@ public class AISteering_Evade : MonoBehaviour {
 			
 			// If the extrapolated point lies behind us relative to the target, prediction is
 			// dropped and the current position is used.
-			if(Vector3.Dot((targetP - position), ((targetP * (1 + fForward)) - (previousTargetPosition * fForward))) < 0)
+			if(Vector3.Dot((targetP - position), ((targetP * (1 + fForward)) - (previousTargetPosition * fForward) - position)) < 0)
 			{
 				fForward = 0;
 			}
@@ -68,13 +72,14 @@ public class AISteering_Evade : MonoBehaviour {
 			if(infiniteRange || distance <= range) {
 				
 				d_velocity = -((targetP * (1 + fForward) - (previousTargetPosition * fForward) - position).normalized) * vehicle.max_velocity;
+			} else {
+				d_velocity = Vector3.zero;
 			}
 			
 			// Saved every tick, even out of range, so the next prediction uses one fixed step.
 			previousTargetPosition = targetP;
 			
-			// d_velocity keeps its last value once out of range, so the flee force goes on after
-			// the target leaves range.
+			// Out of range d_velocity is zero, so no flee force is added.
 			if(d_velocity != Vector3.zero) {
 				
 				vehicle.currentForce += (d_velocity - vehicle.velocity) * weighting;

@@ -45,7 +45,7 @@ public class AISteering_FollowDynamicFormation : MonoBehaviour {
 	void Update () {
 	
 
-		if(formation != null) {
+		if(formation != null && formationIndex != -1) {
 
 
 			targetP = formation.GetFormationPoint(formationIndex);
@@ -82,9 +82,11 @@ public class AISteering_FollowDynamicFormation : MonoBehaviour {
 
 
 	/// <summary>
-	/// The old formation is not left first, so a slot held there stays taken.
+	/// The old formation is left first, so a slot held there is freed.
 	/// </summary>
 	public void SetFormationLeader(GameObject leader) {
+
+		LeaveFormation();
 
 		formation = null;
 
@@ -103,6 +105,7 @@ public class AISteering_FollowDynamicFormation : MonoBehaviour {
 
 	public void SetFormationLeader(AISteering_DynamicFormation newFormation) {
 
+		LeaveFormation();
 
 		formation = newFormation;
 

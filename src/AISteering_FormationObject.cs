@@ -10,8 +10,8 @@ public class AISteering_FormationObject : MonoBehaviour {
 	//List containing the formation followers
 	public List<AISteering_FollowFormationObject> formationFollowers;
 
-	//On Start, create both lists and iterate throgh getting child objects
-	void Start() {
+	//On Awake, create both lists and iterate throgh getting child objects
+	void Awake() {
 		formationPoints = new List<Transform> ();
 		formationFollowers = new List<AISteering_FollowFormationObject> ();
 

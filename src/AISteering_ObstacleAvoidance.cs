@@ -124,9 +124,8 @@ public class AISteering_ObstacleAvoidance : MonoBehaviour {
 			return;
 		}
 
-		// Starts at index 1, so the forward hit is only kept when no shorter side vector replaces
-		// it.
-		for(int i = 1; i < oldAvoidance.Length; i++) {
+		// The shortest vector is kept, so the forward hit stays unless a side vector is shorter.
+		for(int i = 0; i < oldAvoidance.Length; i++) {
 
 
 			if(oldAvoidance[i].magnitude != 0 && normal.magnitude > oldAvoidance[i].magnitude) {

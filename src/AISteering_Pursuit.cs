@@ -38,13 +38,17 @@ public class AISteering_Pursuit : MonoBehaviour {
 			// Scaling by fixingVector zeroes the locked axis so 2D agents ignore depth.
 			targetP = Vector3.Scale(target.position, vehicle.fixingVector);
 			position = Vector3.Scale(transform.position, vehicle.fixingVector);
+			// A new target's first prediction starts from where it is, not from the origin.
+			if (previousTargetPosition == Vector3.zero) {
+				previousTargetPosition = targetP;
+			}
 			distance = Vector3.Distance (targetP, position);
 
 			// The look-ahead grows with distance, so far targets are predicted further ahead.
 			float offset = (distance)  * predictionFrames;
 			// If the predicted point would lie behind the agent relative to the target, plain
 			// seeking is used.
-			if(Vector3.Dot (targetP - position, (targetP * (1f + offset)) - (previousTargetPosition * offset) ) < 0) {
+			if(Vector3.Dot (targetP - position, (targetP * (1f + offset)) - (previousTargetPosition * offset) - position) < 0) {
 				offset = 0f;
 			}
 
@@ -52,10 +56,13 @@ public class AISteering_Pursuit : MonoBehaviour {
 				// targetP*(1+offset) - prev*offset is targetP + offset*(targetP - prev): the
 				// target's last per-frame motion extrapolated offset frames ahead.
 				d_velocity = (((targetP * (1f + offset) ) - (previousTargetPosition * offset)) - position).normalized * vehicle.max_velocity;}
+			else {
+				d_velocity = Vector3.zero;
+			}
 			// Must be stored after use so the next frame measures one frame of target motion.
 			previousTargetPosition = targetP; 
 
-			// Nothing is added until a desired velocity has been set at least once within range.
+			// Nothing is added while the target is out of range.
 			if (d_velocity != Vector3.zero) {
 				vehicle.currentForce += (d_velocity - vehicle.velocity) * weighting;
 			}

@@ -108,6 +108,7 @@ public class AISteering_Vehicle : MonoBehaviour {
 		// Forces are applied in LateUpdate only after a physics tick, since several behaviours add
 		// their forces in FixedUpdate.
 		fixedTick = true;
+		fixedTickTime += Time.fixedDeltaTime;
 	}
 
 	void LateUpdate () {
@@ -168,7 +169,7 @@ public class AISteering_Vehicle : MonoBehaviour {
 				rb2D.velocity = velocity; 
 				break;
 			case 2:
-				transform.position += velocity * Time.deltaTime;
+				transform.position += velocity * fixedTickTime;
 				break;
 			}
 			// currentForce is cleared only after a processed tick, so forces added between physics
@@ -181,6 +182,7 @@ public class AISteering_Vehicle : MonoBehaviour {
 		//Apply these forces to velocity
 		//Use the truncate function to take away overages in total velocity.
         fixedTick = false;
+        fixedTickTime = 0;
         // Below this speed facing is left alone, so an idle agent keeps its last rotation.
         if (velocity.magnitude > 0.0001f) {
 			//Atan2 finds the angle of rotation from this frame to the next
@@ -190,7 +192,7 @@ public class AISteering_Vehicle : MonoBehaviour {
             //Slerp smoothly interpolates between the position it's at and the position it should be, over 1/20 of a second
             Quaternion derpQuaternion = Quaternion.Slerp(transform.rotation, targetQuaternion, Time.deltaTime * 20);
             //Calculate the difference in z-axis values to avoid retrieving and constantly rotating 0
-            if (Mathf.Abs(derpQuaternion.eulerAngles.z - transform.rotation.z) > 1)
+            if (Mathf.Abs(derpQuaternion.eulerAngles.z - transform.eulerAngles.z) > 1)
             {
                 transform.rotation =
                     Quaternion.Euler(0, 0, derpQuaternion.eulerAngles.z);
@@ -214,6 +216,7 @@ public class AISteering_Vehicle : MonoBehaviour {
 
 
 	private bool fixedTick;
+	private float fixedTickTime;
 
 	//Simple truncation to maximum amount
 	public Vector3 truncate(Vector3 v, float max) {

@@ -88,7 +88,7 @@ public class AISteering_Vision : MonoBehaviour {
 		if (gObject != gameObject) {
 			//Make calculation (Dot) of acos value of visionAngle/2(i.e. all in front)
 			//Top is the desired value to pass into the checking algorithm, so swap forms to sin
-			if (Vector3.Dot(potentialVehicle.vehicleForward, (gObject.transform.position - transform.position).normalized) > sinVisionAngle) {
+			if (Vector3.Dot(GetComponent<AISteering_Vehicle>().GetCurrentForward(), (gObject.transform.position - transform.position).normalized) > sinVisionAngle) {
 				neighbourList.Add (potentialVehicle);
 			}
 		}

@@ -118,4 +118,102 @@ public class SteeringTests : EngineTest
 		Assert.True(Vector3.Distance(At("Leader"), At("LeaderTarget")) < 0.1f);
 		Assert.True(Find("Leader").GetComponent<AISteering_Vehicle>().velocity.magnitude < 0.05f);
 	}
+
+	[Fact]
+	public void FormationsTakeEarlyFollowersAndFreeTheSlotsOfThoseWhoLeave()
+	{
+		AISteering_FormationObject late = null;
+		Host.Build(() =>
+		{
+			// The follower starts before the formation object it joins.
+			Vehicle("EarlyFollower", 20, 20).gameObject.AddComponent<AISteering_FollowFormationObject>().formation =
+				late = new GameObject("LateFormation").AddComponent<AISteering_FormationObject>();
+			new GameObject("LateSlot").transform.SetParent(late.transform, false);
+			late.transform.position = new Vector3(22, 20, 0);
+		});
+		var other = Vehicle("OtherLeader", 20, 25).gameObject.AddComponent<AISteering_DynamicFormation>();
+		Host.Run(3);
+		Assert.True(Vector3.Distance(At("EarlyFollower"), At("LateFormation/LateSlot")) < 0.3f);
+
+		var formation = Find("FormationLeader").GetComponent<AISteering_DynamicFormation>();
+		var members = Enumerable.Range(1, 3).Select(i => Find("FormationFollower" + i).GetComponent<AISteering_FollowDynamicFormation>()).ToArray();
+		members[0].SetFormationLeader(other);
+		members[1].SetFormationLeader(other.gameObject);
+		Assert.Equal(new[] { members[2] }, formation.formationFollowers);
+		Assert.Equal(new[] { 0, 0, 1 }, new[] { members[2].formationIndex, members[0].formationIndex, members[1].formationIndex });
+		members[2].LeaveFormation();
+		Host.Run(1);
+	}
+
+	[Fact]
+	public void VisionSeesWhereTheAgentFacesAndVehiclesMoveAtTheirVelocity()
+	{
+		var watcher = Vehicle("Watcher", 20, 30);
+		watcher.transform.rotation = Quaternion.Euler(0, 0, 180);
+		foreach (var v in new[] { watcher, Vehicle("Ahead", 19, 30), Vehicle("Behind", 21, 30) })
+			v.gameObject.AddComponent<CircleCollider2D>().radius = 0.2f;
+		var vision = watcher.gameObject.AddComponent<AISteering_Vision>();
+		Vehicle("Cruiser", 20, 35).velocity = new Vector3(2, 0, 0);
+		Host.Run(1);
+		Assert.Equal(new[] { "Ahead" }, vision.Neighbours.Select(n => n.gameObject.name));
+		Assert.InRange(At("Cruiser").x, 21.9f, 22.1f);
+	}
+
+	[Fact]
+	public void EvadeAndPursuitStopOutOfRangeAndFleeAlikeAnywhere()
+	{
+		var evade = Homing("Evader", 30, 0).gameObject.AddComponent<AISteering_Evade>();
+		var pursuit = Homing("Chaser", 30, 10).gameObject.AddComponent<AISteering_Pursuit>();
+		evade.target = Point("Threat", 31, 0);
+		pursuit.target = Point("Prey", 31, 10);
+		evade.infiniteRange = pursuit.infiniteRange = false;
+		evade.range = pursuit.range = 2;
+		// Two like pairs far apart: a threat moving past on the evader's left.
+		var threats = new[] { -20, 20 }.Select(x =>
+		{
+			var flee = Vehicle("Fleer" + x, x, 20).gameObject.AddComponent<AISteering_Evade>();
+			flee.predictionFrames = 2;
+			return flee.target = Point("Passer" + x, x - 1, 20);
+		}).ToArray();
+		for (int i = 0; i < 60; i++)
+		{
+			foreach (Transform t in threats) t.position += new Vector3(0, 0.05f, 0);
+			Host.Frame();
+		}
+		Assert.True(Vector3.Distance(At("Fleer-20") - new Vector3(-20, 20, 0), At("Fleer20") - new Vector3(20, 20, 0)) < 0.01f);
+		evade.target.position += new Vector3(20, 0, 0);
+		pursuit.target.position += new Vector3(20, 0, 0);
+		Host.Run(6);
+		Assert.True(Vector3.Distance(At("Evader"), new Vector3(30, 0, 0)) < 0.3f);
+		Assert.True(Vector3.Distance(At("Chaser"), new Vector3(30, 10, 0)) < 0.3f);
+	}
+
+	static Transform Point(string name, float x, float y)
+	{
+		var point = new GameObject(name).transform;
+		point.position = new Vector3(x, y, 0);
+		return point;
+	}
+
+	// A vehicle that seeks back to where it starts.
+	static AISteering_Vehicle Homing(string name, float x, float y)
+	{
+		var vehicle = Vehicle(name, x, y);
+		var home = vehicle.gameObject.AddComponent<AISteering_Seek>();
+		home.target = Point(name + "Home", x, y);
+		home.arrivalBehaviour = true;
+		home.arrivalDistance = 1f;
+		return vehicle;
+	}
+
+	// A vehicle as the Steering scene makes them, away from its agents.
+	static AISteering_Vehicle Vehicle(string name, float x, float y)
+	{
+		var vehicle = Point(name, x, y).gameObject.AddComponent<AISteering_Vehicle>();
+		vehicle.vehicleForward = new Vector3(1, 0, 0);
+		vehicle.vehicleRight = new Vector3(0, -1, 0);
+		vehicle.max_velocity = 2f;
+		vehicle.max_force = vehicle.max_Thrust = vehicle.max_TurningForce = vehicle.max_BrakingForce = 1f;
+		return vehicle;
+	}
 }
