@@ -34,8 +34,8 @@ public class AISteering_DynamicFormation : MonoBehaviour {
 	//Vehicle that controls this formation control script
 	private AISteering_Vehicle vehicle;
 
-	//On Start create the list, get vehicle component and calculate directions
-	void Start () {
+	//On Awake create the list, get vehicle component and calculate directions
+	void Awake () {
 		formationFollowers = new List<AISteering_FollowDynamicFormation> ();
 		vehicle = GetComponent<AISteering_Vehicle> ();
 		forward = vehicle.vehicleForward;

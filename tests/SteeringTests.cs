@@ -123,15 +123,18 @@ public class SteeringTests : EngineTest
 	public void FormationsTakeEarlyFollowersAndFreeTheSlotsOfThoseWhoLeave()
 	{
 		AISteering_FormationObject late = null;
+		AISteering_DynamicFormation other = null;
 		Host.Build(() =>
 		{
-			// The follower starts before the formation object it joins.
+			// Each follower starts before the formation it joins.
+			var early = Vehicle("EarlyMember", 20, 27).gameObject;
+			early.AddComponent<AISteering_FollowDynamicFormation>();
+			early.AddComponent<JoinDynamicFormation>().leader = other = Vehicle("OtherLeader", 20, 25).gameObject.AddComponent<AISteering_DynamicFormation>();
 			Vehicle("EarlyFollower", 20, 20).gameObject.AddComponent<AISteering_FollowFormationObject>().formation =
 				late = new GameObject("LateFormation").AddComponent<AISteering_FormationObject>();
 			new GameObject("LateSlot").transform.SetParent(late.transform, false);
 			late.transform.position = new Vector3(22, 20, 0);
 		});
-		var other = Vehicle("OtherLeader", 20, 25).gameObject.AddComponent<AISteering_DynamicFormation>();
 		Host.Run(3);
 		Assert.True(Vector3.Distance(At("EarlyFollower"), At("LateFormation/LateSlot")) < 0.3f);
 
@@ -140,7 +143,8 @@ public class SteeringTests : EngineTest
 		members[0].SetFormationLeader(other);
 		members[1].SetFormationLeader(other.gameObject);
 		Assert.Equal(new[] { members[2] }, formation.formationFollowers);
-		Assert.Equal(new[] { 0, 0, 1 }, new[] { members[2].formationIndex, members[0].formationIndex, members[1].formationIndex });
+		Assert.Equal(3, other.formationFollowers.Count);
+		Assert.Equal(new[] { 0, 1, 2 }, new[] { members[2].formationIndex, members[0].formationIndex, members[1].formationIndex });
 		members[2].LeaveFormation();
 		Host.Run(1);
 	}
