@@ -12,7 +12,7 @@ public class AISteering_DynamicFormation : MonoBehaviour {
 	public FormationTypes formationType;
 
 	//For the Box formation - how many units in a row (1,2) currently
-	public int rowSize;
+	public int rowSize = 1;
 
 	//Agents in formation and the list of local positions based on agent count
 	int numberAgents;
@@ -34,8 +34,8 @@ public class AISteering_DynamicFormation : MonoBehaviour {
 	//Vehicle that controls this formation control script
 	private AISteering_Vehicle vehicle;
 
-	//On Start create the list, get vehicle component and calculate directions
-	void Start () {
+	//On Awake create the list, get vehicle component and calculate directions
+	void Awake () {
 		formationFollowers = new List<AISteering_FollowDynamicFormation> ();
 		vehicle = GetComponent<AISteering_Vehicle> ();
 		forward = vehicle.vehicleForward;
