@@ -49,7 +49,7 @@ public class Power : ScriptableObject
         if (!ship.GetComponent<PowerHandler>().CanUse(power))
             return 0;
 
-        float u = 0;
+        float utility = 0;
         // Threat is the fleet blackboard's estimate at the ship's current position, compared below
         // against multiples of the ship's own fleetCost.
         float myThreat = ship.controllingPlayer.fleet.GetComponent<FleetAiHandler>().blackboard.EvaluateTargetThreat(ship.transform.position);
@@ -57,46 +57,46 @@ public class Power : ScriptableObject
         switch (power.id)
         {
             case "adrenal_glands":
-                u = CalculateAdrenalGlands(ship, myThreat);
+                utility = CalculateAdrenalGlands(ship, myThreat);
                 break;
             case "concentrate_firepower":
-                u = CalculateConcentrateFirepower(ship, myThreat);
+                utility = CalculateConcentrateFirepower(ship, myThreat);
                 break;
             case "vent_engines":
-                u = CalculateVentEngines(ship, myThreat);
+                utility = CalculateVentEngines(ship, myThreat);
                 break;
             case "emp_pulse":
-                u = CalculateEmpPulse(ship, myThreat);
+                utility = CalculateEmpPulse(ship, myThreat);
                 break;
             case "hack_attack":
-                u = CalculateHackAttack(ship, myThreat);
+                utility = CalculateHackAttack(ship, myThreat);
                 break;
             case "lay_minefield":
-                u = CalculateLayMinefield(ship, myThreat);
+                utility = CalculateLayMinefield(ship, myThreat);
                 break;
             case "maximum_shields":
-                u = CalculateMaximumShields(ship, myThreat);
+                utility = CalculateMaximumShields(ship, myThreat);
                 break;
             case "mitosis":
-                u = CalculateMitosis(ship, myThreat);
+                utility = CalculateMitosis(ship, myThreat);
                 break;
             case "warp_gate_offensive":
-                u = CalculateWarpGateOffensive(ship, myThreat);
+                utility = CalculateWarpGateOffensive(ship, myThreat);
                 break;
             case "sabotage":
-                u = CalculateSabotage(ship, myThreat);
+                utility = CalculateSabotage(ship, myThreat);
                 break;
             case "crystal_web":
-                u = CalculateCrystalWeb(ship, myThreat);
+                utility = CalculateCrystalWeb(ship, myThreat);
                 break;
             case "stealth_generator":
-                u = 0;
+                utility = 0;
                 break;
             case "warp_gate":
-                u = CalculateWarpGate(ship, myThreat);
+                utility = CalculateWarpGate(ship, myThreat);
                 break;
             case "weapons_to_full":
-                u = CalculateWeaponsToFull(ship, myThreat);
+                utility = CalculateWeaponsToFull(ship, myThreat);
                 break;
         }
 
@@ -105,14 +105,14 @@ public class Power : ScriptableObject
         if (power.useShipSizeForUtility)
         {
             if (ship.shipClass == Ship.Class.Frigate)
-                u *= AiConfig.instance.frigatePowerUtility;
+                utility *= AiConfig.instance.frigatePowerUtility;
             else if (ship.shipClass == Ship.Class.Cruiser)
-                u *= AiConfig.instance.cruiserPowerUtility;
+                utility *= AiConfig.instance.cruiserPowerUtility;
             else
-                u *= AiConfig.instance.capitalPowerUtility;
+                utility *= AiConfig.instance.capitalPowerUtility;
         }
 
-        return u;
+        return utility;
     }
 
     /// <summary>
@@ -120,22 +120,22 @@ public class Power : ScriptableObject
     /// </summary>
     static float CalculateWeaponsToFull(Ship ship, float currentThreat)
     {
-        float f = 0;
+        float firingWeapons = 0;
 
         if (ship.pathfinder.outOfCombat)
             return 0;
 
-        var wps = ship.GetComponent<WeaponComponentHandler>().GetWeapons();
-        for(int i = 0; i < wps.Count;i++)
+        var weapons = ship.GetComponent<WeaponComponentHandler>().GetWeapons();
+        for(int i = 0; i < weapons.Count;i++)
         {
-            if(wps[i].shooting && wps[i].weapon.weaponType != ProjectileController.Type.Heal)
+            if(weapons[i].shooting && weapons[i].weapon.weaponType != ProjectileController.Type.Heal)
             {
-                f++;
+                firingWeapons++;
             }
         }
 
         // With no weapons this divides zero by zero and yields NaN.
-        return f / wps.Count;
+        return firingWeapons / weapons.Count;
     }
     /// <summary>
     /// Up to 1 for a fleeing need under heavy threat, plus 2 more when shields are down and hull is
@@ -143,16 +143,16 @@ public class Power : ScriptableObject
     /// </summary>
     static float CalculateWarpGate(Ship ship, float currentThreat)
     {
-        float use = 0;
+        float utility = 0;
         if (currentThreat > ship.fleetCost)
         {
             // The short-circuit skips the shield ratio when the shield is offline.
             if (!ship.shield.shieldOnline || ship.shield.currentHealth / ship.shield.shieldHealth < 0.25f)
-                use += 1.0f;
+                utility += 1.0f;
         }
         if (!ship.shield.shieldOnline && ship.currentHealth / ship.health < 0.7f && !ship.pathfinder.outOfCombat)
-            use += 2.0f;
-        return use;
+            utility += 2.0f;
+        return utility;
     }
 
     static float CalculateCrystalWeb(Ship ship, float currentThreat)
@@ -168,7 +168,7 @@ public class Power : ScriptableObject
     /// </summary>
     static float CalculateSabotage(Ship ship, float currentThreat)
     {
-        float use = 0;
+        float netValue = 0;
 
         var mapObjects = MapManager.instance.GetMapObjects();
         GameObject target = null;
@@ -206,18 +206,18 @@ public class Power : ScriptableObject
                 if (targetShip != null)
                 {
                     if (targetShip.faction == ship.faction)
-                        use -= targetShip.fleetCost;
+                        netValue -= targetShip.fleetCost;
                     else
-                        use += targetShip.fleetCost;
+                        netValue += targetShip.fleetCost;
                 }
             }
         }
 
         // Net value above 6 scores 3, above 2 scores 2; anything up to 2, including a net friendly
         // loss, scores 0.
-        if (use > 6)
+        if (netValue > 6)
             return 3;
-        else if (use > 2)
+        else if (netValue > 2)
             return 2;
         else
             return 0;
@@ -300,21 +300,21 @@ public class Power : ScriptableObject
 
     static float CalculateConcentrateFirepower(Ship ship, float currentThreat)
     {
-        float u = 0;
+        float utility = 0;
 
         if (ship.pathfinder.outOfCombat)
             return 0;
 
-        var wps = ship.GetComponent<WeaponComponentHandler>().GetWeapons();
-        for (int i = 0; i < wps.Count; i++)
+        var weapons = ship.GetComponent<WeaponComponentHandler>().GetWeapons();
+        for (int i = 0; i < weapons.Count; i++)
         {
             // Any one firing non-heal weapon is enough for 0.8; the score does not grow with more
             // weapons.
-            if (wps[i].shooting && wps[i].weapon.weaponType != ProjectileController.Type.Heal)
-                u = 0.8f;
+            if (weapons[i].shooting && weapons[i].weapon.weaponType != ProjectileController.Type.Heal)
+                utility = 0.8f;
         }
 
-        return u;
+        return utility;
     }
 
     static float CalculateAdrenalGlands(Ship ship, float currentThreat)
