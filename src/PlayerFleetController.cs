@@ -101,7 +101,7 @@ public class PlayerFleetController : NetworkBehaviour {
 
 	public WeaponInfo[] GetWeaponInfo(List<CustomShip> customShips) {
 
-		List<WeaponInfo> craft = new List<WeaponInfo>();
+		List<WeaponInfo> weaponInfos = new List<WeaponInfo>();
 
 		for (int i = 0; i < customShips.Count; i++) {
 			for (int j = 0; j < customShips[i].weapons.Count; j++) {
@@ -110,11 +110,11 @@ public class PlayerFleetController : NetworkBehaviour {
 				info.weaponId = customShips[i].weapons[j].weaponId;
 				info.weaponIndex = customShips[i].weapons[j].weaponIndex;
 				info.directionType = customShips[i].weapons[j].weaponDirection;
-				craft.Add(info);
+				weaponInfos.Add(info);
 			}
 		}
 
-		return craft.ToArray();
+		return weaponInfos.ToArray();
 	}
 
 	[ClientRpc]
@@ -336,23 +336,23 @@ public class PlayerFleetController : NetworkBehaviour {
 	}
 
 	public int[] GetExperienceInfo(List<CustomShip> customShips) {
-		List<int> craft = new List<int>();
+		List<int> experiences = new List<int>();
 
 		for (int i = 0; i < customShips.Count; i++) {
-			craft.Add(customShips[i].experience);
+			experiences.Add(customShips[i].experience);
 		}
 
-		return craft.ToArray();
+		return experiences.ToArray();
 	}
 
 	public int[] GetControlGroups(List<CustomShip> customShips) {
-		List<int> craft = new List<int>();
+		List<int> groups = new List<int>();
 
 		for (int i = 0; i < customShips.Count; i++) {
-			craft.Add(customShips[i].controlGroup);
+			groups.Add(customShips[i].controlGroup);
 		}
 
-		return craft.ToArray();
+		return groups.ToArray();
 	}
 
 	public int GetMaxFleetPoints() {

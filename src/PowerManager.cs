@@ -174,15 +174,15 @@ public class PowerManager : MonoBehaviour
     /// </summary>
     private IEnumerator ShowPossible(PowerButton currentSelection)
     {
-        List<SelectionHandler> selected = new List<SelectionHandler>();
+        List<SelectionHandler> handlers = new List<SelectionHandler>();
         foreach (Ship ship in PlayerManager.instance.controllingPlayer.fleet.ships)
         {
             if (ship.GetComponent<SelectionHandler>() != null)
             {
-                selected.Add(ship.GetComponent<SelectionHandler>());
+                handlers.Add(ship.GetComponent<SelectionHandler>());
             }
         }
-        foreach (SelectionHandler handler in selected)
+        foreach (SelectionHandler handler in handlers)
         {
             // Reads current rather than currentSelection; at this point both are the same button.
             handler.SetShowPowerSelect(handler.GetComponent<PowerHandler>().CanUse(current.power));
@@ -195,7 +195,7 @@ public class PowerManager : MonoBehaviour
         // they are not cleared here.
         if (current == null || currentSelection == current)
         {
-            foreach (SelectionHandler handler in selected)
+            foreach (SelectionHandler handler in handlers)
             {
                 if (handler != null)
                 {
