@@ -65,11 +65,11 @@ public class SelectionHandler : MonoBehaviour
         if (showingLine)
         {
             // The outline follows whichever sprite is shown, the map one or the normal one.
-            Bounds shipRend = ((CameraRig.instance.inMapView) ? ship.shipGraphics.mapObject.GetComponent<SpriteRenderer>().bounds : ship.shipGraphics.normalObject.GetComponent<SpriteRenderer>().bounds);
+            Bounds shipBounds = ((CameraRig.instance.inMapView) ? ship.shipGraphics.mapObject.GetComponent<SpriteRenderer>().bounds : ship.shipGraphics.normalObject.GetComponent<SpriteRenderer>().bounds);
 
             // The box is enlarged by selectionBoxSize on each side and moved one unit toward the
             // camera so it draws in front of the ship.
-            vectorLine.MakeRect(shipRend.min + new Vector3(-1, -1) * UIConfig.instance.selectionBoxSize + Vector3.back, shipRend.max + new Vector3(1, 1) * UIConfig.instance.selectionBoxSize + Vector3.back);
+            vectorLine.MakeRect(shipBounds.min + new Vector3(-1, -1) * UIConfig.instance.selectionBoxSize + Vector3.back, shipBounds.max + new Vector3(1, 1) * UIConfig.instance.selectionBoxSize + Vector3.back);
             vectorLine.Draw3D();
         }
     }

@@ -131,19 +131,19 @@ public class SightHandler : NetworkBehaviour {
 	/// Searches only the blackboard list, which may hold destroyed entries, hence the null skip.
 	/// </summary>
 	public GameObject GetClosestEnemy(float maxRange) {
-		float closestH = float.MaxValue;
-		GameObject retTarget = null;
+		float closestDistance = float.MaxValue;
+		GameObject closestTarget = null;
 		for (int i = 0; i < enemy.Count; i++) {
 			if (enemy [i] == null)
 				continue;
 			var dist = Vector3.Distance (transform.position, enemy [i].transform.position);
-			if (dist < closestH && dist < maxRange) {
-				closestH = dist;
-				retTarget = enemy [i];
+			if (dist < closestDistance && dist < maxRange) {
+				closestDistance = dist;
+				closestTarget = enemy [i];
 			}
 		}
 
-		return retTarget;
+		return closestTarget;
 	}
 
 	/// <summary>

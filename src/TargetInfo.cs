@@ -100,20 +100,20 @@ public class TargetInfo{
 		return validTarget;
 	}
 	public Vector3 GetTarget(){
-		Vector3 direction = Vector3.zero;
-		int valid = 0;
+		Vector3 pointSum = Vector3.zero;
+		int validPoints = 0;
 		for (int i = 0; i < points.Length; i++){
 			// Aims at the mean of points that are visible, inside the arc and strictly inside the
 			// range.
 			if (canSee[i] && angles[i] < weapon.fireArc && ranges[i] < weapon.range){
-				valid++;
-				direction += points[i];
+				validPoints++;
+				pointSum += points[i];
 			}
 		}
 		if (holofield && target != null){
-			return direction / valid + target.GetComponent<HolofieldHandler>().GetOffset();
+			return pointSum / validPoints + target.GetComponent<HolofieldHandler>().GetOffset();
 		}
-		return direction / valid;
+		return pointSum / validPoints;
 	}
 	public GameObject GetTargetObject(){
 		return target;
