@@ -21,32 +21,32 @@ public class ShipHelper {
 	/// Gets the valid spawn location.
 	/// </summary>
 	/// <returns>The valid spawn location.</returns>
-	/// <param name="num">Number.</param>
-	public static Vector3 GetValidSpawnLocation(GameObject mothership, GameObject shipToSpawn, int currentNum = 0) {
+	/// <param name="slot">Slot.</param>
+	public static Vector3 GetValidSpawnLocation(GameObject mothership, GameObject shipToSpawn, int slot = 0) {
 		// Width uses the sprite's height and height uses its width, with at least 3 units on each.
 		// The offset is in the mothership's local frame, and the rotation is applied below.
-		Vector3 includes = new Vector3(Mathf.Max(MIN_X, mothership.GetComponent<Ship>().shipGraphics.normalObject.GetComponent<SpriteRenderer>().bounds.size.y),
+		Vector3 spacing = new Vector3(Mathf.Max(MIN_X, mothership.GetComponent<Ship>().shipGraphics.normalObject.GetComponent<SpriteRenderer>().bounds.size.y),
 			Mathf.Max(MIN_Y, mothership.GetComponent<Ship>().shipGraphics.normalObject.GetComponent<SpriteRenderer>().bounds.size.x), 
 			0);
-		Vector3 adjustments = GetOffsetDirection(currentNum);
-		float multiplier = GetOffsetMagnitude(currentNum);
+		Vector3 direction = GetOffsetDirection(slot);
+		float multiplier = GetOffsetMagnitude(slot);
 		// Slot 9 is direction (1,1) with magnitude 2.1, so the offset is (2.1*x, 2.1*y) before
 		// rotation.
-		Vector3 actualAdjust = new Vector3(adjustments.x * includes.x, adjustments.y * includes.y, 0) * multiplier;
-		actualAdjust = mothership.transform.rotation * actualAdjust;
-		return mothership.transform.position + actualAdjust;
+		Vector3 offset = new Vector3(direction.x * spacing.x, direction.y * spacing.y, 0) * multiplier;
+		offset = mothership.transform.rotation * offset;
+		return mothership.transform.position + offset;
 	}
 
 	/// <summary>
 	/// Gets the offset direction per group of 8 for ship spawning.
 	/// </summary>
 	/// <returns>The offset direction.</returns>
-	/// <param name="num">Number.</param>
-	public static Vector3 GetOffsetDirection(int num) {
+	/// <param name="slot">Slot.</param>
+	public static Vector3 GetOffsetDirection(int slot) {
 		// Eight compass directions run clockwise from up. Every 8 slots start a new, farther ring.
-		// A negative num gives a negative remainder and falls through to (1,0).
-		int modNum = num % 8;
-		switch (modNum) {
+		// A negative slot gives a negative remainder and falls through to (1,0).
+		int slotInRing = slot % 8;
+		switch (slotInRing) {
 			case 0:
 				return new Vector3(0, 1, 0);
 			case 1:
@@ -72,11 +72,11 @@ public class ShipHelper {
 	/// Gets the offset magnitude.
 	/// </summary>
 	/// <returns>The offset magnitude.</returns>
-	/// <param name="num">Number.</param>
-	public static float GetOffsetMagnitude (int num) {
+	/// <param name="slot">Slot.</param>
+	public static float GetOffsetMagnitude (int slot) {
 		// The ring index plus 1.1. Slots 0-7 give 1.1 and slots 8-15 give 2.1. The extra 0.1 keeps
 		// ships just beyond the sprite's extent.
-		return Mathf.Floor(num/8f) + 1 + 0.1f;
+		return Mathf.Floor(slot/8f) + 1 + 0.1f;
 	}
 
 	/// <summary>
@@ -113,15 +113,15 @@ public class ShipHelper {
 	/// <param name="range">Range.</param>
 	public static List<Ship> GetShipsInRange(Vector3 position, float range) {
 		Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(position, range, LayerConfig.instance.shipLayers);
-		List<Ship> tShips = new List<Ship>();
+		List<Ship> ships = new List<Ship>();
 		for (int i = 0; i < nearbyColliders.Length; i++) {
 			// Only colliders whose own GameObject has a Ship count. Colliders on child objects are
 			// skipped.
 			if (nearbyColliders[i].gameObject.GetComponent<Ship>() != null) {
-				tShips.Add(nearbyColliders[i].gameObject.GetComponent<Ship>());
+				ships.Add(nearbyColliders[i].gameObject.GetComponent<Ship>());
 			}
 		}
-		return tShips;
+		return ships;
 	}
 
 	/// <summary>
@@ -132,13 +132,13 @@ public class ShipHelper {
 	/// <param name="range">Range.</param>
 	public static List<Strikecraft> GetStrikecraftInRange(Vector3 position, float range) {
 		Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(position, range, LayerConfig.instance.strikecraftLayers);
-		List<Strikecraft> tStrikecraft = new List<Strikecraft>();
+		List<Strikecraft> strikecraft = new List<Strikecraft>();
 		for (int i = 0; i < nearbyColliders.Length; i++) {
 			// As with ships, the Strikecraft must be on the same object as the collider.
 			if (nearbyColliders[i].gameObject.GetComponent<Strikecraft>() != null) {
-				tStrikecraft.Add(nearbyColliders[i].gameObject.GetComponent<Strikecraft>());
+				strikecraft.Add(nearbyColliders[i].gameObject.GetComponent<Strikecraft>());
 			}
 		}
-		return tStrikecraft;
+		return strikecraft;
 	}
 }
