@@ -31,11 +31,11 @@ public class FactionSightController
     public void Flush()
     {
         List<int> removeKeys = new List<int>();
-        foreach (var s in sightInfo)
+        foreach (var entry in sightInfo)
         {
-            if (s.Value.target == null || Time.time - s.Value.lastUpdate > timeToLive)
+            if (entry.Value.target == null || Time.time - entry.Value.lastUpdate > timeToLive)
             {
-                removeKeys.Add(s.Key);
+                removeKeys.Add(entry.Key);
             }
         }
         for (int i = 0; i < removeKeys.Count; i++)
@@ -49,21 +49,21 @@ public class FactionSightController
         radarShips = new List<GameObject>();
         seenShips = new List<GameObject>();
         cloakedShips = new List<GameObject>();
-        foreach (var s in sightInfo.Values)
+        foreach (var info in sightInfo.Values)
         {
-            if (s.target == null) continue;
+            if (info.target == null) continue;
 
-            if (s.state == SightInfo.State.Cloaked)
+            if (info.state == SightInfo.State.Cloaked)
             {
-                cloakedShips.Add(s.target.gameObject);
+                cloakedShips.Add(info.target.gameObject);
             }
-            else if (s.state == SightInfo.State.InRadar)
+            else if (info.state == SightInfo.State.InRadar)
             {
-                radarShips.Add(s.target.gameObject);
+                radarShips.Add(info.target.gameObject);
             }
             else
             {
-                seenShips.Add(s.target.gameObject);
+                seenShips.Add(info.target.gameObject);
             }
         }
     }

@@ -64,11 +64,11 @@ public class StatusHandler : NetworkBehaviour
 
     void RemoveStatus(int index)
     {
-        Status.Type st = (Status.Type)currentStatuses[index];
-        ApplyStatus(statuses[st].statusData, false);
+        Status.Type type = (Status.Type)currentStatuses[index];
+        ApplyStatus(statuses[type].statusData, false);
         currentStatuses.RemoveAt(index);
-        statuses.Remove(st);
-        RpcHandleVisual((int)st, false);
+        statuses.Remove(type);
+        RpcHandleVisual((int)type, false);
     }
 
     void ApplyStatus(StatusData status, bool applying)
@@ -115,23 +115,23 @@ public class StatusHandler : NetworkBehaviour
         StatusData statusData = StatusConfig.instance.GetStatusData((Status.Type)statusType);
         if (applying && ship.sightState == SightInfo.State.InSight)
         {
-            GameObject go = PoolManager.instance.SpawnPrefab(GameConfig.instance.statusPopup, transform.position, Quaternion.identity);
-            go.GetComponent<OrderIndicator>().Init(ship, Color.white, StatusConfig.instance.GetStatusSprite((int)statusType), statusData.statusName);
-            GameObject effectPrefab;
+            GameObject popup = PoolManager.instance.SpawnPrefab(GameConfig.instance.statusPopup, transform.position, Quaternion.identity);
+            popup.GetComponent<OrderIndicator>().Init(ship, Color.white, StatusConfig.instance.GetStatusSprite((int)statusType), statusData.statusName);
+            GameObject effect;
             if (statusData.isBuff)
             {
-                effectPrefab = PoolManager.instance.SpawnPrefab(ShipConfig.instance.positiveStatusPrefab, ship.transform.position, ShipConfig.instance.positiveStatusPrefab.transform.rotation);
+                effect = PoolManager.instance.SpawnPrefab(ShipConfig.instance.positiveStatusPrefab, ship.transform.position, ShipConfig.instance.positiveStatusPrefab.transform.rotation);
             }
             else
             {
-                effectPrefab = PoolManager.instance.SpawnPrefab(ShipConfig.instance.negativeStatusPrefab, ship.transform.position, ShipConfig.instance.negativeStatusPrefab.transform.rotation);
+                effect = PoolManager.instance.SpawnPrefab(ShipConfig.instance.negativeStatusPrefab, ship.transform.position, ShipConfig.instance.negativeStatusPrefab.transform.rotation);
             }
-            effectPrefab.GetComponent<FollowTransform>().Init(ship.transform);
+            effect.GetComponent<FollowTransform>().Init(ship.transform);
         }
         else if (applying && ship.sightState == SightInfo.State.InRadar && !statusData.isBuff)
         {
-            GameObject effectPrefab = PoolManager.instance.SpawnPrefab(ShipConfig.instance.negativeStatusPrefab, ship.transform.position, ShipConfig.instance.negativeStatusPrefab.transform.rotation);
-            effectPrefab.GetComponent<FollowTransform>().Init(ship.transform);
+            GameObject effect = PoolManager.instance.SpawnPrefab(ShipConfig.instance.negativeStatusPrefab, ship.transform.position, ShipConfig.instance.negativeStatusPrefab.transform.rotation);
+            effect.GetComponent<FollowTransform>().Init(ship.transform);
         }
     }
 

@@ -139,10 +139,10 @@ public class Strikecraft : NetworkBehaviour, IFactionMember, IStrikeDamageable {
 	}
 
 	private void CheckVisible() {
-		Player p  =  PlayerManager.instance.GetPlayerFromFaction (faction);
+		Player owner  =  PlayerManager.instance.GetPlayerFromFaction (faction);
 
 		// Own craft are never hidden.
-		if (p == PlayerManager.instance.controllingPlayer) {
+		if (owner == PlayerManager.instance.controllingPlayer) {
 			return;
 		}
 
