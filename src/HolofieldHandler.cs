@@ -91,23 +91,23 @@ public class HolofieldHandler : NetworkBehaviour
       writer.Write(currentOffset);
       return true;
     }
-    var flag = false;
+    var wroteDirtyBits = false;
     // Dirty mask is written only once, before the first changed value; OnDeserialize reads it back
     // first.
     if ((syncVarDirtyBits & 1u) != 0u)
     {
-      if (!flag)
+      if (!wroteDirtyBits)
       {
         writer.WritePackedUInt32(syncVarDirtyBits);
-        flag = true;
+        wroteDirtyBits = true;
       }
       writer.Write(currentOffset);
     }
-    if (!flag)
+    if (!wroteDirtyBits)
     {
       writer.WritePackedUInt32(syncVarDirtyBits);
     }
-    return flag;
+    return wroteDirtyBits;
   }
   public override void OnDeserialize(NetworkReader reader, bool initialState)
   {
@@ -116,8 +116,8 @@ public class HolofieldHandler : NetworkBehaviour
       currentOffset = reader.ReadVector3();
       return;
     }
-    var num = (int)reader.ReadPackedUInt32();
-    if ((num & 1) != 0)
+    var dirtyBits = (int)reader.ReadPackedUInt32();
+    if ((dirtyBits & 1) != 0)
     {
       currentOffset = reader.ReadVector3();
     }
