@@ -100,9 +100,7 @@ public class StrikecraftSensors : NetworkBehaviour {
 
 	public override bool OnSerialize(NetworkWriter writer, bool forceAll)
 	{
-		bool it2Dirty = default(bool);
-
-		return it2Dirty;
+		return false;
 	}
 	public override void OnDeserialize(NetworkReader reader, bool initialState)
 	{

@@ -118,7 +118,7 @@ public class StrikecraftWeapon : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcShowShot called on server.");
+            Debug.LogError("RPC RpcShowShot called on server.");
         } else
 		{
 			((StrikecraftWeapon)obj).RpcShowShot(reader.ReadVector3());
@@ -132,7 +132,7 @@ public class StrikecraftWeapon : NetworkBehaviour {
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"RPC Function RpcShowShot called on client.");
+            Debug.LogError("RPC Function RpcShowShot called on client.");
         }
         else
         {
@@ -169,8 +169,7 @@ public class StrikecraftWeapon : NetworkBehaviour {
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
 	{
-		bool it2Dirty = default(bool);
-		return it2Dirty;
+		return false;
 	}
 		
     public override void OnDeserialize(NetworkReader reader, bool initialState)
