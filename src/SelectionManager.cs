@@ -136,9 +136,7 @@ public class SelectionManager : MonoBehaviour
             return null;
         }
 
-        GameObject found = InputManager.instance.GetPossibleOrderTarget(target, selected[0].GetComponent<Ship>());
-
-        return found;
+        return InputManager.instance.GetPossibleOrderTarget(target, selected[0].GetComponent<Ship>());
     }
 
     public bool HandleClickOrder(Vector3 target, GameObject possibleTarget)

@@ -299,7 +299,7 @@ public class ShipPathfinder : NetworkBehaviour
     {
         if (displacementVector.magnitude > .1f)
         {
-            float initialMagnitude = Mathf.Max(displacementVector.magnitude);
+            float initialMagnitude = displacementVector.magnitude;
             Vector3 newPosition = Vector3.Lerp(ship.transform.position, ship.transform.position + displacementVector, DISPLACEMENT_SPEED * Time.deltaTime);
             float newMagnitude = Vector3.Distance(newPosition, transform.position);
             transform.position = newPosition;
