@@ -51,7 +51,7 @@ public class HolofieldHandler : NetworkBehaviour
       }
       // Assigning through the property marks dirty bit 1 so the offset is sent to clients; writing
       // the field directly would not sync.
-      NetworkcurrentOffset = Vector3.Lerp(currentOffset, currentTarget, Time.deltaTime * 1f);
+      NetworkcurrentOffset = Vector3.Lerp(currentOffset, currentTarget, Time.deltaTime * holofieldSwitchSpeed);
     }
 
     // Runs on clients too, so every player places the copy from the same synced offset.
