@@ -4,10 +4,6 @@ using UnityEngine;
 
 public class FleetAiHandler : MonoBehaviour
 {
-    public FleetAiHandler()
-    {
-    }
-
     public bool showThreatDebug;
     public bool showFriendlyThreatDebug;
     public bool showObjectiveDebug;
@@ -297,30 +293,30 @@ public class FleetAiHandler : MonoBehaviour
 
     public static List<Ship> ConstructRandomFleet(Race race, int points, bool canUseCruisers = true, bool canUseCapital = true)
     {
-        int num;
-        List<Ship> list = new List<Ship>();
-        List<List<Ship>> list2 = new List<List<Ship>>();
-        int num2 = 0;
+        int remainingPoints;
+        List<Ship> fleet = new List<Ship>();
+        List<List<Ship>> candidateFleets = new List<List<Ship>>();
+        int candidateCount = 0;
         // Builds 15 random candidate fleets and lets AiHelper pick the best.
-        while (num2 < 15)
+        while (candidateCount < 15)
         {
-            num2++;
-            num = points;
-            list = new List<Ship>();
+            candidateCount++;
+            remainingPoints = points;
+            fleet = new List<Ship>();
             // Keeps drawing until points reach exactly zero, so it never ends unless affordable
             // ships can fill the remaining points.
-            while (num > 0)
+            while (remainingPoints > 0)
             {
-                Ship component = race.availableShips[Mathf.FloorToInt(UnityEngine.Random.Range(0, race.availableShips.Length))].GetComponent<Ship>();
-                if (component.fleetCost <= num && CustomFleet.CanUseShipClass(component.shipClass, canUseCruisers, canUseCapital))
+                Ship ship = race.availableShips[Mathf.FloorToInt(UnityEngine.Random.Range(0, race.availableShips.Length))].GetComponent<Ship>();
+                if (ship.fleetCost <= remainingPoints && CustomFleet.CanUseShipClass(ship.shipClass, canUseCruisers, canUseCapital))
                 {
-                    num -= component.fleetCost;
-                    list.Add(component);
+                    remainingPoints -= ship.fleetCost;
+                    fleet.Add(ship);
                 }
             }
-            list2.Add(list);
+            candidateFleets.Add(fleet);
         }
-        return AiHelper.DetermineBestFleet(list2, race.type);
+        return AiHelper.DetermineBestFleet(candidateFleets, race.type);
     }
 
     /// <summary>
@@ -331,11 +327,11 @@ public class FleetAiHandler : MonoBehaviour
     {
         if (toggleOn)
         {
-            for (int num = 0; num < player.fleet.ships.Count; num++)
+            for (int i = 0; i < player.fleet.ships.Count; i++)
             {
-                if (player.fleet.ships[num].GetComponent<ShipAi>() != null && !player.fleet.ships[num].GetComponent<ShipAi>().initialized)
+                if (player.fleet.ships[i].GetComponent<ShipAi>() != null && !player.fleet.ships[i].GetComponent<ShipAi>().initialized)
                 {
-                    player.fleet.ships[num].GetComponent<ShipAi>().AttachMind(this);
+                    player.fleet.ships[i].GetComponent<ShipAi>().AttachMind(this);
                 }
             }
             if (GameStateManager.instance.gameInProgress)
@@ -351,11 +347,11 @@ public class FleetAiHandler : MonoBehaviour
 
     private Ship FindInCombatShip()
     {
-        for (int num = 0; num < player.fleet.ships.Count; num++)
+        for (int i = 0; i < player.fleet.ships.Count; i++)
         {
-            if (player.fleet.ships[num].shipClass != Ship.Class.Turret && player.fleet.ships[num].shipClass != Ship.Class.Mothership && !player.fleet.ships[num].pathfinder.outOfCombat && Random.value > 0.5f)
+            if (player.fleet.ships[i].shipClass != Ship.Class.Turret && player.fleet.ships[i].shipClass != Ship.Class.Mothership && !player.fleet.ships[i].pathfinder.outOfCombat && Random.value > 0.5f)
             {
-                return player.fleet.ships[num];
+                return player.fleet.ships[i];
             }
         }
         return null;

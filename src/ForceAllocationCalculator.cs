@@ -3,10 +3,6 @@ using UnityEngine;
 
 public class ForceAllocationCalculator
 {
-	public ForceAllocationCalculator()
-	{
-	}
-
 	/// <summary>
 	/// Assigns every AI ship to a positive-score objective, then dissolves understrength task
 	/// forces while too many objectives remain.
