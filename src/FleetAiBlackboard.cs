@@ -174,15 +174,15 @@ public class FleetAiBlackboard
     public float EvaluateNeedForScouting()
     {
         // No unseen enemies means no need to scout, which also keeps the division below off zero.
-        if (unseenEnemyShips.Count == 0f)
+        if (unseenEnemyShips.Count == 0)
         {
             return 0f;
         }
 
-        int num = visibleEnemyShips.Count + radarEnemyShips.Count + unseenEnemyShips.Count;
+        int knownEnemyShips = visibleEnemyShips.Count + radarEnemyShips.Count + unseenEnemyShips.Count;
 
         // Fraction of known enemies that are unseen, e.g. 3 unseen of 10 total gives 0.3.
-        return (float)unseenEnemyShips.Count / num;
+        return (float)unseenEnemyShips.Count / knownEnemyShips;
     }
 
     /// <summary>
@@ -254,12 +254,12 @@ public class FleetAiBlackboard
         }
     }
 
-    public Ship FinClosestThreateningEnemyShip(Vector3 shipPos, Vector3 targetPos, float maxDistance)
+    public Ship FindClosestThreateningEnemyShip(Vector3 shipPos, Vector3 targetPos, float maxDistance)
     {
         return FindClosestShip(shipPos, targetPos, maxDistance, PlayerManager.instance.GetPlayer(handler.player.playerNum == 0 ? 1 : 0).fleet.ships);
     }
 
-    public Ship FinClosestVisibleEnemyShip(Vector3 shipPos, Vector3 targetPos, float range)
+    public Ship FindClosestVisibleEnemyShip(Vector3 shipPos, Vector3 targetPos, float range)
     {
         List<Ship> nearbyEnemyShips = new List<Ship>();
 

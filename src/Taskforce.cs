@@ -157,13 +157,13 @@ public class Taskforce {
 		}
 
 
-		return handler.blackboard.FinClosestThreateningEnemyShip(startPosition, pointOfInterest.transform.position, range);
+		return handler.blackboard.FindClosestThreateningEnemyShip(startPosition, pointOfInterest.transform.position, range);
 	}
 
 	public Ship FindClosestVisibleEnemyShip (Vector3 startPosition, GameObject pointOfInterest, float range)
 	{
 		// Unlike FindClosestEnemyShip, a null pointOfInterest is not checked here.
-		return handler.blackboard.FinClosestVisibleEnemyShip(startPosition, pointOfInterest.transform.position, range);
+		return handler.blackboard.FindClosestVisibleEnemyShip(startPosition, pointOfInterest.transform.position, range);
 	}
 
 	public float GetEnemyThreat (Vector3 position)
