@@ -37,14 +37,14 @@ public class RepositionBehaviour : RAINAction
         // The candidate is searched with a fixed range of 5, while both scores below use sight
         // range.
         Vector3 newLoc = LocationFinder.FindBestLocation(shipAi.taskforce.objective.GetTargetPoint(), ship, shipAi.taskforce, shipAi.taskforce.handler.blackboard, wEnemy, wFriendly, 5f);
-        float tValue = LocationFinder.EvaluateLocation(ship, newLoc, shipAi.taskforce.objective.GetTargetPoint(), ship.GetComponent<SightHandler>().sightRange, shipAi.taskforce.handler.blackboard, wEnemy, wFriendly);
+        float newLocValue = LocationFinder.EvaluateLocation(ship, newLoc, shipAi.taskforce.objective.GetTargetPoint(), ship.GetComponent<SightHandler>().sightRange, shipAi.taskforce.handler.blackboard, wEnemy, wFriendly);
         float locScore;
         // With any active order, its targetPos counts as the current spot, and the order is
         // replaced only by a better spot more than minMoveRangeToMove away.
         if (handler.currentOrder.GetOrderType() != Order.Type.None)
         {
             locScore = LocationFinder.EvaluateLocation(ship, handler.currentOrder.targetPos, shipAi.taskforce.objective.GetTargetPoint(), ship.GetComponent<SightHandler>().sightRange, shipAi.taskforce.handler.blackboard, wEnemy, wFriendly);
-            if ((LocationFinder.NewLocationBetter(locScore, tValue, 0f)) && (Vector3.Distance(handler.currentOrder.targetPos, newLoc) > AiConfig.instance.minMoveRangeToMove))
+            if ((LocationFinder.NewLocationBetter(locScore, newLocValue, 0f)) && (Vector3.Distance(handler.currentOrder.targetPos, newLoc) > AiConfig.instance.minMoveRangeToMove))
             {
                 handler.GiveOrder(new OrderMove(ship, newLoc));
             }
@@ -54,7 +54,7 @@ public class RepositionBehaviour : RAINAction
             // With no order, the present position is scored; if moving is not worth it, an
             // explicit OrderNone is given on every tick.
             locScore = LocationFinder.EvaluateLocation(ship, ship.transform.position, shipAi.taskforce.objective.GetTargetPoint(), ship.GetComponent<SightHandler>().sightRange, shipAi.taskforce.handler.blackboard, wEnemy, wFriendly);
-            if ((LocationFinder.NewLocationBetter(locScore, tValue, 0f)) && (Vector3.Distance(ship.transform.position, newLoc) > AiConfig.instance.minMoveRangeToMove))
+            if ((LocationFinder.NewLocationBetter(locScore, newLocValue, 0f)) && (Vector3.Distance(ship.transform.position, newLoc) > AiConfig.instance.minMoveRangeToMove))
             {
                 handler.GiveOrder(new OrderMove(ship, newLoc));
             }

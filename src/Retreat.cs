@@ -31,7 +31,7 @@ public class Retreat : RAINAction
         float range = AiConfig.instance.retreatRange;
 
         Vector3 newLoc = LocationFinder.FindBestRetreatLocation(ship, shipAi.taskforce.handler.blackboard, range, wEnemy, wFriendly);
-        float tValue = LocationFinder.EvaluateRetreatLocation(ship, newLoc, range, shipAi.taskforce.handler.blackboard, wEnemy, wFriendly);
+        float newLocValue = LocationFinder.EvaluateRetreatLocation(ship, newLoc, range, shipAi.taskforce.handler.blackboard, wEnemy, wFriendly);
 
         Vector3 curLoc;
         // Only a Move order carries a destination to compare, so every other order is scored from
@@ -50,7 +50,7 @@ public class Retreat : RAINAction
         // with 7 as the margin argument, where the other actions pass 0, and only if the new spot
         // is more than minMoveRangeToMove away.
         if ((handler.currentOrder.GetOrderType() != Order.Type.Move) ||
-            ((LocationFinder.NewLocationBetter(locScore, tValue, 7f)) && (Vector3.Distance(curLoc, newLoc) > AiConfig.instance.minMoveRangeToMove)))
+            ((LocationFinder.NewLocationBetter(locScore, newLocValue, 7f)) && (Vector3.Distance(curLoc, newLoc) > AiConfig.instance.minMoveRangeToMove)))
         {
             handler.GiveOrder(new OrderMove(ship, newLoc));
         }
