@@ -144,7 +144,7 @@ public class SalvageMode : GameMode {
 
         // Minimum spacing is 10% of the larger side of the treasure area, e.g. a 50 by 30 area
         // keeps treasures more than 5 apart.
-        float CAPTURE_POINT_DISTANCE_LIMIT = MIN_DISTANCE_BETWEEN_TREASURE * Mathf.Max(treasureBounds.size.x, treasureBounds.size.y);
+        float minDistance = MIN_DISTANCE_BETWEEN_TREASURE * Mathf.Max(treasureBounds.size.x, treasureBounds.size.y);
 
         Vector3[] captureSpawns = new Vector3[NUM_TREASURES_PER_WAVE];
         
@@ -163,7 +163,7 @@ public class SalvageMode : GameMode {
                                                                 UnityEngine.Random.Range(treasureBounds.min.y, treasureBounds.max.y));
 
                 //avoid impassable terrain
-                isValid = Physics2D.OverlapCircle(captureSpawns[i], 4, (int)LayerConfig.instance.terrainSpawningLayers) == null;
+                isValid = Physics2D.OverlapCircle(captureSpawns[i], 4, LayerConfig.instance.terrainSpawningLayers) == null;
 
                 //avoid each other
                 if (isValid) {
@@ -171,7 +171,7 @@ public class SalvageMode : GameMode {
                         if (i == u)
                             continue;
 
-                        if (Vector3.Distance(captureSpawns[i], captureSpawns[u]) <= CAPTURE_POINT_DISTANCE_LIMIT) {
+                        if (Vector3.Distance(captureSpawns[i], captureSpawns[u]) <= minDistance) {
                             isValid = false;
                             break;
                         }
@@ -193,23 +193,23 @@ public class SalvageMode : GameMode {
             //skipped placements are marked with z == 1; a wave stops at the cap
             if(captureSpawns[i].z == 0 && treasures.Count < maxTreasures)
             {
-                GameObject treasurePrefab = GameObject.Instantiate(MapConfig.instance.treasurePrefab, captureSpawns[i], Quaternion.identity);
+                GameObject treasure = GameObject.Instantiate(MapConfig.instance.treasurePrefab, captureSpawns[i], Quaternion.identity);
                 // The controller is set before NetworkServer.Spawn so clients receive a neutral
                 // treasure, and Reset runs after spawning.
-                treasurePrefab.GetComponent<TreasureZone>().defaultControllingFaction = -1;
-                NetworkServer.Spawn(treasurePrefab);
-                treasurePrefab.GetComponent<TreasureZone>().Reset();
-                treasures.Add(treasurePrefab);
+                treasure.GetComponent<TreasureZone>().defaultControllingFaction = -1;
+                NetworkServer.Spawn(treasure);
+                treasure.GetComponent<TreasureZone>().Reset();
+                treasures.Add(treasure);
 
                 // Only AI-driven players get the new capture objective pushed directly; both sides
                 // are told to capture, not defend.
                 if(PlayerManager.instance.GetPlayerFromFaction(attackingFaction).GetComponent<FleetAiHandler>() != null) {
-                    Objective cp = new Objective(AiConfig.instance.GetObjectiveWeights(Objective.Type.Capture), PlayerManager.instance.GetPlayerFromFaction(attackingFaction).GetComponent<FleetAiHandler>(), treasurePrefab);
+                    Objective cp = new Objective(AiConfig.instance.GetObjectiveWeights(Objective.Type.Capture), PlayerManager.instance.GetPlayerFromFaction(attackingFaction).GetComponent<FleetAiHandler>(), treasure);
                     PlayerManager.instance.GetPlayerFromFaction(attackingFaction).GetComponent<FleetAiHandler>().AddObjective(cp);
                 }
 
                 if (PlayerManager.instance.GetPlayerFromFaction(defendingFaction).GetComponent<FleetAiHandler>() != null) {
-                    Objective cp = new Objective(AiConfig.instance.GetObjectiveWeights(Objective.Type.Capture), PlayerManager.instance.GetPlayerFromFaction(defendingFaction).GetComponent<FleetAiHandler>(), treasurePrefab);
+                    Objective cp = new Objective(AiConfig.instance.GetObjectiveWeights(Objective.Type.Capture), PlayerManager.instance.GetPlayerFromFaction(defendingFaction).GetComponent<FleetAiHandler>(), treasure);
                     PlayerManager.instance.GetPlayerFromFaction(defendingFaction).GetComponent<FleetAiHandler>().AddObjective(cp);
                 }
             }
