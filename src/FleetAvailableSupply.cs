@@ -30,8 +30,8 @@ public class FleetAvailableSupply : MonoBehaviour
 
     void UpdateText()
     {
-        int enemyPointTotal = PlayerManager.instance.controllingPlayer.fleet.maxFleetSize;
+        int supply = PlayerManager.instance.controllingPlayer.fleet.maxFleetSize;
 
-        GetComponent<Text>().text = AVAILABLE_TEXT + enemyPointTotal.ToString();
+        GetComponent<Text>().text = AVAILABLE_TEXT + supply.ToString();
     }
 }

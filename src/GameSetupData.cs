@@ -90,7 +90,7 @@ public class GameSetupData : MonoBehaviour {
 		int terrain = (int)sceneData.terrainType;
 		mapTypeIndex = campaignTerrainMaps != null && terrain < campaignTerrainMaps.Length ? campaignTerrainMaps[terrain] : 0;
 
-		gameSize = (int)Mathf.Max(sceneData.attackingFleet.size, sceneData.defendingFleet.size);
+		gameSize = Mathf.Max(sceneData.attackingFleet.size, sceneData.defendingFleet.size);
 		conflictSize = DetermineConflictLevel(gameSize);
 		difficulty = sceneData.aiDifficulty;
 

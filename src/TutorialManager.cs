@@ -56,8 +56,8 @@ public class TutorialManager : MonoBehaviour
 
     public void SpawnTerrain()
     {
-        MapManager.instance.RpcSpawnTerrain(0, 0, TutorialConfig.instance.firstAsteroidPos, 0);
-        MapManager.instance.RpcSpawnTerrain(1, 0, TutorialConfig.instance.firstDustCloudPos, 0);
+        MapManager.instance.RpcSpawnTerrain((int)TerrainInfo.Type.Asteroid, 0, TutorialConfig.instance.firstAsteroidPos, 0);
+        MapManager.instance.RpcSpawnTerrain((int)TerrainInfo.Type.Dust, 0, TutorialConfig.instance.firstDustCloudPos, 0);
         // Generation is finished after only the two fixed tutorial pieces of terrain are spawned.
         MapManager.instance.RpcFinishGeneration();
     }
