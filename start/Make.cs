@@ -66,8 +66,7 @@ public static class Ui
 
 	public static Canvas Canvas(string name)
 	{
-		var canvas = Object(name, null).AddComponent<Canvas>();
-		return canvas;
+		return Object(name, null).AddComponent<Canvas>();
 	}
 
 	public static Text Text(Transform parent, string name, string text = "")

@@ -95,16 +95,16 @@ public static partial class GameData
 	static WeaponComponent Gun(Transform ship, Weapon weapon, int slot)
 	{
 		var weaponObject = Make.Object("Weapon" + slot, ship);
-		var component = weaponObject.AddComponent<WeaponComponent>();
-		component.attachPoint = weaponObject.transform;
-		component.gun = Make.Object("Gun", weaponObject.transform, new Vector3(0.2f, 0, 0));
-		component.pivotPoint = component.gun.transform;
-		component.shotPoint = Make.Object("ShotPoint", component.gun.transform, new Vector3(0.4f, 0, 0)).transform;
-		component.gunForward = new Vector3(1, 0, 0);
-		component.fireArc = 180;
-		component.direction = WeaponComponent.Direction.Front;
-		component.weapon = weapon;
-		component.weaponSlot = new WeaponSlot { index = slot };
-		return component;
+		var weaponComponent = weaponObject.AddComponent<WeaponComponent>();
+		weaponComponent.attachPoint = weaponObject.transform;
+		weaponComponent.gun = Make.Object("Gun", weaponObject.transform, new Vector3(0.2f, 0, 0));
+		weaponComponent.pivotPoint = weaponComponent.gun.transform;
+		weaponComponent.shotPoint = Make.Object("ShotPoint", weaponComponent.gun.transform, new Vector3(0.4f, 0, 0)).transform;
+		weaponComponent.gunForward = new Vector3(1, 0, 0);
+		weaponComponent.fireArc = 180;
+		weaponComponent.direction = WeaponComponent.Direction.Front;
+		weaponComponent.weapon = weapon;
+		weaponComponent.weaponSlot = new WeaponSlot { index = slot };
+		return weaponComponent;
 	}
 }
