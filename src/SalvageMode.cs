@@ -235,8 +235,8 @@ public class SalvageMode : GameMode {
     }
 
     public override Bounds DetermineFactionSpawnArea(MapController map, int faction) {
-        if (faction == 0) {
-            // Faction 0 spawns in the bottom band, 10% to 30% of height, reusing the spacing
+        if (faction == (int)Player.Faction.Left) {
+            // The left faction (0) spawns in the bottom band, 10% to 30% of height, reusing the spacing
             // constant as its lower edge; other factions spawn at 70% to 90%.
             return map.GetSpawnBounds(0.3f, 0.7f, MIN_DISTANCE_BETWEEN_TREASURE, 0.3f);
         }

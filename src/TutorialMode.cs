@@ -50,7 +50,7 @@ public class TutorialMode : GameMode {
     }
 
     public override Bounds DetermineFactionSpawnArea(MapController map, int faction) {
-        if(faction == 0) {
+        if(faction == (int)Player.Faction.Left) {
             return map.GetSpawnBounds(0.35f, 0.65f, 0.2f, 0.35f);
         }
         else {
