@@ -63,7 +63,7 @@ public class AISteering_Flocking : MonoBehaviour {
 
 	Vector3 Separation () {
 
-		Vector3 temp = (Vector3)Vector2.zero;
+		Vector3 temp = Vector3.zero;
 
 
 

@@ -62,7 +62,7 @@ public class AISteering_FollowLeader : MonoBehaviour {
 
 			Vector3 newPos = leader.transform.position + leaderAgent.velocity.normalized * followDistance;
 
-			Vector3 evade = newPos - (Vector3)transform.position;
+			Vector3 evade = newPos - transform.position;
 
 			float distance = evade.magnitude;
 
@@ -76,7 +76,7 @@ public class AISteering_FollowLeader : MonoBehaviour {
 
 			}else {
 
-				Vector3 delta = originalPos - (Vector3)transform.position;
+				Vector3 delta = originalPos - transform.position;
 
 				distance = delta.magnitude;
 

@@ -29,7 +29,7 @@ public class AISteering_Separation : MonoBehaviour {
 	}
 
 	private Vector3 Separation() {
-		Vector3 sum = Vector2.zero;
+		Vector3 sum = Vector3.zero;
 		foreach (AISteering_Vehicle x in vision.Neighbours) {
 			Vector3 position = x.GetVehiclePosition () - transform.position;
 			float length = position.sqrMagnitude;

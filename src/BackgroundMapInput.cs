@@ -15,7 +15,7 @@ public class BackgroundMapInput : MonoBehaviour, IPointerClickHandler, IDragHand
     public float selectShipOverOrderRange;
 
     private float lastClick = 0;
-    private Vector2 screenPos = Vector3.zero;
+    private Vector2 screenPos = Vector2.zero;
     private int touchId = -1;
     bool multiTouching;
     private float pointerDownTime;

@@ -10,7 +10,7 @@ public class CameraOnlyInput : MonoBehaviour, IDragHandler, IPointerClickHandler
     public float doubleClickTime = .1f;
 
     private float lastClick = 0;
-    private Vector2 screenPos = Vector3.zero;
+    private Vector2 screenPos = Vector2.zero;
     private int touchId = -1;
     private float pointerDownTime;
 

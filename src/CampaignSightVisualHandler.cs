@@ -55,7 +55,7 @@ public class CampaignSightVisualHandler : MonoBehaviour
             //Pool System
             if (PoolManager.instance == null)
             {
-                go = (GameObject)Instantiate(CampaignUiConfig.instance.fogOfWarLightPrefab);
+                go = Instantiate(CampaignUiConfig.instance.fogOfWarLightPrefab);
             }
             else
             {

@@ -23,7 +23,7 @@ public class TeleportEffect : MonoBehaviour
         var childRenderers = this.GetComponentsInChildren<SpriteRenderer>();
         foreach (var renderer in childRenderers)
         {
-            var teleEffect = renderer.gameObject.AddComponent<_2dxFX_Teleportation>() as _2dxFX_Teleportation;
+            var teleEffect = renderer.gameObject.AddComponent<_2dxFX_Teleportation>();
             teleEffect.Teleportation = 1f;
 
             teleportEffects.Add(teleEffect);
