@@ -28,8 +28,8 @@ public class CameraOnlyInput : MonoBehaviour, IDragHandler, IPointerClickHandler
     {
         float dist = TouchHelper.ScreenPercent(eventData.position - screenPos).magnitude;
 
-        // The 0.12 distance limit matches MAX_DOUBLE_TAP_DISTANCE in the other background inputs.
-        if (Time.realtimeSinceStartup - lastClick < doubleClickTime && eventData.pointerId == touchId && dist < .12f)
+        // The same distance limit as in the other background inputs.
+        if (Time.realtimeSinceStartup - lastClick < doubleClickTime && eventData.pointerId == touchId && dist < BackgroundInput.MAX_DOUBLE_TAP_DISTANCE)
         {
             touchId = -1;
             lastClick = 0;
