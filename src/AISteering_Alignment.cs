@@ -45,21 +45,21 @@ public class AISteering_Alignment : MonoBehaviour {
 	
 	Vector3 Alignment () {
 
-		Vector3 temp = Vector3.zero;
+		Vector3 averageVelocity = Vector3.zero;
 
 
 		foreach(AISteering_Vehicle v in vision.Neighbours) {
 
-			temp += v.velocity;
+			averageVelocity += v.velocity;
 
 
 		}
 
-		temp /= vision.Neighbours.Count;
+		averageVelocity /= vision.Neighbours.Count;
 
 		 // Subtracting own velocity steers toward the change needed, not toward the average
 		 // heading itself.
-		 return (temp - vehicle.velocity).normalized;
+		 return (averageVelocity - vehicle.velocity).normalized;
 
 	}
 }

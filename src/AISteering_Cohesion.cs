@@ -49,12 +49,12 @@ public class AISteering_Cohesion : MonoBehaviour{
 
 
 	Vector3 Cohesion() {
-		Vector3 temp = Vector3.zero;
+		Vector3 positionSum = Vector3.zero;
 
 
 		foreach(AISteering_Vehicle v in vision.Neighbours) {
 
-			temp += v.GetVehiclePosition();
+			positionSum += v.GetVehiclePosition();
 
 
 		}
@@ -62,7 +62,7 @@ public class AISteering_Cohesion : MonoBehaviour{
 
 		// The neighbour average comes from GetVehiclePosition, while this vehicle uses
 		// transform.position.
-		return (temp / (vision.Neighbours.Count) - transform.position).normalized;
+		return (positionSum / (vision.Neighbours.Count) - transform.position).normalized;
 
 	}
 }

@@ -63,7 +63,7 @@ public class AISteering_Flocking : MonoBehaviour {
 
 	Vector3 Separation () {
 
-		Vector3 temp = Vector3.zero;
+		Vector3 sum = Vector3.zero;
 
 
 
@@ -77,46 +77,46 @@ public class AISteering_Flocking : MonoBehaviour {
 			if(sqrMagnitude > 0 && sqrMagnitude < separationDistance * separationDistance) {
 				
 				
-				temp += distance / distance.magnitude;
+				sum += distance / distance.magnitude;
 			}
 		}
 
 		// Flipping the sum points away from close neighbours; dividing by all neighbours does not
 		// change the normalized direction.
-		return (-1 * temp / vision.Neighbours.Count).normalized;
+		return (-1 * sum / vision.Neighbours.Count).normalized;
 
 	}
 
 	Vector3 Cohesion() {
-		Vector3 temp = Vector3.zero;
+		Vector3 positionSum = Vector3.zero;
 
 
 		foreach(AISteering_Vehicle v in vision.Neighbours) {
 
-			temp += v.GetVehiclePosition();
+			positionSum += v.GetVehiclePosition();
 
 
 		}
 
 
-		return (temp / (vision.Neighbours.Count) - transform.position).normalized;
+		return (positionSum / (vision.Neighbours.Count) - transform.position).normalized;
 
 	}
 
 	Vector3 Alignment () {
 		
-		Vector3 temp = Vector3.zero;
+		Vector3 averageVelocity = Vector3.zero;
 		
 		
 		foreach(AISteering_Vehicle v in vision.Neighbours) {
 			
-			temp += v.velocity;
+			averageVelocity += v.velocity;
 			
 			
 		}
 		
-		temp /= vision.Neighbours.Count;
+		averageVelocity /= vision.Neighbours.Count;
 
-		return (temp - vehicle.velocity).normalized;
+		return (averageVelocity - vehicle.velocity).normalized;
 	}
 }

@@ -58,11 +58,11 @@ public class AISteering_FollowLeader : MonoBehaviour {
 
 			// A stationary leader has zero velocity, so both points collapse onto the leader's
 			// position.
-			Vector3 originalPos = leader.transform.position + leaderAgent.velocity.normalized * -followDistance;
+			Vector3 behindPos = leader.transform.position + leaderAgent.velocity.normalized * -followDistance;
 
-			Vector3 newPos = leader.transform.position + leaderAgent.velocity.normalized * followDistance;
+			Vector3 aheadPos = leader.transform.position + leaderAgent.velocity.normalized * followDistance;
 
-			Vector3 evade = newPos - transform.position;
+			Vector3 evade = aheadPos - transform.position;
 
 			float distance = evade.magnitude;
 
@@ -76,7 +76,7 @@ public class AISteering_FollowLeader : MonoBehaviour {
 
 			}else {
 
-				Vector3 delta = originalPos - transform.position;
+				Vector3 delta = behindPos - transform.position;
 
 				distance = delta.magnitude;
 

@@ -82,7 +82,7 @@ public class AISteering_ObstacleAvoidance : MonoBehaviour {
 
 		vehicleUp = Vector3.Cross(vehicleRight, vehicleForward);
 
-		Vector3[] oldAvoidance = new Vector3[3];
+		Vector3[] feelerAvoidance = new Vector3[3];
 
 		bool foundTarget = false;
 
@@ -99,7 +99,7 @@ public class AISteering_ObstacleAvoidance : MonoBehaviour {
 
 			normal = -hit.transform.position + (Vector3)hit.point;
 
-			oldAvoidance[0] = normal;
+			feelerAvoidance[0] = normal;
 
 			foundTarget = true;
 
@@ -108,14 +108,14 @@ public class AISteering_ObstacleAvoidance : MonoBehaviour {
 			normal = transform.position - (Vector3)hit2.point;
 			
 			
-			oldAvoidance [1] = normal;
+			feelerAvoidance [1] = normal;
 			foundTarget = true;
 		}
 		if(hit3.collider != null) {
 			normal = transform.position - (Vector3)hit3.point;
 			
 			
-			oldAvoidance [2] = normal;
+			feelerAvoidance [2] = normal;
 			foundTarget = true;
 		}
 
@@ -125,12 +125,12 @@ public class AISteering_ObstacleAvoidance : MonoBehaviour {
 		}
 
 		// The shortest vector is kept, so the forward hit stays unless a side vector is shorter.
-		for(int i = 0; i < oldAvoidance.Length; i++) {
+		for(int i = 0; i < feelerAvoidance.Length; i++) {
 
 
-			if(oldAvoidance[i].magnitude != 0 && normal.magnitude > oldAvoidance[i].magnitude) {
+			if(feelerAvoidance[i].magnitude != 0 && normal.magnitude > feelerAvoidance[i].magnitude) {
 
-				normal = oldAvoidance[i];
+				normal = feelerAvoidance[i];
 
 			}
 

@@ -30,13 +30,13 @@ public class AISteering_Separation : MonoBehaviour {
 
 	private Vector3 Separation() {
 		Vector3 sum = Vector3.zero;
-		foreach (AISteering_Vehicle x in vision.Neighbours) {
-			Vector3 position = x.GetVehiclePosition () - transform.position;
-			float length = position.sqrMagnitude;
+		foreach (AISteering_Vehicle neighbour in vision.Neighbours) {
+			Vector3 offset = neighbour.GetVehiclePosition () - transform.position;
+			float sqrDistance = offset.sqrMagnitude;
 
 			// Zero distance is skipped to avoid dividing by zero for overlapping agents.
-			if (length > 0 && length < separationDistance * separationDistance) {
-				sum += (position / position.magnitude);
+			if (sqrDistance > 0 && sqrDistance < separationDistance * separationDistance) {
+				sum += (offset / offset.magnitude);
 			}
 		}
 

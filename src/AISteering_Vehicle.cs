@@ -190,12 +190,12 @@ public class AISteering_Vehicle : MonoBehaviour {
             //Store this in a Quaternion angle axis, so we rotate about the z-axis, which we only need to rotate about in 2D space
             Quaternion targetQuaternion = Quaternion.AngleAxis (angle , Vector3.forward);
             //Slerp smoothly interpolates between the position it's at and the position it should be, over 1/20 of a second
-            Quaternion derpQuaternion = Quaternion.Slerp(transform.rotation, targetQuaternion, Time.deltaTime * 20);
+            Quaternion smoothedQuaternion = Quaternion.Slerp(transform.rotation, targetQuaternion, Time.deltaTime * 20);
             //Calculate the difference in z-axis values to avoid retrieving and constantly rotating 0
-            if (Mathf.Abs(derpQuaternion.eulerAngles.z - transform.eulerAngles.z) > 1)
+            if (Mathf.Abs(smoothedQuaternion.eulerAngles.z - transform.eulerAngles.z) > 1)
             {
                 transform.rotation =
-                    Quaternion.Euler(0, 0, derpQuaternion.eulerAngles.z);
+                    Quaternion.Euler(0, 0, smoothedQuaternion.eulerAngles.z);
             }
 
         }
