@@ -44,17 +44,17 @@ public class Layer {
 	public static string[] GetOpposingFactionLayers(int faction, string toAdd) {
 		// There are numFactions - 1 slots, so faction must be in 0..numFactions-1. An out-of-range
 		// faction matches no index, and the fourth write overruns the array.
-		string[] clean = new string[numFactions - 1];
-		int x = 0;
+		string[] layerNames = new string[numFactions - 1];
+		int nextIndex = 0;
 
 		for (int i = 0; i < numFactions; i++) {
 			if (faction != i) {
-				clean[x] = toAdd + i;
-				x++;
+				layerNames[nextIndex] = toAdd + i;
+				nextIndex++;
 			}
 		}
 
-		return clean;
+		return layerNames;
 	}
 
 	public static LayerMask GetFactionLayer(int faction) {

@@ -42,13 +42,13 @@ public class MathHelper {
 	public static Bounds GetCameraBoundsAtPosition(Camera cam, Vector3 targetPos) {
 		// Half-width is half-height times the aspect. For size 5 on 1920x1080 this is 8.89, which
 		// gives bounds of 17.8 by 10.
-		float screenAspectRatio = cam.orthographicSize * (float)Screen.width / Screen.height; // orthgraphic size is actually height/2 on vertical
-		return new Bounds(targetPos, new Vector3(screenAspectRatio*2,cam.orthographicSize*2,1));
+		float halfWidth = cam.orthographicSize * (float)Screen.width / Screen.height; // orthgraphic size is actually height/2 on vertical
+		return new Bounds(targetPos, new Vector3(halfWidth*2,cam.orthographicSize*2,1));
 	}
 
 	public static Bounds GetCameraBoundsAtPosition(float orthographicSize, Vector3 targetPos) {
-		float screenAspectRatio = orthographicSize * (float)Screen.width / Screen.height; // orthgraphic size is actually height/2 on vertical
-		return new Bounds(targetPos, new Vector3(screenAspectRatio*2,orthographicSize*2,1));
+		float halfWidth = orthographicSize * (float)Screen.width / Screen.height; // orthgraphic size is actually height/2 on vertical
+		return new Bounds(targetPos, new Vector3(halfWidth*2,orthographicSize*2,1));
 	}
 
 	public static float DetermineCurrentAngle(Transform target, Transform caller) {

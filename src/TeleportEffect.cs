@@ -49,12 +49,12 @@ public class TeleportEffect : MonoBehaviour
         else
         {
             // Linear fade, e.g. at 0.5s of 2s the value is 1 - 0.25 = 0.75.
-            float goingDown = (timePassed/effectTime);
-            float val = 1f - (1 * goingDown);
+            float progress = (timePassed/effectTime);
+            float teleportation = 1f - (1 * progress);
 
             foreach (var effect in teleportEffects)
             {
-                effect.Teleportation = val;
+                effect.Teleportation = teleportation;
             }
 
         }

@@ -19,22 +19,22 @@ public class TouchHelper {
 	/// <param name="percentValue">Percent value.</param>
 	/// <param name="screenEdge">Screen edge.</param>
 	public static Vector2 CheckOnEdge(Vector2 pixelValue, Vector2 screenEdge) {
-		float toSet = pixelValue.x/Screen.width;
-		float toSet2 = pixelValue.y/Screen.height;
+		float percentX = pixelValue.x/Screen.width;
+		float percentY = pixelValue.y/Screen.height;
 		float toIncreaseHor = 0;
 		float toIncreaseVer = 0;
-		if (toSet < screenEdge.x) {
-			toIncreaseHor = screenEdge.x - toSet;
+		if (percentX < screenEdge.x) {
+			toIncreaseHor = screenEdge.x - percentX;
 		} else {
-			if (toSet > (1 - screenEdge.x)) {
-				toIncreaseHor = (1 - screenEdge.x) - toSet;
+			if (percentX > (1 - screenEdge.x)) {
+				toIncreaseHor = (1 - screenEdge.x) - percentX;
 			}
 		}
-		if(toSet2 < screenEdge.y) {
-			toIncreaseVer = screenEdge.y - toSet2;
+		if(percentY < screenEdge.y) {
+			toIncreaseVer = screenEdge.y - percentY;
 		} else {
-			if (toSet2 > (1 - screenEdge.y)) {
-				toIncreaseVer = (1 - screenEdge.y) - toSet2;
+			if (percentY > (1 - screenEdge.y)) {
+				toIncreaseVer = (1 - screenEdge.y) - percentY;
 			}
 		}
 		return new Vector2((toIncreaseHor + toIncreaseHor) * -1, (toIncreaseVer + toIncreaseVer) * -1);

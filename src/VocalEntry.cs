@@ -32,9 +32,9 @@ public class VocalEntry : MonoBehaviour {
 	/// </summary>
 	public bool CanUse() {
         if (suppressOnCheck) {
-            bool temp = !(delayBetweenCalls > 0 && Time.unscaledTime - lastCall < delayBetweenCalls);
+            bool usable = !(delayBetweenCalls > 0 && Time.unscaledTime - lastCall < delayBetweenCalls);
             lastCall = Time.unscaledTime;
-            return temp;
+            return usable;
         } else {
             return !(delayBetweenCalls > 0 && Time.unscaledTime - lastCall < delayBetweenCalls);
         }
