@@ -136,10 +136,10 @@ public class AISteering_DynamicFormation : MonoBehaviour {
 						break;
 					}
 					//Centre triangle on origin based on row number
-					float currentRow = 0.5f * i * distanceBetweenAgents;
+					float triangleCentreCorrection = 0.5f * i * distanceBetweenAgents;
 
 
-					localFormationPoints[count] = localOffset + right * (-currentRow + (distanceBetweenAgents * j)) 
+					localFormationPoints[count] = localOffset + right * (-triangleCentreCorrection + (distanceBetweenAgents * j)) 
 						+ forward * ((0.5f * triangleRowThreshold - i) * distanceBetweenAgents);
 					count++;
 				}
@@ -164,14 +164,14 @@ public class AISteering_DynamicFormation : MonoBehaviour {
 
 			//Inverted variant of arrow - exact same as above, but subtract the absolute value instead of adding
 		case (FormationTypes.InvertedArrow):
-			float InvertedArrowCentreCorrection = 0.5f * (numberAgents - 1) * distanceBetweenAgents;
+			float invertedArrowCentreCorrection = 0.5f * (numberAgents - 1) * distanceBetweenAgents;
 
 			//For each local formation point assign it the desired formation point based on formation index
 			for (int i = 0; i < localFormationPoints.Length; i++) {
 
 				localFormationPoints[i] = localOffset 
-					+ forward * (-0.5f * InvertedArrowCentreCorrection + Mathf.Abs(i - numberAgents / 2) * distanceBetweenAgents) 
-					+ right * (-InvertedArrowCentreCorrection + (distanceBetweenAgents * i));
+					+ forward * (-0.5f * invertedArrowCentreCorrection + Mathf.Abs(i - numberAgents / 2) * distanceBetweenAgents) 
+					+ right * (-invertedArrowCentreCorrection + (distanceBetweenAgents * i));
 			}
 
 			break;
