@@ -10,7 +10,7 @@ public class CameraOnlyInput : MonoBehaviour, IDragHandler, IPointerClickHandler
     public float doubleClickTime = .1f;
 
     private float lastClick = 0;
-    private Vector2 screenPos = Vector3.zero;
+    private Vector2 screenPos = Vector2.zero;
     private int touchId = -1;
     private float pointerDownTime;
 
@@ -28,8 +28,8 @@ public class CameraOnlyInput : MonoBehaviour, IDragHandler, IPointerClickHandler
     {
         float dist = TouchHelper.ScreenPercent(eventData.position - screenPos).magnitude;
 
-        // The 0.12 distance limit matches MAX_DOUBLE_TAP_DISTANCE in the other background inputs.
-        if (Time.realtimeSinceStartup - lastClick < doubleClickTime && eventData.pointerId == touchId && dist < .12f)
+        // The same distance limit as in the other background inputs.
+        if (Time.realtimeSinceStartup - lastClick < doubleClickTime && eventData.pointerId == touchId && dist < BackgroundInput.MAX_DOUBLE_TAP_DISTANCE)
         {
             touchId = -1;
             lastClick = 0;
