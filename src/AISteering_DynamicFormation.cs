@@ -129,7 +129,7 @@ public class AISteering_DynamicFormation : MonoBehaviour {
 			localFormationPoints = new Vector3[numberAgents];
 			int count = 0;
 			for (int i = 0; i <= triangleRowThreshold; i++) {
-				//Iterate through tempArray, adding correct offset for triangle distribution
+				//Iterate through localFormationPoints, adding correct offset for triangle distribution
 				for (int j = 0; j <= i; j++) {
 					// Stops a partly filled final row from writing past the array.
 					if (count == numberAgents) {

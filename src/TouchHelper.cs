@@ -16,7 +16,7 @@ public class TouchHelper {
 	/// Gets a new value with added buffer to the distance to the screen edge
 	/// </summary>
 	/// <returns>The on edge.</returns>
-	/// <param name="percentValue">Percent value.</param>
+	/// <param name="pixelValue">Pixel value.</param>
 	/// <param name="screenEdge">Screen edge.</param>
 	public static Vector2 CheckOnEdge(Vector2 pixelValue, Vector2 screenEdge) {
 		float percentX = pixelValue.x/Screen.width;
