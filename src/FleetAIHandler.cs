@@ -307,7 +307,7 @@ public class FleetAiHandler : MonoBehaviour
             // ships can fill the remaining points.
             while (remainingPoints > 0)
             {
-                Ship ship = race.availableShips[Mathf.FloorToInt(UnityEngine.Random.Range(0, race.availableShips.Length))].GetComponent<Ship>();
+                Ship ship = race.availableShips[UnityEngine.Random.Range(0, race.availableShips.Length)].GetComponent<Ship>();
                 if (ship.fleetCost <= remainingPoints && CustomFleet.CanUseShipClass(ship.shipClass, canUseCruisers, canUseCapital))
                 {
                     remainingPoints -= ship.fleetCost;

@@ -380,10 +380,10 @@ public class FleetAiBlackboard
         }
         else
         {
-            Vector3 miniumum = MapManager.instance.map.spawnPoints[0].GetPosition(Vector3.zero);
+            Vector3 minimum = MapManager.instance.map.spawnPoints[0].GetPosition(Vector3.zero);
             Vector3 maximum = MapManager.instance.map.spawnPoints[1].GetPosition(Vector3.zero);
-            Vector3 center = (miniumum + maximum) / 2f;
-            Vector3 distance = miniumum - maximum;
+            Vector3 center = (minimum + maximum) / 2f;
+            Vector3 distance = minimum - maximum;
             // The fallback area is the box between the two spawn points, enlarged by 20% per axis.
             Bounds homeBounds = new Bounds(center, new Vector3(Mathf.Abs(distance.x * 1.2f), Mathf.Abs(distance.y * 1.2f)));
             currentScoutLocation = new Vector3(Random.Range(homeBounds.min.x, homeBounds.max.x), Random.Range(homeBounds.min.y, homeBounds.max.y));
