@@ -52,7 +52,7 @@ public class FleetSelectionGrid : MonoBehaviour
 
     private void AddEntry(CustomFleet fleet)
     {
-        GameObject newFleet = (GameObject)Instantiate(fleetChoicePrefab);
+        GameObject newFleet = Instantiate(fleetChoicePrefab);
         newFleet.GetComponent<CustomFleetEntry>().Init(fleet, target, CheckDeleteFleet, ChooseFleet);
         newFleet.transform.SetParent(grid.transform, false);
         entries.Add(newFleet.GetComponent<CustomFleetEntry>());

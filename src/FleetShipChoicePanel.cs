@@ -57,7 +57,7 @@ public class FleetShipChoicePanel : MonoBehaviour
         if (!overridePointLimit && ship.fleetCost > maxPoints - currentPoints)
             return;
 
-        GameObject newEntry = (GameObject)Instantiate(shipEntryPrefab);
+        GameObject newEntry = Instantiate(shipEntryPrefab);
         newEntry.GetComponent<CustomShipEntry>().Init(customShip, DestroyEntry, EditEntry);
         newEntry.transform.SetParent(grid.transform, false);
         if (addToTop)

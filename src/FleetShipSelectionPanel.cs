@@ -55,7 +55,7 @@ public class FleetShipSelectionPanel : MonoBehaviour
 
     private void AddEntry(Ship ship)
     {
-        GameObject newChoice = (GameObject)Instantiate(shipChoicePrefab);
+        GameObject newChoice = Instantiate(shipChoicePrefab);
         newChoice.GetComponent<FleetShipChoiceEntry>().Init(ship, AddShip);
         newChoice.transform.SetParent(grid.transform, false);
         entries.Add(newChoice.GetComponent<FleetShipChoiceEntry>());
