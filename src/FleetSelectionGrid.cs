@@ -52,20 +52,20 @@ public class FleetSelectionGrid : MonoBehaviour
 
     private void AddEntry(CustomFleet fleet)
     {
-        GameObject newFleet = Instantiate(fleetChoicePrefab);
-        newFleet.GetComponent<CustomFleetEntry>().Init(fleet, target, CheckDeleteFleet, ChooseFleet);
-        newFleet.transform.SetParent(grid.transform, false);
-        entries.Add(newFleet.GetComponent<CustomFleetEntry>());
+        GameObject newEntry = Instantiate(fleetChoicePrefab);
+        newEntry.GetComponent<CustomFleetEntry>().Init(fleet, target, CheckDeleteFleet, ChooseFleet);
+        newEntry.transform.SetParent(grid.transform, false);
+        entries.Add(newEntry.GetComponent<CustomFleetEntry>());
     }
 
     private void UpdateGrid()
     {
         // Height of one row: for example a minHeight of 80 and spacing of 10 gives 90 per entry,
         // so 5 entries and 20 of vertical padding give 470.
-        float yPos = fleetChoicePrefab.GetComponent<LayoutElement>().minHeight + grid.GetComponent<VerticalLayoutGroup>().spacing;
+        float rowHeight = fleetChoicePrefab.GetComponent<LayoutElement>().minHeight + grid.GetComponent<VerticalLayoutGroup>().spacing;
 
         Vector2 size = grid.GetComponent<RectTransform>().sizeDelta;
-        size.y = yPos * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.vertical;
+        size.y = rowHeight * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.vertical;
         grid.GetComponent<RectTransform>().sizeDelta = size;
     }
 

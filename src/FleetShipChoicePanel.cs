@@ -76,12 +76,12 @@ public class FleetShipChoicePanel : MonoBehaviour
 
     private void UpdateGrid(bool moveToTop = false)
     {
-        float yPos = shipEntryPrefab.GetComponent<LayoutElement>().minHeight + grid.GetComponent<VerticalLayoutGroup>().spacing;
+        float rowHeight = shipEntryPrefab.GetComponent<LayoutElement>().minHeight + grid.GetComponent<VerticalLayoutGroup>().spacing;
 
         Vector2 size = grid.GetComponent<RectTransform>().sizeDelta;
         // Unlike the fleet grid this adds only the top padding, so the bottom padding is not
         // counted in the height.
-        size.y = yPos * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.top;
+        size.y = rowHeight * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.top;
         grid.GetComponent<RectTransform>().sizeDelta = size;
 
         if (moveToTop)

@@ -130,10 +130,10 @@ public class FleetShipSelectionPanel : MonoBehaviour
 
     private void UpdateGrid()
     {
-        float yPos = shipChoicePrefab.GetComponent<LayoutElement>().minHeight;
+        float rowHeight = shipChoicePrefab.GetComponent<LayoutElement>().minHeight;
 
         Vector2 size = grid.GetComponent<RectTransform>().sizeDelta;
-        size.y = yPos * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.top;
+        size.y = rowHeight * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.top;
         grid.GetComponent<RectTransform>().sizeDelta = size;
     }
 
