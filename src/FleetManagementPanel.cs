@@ -71,11 +71,11 @@ public class FleetManagementPanel : MonoBehaviour
 
     bool SetFleetSizeValues()
     {
-        bool temp = false;
+        bool changed = false;
 
         if (CheckChanged())
         {
-            temp = true;
+            changed = true;
         }
 
 
@@ -83,7 +83,7 @@ public class FleetManagementPanel : MonoBehaviour
 		// Fractional fleet points are dropped; 7.9 becomes 7.
 		currentFleetPoints = Mathf.FloorToInt(PlayerManager.instance.controllingPlayer.fleet.fleetPoints);
 
-        return temp;
+        return changed;
     }
 
     bool CheckChanged()
