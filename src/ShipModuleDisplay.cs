@@ -10,7 +10,7 @@ public class ShipModuleDisplay : MonoBehaviour
     public WeaponComponentDisplay weaponComponentDisplay;
 
     private CustomShip customShip;
-    private Ship shipEntry;
+    private Ship ship;
 
     public Component current { get; private set; }
 
@@ -23,7 +23,7 @@ public class ShipModuleDisplay : MonoBehaviour
         gameObject.SetActive(false);
         current = null;
         customShip = null;
-        shipEntry = null;
+        ship = null;
     }
 
     public void Init(CustomShip customShip, Component component, float damageBonus, DamageModifiers damageMods)
@@ -56,13 +56,13 @@ public class ShipModuleDisplay : MonoBehaviour
         }
     }
 
-    public void Init(Ship shipEntry, Component component, float damageBonus, DamageModifiers damageMods)
+    public void Init(Ship ship, Component component, float damageBonus, DamageModifiers damageMods)
     {
         gameObject.SetActive(true);
         current = component;
-        this.shipEntry = shipEntry;
+        this.ship = ship;
 
-        if (shipEntry != null && component != null)
+        if (ship != null && component != null)
         {
             if (component is WeaponComponent)
             {
