@@ -35,10 +35,10 @@ public class OptionSlider : MonoBehaviour {
 	public void ChangeValue() {
 		// Every slider change writes straight to PlayerPrefs under valueKey.
 		SetText(slider.value);
-		SetVolume(slider.value);
+		SaveValue(slider.value);
 	}
 
-	private void SetVolume(float newValue) {
+	private void SaveValue(float newValue) {
 		PlayerPrefs.SetFloat(valueKey, newValue);
 	}
 }
