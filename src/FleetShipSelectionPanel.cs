@@ -55,7 +55,7 @@ public class FleetShipSelectionPanel : MonoBehaviour
 
     private void AddEntry(Ship ship)
     {
-        GameObject newChoice = (GameObject)Instantiate(shipChoicePrefab);
+        GameObject newChoice = Instantiate(shipChoicePrefab);
         newChoice.GetComponent<FleetShipChoiceEntry>().Init(ship, AddShip);
         newChoice.transform.SetParent(grid.transform, false);
         entries.Add(newChoice.GetComponent<FleetShipChoiceEntry>());
@@ -130,10 +130,10 @@ public class FleetShipSelectionPanel : MonoBehaviour
 
     private void UpdateGrid()
     {
-        float yPos = shipChoicePrefab.GetComponent<LayoutElement>().minHeight;
+        float rowHeight = shipChoicePrefab.GetComponent<LayoutElement>().minHeight;
 
         Vector2 size = grid.GetComponent<RectTransform>().sizeDelta;
-        size.y = yPos * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.top;
+        size.y = rowHeight * entries.Count + grid.GetComponent<VerticalLayoutGroup>().padding.top;
         grid.GetComponent<RectTransform>().sizeDelta = size;
     }
 
