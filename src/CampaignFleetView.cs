@@ -50,7 +50,7 @@ public class CampaignFleetView : MonoBehaviour
 		selection = GetComponentInChildren<CampaignFleetSelection>();
 		// The race enum value is used directly as the index into raceColors, so the array needs
 		// one entry per race in enum order.
-		baseColor = raceColors[Mathf.RoundToInt((float)fleet.race)];
+		baseColor = raceColors[(int)fleet.race];
 	}
 	
 	public void UpdateAppearance()

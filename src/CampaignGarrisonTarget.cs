@@ -38,7 +38,7 @@ public class CampaignGarrisonTarget : RAINAction
 			int reinforcementsNeeded = campaignFleet.campaignRace.research.GetMaxFleetSize() - (int)campaignFleet.strength;
 			// Affordable points. For example, 500 credits at 50 per point gives 10, so 10 points
 			// costing 500 are bought.
-			int reinforcementsLimit = Mathf.FloorToInt((float)(campaignFleet.campaignRace.raceEconomy.credits / CampaignConfig.instance.costPerFleetPoint));
+			int reinforcementsLimit = Mathf.FloorToInt(campaignFleet.campaignRace.raceEconomy.credits / CampaignConfig.instance.costPerFleetPoint);
 			reinforcementsNeeded = Mathf.Min(reinforcementsNeeded, reinforcementsLimit);
 			// If strength exceeds the maximum, the count is zero or negative and nothing is
 			// bought. A failed purchase falls through to defending.

@@ -112,7 +112,7 @@ public class CampaignSaveData
 				numControlled += 1;
 			}
 		}
-		return numControlled / (float)scoringNodes;
+		return numControlled / scoringNodes;
 	}
 }
 

@@ -205,7 +205,7 @@ public class MapNode
             {
                 // On a type change, existing defences are capped at the new max but raised to at
                 // least half of it. For example, with max 7 the result is between 4 and 7.
-                defensiveStrength = Mathf.Max(Mathf.Min(defensiveStrength, maxDefensiveStrength), Mathf.CeilToInt((float)maxDefensiveStrength / 2f));
+                defensiveStrength = Mathf.Max(Mathf.Min(defensiveStrength, maxDefensiveStrength), Mathf.CeilToInt(maxDefensiveStrength / 2f));
             }
             rank = 0;
         }
