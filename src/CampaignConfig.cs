@@ -168,7 +168,6 @@ public class CampaignConfig : MonoBehaviour
 		float average = pirateStrengthFromHomeworldDistance.Evaluate(shortestHomeworldDistance);
 		// With a curve value of 10 and a variation of 0.2, the roll lies between 8 and 12 before
 		// rounding and clamping.
-		int factor = Mathf.RoundToInt(Random.Range(average * (1 - pirateStrengthVariation), average * (1 + pirateStrengthVariation)));
-		return Mathf.Clamp(factor, pirateMin, pirateMax);
+		return Mathf.Clamp(Mathf.RoundToInt(Random.Range(average * (1 - pirateStrengthVariation), average * (1 + pirateStrengthVariation))), pirateMin, pirateMax);
 	}
 }

@@ -33,8 +33,7 @@ public class CampaignMapAlert : Alert {
   /// </summary>
   protected override void ChangePosition(Vector2 anchorPos) {
     Vector3 screenPos = Camera.main.WorldToScreenPoint(anchorPos);
-    Vector2 testPos = CameraHelper.GetCanvasPosition(screenPos);
-    GetComponent<RectTransform>().anchoredPosition = testPos;
+    GetComponent<RectTransform>().anchoredPosition = CameraHelper.GetCanvasPosition(screenPos);
   }
 
   public static void CreateAlert(GameObject prefab, MapNode node, string value, Sprite icon = null) {

@@ -17,8 +17,7 @@ public class CampaignMapHandler : MonoBehaviour
 	/// </summary>
 	public Bounds GetBounds()
 	{
-		Bounds bounds = new Bounds(transform.position, new Vector3(GetComponent<Collider2D>().bounds.size.x * CampaignConfig.instance.mapEdgeAmountX, GetComponent<Collider2D>().bounds.size.y * CampaignConfig.instance.mapEdgeAmountY));
-		return bounds;
+		return new Bounds(transform.position, new Vector3(GetComponent<Collider2D>().bounds.size.x * CampaignConfig.instance.mapEdgeAmountX, GetComponent<Collider2D>().bounds.size.y * CampaignConfig.instance.mapEdgeAmountY));
 	}
 
 	public void DisplayNodes(List<MapNode> mapNodes)

@@ -141,7 +141,6 @@ public class MapNodeObject : MonoBehaviour, IPointerClickHandler
 
 	void ShowVisible()
 	{
-		Color colorToUse = RaceConfig.instance.GetRaceColor(mapNode.owner);
 		ShowNode(RaceConfig.instance.GetRaceColor(mapNode.owner), true);
 	}
 
