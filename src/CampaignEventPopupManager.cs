@@ -44,7 +44,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         // Only turn 1 starts the watch, so calling this at every turn start is harmless on later
         // turns.
-        if(CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
             StartCoroutine(WatchForFirstTurn());
     }
 
@@ -70,7 +70,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         // On turn 1 the "all actions finished" alert stays until the player interacts; on later
         // turns it can go away on its own.
-        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.AllActionsFinished).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == 1;
+        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.AllActionsFinished).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN;
 
         bool finished = false;
 
@@ -266,7 +266,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         // On turn 1, closing the research screen with nothing queued brings the research hint back
         // so the player is nudged again.
-        if(!CampaignPlayerManager.instance.GetPlayerRace().research.currentlyResearching && CampaignTurnManager.instance.turnNumber == 1)
+        if(!CampaignPlayerManager.instance.GetPlayerRace().research.currentlyResearching && CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
         {
             CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ResearchAvailable).suppressed = false;
             ShowAvailableResearch();
@@ -279,7 +279,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     public void ShowAvailableResearch()
     {       
         // The research hint is sticky only on turn 1.
-        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ResearchAvailable).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == 1;
+        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ResearchAvailable).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN;
         // Shows only once SelectHomeworld is suppressed, which HandleBuildFleet does after the
         // first fleet, so research guidance follows the fleet step.
         if(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.SelectHomeworld).suppressed)
@@ -289,7 +289,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     public void ShowIncome(int income)
     {
         // Turn 1 has no income alert because nothing has been earned yet.
-        if(CampaignTurnManager.instance.turnNumber != 1)
+        if(CampaignTurnManager.instance.turnNumber != CampaignTurnManager.FIRST_TURN)
         {
             int[] note = {income};
 
@@ -305,7 +305,7 @@ public class CampaignEventPopupManager : MonoBehaviour
 
     public void ShowSelectHomeworld()
     {
-        if(CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
             CampaignUIManager.instance.eventPopupAlertPanel.AddAlert(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.SelectHomeworld), null);
     }
 
@@ -426,7 +426,7 @@ public class CampaignEventPopupManager : MonoBehaviour
         if(!CampaignTurnManager.instance.IsPlayersTurn())
             return;
 
-        if(CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
         {
             ShowSelectHomeworld();
             CampaignUIManager.instance.eventPopupAlertPanel.RemoveAlert(CampaignEventPopup.Type.ConstructFleet);
@@ -440,11 +440,11 @@ public class CampaignEventPopupManager : MonoBehaviour
 
         // Turn-1 homeworld selection moves the tutorial from "select homeworld" to "construct
         // fleet". Graveyard nodes only raise the pirate hint after turn 1.
-        if(CampaignPlayerManager.instance.GetPlayerRace().homeworld == mapNode && CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignPlayerManager.instance.GetPlayerRace().homeworld == mapNode && CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
         {
             CampaignUIManager.instance.eventPopupAlertPanel.RemoveAlert(CampaignEventPopup.Type.SelectHomeworld);
             CampaignUIManager.instance.eventPopupAlertPanel.AddAlert(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ConstructFleet), null);
-        }else if(mapNode.type == MapNode.Type.Graveyard && CampaignTurnManager.instance.turnNumber != 1)
+        }else if(mapNode.type == MapNode.Type.Graveyard && CampaignTurnManager.instance.turnNumber != CampaignTurnManager.FIRST_TURN)
         {
             CampaignUIManager.instance.eventPopupAlertPanel.AddAlert(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.PirateBase), null);
         }else if(mapNode.owner == CampaignPlayerManager.instance.playerRace && mapNode.CanBuildOn() && !mapNode.hasActed)

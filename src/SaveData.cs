@@ -50,8 +50,8 @@ public class CampaignFleetSaveData
 		{
 			CustomFleet testFleet = customFleetData.GetCustomFleet();
 			// A stored fleet of another race is regenerated from strength unless the saved race
-			// value is 5.
-			if(testFleet.raceId != race && race != 5)
+			// is All.
+			if(testFleet.raceId != race && race != (int)Race.Type.All)
 			{
 				return CustomFleet.GenerateCustomFleet(fleetRace, strength, canUseCruiser, canUseCapital);
 			}
