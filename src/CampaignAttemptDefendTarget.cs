@@ -74,15 +74,15 @@ public class CampaignAttemptDefendTarget : RAINAction
 		}
 		// Pick the valid node closest to the fleet's current node.
 		MapNode target = null;
-		float mindDist = float.MaxValue;
+		float minDist = float.MaxValue;
 		for (int i = 0; i < validTargets.Count; i++)
 		{
 			float dist = Vector3.Distance(validTargets[i].position,
 			                              campaignFleet.currentNode.position);
-			if (dist < mindDist)
+			if (dist < minDist)
 			{
 				target = validTargets[i];
-				mindDist = dist;
+				minDist = dist;
 			}
 		}
 		if (target == null)

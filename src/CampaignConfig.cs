@@ -129,12 +129,12 @@ public class CampaignConfig : MonoBehaviour
 	{
 		// Walks cumulative weights: with chances 0.5, 0.3 and 0.2, a roll of 0.65 fails slot 0,
 		// drops to 0.15 and returns slot 1.
-		float result = Random.value;
+		float roll = Random.value;
 		for (int i = 0; i < terrainChance.Length; i++)
 		{
-			if (result < terrainChance[i])
+			if (roll < terrainChance[i])
 				return (MapNode.TerrainType)i;
-			result -= terrainChance[i];
+			roll -= terrainChance[i];
 		}
 
 		// Reached only when the roll is left over after all entries, for example when the chances

@@ -161,12 +161,12 @@ public class CampaignConflictManager : MonoBehaviour
 		result.difference = difference;
 
 		float chance = DetermineChanceOfAttackerWin(attacker, target);
-		bool winner = UnityEngine.Random.value <= chance;
+		bool attackerWon = UnityEngine.Random.value <= chance;
 
-		bool won = winner && WonTotalVictory(target);
-		if (winner)
+		bool conquered = attackerWon && WonTotalVictory(target);
+		if (attackerWon)
         {
-            if (!won)
+            if (!conquered)
             {
 				result.type = ConflictResult.Type.WonButNotConquered;
             }
@@ -226,8 +226,8 @@ public class CampaignConflictManager : MonoBehaviour
 	float DetermineDamage(float difference, float strength)
 	{
 		// The margin is jittered by plus or minus attritionVariation before the curve is read.
-		float result = Random.Range(difference - CampaignConfig.instance.attritionVariation, difference + CampaignConfig.instance.attritionVariation);
-		float damage = strength * CampaignConfig.instance.attritionFromDifference.Evaluate(result);
+		float jitteredDifference = Random.Range(difference - CampaignConfig.instance.attritionVariation, difference + CampaignConfig.instance.attritionVariation);
+		float damage = strength * CampaignConfig.instance.attritionFromDifference.Evaluate(jitteredDifference);
 		// Capped at strength minus 1, so auto battle attrition alone never wipes out a whole side.
 		return Mathf.Clamp(damage, 0, strength - 1);
 	}

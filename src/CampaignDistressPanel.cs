@@ -166,7 +166,7 @@ public class CampaignDistressPanel : MonoBehaviour {
         // A non-ambush node is treated as a convoy here, as research events never reach this path.
         bool isConvoy = !mapNode.isAmbush;
         // Only a lost ambush destroys the fleet; every other outcome gives it the node.
-        bool destroyingShip = !isConvoy && !won;
+        bool destroyingFleet = !isConvoy && !won;
 
         if (won) {
             finishTitle.text = isConvoy ? finishConvoyTitleWon : finishAmbushTitleWon;
@@ -182,7 +182,7 @@ public class CampaignDistressPanel : MonoBehaviour {
             yield return null;
         }
 
-        if (destroyingShip) {
+        if (destroyingFleet) {
             Destroy(campaignFleet.gameObject);
         } else {
             mapNode.defensiveStrength = 0;

@@ -187,17 +187,17 @@ public class CampaignMapManager : MonoBehaviour {
 		// loop endless.
 		while(!valid) {
 			valid = true;
-			bool valid2 = false;
+			bool withinReach = false;
 			newPosition = new Vector3(UnityEngine.Random.Range(bounds.min.x, bounds.max.x), UnityEngine.Random.Range(bounds.min.y, bounds.max.y));
 			for (int i = 0; i < mapNodes.Count; i++) {
 				if (Vector3.Distance(mapNodes[i].position, newPosition) < CampaignConfig.instance.minNodeDistance) {
 					valid = false;
 					break;
 				} else if (Vector3.Distance(mapNodes[i].position, newPosition) <= CampaignConfig.instance.maxNodeDistance) {
-					valid2 = true;
+					withinReach = true;
 				}
 			}
-			if (!valid2) {
+			if (!withinReach) {
 				valid = false;
 			}
 		}

@@ -133,13 +133,13 @@ public class CampaignRaceAi
 	/// </summary>
 	public bool HandleBuild()
 	{
-		bool checkBuild = CheckCanBuild();
+		bool canBuild = CheckCanBuild();
 		FleetBuildStatus fleetStatus = CheckCanConstructFleet();
-		if(fleetStatus == FleetBuildStatus.InsufficientIncome && checkBuild)
+		if(fleetStatus == FleetBuildStatus.InsufficientIncome && canBuild)
 		{
 			BuildAvailableStructures();
 		}
-		else if(fleetStatus == FleetBuildStatus.NoLocation && checkBuild)
+		else if(fleetStatus == FleetBuildStatus.NoLocation && canBuild)
 		{
 			BuildAvailableStructures();
 		}
@@ -156,7 +156,7 @@ public class CampaignRaceAi
 				return false;
 			}
 		}
-		else if(fleetStatus == FleetBuildStatus.AbleTo && checkBuild)
+		else if(fleetStatus == FleetBuildStatus.AbleTo && canBuild)
 		{
 			if(Random.value < CampaignAiConfig.instance.buildFleetChance)
 			{
@@ -315,34 +315,34 @@ public class CampaignRaceAi
 	}
 
 	//Returns the nodes that should no longer be tried for building
-	private List<MapNode> ConstructStructure(List<MapNode> toUse)
+	private List<MapNode> ConstructStructure(List<MapNode> candidates)
 	{
-		List<MapNode> fullUnits = new List<MapNode>();
+		List<MapNode> ruledOut = new List<MapNode>();
 
 		CampaignOrder constructionOrder = CampaignConfig.instance.GetOrder("purchase_building");
 		MapNode toBuild = null;
 		float bestScoreFound = float.MinValue;
-		for(int i = 0; i < toUse.Count; i++)
+		for(int i = 0; i < candidates.Count; i++)
 		{
 			//First check if the hex can build
-			if(constructionOrder.IsLegal(toUse[i], campaignRace.type) && !toUse[i].hasActed && CanAfford(toUse[i]))
+			if(constructionOrder.IsLegal(candidates[i], campaignRace.type) && !candidates[i].hasActed && CanAfford(candidates[i]))
 			{
-				float buildValue = CampaignAiConfig.instance.CheckMaxBuildScore(toUse[i], campaignRace);
+				float buildValue = CampaignAiConfig.instance.CheckMaxBuildScore(candidates[i], campaignRace);
 				if(buildValue > bestScoreFound)
 				{
 					bestScoreFound = buildValue;
-					toBuild = toUse[i];
+					toBuild = candidates[i];
 				}
 				else
 				{
 					// Lower-scoring candidates are dropped, so one call rules out most nodes, not
 					// just the one built on.
-					fullUnits.Add(toUse[i]);
+					ruledOut.Add(candidates[i]);
 				}
 			}
 			else
 			{
-				fullUnits.Add(toUse[i]);
+				ruledOut.Add(candidates[i]);
 			}
 		}
 
@@ -356,22 +356,22 @@ public class CampaignRaceAi
 				if(campaignRace.raceEconomy.AttemptBuy(Mathf.RoundToInt(CampaignConfig.instance.typeInfo[(int)bestType].buildCost[toBuild.type == bestType ? toBuild.rank+1 : 0] * campaignRace.research.GetBuildingCostModifer())))
 				{
 					CampaignOrderManager.instance.ChangeNodeType(toBuild, bestType);
-					fullUnits.Add(toBuild);
+					ruledOut.Add(toBuild);
 				}
 			}
 		}
 		else
 		{
 			// With no candidate at all, every node is ruled out for the rest of the turn.
-			fullUnits.AddRange(toUse);
+			ruledOut.AddRange(candidates);
 		}
-		return fullUnits;
+		return ruledOut;
 	}
 
 	private bool CanAfford(MapNode mapNode)
 	{
-		MapNode.Type bestMode = CampaignAiConfig.instance.DetermineBestConstructionType(mapNode, campaignRace);
-		return campaignRace.raceEconomy.CanAfford(bestMode, mapNode.type == bestMode ? mapNode.rank+1 : 0);
+		MapNode.Type bestType = CampaignAiConfig.instance.DetermineBestConstructionType(mapNode, campaignRace);
+		return campaignRace.raceEconomy.CanAfford(bestType, mapNode.type == bestType ? mapNode.rank+1 : 0);
 	}
 
 	private void BuildFleet()
@@ -396,34 +396,34 @@ public class CampaignRaceAi
 	public void ChooseBestResearch()
 	{
 		//Start by getting all the research types the player can choose from
-		List<ResearchEntry> bestChoices = campaignRace.research.GetAvailableChoices();
-		if(bestChoices.Count == 0)
+		List<ResearchEntry> choices = campaignRace.research.GetAvailableChoices();
+		if(choices.Count == 0)
 		{
 			return;
 		}
 
 		//Determine each type's weight
-		float[] finalWeights = new float[bestChoices.Count];
-		float resourceTotal = 0f;
-		for(int i = 0; i < bestChoices.Count; i++)
+		float[] finalWeights = new float[choices.Count];
+		float rankTotal = 0f;
+		for(int i = 0; i < choices.Count; i++)
 		{
 			// Weights are the rank of each choice's next level divided by the summed ranks; for
 			// ranks 2, 3, 5 that gives 0.2, 0.3, 0.5.
-			resourceTotal += bestChoices[i].researchPath.researchRank[bestChoices[i].currentUnlockLevel+1];
+			rankTotal += choices[i].researchPath.researchRank[choices[i].currentUnlockLevel+1];
 		}
 		
 		for(int i = 0; i < finalWeights.Length; i++)
 		{
-			finalWeights[i] = (bestChoices[i].researchPath.researchRank[bestChoices[i].currentUnlockLevel+1] / resourceTotal);
+			finalWeights[i] = (choices[i].researchPath.researchRank[choices[i].currentUnlockLevel+1] / rankTotal);
 		}
 
 		//Determine the average cost and roll again for the cheapest type
-		float threshold = resourceTotal / finalWeights.Length;
+		float threshold = rankTotal / finalWeights.Length;
 		// The first choice is taken when its next rank is at or below average; index 0 holds FleetSize
 		// whenever that path is unfinished.
-		if(bestChoices[0].researchPath.researchRank[bestChoices[0].currentUnlockLevel+1] <= threshold  || finalWeights.Length == 1)
+		if(choices[0].researchPath.researchRank[choices[0].currentUnlockLevel+1] <= threshold  || finalWeights.Length == 1)
 		{
-			campaignRace.research.StartResearch(bestChoices[0].researchPath.type);
+			campaignRace.research.StartResearch(choices[0].researchPath.type);
 			return;
 		}
 
@@ -431,7 +431,7 @@ public class CampaignRaceAi
 		ResearchEntry fleetProgress = campaignRace.research.GetResearchEntry(ResearchPath.Type.ShipUnlocks);
 		if(fleetProgress != null)
 		{
-			if (bestChoices.Contains(fleetProgress)
+			if (choices.Contains(fleetProgress)
 				&& fleetProgress.researchPath.researchRank[fleetProgress.currentUnlockLevel+1] <= threshold)
 			{
 				campaignRace.research.StartResearch(fleetProgress.researchPath.type);
@@ -444,12 +444,12 @@ public class CampaignRaceAi
 		{
 			if(Random.value <= finalWeights[i])
 			{
-				campaignRace.research.StartResearch(bestChoices[i].researchPath.type);
+				campaignRace.research.StartResearch(choices[i].researchPath.type);
 				return;
 			}
 		}
 
-		campaignRace.research.StartResearch(bestChoices[Random.Range(0,bestChoices.Count)].researchPath.type);
+		campaignRace.research.StartResearch(choices[Random.Range(0,choices.Count)].researchPath.type);
 		return;
 	}
 }
