@@ -166,18 +166,18 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         for(int i = 0; i < suppressedTutorialHints.Count; i++)
         {
-            CampaignEventPopup p = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) suppressedTutorialHints[i]);
+            CampaignEventPopup popup = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) suppressedTutorialHints[i]);
            
-            if(p != null)
-                p.suppressed = true;
+            if(popup != null)
+                popup.suppressed = true;
         }
 
         for(int i = 0; i < usedTutorialHints.Count; i++)
         {
-            CampaignEventPopup p = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) usedTutorialHints[i]);
+            CampaignEventPopup popup = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) usedTutorialHints[i]);
            
-            if(p != null)
-                p.used = true;
+            if(popup != null)
+                popup.used = true;
         }
     }
 
@@ -346,7 +346,7 @@ public class CampaignEventPopupManager : MonoBehaviour
 
     void CheckSeesEnemies()
     {
-        List<MapNode> nodes = new List<MapNode>();
+        List<MapNode> enemyNodes = new List<MapNode>();
 
         for(int i = 0; i < CampaignMapManager.instance.mapNodes.Count; i ++)
         {
@@ -354,12 +354,12 @@ public class CampaignEventPopupManager : MonoBehaviour
                     &&  CampaignMapManager.instance.mapNodes[i].mapNodeObject.GetSightStatus() == CampaignSightInfo.SightStatus.Visible
                     && CampaignMapManager.instance.mapNodes[i].occupiers.Count > 0)
                 {
-                    nodes.Add(CampaignMapManager.instance.mapNodes[i]);
+                    enemyNodes.Add(CampaignMapManager.instance.mapNodes[i]);
                 }
         }
 
-        if(nodes.Count > 0)
-            HandleEnemiesInSight(true, nodes);
+        if(enemyNodes.Count > 0)
+            HandleEnemiesInSight(true, enemyNodes);
 
     }
 

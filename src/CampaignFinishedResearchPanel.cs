@@ -45,9 +45,9 @@ public class CampaignFinishedResearchPanel : MonoBehaviour {
         grid.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
     }
 
-    void AddEntry(int pos, ResearchEntry entry) {
+    void AddEntry(int level, ResearchEntry entry) {
         GameObject go = Instantiate(CampaignUiConfig.instance.campaignResearchEntryPrefab);
-        go.GetComponent<CampaignResearchEntry>().Init(pos, entry, SelectEntry, true);
+        go.GetComponent<CampaignResearchEntry>().Init(level, entry, SelectEntry, true);
         researchEntries.Add(go.GetComponent<CampaignResearchEntry>());
 
         go.transform.SetParent(grid.transform, false);

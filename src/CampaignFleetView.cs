@@ -109,9 +109,9 @@ public class CampaignFleetView : MonoBehaviour
 			// Unit direction from the next node back toward the previous one. It is used to pull
 			// both ends inward by lineOffset so the line does not overlap the node icons. Two plan
 			// nodes at the same position give a zero vector and no pull.
-			Vector3 endpoint = (previousNode.position - nextNode.position).normalized;
-			points.Add(previousNode.position - endpoint * CampaignUiConfig.instance.lineOffset);
-			points.Add(nextNode.position + endpoint * CampaignUiConfig.instance.lineOffset);
+			Vector3 direction = (previousNode.position - nextNode.position).normalized;
+			points.Add(previousNode.position - direction * CampaignUiConfig.instance.lineOffset);
+			points.Add(nextNode.position + direction * CampaignUiConfig.instance.lineOffset);
 			LineInfo lineInfo = CampaignUiConfig.instance.campaignMoveLineInfo;
 			VectorLine newLine = new VectorLine("movePath", points, lineInfo.GetWidth(false), LineType.Discrete, Joins.None);
 			lineInfo.SetupLine(newLine, false);

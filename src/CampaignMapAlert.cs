@@ -37,8 +37,8 @@ public class CampaignMapAlert : Alert {
   }
 
   public static void CreateAlert(GameObject prefab, MapNode node, string value, Sprite icon = null) {
-    GameObject obj = Instantiate(prefab);
-    obj.transform.SetParent(PrimaryCanvas.canvas.transform, false);
-    obj.GetComponent<CampaignMapAlert>().Init(node, value, icon);
+    GameObject alertObject = Instantiate(prefab);
+    alertObject.transform.SetParent(PrimaryCanvas.canvas.transform, false);
+    alertObject.GetComponent<CampaignMapAlert>().Init(node, value, icon);
   }
 }

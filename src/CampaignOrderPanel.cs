@@ -129,10 +129,10 @@ public class CampaignOrderPanel : MonoBehaviour
 		int total = 0;
 		for(int a = 0; a < grid.transform.childCount; a++)
 		{
-			LayoutElement le = grid.transform.GetChild(a).gameObject.GetComponent<LayoutElement>();
+			LayoutElement layoutElement = grid.transform.GetChild(a).gameObject.GetComponent<LayoutElement>();
 			// Only active children whose LayoutElement takes part in layout are counted. For
 			// example, 3 shown entries plus an ignored header give 3.
-			if(le != null && !le.ignoreLayout && grid.transform.GetChild(a).gameObject.activeSelf) total++;
+			if(layoutElement != null && !layoutElement.ignoreLayout && grid.transform.GetChild(a).gameObject.activeSelf) total++;
 		}
 		
 		ResizeGrid(total);

@@ -115,10 +115,10 @@ public class CampaignResearchPanel : MonoBehaviour {
     Display();
   }
 
-  void AddEntry(int pos, ResearchEntry entry) {
+  void AddEntry(int level, ResearchEntry entry) {
     GameObject go = Instantiate(CampaignUiConfig.instance.campaignResearchEntryPrefab);
     // The entry's number is the level it offers, used as the index into the path's arrays.
-    go.GetComponent<CampaignResearchEntry>().Init(pos, entry, SelectEntry);
+    go.GetComponent<CampaignResearchEntry>().Init(level, entry, SelectEntry);
     researchEntries.Add(go.GetComponent<CampaignResearchEntry>());
     go.transform.SetParent(grid.transform, false);
   }

@@ -105,10 +105,10 @@ public class CampaignUiConfig : MonoBehaviour
         List<Vector3> points = new List<Vector3>();
         // Both ends are pulled toward each other by offset so the line stops short of the nodes;
         // equal points give a zero direction and no shortening.
-        Vector3 dif = (pos1 - pos2).normalized;
+        Vector3 direction = (pos1 - pos2).normalized;
 
-        points.Add(pos1 - dif * offset);
-        points.Add(pos2 + dif * offset);
+        points.Add(pos1 - direction * offset);
+        points.Add(pos2 + direction * offset);
 
         VectorLine animatedLine = new VectorLine("vectorLine", points, lineInfo.GetWidth(false), LineType.Continuous, Joins.Fill);
         lineInfo.SetupLine(animatedLine, false);

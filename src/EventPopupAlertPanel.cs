@@ -43,11 +43,11 @@ public class EventPopupAlertPanel : MonoBehaviour
     {
         // A copy is iterated because each RemoveAlert calls back into RemoveAlert here and shrinks
         // the original list.
-        List<EventPopupAlert> listToClone = new List<EventPopupAlert>(alerts);
+        List<EventPopupAlert> alertsCopy = new List<EventPopupAlert>(alerts);
 
-        for (int i = 0; i < listToClone.Count; i++)
+        for (int i = 0; i < alertsCopy.Count; i++)
         {
-            listToClone[i].RemoveAlert();
+            alertsCopy[i].RemoveAlert();
         }
     }
 

@@ -225,17 +225,17 @@ public class ShipWeaponChoicePanel : MonoBehaviour
 
             if (carrierBay.weapon.numBombers > 0)
             {
-                bool edCarrier = false;
+                bool bombersAreAssaultCraft = false;
                 foreach (CarrierBay bay in carrierBay.GetComponentsInChildren<CarrierBay>())
                 {
                     // A bomber bay whose shot carries a StatusBullet makes the whole carrier's
                     // bombers show as assault craft.
                     if (bay.type == CarrierBay.Type.Bomber && bay.prefab.GetComponent<StrikecraftWeapon>().shotPrefab.GetComponent<StatusBullet>() != null)
                     {
-                        edCarrier = true;
+                        bombersAreAssaultCraft = true;
                     }
                 }
-                if (edCarrier)
+                if (bombersAreAssaultCraft)
                 {
                     info += "Assault Craft: " + (carrierBay.weapon.numBombers + damageMods.strikecraftMod) + "\n";
                 }
