@@ -259,46 +259,46 @@ public class CampaignRaceResearch
 	//Called when all research has been unlocked, or at the start of a game
 	private void GenerateNewChoices()
 	{
-		List<ResearchEntry> availbleTypes = new List<ResearchEntry>();
+		List<ResearchEntry> candidates = new List<ResearchEntry>();
 		availableResearch.Clear();
 		//Determine available research entries
-		var finished = from researchEntries in research.Values
-						where researchEntries.IsFinished() == false
-					   select researchEntries;
-		foreach(ResearchEntry entry in finished)
+		var unfinished = from researchEntry in research.Values
+						where researchEntry.IsFinished() == false
+					   select researchEntry;
+		foreach(ResearchEntry entry in unfinished)
 		{
-			availbleTypes.Add(entry);
+			candidates.Add(entry);
 		}
 
 		//Handle the max fleet size
-		if(availbleTypes.Contains(research[ResearchPath.Type.FleetSize]))
+		if(candidates.Contains(research[ResearchPath.Type.FleetSize]))
 		{
-			availbleTypes.Remove(research[ResearchPath.Type.FleetSize]);
+			candidates.Remove(research[ResearchPath.Type.FleetSize]);
 			availableResearch.Add(research[ResearchPath.Type.FleetSize]);
 		}
 
 		//Add some choices
-		availbleTypes.Shuffle(new System.Random());
+		candidates.Shuffle(new System.Random());
 		// Loops until maxResearchChoices are picked or no candidates remain; each pass adds at
 		// most one.
-		while(availableResearch.Count < CampaignConfig.instance.maxResearchChoices && availbleTypes.Count > 0)
+		while(availableResearch.Count < CampaignConfig.instance.maxResearchChoices && candidates.Count > 0)
 		{
 			float threshold = 0f;
-			for(int i = 0; i < availbleTypes.Count; i++)
+			for(int i = 0; i < candidates.Count; i++)
 			{
-				threshold += availbleTypes[i].researchPath.researchRank[availbleTypes[i].currentUnlockLevel + 1];
+				threshold += candidates[i].researchPath.researchRank[candidates[i].currentUnlockLevel + 1];
 			}
-			threshold /= availbleTypes.Count;
-			for(int i = 0; i < availbleTypes.Count; i++)
+			threshold /= candidates.Count;
+			for(int i = 0; i < candidates.Count; i++)
 			{
 				// Entries at or below the average next rank use lowRankResearchChance, others
 				// highRankResearchChance, then both scale by the path weight.
-				float testChance = (availbleTypes[i].researchPath.researchRank[availbleTypes[i].currentUnlockLevel + 1] <= threshold) ? CampaignConfig.instance.lowRankResearchChance : CampaignConfig.instance.highRankResearchChance;
-				testChance *= availbleTypes[i].researchPath.weight;
+				float testChance = (candidates[i].researchPath.researchRank[candidates[i].currentUnlockLevel + 1] <= threshold) ? CampaignConfig.instance.lowRankResearchChance : CampaignConfig.instance.highRankResearchChance;
+				testChance *= candidates[i].researchPath.weight;
 				if(Random.value < testChance)
 				{
-					availableResearch.Add(availbleTypes[i]);
-					availbleTypes.RemoveAt(i);
+					availableResearch.Add(candidates[i]);
+					candidates.RemoveAt(i);
 					break;
 				}
 			}

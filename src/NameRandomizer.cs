@@ -14,10 +14,10 @@ public class NameRandomizer : ScriptableObject{
 	/// least one suffix exists.
 	/// </summary>
 	public string GetRandomName(){
-		var newName = prefixes[Random.Range(0,prefixes.Length)];
-		if (!newName.useSuffix || suffixes.Length == 0){
-			return newName.value;
+		var prefix = prefixes[Random.Range(0,prefixes.Length)];
+		if (!prefix.useSuffix || suffixes.Length == 0){
+			return prefix.value;
 		}
-		return newName.value + " " + suffixes[Random.Range(0,suffixes.Length)].value;
+		return prefix.value + " " + suffixes[Random.Range(0,suffixes.Length)].value;
 	}
 }

@@ -26,9 +26,9 @@ public class ResearchEntry
 		}
 	}
 
-	public void UnlockLevel(int number)
+	public void UnlockLevel(int level)
 	{
-		currentUnlockLevel = number;
+		currentUnlockLevel = level;
 	}
 
 	public int GetRequiredResearch(int levelBeingUnlocked)

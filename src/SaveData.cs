@@ -48,10 +48,10 @@ public class CampaignFleetSaveData
 		}
 		else
 		{
-			CustomFleet testFleet = customFleetData.GetCustomFleet();
+			CustomFleet savedFleet = customFleetData.GetCustomFleet();
 			// A stored fleet of another race is regenerated from strength unless the saved race
 			// is All.
-			if(testFleet.raceId != race && race != (int)Race.Type.All)
+			if(savedFleet.raceId != race && race != (int)Race.Type.All)
 			{
 				return CustomFleet.GenerateCustomFleet(fleetRace, strength, canUseCruiser, canUseCapital);
 			}

@@ -178,12 +178,12 @@ public class SceneData : MonoBehaviour{
 		}
 		// When playerOwned is true, the damage goes to the player's side; otherwise it goes to the
 		// opposing side.
-		bool internalPlayerAttacker = playerOwned ? playerIsAttacker : !playerIsAttacker;
-		List<int> potentialTargetIds = DeterminePotential(internalPlayerAttacker ? attackingFleet : defendingFleet, ship);
-		float[] attackedShips = internalPlayerAttacker ? attackerDamage : defenderDamage;
+		bool hitsAttacker = playerOwned ? playerIsAttacker : !playerIsAttacker;
+		List<int> potentialTargetIds = DeterminePotential(hitsAttacker ? attackingFleet : defendingFleet, ship);
+		float[] damageTaken = hitsAttacker ? attackerDamage : defenderDamage;
 		if (potentialTargetIds.Count > 0){
-			int inId = UnityEngine.Random.Range(0, potentialTargetIds.Count);
-			attackedShips[potentialTargetIds[inId]] += damage;
+			int pick = UnityEngine.Random.Range(0, potentialTargetIds.Count);
+			damageTaken[potentialTargetIds[pick]] += damage;
 		}
 	}
 	List<int> DeterminePotential(CustomFleet fleet, Ship ship){
