@@ -129,12 +129,12 @@ public class CampaignConfig : MonoBehaviour
 	{
 		// Walks cumulative weights: with chances 0.5, 0.3 and 0.2, a roll of 0.65 fails slot 0,
 		// drops to 0.15 and returns slot 1.
-		float result = Random.value;
+		float roll = Random.value;
 		for (int i = 0; i < terrainChance.Length; i++)
 		{
-			if (result < terrainChance[i])
+			if (roll < terrainChance[i])
 				return (MapNode.TerrainType)i;
-			result -= terrainChance[i];
+			roll -= terrainChance[i];
 		}
 
 		// Reached only when the roll is left over after all entries, for example when the chances
@@ -168,7 +168,6 @@ public class CampaignConfig : MonoBehaviour
 		float average = pirateStrengthFromHomeworldDistance.Evaluate(shortestHomeworldDistance);
 		// With a curve value of 10 and a variation of 0.2, the roll lies between 8 and 12 before
 		// rounding and clamping.
-		int factor = Mathf.RoundToInt(Random.Range(average * (1 - pirateStrengthVariation), average * (1 + pirateStrengthVariation)));
-		return Mathf.Clamp(factor, pirateMin, pirateMax);
+		return Mathf.Clamp(Mathf.RoundToInt(Random.Range(average * (1 - pirateStrengthVariation), average * (1 + pirateStrengthVariation))), pirateMin, pirateMax);
 	}
 }

@@ -44,7 +44,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         // Only turn 1 starts the watch, so calling this at every turn start is harmless on later
         // turns.
-        if(CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
             StartCoroutine(WatchForFirstTurn());
     }
 
@@ -70,7 +70,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         // On turn 1 the "all actions finished" alert stays until the player interacts; on later
         // turns it can go away on its own.
-        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.AllActionsFinished).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == 1;
+        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.AllActionsFinished).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN;
 
         bool finished = false;
 
@@ -166,18 +166,18 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         for(int i = 0; i < suppressedTutorialHints.Count; i++)
         {
-            CampaignEventPopup p = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) suppressedTutorialHints[i]);
+            CampaignEventPopup popup = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) suppressedTutorialHints[i]);
            
-            if(p != null)
-                p.suppressed = true;
+            if(popup != null)
+                popup.suppressed = true;
         }
 
         for(int i = 0; i < usedTutorialHints.Count; i++)
         {
-            CampaignEventPopup p = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) usedTutorialHints[i]);
+            CampaignEventPopup popup = CampaignUiConfig.instance.GetCampaignPopup((CampaignEventPopup.Type) usedTutorialHints[i]);
            
-            if(p != null)
-                p.used = true;
+            if(popup != null)
+                popup.used = true;
         }
     }
 
@@ -266,7 +266,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     {
         // On turn 1, closing the research screen with nothing queued brings the research hint back
         // so the player is nudged again.
-        if(!CampaignPlayerManager.instance.GetPlayerRace().research.currentlyResearching && CampaignTurnManager.instance.turnNumber == 1)
+        if(!CampaignPlayerManager.instance.GetPlayerRace().research.currentlyResearching && CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
         {
             CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ResearchAvailable).suppressed = false;
             ShowAvailableResearch();
@@ -279,7 +279,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     public void ShowAvailableResearch()
     {       
         // The research hint is sticky only on turn 1.
-        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ResearchAvailable).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == 1;
+        CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ResearchAvailable).remainsUntilInteraction = CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN;
         // Shows only once SelectHomeworld is suppressed, which HandleBuildFleet does after the
         // first fleet, so research guidance follows the fleet step.
         if(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.SelectHomeworld).suppressed)
@@ -289,7 +289,7 @@ public class CampaignEventPopupManager : MonoBehaviour
     public void ShowIncome(int income)
     {
         // Turn 1 has no income alert because nothing has been earned yet.
-        if(CampaignTurnManager.instance.turnNumber != 1)
+        if(CampaignTurnManager.instance.turnNumber != CampaignTurnManager.FIRST_TURN)
         {
             int[] note = {income};
 
@@ -305,7 +305,7 @@ public class CampaignEventPopupManager : MonoBehaviour
 
     public void ShowSelectHomeworld()
     {
-        if(CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
             CampaignUIManager.instance.eventPopupAlertPanel.AddAlert(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.SelectHomeworld), null);
     }
 
@@ -346,7 +346,7 @@ public class CampaignEventPopupManager : MonoBehaviour
 
     void CheckSeesEnemies()
     {
-        List<MapNode> nodes = new List<MapNode>();
+        List<MapNode> enemyNodes = new List<MapNode>();
 
         for(int i = 0; i < CampaignMapManager.instance.mapNodes.Count; i ++)
         {
@@ -354,12 +354,12 @@ public class CampaignEventPopupManager : MonoBehaviour
                     &&  CampaignMapManager.instance.mapNodes[i].mapNodeObject.GetSightStatus() == CampaignSightInfo.SightStatus.Visible
                     && CampaignMapManager.instance.mapNodes[i].occupiers.Count > 0)
                 {
-                    nodes.Add(CampaignMapManager.instance.mapNodes[i]);
+                    enemyNodes.Add(CampaignMapManager.instance.mapNodes[i]);
                 }
         }
 
-        if(nodes.Count > 0)
-            HandleEnemiesInSight(true, nodes);
+        if(enemyNodes.Count > 0)
+            HandleEnemiesInSight(true, enemyNodes);
 
     }
 
@@ -426,7 +426,7 @@ public class CampaignEventPopupManager : MonoBehaviour
         if(!CampaignTurnManager.instance.IsPlayersTurn())
             return;
 
-        if(CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
         {
             ShowSelectHomeworld();
             CampaignUIManager.instance.eventPopupAlertPanel.RemoveAlert(CampaignEventPopup.Type.ConstructFleet);
@@ -440,11 +440,11 @@ public class CampaignEventPopupManager : MonoBehaviour
 
         // Turn-1 homeworld selection moves the tutorial from "select homeworld" to "construct
         // fleet". Graveyard nodes only raise the pirate hint after turn 1.
-        if(CampaignPlayerManager.instance.GetPlayerRace().homeworld == mapNode && CampaignTurnManager.instance.turnNumber == 1)
+        if(CampaignPlayerManager.instance.GetPlayerRace().homeworld == mapNode && CampaignTurnManager.instance.turnNumber == CampaignTurnManager.FIRST_TURN)
         {
             CampaignUIManager.instance.eventPopupAlertPanel.RemoveAlert(CampaignEventPopup.Type.SelectHomeworld);
             CampaignUIManager.instance.eventPopupAlertPanel.AddAlert(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.ConstructFleet), null);
-        }else if(mapNode.type == MapNode.Type.Graveyard && CampaignTurnManager.instance.turnNumber != 1)
+        }else if(mapNode.type == MapNode.Type.Graveyard && CampaignTurnManager.instance.turnNumber != CampaignTurnManager.FIRST_TURN)
         {
             CampaignUIManager.instance.eventPopupAlertPanel.AddAlert(CampaignUiConfig.instance.GetCampaignPopup(CampaignEventPopup.Type.PirateBase), null);
         }else if(mapNode.owner == CampaignPlayerManager.instance.playerRace && mapNode.CanBuildOn() && !mapNode.hasActed)

@@ -33,13 +33,12 @@ public class CampaignMapAlert : Alert {
   /// </summary>
   protected override void ChangePosition(Vector2 anchorPos) {
     Vector3 screenPos = Camera.main.WorldToScreenPoint(anchorPos);
-    Vector2 testPos = CameraHelper.GetCanvasPosition(screenPos);
-    GetComponent<RectTransform>().anchoredPosition = testPos;
+    GetComponent<RectTransform>().anchoredPosition = CameraHelper.GetCanvasPosition(screenPos);
   }
 
   public static void CreateAlert(GameObject prefab, MapNode node, string value, Sprite icon = null) {
-    GameObject obj = Instantiate(prefab);
-    obj.transform.SetParent(PrimaryCanvas.canvas.transform, false);
-    obj.GetComponent<CampaignMapAlert>().Init(node, value, icon);
+    GameObject alertObject = Instantiate(prefab);
+    alertObject.transform.SetParent(PrimaryCanvas.canvas.transform, false);
+    alertObject.GetComponent<CampaignMapAlert>().Init(node, value, icon);
   }
 }
