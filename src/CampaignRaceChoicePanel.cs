@@ -18,7 +18,7 @@ public class CampaignRaceChoicePanel : MonoBehaviour {
 
   private void OnEnable() {
     // Starts on a random race index 0 to 3 each time the panel opens.
-    currentRace = (Race.Type)Random.Range(0, Layer.numFactions);
+    currentRace = (Race.Type)Random.Range(0, 4);
 
     UpdateAppearance();
   }

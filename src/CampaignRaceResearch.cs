@@ -314,7 +314,7 @@ public class CampaignSightInfo
 	{
 		// One slot per faction, indexed by Race.Type cast to int; every faction starts
 		// Undiscovered.
-		factionStatuses = new SightStatus[Layer.numFactions];
+		factionStatuses = new SightStatus[4];
 		for(int i = 0; i < factionStatuses.Length; i++)
 		{
 			factionStatuses[i] = SightStatus.Undiscovered;

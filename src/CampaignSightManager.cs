@@ -52,7 +52,7 @@ public class CampaignSightManager : MonoBehaviour
     public void DetermineCurrentSight()
     {
         // Assumes Race.Type values 0 to 3 are the four factions.
-        for(int i = 0; i < Layer.numFactions; i++)
+        for(int i = 0; i < 4; i++)
         {
             DetermineFactionSight((Race.Type)i);
         }
