@@ -28,7 +28,7 @@ public class CampaignMapHandler : MonoBehaviour
             if(mapNodes[i] == null)
                 continue;
 
-            GameObject go = Instantiate(CampaignConfig.instance.mapNodeObjectPrefab, mapNodes[i].position, Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(CampaignConfig.instance.mapNodeObjectPrefab, mapNodes[i].position, Quaternion.identity);
             // Clicking a marker hands its node to SelectBestAvailable through the SetSelected
             // callback.
             go.GetComponent<MapNodeObject>().SetMapNode(mapNodes[i], SetSelected);

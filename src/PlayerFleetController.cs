@@ -225,7 +225,7 @@ public class PlayerFleetController : NetworkBehaviour {
 	}
 
 	private GameObject SpawnShip(Vector3 position, Quaternion rotation, GameObject prefab, bool respawned, int experience = 0, int controlGroup = 0) {
-		GameObject go = (GameObject)Instantiate(prefab, position, rotation);
+		GameObject go = Instantiate(prefab, position, rotation);
 
 		go.GetComponent<Ship>().ServerInit(player.faction, player.playerNum, respawned, experience, controlGroup);
 

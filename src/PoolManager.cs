@@ -17,7 +17,7 @@ public class PoolManager : NetworkBehaviour{
 	public GameObject SpawnNetworkPrefab(GameObject prefab, Vector3 position, Quaternion rotation){
 		// A new object is tagged with the prefab name so that it returns to this queue later.
 		if (!pool.ContainsKey(prefab.name) || pool[prefab.name].Count == 0){// if no pools.add new
-			GameObject newThing = (GameObject)Instantiate(prefab, position, rotation);
+			GameObject newThing = Instantiate(prefab, position, rotation);
 			newThing.AddComponent<NHNetworkedPoolObject>().Init(prefab.name);
 			NetworkServer.Spawn(newThing);
 			return newThing;
@@ -35,7 +35,7 @@ public class PoolManager : NetworkBehaviour{
 	/// </summary>
 	public GameObject SpawnPrefab(GameObject prefab, Vector3 position, Quaternion rotation){
 		if (!pool.ContainsKey(prefab.name) || pool[prefab.name].Count == 0){// if no pools.add new
-			GameObject newThing = (GameObject)Instantiate(prefab, position, rotation);
+			GameObject newThing = Instantiate(prefab, position, rotation);
 			if (newThing.GetComponent<PoolAfterDelay>()){
 				newThing.GetComponent<PoolAfterDelay>().SetId(prefab.name);
 			}
@@ -55,7 +55,7 @@ public class PoolManager : NetworkBehaviour{
 	/// </summary>
 	public GameObject SpawnProjectile(GameObject prefab, Vector3 position, Quaternion rotation, int faction, WeaponComponent weaponComponent){
 		if (!pool.ContainsKey(prefab.name) || pool[prefab.name].Count == 0){// if no pools.add new
-			GameObject newThing = (GameObject)Instantiate(prefab, position, rotation);
+			GameObject newThing = Instantiate(prefab, position, rotation);
 			newThing.GetComponent<ProjectileController>().InitFactionAndLayer(faction);
 			newThing.GetComponent<ProjectileController>().Init(weaponComponent != null ? weaponComponent.range : float.MaxValue,weaponComponent);
 			newThing.GetComponent<NHNetworkedPoolObject>().Init(prefab.name);
@@ -73,7 +73,7 @@ public class PoolManager : NetworkBehaviour{
 	/// </summary>
 	public GameObject SpawnStrikecraftProjectile(GameObject prefab, Vector3 position, Quaternion rotation, int faction, float range, float lifeTime){
 		if (!pool.ContainsKey(prefab.name) || pool[prefab.name].Count == 0){// if no pools.add new
-			GameObject newThing = (GameObject)Instantiate(prefab, position, rotation);
+			GameObject newThing = Instantiate(prefab, position, rotation);
 			newThing.GetComponent<StrikecraftBullet>().Init(faction, range, lifeTime);
 			newThing.GetComponent<NHNetworkedPoolObject>().Init(prefab.name);
 			NetworkServer.Spawn(newThing);

@@ -78,7 +78,7 @@ public class ShipGraphics : MonoBehaviour {
     {
         // Relies on enum order: any class ranked above Cruiser gets the large trail.
         GameObject trailPrefab = shipClass > Ship.Class.Cruiser ? ShipConfig.instance.largeTrailPrefab : ShipConfig.instance.smallTrailPrefab;
-        GameObject newTrail = (GameObject)Instantiate(trailPrefab, target.transform.position, transform.rotation);
+        GameObject newTrail = Instantiate(trailPrefab, target.transform.position, transform.rotation);
         newTrail.GetComponent<TrailRenderer>().startColor = FactionManager.instance.GetFactionColor(ship.faction);
         // End colour is halfway between faction colour and white, fully transparent so the trail
         // fades out.

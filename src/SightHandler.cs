@@ -35,7 +35,7 @@ public class SightHandler : NetworkBehaviour {
 		StartCoroutine (UpdateFromBlackboard ());
 
 		if (ship.controllingPlayer.canControl) {
-			lightObject = (GameObject)Instantiate(ShipConfig.instance.shipLightPrefab, transform.position, Quaternion.identity);
+			lightObject = Instantiate(ShipConfig.instance.shipLightPrefab, transform.position, Quaternion.identity);
 			// The light is made slightly smaller than true sight range so enemies at the rim are
 			// not drawn inside the lit area.
 			lightObject.AddComponent<SizeEffect> ().Init (2, sightRange*sightModifier - SIGHT_FUDGE);

@@ -89,7 +89,7 @@ public class WeaponComponent : ShipComponent, ISaveableComponent {
 
 		if(GetComponentInParent<SelectionHandler>() != null)
 		{
-			GameObject arc = Instantiate(ShipConfig.instance.weaponDrawerPrefab, transform.position, transform.rotation) as GameObject;
+			GameObject arc = Instantiate(ShipConfig.instance.weaponDrawerPrefab, transform.position, transform.rotation);
 			arc.transform.parent = transform.parent;
 			fireArcDrawer = arc.GetComponent<FireArc>();
 			// The drawer reads the projectile type from the prefab, so every weapon needs a
