@@ -85,7 +85,7 @@ public class OrderCapture : Order
     /// zone widths of the centre.
     /// </summary>
     private bool ReadyToChangePath() {
-        if (ship.pathfinder.GetPercentDone() > 0.8f) {
+        if (ship.pathfinder.GetPercentDone() > FINISH_PATH_PER) {
             return true;
         }
 
